@@ -1,0 +1,199 @@
+using Prism.Events;
+using EvroVo.Controls.Filters;
+using EvroVo.Controls.Presentation;
+using EvroVo.Domain.Events;
+using EvroVo.Domain.Models;
+using EvroVo.Module.Material.FastFilters;
+using System.Collections.Generic;
+using System.Windows.Controls;
+
+namespace EvroVo.Module.Material.Helpers
+{
+    /// <summary>
+    /// Counts grid usage by publishing PVAddEvent with a count of 1 per action. Created once on
+    /// first access and shared.
+    /// </summary>
+    public class MaterialDataGridPVHelper
+    {
+        private static MaterialDataGridPVHelper _Instance;
+        private MaterialDataGridPVHelper()
+        {
+        }
+
+        public static MaterialDataGridPVHelper Instance
+        {
+            get
+            {
+                if(_Instance == null)
+                {
+                    _Instance = new MaterialDataGridPVHelper();
+                }
+                return _Instance;
+            }
+        }
+
+        /// <summary>
+        /// 注册表头列显示隐藏事件
+        /// </summary>
+        /// <param name="materialType"></param>
+        public void RegistColumnVisibilityChangedPVCount(
+            MaterialType materialType,
+            List<ColumnSelectModel> columnSelectSource)
+        {
+            // A null list is ignored. Each call adds a new handler that cannot be removed, so
+            // registering the same list twice counts every change twice.
+            columnSelectSource?.ForEach(b =>
+            {
+                b.PropertyChanged += (s, e) =>
+                {
+                    OnColumnVisibilityChanged(materialType, s, e);
+                };
+            });
+        }
+
+        /// <summary>
+        /// 注册列过滤关联程序统计
+        /// </summary>
+        /// <param name="filterIndicator"></param>
+        public void RegistColumnFilterPVCount(FilterIndicator filterIndicator)
+        {
+            if (filterIndicator != null)
+            {
+                // Removing before adding keeps a single subscription per indicator, so repeated
+                // registration never double-counts.
+                filterIndicator.FilterStateChangedHandler -= OnFilterStateChanged;
+                filterIndicator.FilterStateChangedHandler += OnFilterStateChanged;
+            }
+        }
+
+        private void OnFilterStateChanged(object sender, FilterChangedEventArgs e)
+        {
+            FilterViewBase filter = sender as FilterViewBase;
+            // Only turning a filter on is counted. An inactive column filter falls through to the
+            // quick-filter branch below.
+            if (filter != null && filter.IsActive)
+            {
+                // The keyword-recommendation grid is told apart by its Tag, so the same "关键词"
+                // header maps to a different PVType there.
+                if (e.Tag != null && e.Tag.ToString() == "KeywordRecommand")
+                {
+                    // Matching is on the header text, so a renamed column header stops being
+                    // counted. Unlisted headers count nothing.
+                    switch (filter.Header.ToString())
+                    {
+                        case "关键词":
+                            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.关键词列, 1));
+                            break;
+                        case "推荐理由":
+                            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.推荐理由列, 1));
+                            break;
+                    }
+                }
+                else
+                {
+                    switch (filter.Header.ToString())
+                    {
+                        case "推广计划":
+                            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.推广计划列表, 1));
+                            break;
+                        case "推广组":
+                            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.推广组列表, 1));
+                            break;
+                        case "关键词":
+                            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.关键词列表, 1));
+                            break;
+                        case "修改时间":
+                            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.修改时间列表, 1));
+                            break;
+                    }
+                }
+            }
+            else
+            {
+                // Quick filters are matched by FilterDescription against each FastFilterType
+                // description. Changing a description changes what is counted. Descriptions not
+                // listed count nothing.
+                DelegateFilter f = sender as DelegateFilter;
+                if (f != null)
+                {
+                    if (f.IsActive)
+                    {
+                        if (f.FilterDescription == FastFilterType.鼎橙工具.GetDescription())
+                        {
+                            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.快捷筛选鼎橙工具, 1));
+                        }
+                        else if (f.FilterDescription == FastFilterType.无线速配.GetDescription())
+                        {
+                            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.快捷筛选无线速配, 1));
+                        }
+                        else if (f.FilterDescription == FastFilterType.最近添加的关键词.GetDescription())
+                        {
+                            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.快捷筛选最近添加的关键词, 1));
+                        }
+                        else if (f.FilterDescription == FastFilterType.最近添加的推广计划.GetDescription())
+                        {
+                            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.快捷筛选最近添加的推广计划, 1));
+                        }
+                        else if (f.FilterDescription == FastFilterType.最近修改的关键词.GetDescription())
+                        {
+                            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.快捷筛选最近修改的关键词, 1));
+                        }
+                        else if (f.FilterDescription == FastFilterType.最近修改的推广计划.GetDescription())
+                        {
+                            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.快捷筛选最近修改的推广计划, 1));
+                        }
+                        else if (f.FilterDescription == FastFilterType.审核未通过.GetDescription())
+                        {
+                            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.快捷筛选审核未通过, 1));
+                        }
+                        else if (f.FilterDescription == FastFilterType.添加失败.GetDescription())
+                        {
+                            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.快捷筛选添加失败, 1));
+                        }
+                        else if (f.FilterDescription == FastFilterType.提交添加.GetDescription())
+                        {
+                            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.快捷筛选提交添加, 1));
+                        }
+                    }
+                }
+            }
+        }
+
+        private void OnColumnVisibilityChanged(MaterialType materialType, object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            // Any IsChecked change counts, so hiding a column counts the same as showing one.
+            // Other property changes are ignored.
+            if (e.PropertyName == "IsChecked")
+            {
+                // Material types without a case publish nothing.
+                switch (materialType)
+                {
+                    case MaterialType.Plan:
+                        Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.推广计划列表添加列, 1));
+                        return;
+                    case MaterialType.Group:
+                        Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.推广组列表添加列, 1));
+                        return;
+                    case MaterialType.Keyword:
+                        Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.关键词列表添加列, 1));
+
+                        // This column publishes a second, more specific event on top of the
+                        // general keyword-column count.
+                        ColumnSelectModel c = sender as ColumnSelectModel;
+                        if (c != null)
+                        {
+                            if (c.ColumnDisplayTitle == "是否可通配创意")
+                                Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.关键词列表是否可通配创意, 1));
+                        }
+                        return;
+                    case MaterialType.Idea:
+                        Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.创意列表添加列, 1));
+                        return;
+                    case MaterialType.ZenmeNia:
+                        Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.风舞计划列表添加列, 1));
+                        return;
+                }
+            }
+        }
+    }
+}

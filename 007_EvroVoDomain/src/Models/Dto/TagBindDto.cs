@@ -1,0 +1,28 @@
+using System.Collections.Generic;
+
+namespace EvroVo.Domain.Models.Dto
+{
+    public class TagBindOutput : IDto
+    {
+        public List<TagBindFailure> Failures { get; set; }
+    }
+
+    public class TagBindFailure
+    {
+        public long Id { get; set; }
+
+        public int Code { get; set; }
+
+        /// <summary>
+        /// Looks first in the loaded error-code map, then falls back to the DianjingErrNo
+        /// description, and finally to an empty string.
+        /// </summary>
+        public string GetErrorMsg()
+        {
+            if (!ErrorCodeManager.Current._errorCodeDescriptionsMap.TryGetValue(this.Code, out string condition)) condition = "";
+            if (string.IsNullOrEmpty(condition))
+                condition = ((DianjingErrNo)this.Code).GetDescription() ?? "";
+            return condition;
+        }
+    }
+}
