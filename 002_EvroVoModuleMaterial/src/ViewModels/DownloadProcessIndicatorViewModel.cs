@@ -180,7 +180,7 @@ namespace EvroVo.Module.Material.ViewModels
             TskCancellationTokenSource.Cancel();
             // Polls every 50 ms until the process reaches Complete or Fail; if the work never
             // moves to one of those steps this never returns.
-            while(State == WorkerState.Doing)
+            while(State == WorkerState.Running)
             {
                 await Task.Delay(50);
             }
@@ -208,7 +208,7 @@ namespace EvroVo.Module.Material.ViewModels
                     case MaterialDownloadStep.Fail:
                         return WorkerState.Failed;
                     default:
-                        return WorkerState.Doing;
+                        return WorkerState.Running;
                 }
             }
         }

@@ -195,7 +195,7 @@ namespace EvroVo.Module.Material.ViewModels
         {
             // At most five accounts may download at once; the sixth request is refused with a
             // message.
-            if( BackGroundWorkManager.Instance.GetBackGroundWorkerCount(BackGroundWorkerType.AdUserMaterialDownload,WorkerState.Working)>= 5)
+            if( BackGroundWorkManager.Instance.GetBackGroundWorkerCount(BackGroundWorkerType.Download,WorkerState.Running)>= 5)
             {
                 DialogMessageBox.Show(string.Format("当前已有{0}个账户在下载，请稍后提交", 5), "提示信息", MessageBoxButton.OK);
                 return;

@@ -294,7 +294,7 @@ namespace EvroVo.Module.Material.ViewModels
         {
             if (SelectedIdealIndexs == null || SelectedIdealIndexs.Count() == 0)
             {
-                ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.Recommends, CreativeRecommendType.Description);
+                ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.Recommends, CreativeRecommendType.Desc);
                 return;
             }
             Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.IdeaRecommendDesc));

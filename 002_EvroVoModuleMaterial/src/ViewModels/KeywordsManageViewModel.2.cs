@@ -290,7 +290,7 @@ namespace EvroVo.Module.Material.ViewModels
                               var originPrice = model.SortPrice ?? 0M;
                               switch (viewModel.EditType)
                               {
-                                  case BatchPriceEditType.FixedValue:
+                                  case BatchPriceEditType.Fixed:
                                       {
                                           // 固定价格
                                           if (viewModel.FixedPrice == null)
@@ -301,7 +301,7 @@ namespace EvroVo.Module.Material.ViewModels
                                           entity.Price = viewModel.FixedPrice;
                                           break;
                                       }
-                                  case BatchPriceEditType.RaiseValue:
+                                  case BatchPriceEditType.RaisePrice:
                                       {
                                           // 排名价格
                                           if (viewModel.RaisePrice == null)
@@ -310,7 +310,7 @@ namespace EvroVo.Module.Material.ViewModels
                                           }
                                           switch (viewModel.RaisePriceOptWay)
                                           {
-                                              case BatchPriceOptWay.Increase:
+                                              case BatchPriceOptWay.Raise:
                                                   // 加价
                                                   var increasePrice = originPrice + viewModel.RaisePrice.Value;
                                                   // Raised prices are capped at 999.99. For example,
@@ -318,7 +318,7 @@ namespace EvroVo.Module.Material.ViewModels
                                                   // 999.99.
                                                   entity.Price = increasePrice > 999.99M ? 999.99M : increasePrice;
                                                   break;
-                                              case BatchPriceOptWay.Reduce:
+                                              case BatchPriceOptWay.Lower:
                                                   // 降价
                                                   var decreasePrice = originPrice - viewModel.RaisePrice.Value;
                                                   // Lowered prices stop at 0. For example, 0.20 − 0.50
@@ -338,12 +338,12 @@ namespace EvroVo.Module.Material.ViewModels
                                           }
                                           switch (viewModel.RaiseRateOptWay)
                                           {
-                                              case BatchPriceOptWay.Increase:
+                                              case BatchPriceOptWay.Raise:
                                                   // 加价
                                                   var increasePrice = originPrice * (1M + viewModel.RaiseRate.Value / 100);
                                                   entity.Price = increasePrice > 999.99M ? 999.99M : increasePrice;
                                                   break;
-                                              case BatchPriceOptWay.Reduce:
+                                              case BatchPriceOptWay.Lower:
                                                   // 降价
                                                   entity.Price = originPrice * (1M - viewModel.RaiseRate.Value / 100);
                                                   // A rate above 100 would go negative, so the result
@@ -354,7 +354,7 @@ namespace EvroVo.Module.Material.ViewModels
                                           }
                                           break;
                                       }
-                                  case BatchPriceEditType.SetClear:
+                                  case BatchPriceEditType.AdGroup:
                                       {
                                           // 清除价格
                                           if (entity.Price == null || entity.Price <= 0)
@@ -370,7 +370,7 @@ namespace EvroVo.Module.Material.ViewModels
                                           // 参考建议价格
                                           switch (viewModel.BatchPriceSuggest)
                                           {
-                                              case BatchPriceSuggest.FirstPagePrice:
+                                              case BatchPriceSuggest.Left:
                                                   // 首页价格
                                                   if (model.DisplayLeftPrice != null)
                                                   {
@@ -385,7 +385,7 @@ namespace EvroVo.Module.Material.ViewModels
                                                       return;
                                                   }
                                                   break;
-                                              case BatchPriceSuggest.PageTopPrice:
+                                              case BatchPriceSuggest.Left3:
                                                   // 页首前三
                                                   if (model.DisplayLeft3Price != null)
                                                   {
@@ -397,7 +397,7 @@ namespace EvroVo.Module.Material.ViewModels
                                                       return;
                                                   }
                                                   break;
-                                              case BatchPriceSuggest.MinPrice:
+                                              case BatchPriceSuggest.Min:
                                                   // 保底价格
                                                   if (model.DisplayMinPrice != null)
                                                   {

@@ -122,17 +122,17 @@ namespace EvroVo.Module.Material.ViewModels
 								if (viewModel.FixedPrice == null) return;
 								keywords.Price = viewModel.FixedPrice;
 								break;
-							case BatchPriceEditType.Range:
+							case BatchPriceEditType.RaisePrice:
 								if (viewModel.RaisePrice == null) return;
 								switch (viewModel.RaisePriceOptWay)
 								{
-									case BatchPriceOptWay.Add:
+									case BatchPriceOptWay.Raise:
 										price = price + viewModel.RaisePrice.Value;
 										// Raised prices are capped at 999.99, e.g. 998 + 5 stores
 										// 999.99.
 										keywords.Price = price > 999.99m ? 999.99m : price;
 										break;
-									case BatchPriceOptWay.Substract:
+									case BatchPriceOptWay.Lower:
 										price = price - viewModel.RaisePrice.Value;
 										// Lowered prices floor at 0, e.g. 1.50 - 2 stores 0.
 										if (price < 0) price = 0;
@@ -140,32 +140,32 @@ namespace EvroVo.Module.Material.ViewModels
 										break;
 								}
 								break;
-							case BatchPriceEditType.Rate:
+							case BatchPriceEditType.RaiseRate:
 								if (viewModel.RaiseRate == null) return;
 								switch (viewModel.RaiseRateOptWay)
 								{
-									case BatchPriceOptWay.Add:
+									case BatchPriceOptWay.Raise:
 										// RaiseRate is a percent: 2.00 raised by 10 gives 2.00 *
 										// 1.10 = 2.20, then the same 999.99 cap applies.
 										price = price * (1 + viewModel.RaiseRate.Value / 100);
 										keywords.Price = price > 999.99m ? 999.99m : price;
 										break;
-									case BatchPriceOptWay.Substract:
+									case BatchPriceOptWay.Lower:
 										keywords.Price = price * (1 - viewModel.RaiseRate.Value / 100);
 										if (keywords.Price < 0) keywords.Price = 0;
 										break;
 								}
 								break;
-							case BatchPriceEditType.BackToOriginal:
+							case BatchPriceEditType.AdGroup:
 								// Keywords already at 0 or with no price are skipped, so resetting
 								// does not write them again.
 								if (keywords.Price == null || keywords.Price <= 0) return;
 								keywords.Price = 0;//使用0作为哨兵
 								break;
-							case BatchPriceEditType.BatchPriceSuggest:
+							case BatchPriceEditType.Suggest:
 								switch (viewModel.BatchPriceSuggest)
 								{
-									case BatchPriceSuggest.DisplayLeftPrice:
+									case BatchPriceSuggest.Left:
 										if (model.DisplayLeftPrice != null)
 										{
 											_ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.批量修改价格左侧1_2, 1));
@@ -173,7 +173,7 @@ namespace EvroVo.Module.Material.ViewModels
 										}
 										else return;
 										break;
-									case BatchPriceSuggest.DisplayLeft3Price:
+									case BatchPriceSuggest.Left3:
 										if (model.DisplayLeft3Price != null)
 										{
 											_ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.批量修改价格左侧1_3, 1));
@@ -181,7 +181,7 @@ namespace EvroVo.Module.Material.ViewModels
 										}
 										else return;
 										break;
-									case BatchPriceSuggest.DisplayMinPrice:
+									case BatchPriceSuggest.Min:
 										if (model.DisplayMinPrice != null)
 										{
 											_ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.批量修改价格首位, 1));

@@ -746,12 +746,12 @@ namespace EvroVo.Module.Material.ViewModels
                                 //加价
                                 switch (viewModel.RaiseUnitType)
                                 {
-                                    case BatchPriceUnitType.Percentage:
+                                    case BatchPriceUnitType.Rate:
                                         // A percentage is applied to the current price; for
                                         // example 2.00 raised by 10 gives 2.20.
                                         price *= (1 + viewModel.RaisePrice.Value / 100);
                                         break;
-                                    case BatchPriceUnitType.Element:
+                                    case BatchPriceUnitType.Yuan:
                                         price += viewModel.RaisePrice.Value;
                                         break;
                                 }
@@ -777,12 +777,12 @@ namespace EvroVo.Module.Material.ViewModels
                                 {
                                     switch (viewModel.LowerUnitType)
                                     {
-                                        case BatchPriceUnitType.Percentage:
+                                        case BatchPriceUnitType.Rate:
                                             // For example 2.00 lowered by 10% gives 1.80; a floor,
                                             // if set, is then applied.
                                             price *= (1 - viewModel.LowerPrice.Value / 100);
                                             break;
-                                        case BatchPriceUnitType.Element:
+                                        case BatchPriceUnitType.Yuan:
                                             price -= viewModel.LowerPrice.Value;
                                             break;
                                     }
@@ -801,9 +801,9 @@ namespace EvroVo.Module.Material.ViewModels
                                 {
                                     switch (viewModel.BatchPriceSuggest)
                                     {
-                                        case BatchPriceSuggest.TopLeft:
-                                        case BatchPriceSuggest.TopLeft3:
-                                            if (viewModel.BatchPriceSuggest == BatchPriceSuggest.TopLeft)
+                                        case BatchPriceSuggest.Left:
+                                        case BatchPriceSuggest.Left3:
+                                            if (viewModel.BatchPriceSuggest == BatchPriceSuggest.Left)
                                             {
                                                 if (keyword.DisplayLeftPrice != null && price < keyword.DisplayLeftPrice.Value)
                                                 {
@@ -818,7 +818,7 @@ namespace EvroVo.Module.Material.ViewModels
                                                 }
                                             }
                                             break;
-                                        case BatchPriceSuggest.BottomLeft:
+                                        case BatchPriceSuggest.Min:
                                             if (keyword.DisplayMinPrice != null && price < keyword.DisplayMinPrice.Value)
                                             {
                                                 price = keyword.DisplayMinPrice.Value;

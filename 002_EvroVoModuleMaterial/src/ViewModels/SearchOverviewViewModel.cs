@@ -557,19 +557,19 @@ namespace EvroVo.Module.Material.ViewModels
                     if (consumeSource.ContainsKey(k))
                         switch (selectedShowType.ShowType)
                         {
-                            case AccountConsumeShowType.展现次数:
+                            case AccountConsumeShowType.Views:
                                 value = consumeSource[k].Views;
                                 break;
-                            case AccountConsumeShowType.点击次数:
+                            case AccountConsumeShowType.Clicks:
                                 value = consumeSource[k].Clicks;
                                 break;
-                            case AccountConsumeShowType.总费用:
+                            case AccountConsumeShowType.Cost:
                                 value = (double)consumeSource[k].Cost;
                                 break;
-                            case AccountConsumeShowType.平均点击张费用:
+                            case AccountConsumeShowType.PricePerClick:
                                 value = (double)consumeSource[k].PricePerClick;
                                 break;
-                            case AccountConsumeShowType.点击率:
+                            case AccountConsumeShowType.ClickRate:
                                 value = (double)consumeSource[k].ClickRate;
                                 break;
                         }
@@ -579,7 +579,7 @@ namespace EvroVo.Module.Material.ViewModels
 
                 // Click rate is a fraction, so its axis is fixed to 0..1 and labelled as a
                 // percentage.
-                if (yAxes.Key == AccountConsumeShowType.点击率.GetDescription())
+                if (yAxes.Key == AccountConsumeShowType.ClickRate.GetDescription())
                 {
                     yAxes.Minimum = 0;
                     yAxes.Maximum = 1;
@@ -1101,34 +1101,34 @@ namespace EvroVo.Module.Material.ViewModels
             {
                 new ShowAccountConsumeType
                 {
-                    ShowType = AccountConsumeShowType.展现次数,
+                    ShowType = AccountConsumeShowType.Views,
                     Color = new SolidColorBrush(Color.FromRgb(0, 149, 213)),
-                    Description = AccountConsumeShowType.展现次数.GetDescription(),
+                    Description = AccountConsumeShowType.Views.GetDescription(),
                     IsChecked = true
                 },
                 new ShowAccountConsumeType
                 {
-                    ShowType = AccountConsumeShowType.点击次数,
+                    ShowType = AccountConsumeShowType.Clicks,
                     Color = new SolidColorBrush(Color.FromRgb(25, 185, 85)),
-                    Description = AccountConsumeShowType.点击次数.GetDescription()
+                    Description = AccountConsumeShowType.Clicks.GetDescription()
                 },
                 new ShowAccountConsumeType
                 {
-                    ShowType = AccountConsumeShowType.点击率,
+                    ShowType = AccountConsumeShowType.ClickRate,
                     Color = new SolidColorBrush(Color.FromRgb(0xff, 154, 0)),
-                    Description = AccountConsumeShowType.点击率.GetDescription()
+                    Description = AccountConsumeShowType.ClickRate.GetDescription()
                 },
                 new ShowAccountConsumeType
                 {
-                    ShowType = AccountConsumeShowType.总费用,
+                    ShowType = AccountConsumeShowType.Cost,
                     Color = new SolidColorBrush(Color.FromRgb(142, 210, 220)),
-                    Description = AccountConsumeShowType.总费用.GetDescription()
+                    Description = AccountConsumeShowType.Cost.GetDescription()
                 },
                 new ShowAccountConsumeType
                 {
-                    ShowType = AccountConsumeShowType.平均点击张费用,
+                    ShowType = AccountConsumeShowType.PricePerClick,
                     Color = new SolidColorBrush(Color.FromRgb(179, 176, 107)),
-                    Description = AccountConsumeShowType.平均点击张费用.GetDescription()
+                    Description = AccountConsumeShowType.PricePerClick.GetDescription()
                 }
             };
 

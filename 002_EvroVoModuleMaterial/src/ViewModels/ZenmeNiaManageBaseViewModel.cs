@@ -1059,7 +1059,7 @@ namespace EvroVo.Module.Material.ViewModels
                     }
                     break;
                 case IdeaEditType.Append:
-                    if (batchTextEditModel.AppendType == BatchEditAppendType.preppend)
+                    if (batchTextEditModel.AppendType == BatchEditAppendType.Start)
                     {
                         // Prepend inserts at index 0, and append inserts at the end. For example,
                         // with "new", "abc" becomes "newabc" or "abcnew".

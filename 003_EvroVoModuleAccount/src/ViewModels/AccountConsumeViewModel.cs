@@ -145,7 +145,7 @@ namespace EvroVo.Module.Account.ViewModels
                         case AccountConsumeShowType.Cost:
                             value = ConsumeSource[i].Cost;
                             break;
-                        case AccountConsumeShowType.CPC:
+                        case AccountConsumeShowType.PricePerClick:
                             value = ConsumeSource[i].PricePerClick;
                             break;
                         case AccountConsumeShowType.ClickRate:

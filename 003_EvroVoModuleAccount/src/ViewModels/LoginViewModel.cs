@@ -80,7 +80,7 @@ namespace EvroVo.Module.Account.ViewModels
                 ErrorMessage = string.Empty;
                 SetProperty(ref selectedAccountType, value);
                 LoginResult.LoginAccountType = value;
-                if (value == AccountType.Customer)
+                if (value == AccountType.CRM)
                     IsNeedAuthCode = false;
                 else
                     IsNeedAuthCode = isDianjingNeedAuthCode;//加载时使用的是最近一次的上
@@ -465,7 +465,7 @@ namespace EvroVo.Module.Account.ViewModels
                 {
                     SelectedAccountType = user.AccountType == OptUserType.DjMainAccount || user.AccountType == OptUserType.AreaAccount ?
                         AccountType.Dianjing :
-                        AccountType.Customer;
+                        AccountType.CRM;
 
                     UserName = user.UserName;
                     string pwd = string.Empty;
