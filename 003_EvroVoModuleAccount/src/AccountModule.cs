@@ -78,7 +78,7 @@ namespace EvroVo.Module.Account
                 var vm = startPage.DataContext as StartPageViewModel;
                 // Assumes the start page's DataContext is a StartPageViewModel. Any other type
                 // makes vm null and this line throws.
-                if (vm.UserLoginState == LoginState.Success)
+                if (vm.UserLoginState == LoginState.LoginSuccess)
                 { 
                     Application.Current.MainWindow = mainWindow;
                     // Published before Show so account data can refresh before the main window

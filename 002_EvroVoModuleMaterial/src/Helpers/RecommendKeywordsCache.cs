@@ -209,7 +209,7 @@ namespace EvroVo.Module.Material.Helpers
 
                 // Stops here unless the status is NoLogin or login is forced. Global.Auth must
                 // then also succeed.
-                if (Global.CurrentUser.LoginStatus != LoginState.NoLogin && !isForceLogin)
+                if (Global.CurrentUser.LoginStatus != LoginState.ReadyLogin && !isForceLogin)
                 {
                     return ret;
                 }

@@ -63,7 +63,7 @@ namespace EvroVo.Module.Material.ViewModels
             }).WithMessage("预算至少为30，且需为10的整数倍");
             ConfirmCmd = new DelegateCommand<object>(wnd =>
             {
-                Close(wnd, DialogExitMode.OK);
+                Close(wnd, DialogExitMode.Confirm);
             }, t =>
             {
                 // Confirm stays disabled while any rule fails, so DailyBudget is valid on OK.

@@ -1121,7 +1121,7 @@ namespace EvroVo.Module.Material.ViewModels
             }
             else
             {
-                model.Status = model.DisplayStatusStr == "暂停" ? EnableState.Disable : EnableState.Enable;
+                model.Status = model.DisplayStatusStr == "暂停" ? EnableState.Pause : EnableState.Enable;
                 model.Price = model.Price == null ? 0.3m : Math.Round(model.Price.Value, 2, MidpointRounding.AwayFromZero);
             }
             return model;

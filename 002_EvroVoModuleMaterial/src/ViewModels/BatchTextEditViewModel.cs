@@ -120,7 +120,7 @@ namespace EvroVo.Module.Material.ViewModels
             }
             // ExitMode is set after Close, so a handler on the window's Closed event still sees
             // the old value.
-            ExitMode = isCancel ? DialogExitMode.Cancel : DialogExitMode.OK;
+            ExitMode = isCancel ? DialogExitMode.Cancel : DialogExitMode.Confirm;
         }
 
     }

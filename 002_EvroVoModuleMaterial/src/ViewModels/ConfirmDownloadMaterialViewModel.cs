@@ -57,7 +57,7 @@ namespace EvroVo.Module.Material.ViewModels
             }
             else
             {
-                ExitMode = DialogExitMode.Ok;
+                ExitMode = DialogExitMode.Confirm;
             }
         }
     }

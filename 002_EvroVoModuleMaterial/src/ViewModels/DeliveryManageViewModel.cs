@@ -562,16 +562,16 @@ namespace EvroVo.Module.Material.ViewModels
 
             ReportSpanType = new ObservableCollection<CommonItem>();
             ReportSpanType.Add(new CommonItem() { ID = -1, Name = "不显示数据报告" });
-            ReportSpanType.Add(new CommonItem() { ID = (int)DataReportSpanSelect.RecentDay1, Name = "昨天" });
-            ReportSpanType.Add(new CommonItem() { ID = (int)DataReportSpanSelect.RecentDay7, Name = "最近7天" });
+            ReportSpanType.Add(new CommonItem() { ID = (int)DataReportSpanSelect.Yestoday, Name = "昨天" });
+            ReportSpanType.Add(new CommonItem() { ID = (int)DataReportSpanSelect.LastSevenDays, Name = "最近7天" });
             ReportSpanType.Add(new CommonItem() { ID = (int)DataReportSpanSelect.ThisMonth, Name = "本月" });
             ReportSpanType.Add(new CommonItem() { ID = (int)DataReportSpanSelect.LastMonth, Name = "上个月" });
-            ReportSpanType.Add(new CommonItem() { ID = (int)DataReportSpanSelect.CustomSelect, Name = "自定义日期范围" });
+            ReportSpanType.Add(new CommonItem() { ID = (int)DataReportSpanSelect.Custom, Name = "自定义日期范围" });
 
             ReportDeviceTypes = new ObservableCollection<CommonItem>();
             ReportDeviceTypes.Add(new CommonItem() { ID = (int)ReportDeviceType.All, Name = "全部设备" });
-            ReportDeviceTypes.Add(new CommonItem() { ID = (int)ReportDeviceType.PCOnly, Name = "计算机" });
-            ReportDeviceTypes.Add(new CommonItem() { ID = (int)ReportDeviceType.MobileOnly, Name = "移动" });
+            ReportDeviceTypes.Add(new CommonItem() { ID = (int)ReportDeviceType.PC, Name = "计算机" });
+            ReportDeviceTypes.Add(new CommonItem() { ID = (int)ReportDeviceType.Mobile, Name = "移动" });
 
             Func<FastFilterType, Node> fc = (fastFilterType) => new Node()
             {
@@ -617,7 +617,7 @@ namespace EvroVo.Module.Material.ViewModels
             if (SelectedReportSpan.ID != -1)
             {
                 //选择的时间范围非管理员不可用，则弹出温馨提示
-                var isDate = SelectedReportSpan.ID == (int)DataReportSpanSelect.CustomSelect;
+                var isDate = SelectedReportSpan.ID == (int)DataReportSpanSelect.Custom;
 
                 if (!Global.Auth())
                 {
@@ -630,16 +630,16 @@ namespace EvroVo.Module.Material.ViewModels
                 // isDate was computed from the same ID a few lines earlier. This condition can
                 // only be true if SelectedReportSpan changed in between, for example through a
                 // reentrant setter call.
-                if (isDate && SelectedReportSpan.ID != (int)DataReportSpanSelect.CustomSelect)
+                if (isDate && SelectedReportSpan.ID != (int)DataReportSpanSelect.Custom)
                 {
                     //非管理员进入数据报告模式，且时间范围不为自定义时间范围，则直接选中自定义时间范围
-                    SelectedReportSpan = ReportSpanType.Single(b => b.ID == (int)DataReportSpanSelect.CustomSelect);
+                    SelectedReportSpan = ReportSpanType.Single(b => b.ID == (int)DataReportSpanSelect.Custom);
                 }
             }
             // Publishes the report change only when the span is a concrete one, or when it is the
             // custom-select placeholder and a custom range has already been picked. Otherwise the
             // view would ask for a report with start and end dates that the placeholder never set.
-            if (SelectedReportSpan.ID != (int)DataReportSpanSelect.CustomSelect || SelectedCustomDateSpan != null)
+            if (SelectedReportSpan.ID != (int)DataReportSpanSelect.Custom || SelectedCustomDateSpan != null)
                 _ea.GetEvent<MaterialReportShowEvent>().Publish(new MaterialReportChangeModel()
                 {
                     ReportSpanSelect = (DataReportSpanSelect)SelectedReportSpan.ID,
@@ -686,12 +686,12 @@ namespace EvroVo.Module.Material.ViewModels
 
             switch (selectId)
             {
-                case DataReportSpanSelect.RecentDay1:
+                case DataReportSpanSelect.Yestoday:
                     ReportStartDate = today.AddDays(-1);
                     ReportEndDate = today.AddDays(-1);
                     break;
 
-                case DataReportSpanSelect.RecentDay7:
+                case DataReportSpanSelect.LastSevenDays:
                     // The seven full days before today. If today is the 10th, the range is the 3rd
                     // to the 9th.
                     ReportStartDate = today.AddDays(-7);
@@ -714,7 +714,7 @@ namespace EvroVo.Module.Material.ViewModels
                     ReportEndDate = lastMonthDate;
                     break;
 
-                case DataReportSpanSelect.CustomSelect:
+                case DataReportSpanSelect.Custom:
                     // Opening the panel and clearing the previous custom range means
                     // OnReportSpanSelection will not publish until a new range arrives through
                     // SelectedCustomDateSpan.
@@ -722,7 +722,7 @@ namespace EvroVo.Module.Material.ViewModels
                     SelectedCustomDateSpan = null;
                     break;
 
-                case DataReportSpanSelect.CustomDateSpan:
+                case DataReportSpanSelect.Specified:
                     if (SelectedCustomDateSpan != null)
                     {
                         // .Date drops any time part, so a whole-day range is reported.
@@ -764,20 +764,20 @@ namespace EvroVo.Module.Material.ViewModels
             // The item for a concrete custom range is added to ReportSpanType the first time a
             // range is chosen. Later choices only rename it, so the list holds at most one such
             // item.
-            var span = ReportSpanType.SingleOrDefault(b => b.ID == (int)DataReportSpanSelect.CustomDateSpan);
+            var span = ReportSpanType.SingleOrDefault(b => b.ID == (int)DataReportSpanSelect.Specified);
             // The label uses the invariant format, for example "2024/01/05-2024/01/20", so it
             // looks the same whatever the UI culture.
             var name = SelectedCustomDateSpan.Item1.ToString("yyyy/MM/dd", DateTimeFormatInfo.InvariantInfo) + "-" +
                         SelectedCustomDateSpan.Item2.ToString("yyyy/MM/dd", DateTimeFormatInfo.InvariantInfo);
             if (span == null)
             {
-                ReportSpanType.Add(new CommonItem() { ID = (int)DataReportSpanSelect.CustomDateSpan, Name = name });
+                ReportSpanType.Add(new CommonItem() { ID = (int)DataReportSpanSelect.Specified, Name = name });
             }
             else if (span.Name != name)
             {
                 span.Name = name;
             }
-            SelectedReportSpan = ReportSpanType.Single(b => b.ID == (int)DataReportSpanSelect.CustomDateSpan);
+            SelectedReportSpan = ReportSpanType.Single(b => b.ID == (int)DataReportSpanSelect.Specified);
         }
 
         private void OnCustomDateSpanSelectClose()
@@ -785,7 +785,7 @@ namespace EvroVo.Module.Material.ViewModels
             // The panel closed without a range while the placeholder was still selected, so the
             // selection is reset. This keeps the combo box from staying on an item that has no
             // dates.
-            if (SelectedCustomDateSpan == null && SelectedReportSpan.ID == (int)DataReportSpanSelect.CustomSelect)
+            if (SelectedCustomDateSpan == null && SelectedReportSpan.ID == (int)DataReportSpanSelect.Custom)
             {
                 SelectedReportSpan = ReportSpanType.Single(b => b.ID == -1);
             }

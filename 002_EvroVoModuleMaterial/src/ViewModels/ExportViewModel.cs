@@ -20,7 +20,7 @@ namespace EvroVo.Module.Material.ViewModels
         /// <summary>
         /// Bottom is the default layout and exports every column.
         /// </summary>
-        private ExportType _ExportType = ExportType.Bottom;
+        private ExportType _ExportType = ExportType.All;
         public ExportType ExportType
         {
             get { return _ExportType; }
@@ -277,7 +277,7 @@ namespace EvroVo.Module.Material.ViewModels
                                         // The LeftTree layout only has account, plan and group
                                         // name columns. Keywords and creatives are neither loaded
                                         // nor written for it.
-                                        if (ExportType != ExportType.LeftTree)
+                                        if (ExportType != ExportType.Base)
                                         {
                                             // All keywords for the plan are loaded in one query
                                             // and then bucketed by group ID. That lets each group
@@ -345,7 +345,7 @@ namespace EvroVo.Module.Material.ViewModels
                                             // Row order within a plan is: plan row, then for each
                                             // group the group row, its keywords, then its
                                             // creatives.
-                                            if (ExportType != ExportType.LeftTree)
+                                            if (ExportType != ExportType.Base)
                                             {
                                                 if (mappingAdWords.ContainsKey(entity.AdGroupLocalID))
                                                 {
@@ -476,10 +476,10 @@ namespace EvroVo.Module.Material.ViewModels
             AdModel entity = new AdModel();
             switch (ExportType)
             {
-                case ExportType.LeftTree:
+                case ExportType.Base:
                     titles = new List<string>() { "推广账户", "推广计划名称", "推广组名称" };
                     break;
-                case ExportType.Top:
+                case ExportType.Only:
                     // An empty AdModel is used only to read the mapping keys, whose order becomes
                     // the column order.
                     titles = entity.GetCsvMapping(Global.CurrentUser).Keys.ToList();
@@ -498,7 +498,7 @@ namespace EvroVo.Module.Material.ViewModels
                     titles.Remove("创意ID");
                     titles.InsertRange(0, new string[] { "物料类型", "ID" });
                     break;
-                case ExportType.Bottom:
+                case ExportType.All:
                     titles = entity.GetCsvMapping(Global.CurrentUser).Keys.ToList();
                     titles.InsertRange(0, new string[] { "物料类型", "ID" });
                     break;

@@ -203,11 +203,11 @@ namespace EvroVo.Module.Material.ViewModels
 
             // A user who is not logged in gets the login notice instead of the download warning;
             // with no current user nothing is shown.
-            if (Global.CurrentUser != null && Global.CurrentUser.LoginStatus != LoginState.Logined)
+            if (Global.CurrentUser != null && Global.CurrentUser.LoginStatus != LoginState.LoginSuccess)
             {
                 ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.WillLoginNotice, Global.CurrentUser?.UserId);
             }
-            if (Global.CurrentUser != null && Global.CurrentUser.LoginStatus == LoginState.Logined)
+            if (Global.CurrentUser != null && Global.CurrentUser.LoginStatus == LoginState.LoginSuccess)
             {
                 ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.DownloadMaterialWarning, null);
             }

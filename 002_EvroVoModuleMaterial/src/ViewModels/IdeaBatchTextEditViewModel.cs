@@ -175,7 +175,7 @@ namespace EvroVo.Module.Material.ViewModels
             }
             // ExitMode is set before the window closes so the caller can read it once the dialog
             // has returned.
-            ExitMode = isConfirm ? DialogExitMode.Yes : DialogExitMode.Cancel;
+            ExitMode = isConfirm ? DialogExitMode.Confirm : DialogExitMode.Cancel;
             // The command parameter is expected to be the window; any other value only sets
             // ExitMode.
             if (wnd is System.Windows.Window)

@@ -36,7 +36,7 @@ namespace EvroVo.Module.Material.ViewModels
 			AddRule(nameof(ExcludeIps), () => (ValidateExcludeIps())).WithMessage("IP格式错误");
 			ConfirmCmd = new DelegateCommand<object>((wnd) =>
 			{
-				Close(wnd, DialogExitMode.Ok);
+				Close(wnd, DialogExitMode.Confirm);
 			});
 
 			CancelCmd = new DelegateCommand<object>((wnd) => Close(wnd, DialogExitMode.Cancel));
@@ -156,7 +156,7 @@ namespace EvroVo.Module.Material.ViewModels
 		public DialogExitMode ExitMode = DialogExitMode.Cancel;
 		private void Close(object wnd, DialogExitMode exitMode = DialogExitMode.Cancel)
 		{
-			if (exitMode == DialogExitMode.Ok)
+			if (exitMode == DialogExitMode.Confirm)
 			{
 				// OK is ignored while validation errors exist, so the dialog stays open; Cancel
 				// always closes.

@@ -222,7 +222,7 @@ namespace EvroVo.Module.Material.ViewModels
             }
             // Set after the window closes, so a handler on the window's Closed event still sees
             // the previous mode.
-            this.ExitMode = DialogExitMode.Agree;
+            this.ExitMode = DialogExitMode.Confirm;
         }
     }
 }

@@ -685,7 +685,7 @@ namespace EvroVo.Module.Material.ViewModels
             var item = userRepository.GetItemByKey(new AdUser {ID = Global.CurrentUser.UserId});
             var viewModel = ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.IP排除列表设置,
                 new IpExcludeSetViewModel(item.ExcludeIps, item.IpExcludeLimit)) as IpExcludeSetViewModel;
-            if (viewModel.ExitMode == DialogExitMode.Ok)
+            if (viewModel.ExitMode == DialogExitMode.Confirm)
             {
                 item.ExcludeIps = viewModel.GetJsonResoult();
                 // LocalStatus 2 marks the user row as having local changes. The changed flags are
@@ -708,7 +708,7 @@ namespace EvroVo.Module.Material.ViewModels
                     {
                         LimitDailyBudget = DayQuota != decimal.Zero, DailyBudget = DayQuota
                     }) as AccountDailyBudgetSetViewModle;
-            if (viewModel.ExitMode == DialogExitMode.Ok)
+            if (viewModel.ExitMode == DialogExitMode.Confirm)
             {
                 var exportUnitOfWork = DBContext.GetRepository<IUserRepository>();
                 var item = exportUnitOfWork.GetItemByKey(new AdUser { ID = Global.CurrentUser.UserId });
@@ -815,7 +815,7 @@ namespace EvroVo.Module.Material.ViewModels
         {
             // The panel was closed with no date chosen while the "custom range" entry was still
             // selected, so the previously selected span is put back instead.
-            if (!isSelectedDate && SelectedReportSpan == (int)DataReportSpanSelect.自定义日期范围)
+            if (!isSelectedDate && SelectedReportSpan == (int)DataReportSpanSelect.Custom)
             {
                 needUpdatePlot = false;
                 SelectedReportSpan = previousSelectedReportSpan;
@@ -833,20 +833,20 @@ namespace EvroVo.Module.Material.ViewModels
             // added the first time and renamed on later picks, so the list never holds two of
             // them.
             var dateSpanCommonItem =
-                ReportSpanType.SingleOrDefault(b => b.ID == (int) DataReportSpanSelect.自定义);
+                ReportSpanType.SingleOrDefault(b => b.ID == (int) DataReportSpanSelect.Specified);
             var dateSpanText = SelectedCustomDateSpan.Item1.ToString("yyyy/MM/dd", DateTimeFormatInfo.InvariantInfo) +
                                "-" +
                                SelectedCustomDateSpan.Item2.ToString("yyyy/MM/dd", DateTimeFormatInfo.InvariantInfo);
             if (dateSpanCommonItem == null)
                 ReportSpanType.Add(new CommonItem
                 {
-                    ID = (int) DataReportSpanSelect.自定义,
+                    ID = (int) DataReportSpanSelect.Specified,
                     Name = dateSpanText
                 });
             else if (dateSpanCommonItem.Name != dateSpanText) dateSpanCommonItem.Name = dateSpanText;
             // Setting this property runs OnSelectedReportSpanTypeChanged, which applies the picked
             // dates and reloads the data.
-            SelectedReportSpan = (int) DataReportSpanSelect.自定义;
+            SelectedReportSpan = (int) DataReportSpanSelect.Specified;
         }
 
         /// <summary>刷新账户信息</summary>
@@ -966,15 +966,15 @@ namespace EvroVo.Module.Material.ViewModels
             consumeSource.Clear();
             // The data map is cleared before this early return, so an undefined span leaves the
             // chart data empty.
-            if (SelectedReportSpan == (int) DataReportSpanSelect.未定义) return;
+            if (SelectedReportSpan == (int) DataReportSpanSelect.NotDisplayed) return;
             // If the user is not logged in, the login modal is shown when it is registered. The
             // second check then re-reads the state, so data is fetched only if that login
             // succeeded.
-            if (Global.CurrentUser == null || Global.CurrentUser.LoginStatus != LoginState.已登录) //登录
+            if (Global.CurrentUser == null || Global.CurrentUser.LoginStatus != LoginState.LoginSuccess) //登录
                 if (ModalInteractManager.Instance.IsModalWindowRegistered(ModalInteractType.CurrentAccountLogin))
                     ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.CurrentAccountLogin,
                         Global.CurrentUser?.UserId);
-            if (Global.CurrentUser != null && Global.CurrentUser.LoginStatus == LoginState.已登录)
+            if (Global.CurrentUser != null && Global.CurrentUser.LoginStatus == LoginState.LoginSuccess)
             {
                 // The maximum may carry the +0.9 padding, so it is truncated back to a calendar
                 // date before the request is sent.
@@ -1012,15 +1012,15 @@ namespace EvroVo.Module.Material.ViewModels
             var today = DateTime.Today;
             switch (newSpanType)
             {
-                case DataReportSpanSelect.昨天:
+                case DataReportSpanSelect.Yestoday:
                     MinDateTime = DateTimeAxis.ToDouble(today.AddDays(-1));
                     MaxDateTime = DateTimeAxis.ToDouble(today.AddDays(-1));
                     break;
-                case DataReportSpanSelect.最近7天:
+                case DataReportSpanSelect.LastSevenDays:
                     MinDateTime = DateTimeAxis.ToDouble(today.AddDays(-7));
                     MaxDateTime = DateTimeAxis.ToDouble(today.AddDays(-1));
                     break;
-                case DataReportSpanSelect.本月:
+                case DataReportSpanSelect.ThisMonth:
                     MinDateTime = DateTimeAxis.ToDouble(new DateTime(today.Year, today.Month, 1));
                     MaxDateTime = DateTimeAxis.ToDouble(today.AddDays(-1));
                     // On the first day of the month yesterday falls before the 1st, so the range
@@ -1028,15 +1028,15 @@ namespace EvroVo.Module.Material.ViewModels
                     // case, because the two values differ here.
                     if (MaxDateTime < MinDateTime) MaxDateTime = MinDateTime + 0.9;
                     break;
-                case DataReportSpanSelect.上个月:
+                case DataReportSpanSelect.LastMonth:
                     var lastMonth = new DateTime(today.Year, today.Month, 1).AddDays(-1);
                     MinDateTime = DateTimeAxis.ToDouble(new DateTime(lastMonth.Year, lastMonth.Month, 1));
                     MaxDateTime = DateTimeAxis.ToDouble(lastMonth);
                     break;
-                case DataReportSpanSelect.自定义日期范围:
+                case DataReportSpanSelect.Custom:
                     IsShowCustomDatePanel = true;
                     break;
-                case DataReportSpanSelect.自定义:
+                case DataReportSpanSelect.Specified:
                     if (SelectedCustomDateSpan != null)
                     {
                         MinDateTime = DateTimeAxis.ToDouble(SelectedCustomDateSpan.Item1.Date);
@@ -1052,7 +1052,7 @@ namespace EvroVo.Module.Material.ViewModels
 
             // Choosing "custom range" only opens the panel. The data is loaded once a date span is
             // actually picked.
-            if (newSpanType != DataReportSpanSelect.自定义日期范围)
+            if (newSpanType != DataReportSpanSelect.Custom)
             {
                 // A zero-width axis cannot be drawn, so a single-day range is widened to 0.9 of a
                 // day. That is less than a whole day, so the plot loop still covers only that one
@@ -1091,11 +1091,11 @@ namespace EvroVo.Module.Material.ViewModels
         {
             ReportSpanType = new ObservableCollection<CommonItem>
             {
-                new CommonItem {ID = (int) DataReportSpanSelect.昨天, Name = "昨天"},
-                new CommonItem {ID = (int) DataReportSpanSelect.最近7天, Name = "最近7天"},
-                new CommonItem {ID = (int) DataReportSpanSelect.本月, Name = "本月"},
-                new CommonItem {ID = (int) DataReportSpanSelect.上个月, Name = "上个月"},
-                new CommonItem {ID = (int) DataReportSpanSelect.自定义日期范围, Name = "自定义日期范围"}
+                new CommonItem {ID = (int) DataReportSpanSelect.Yestoday, Name = "昨天"},
+                new CommonItem {ID = (int) DataReportSpanSelect.LastSevenDays, Name = "最近7天"},
+                new CommonItem {ID = (int) DataReportSpanSelect.ThisMonth, Name = "本月"},
+                new CommonItem {ID = (int) DataReportSpanSelect.LastMonth, Name = "上个月"},
+                new CommonItem {ID = (int) DataReportSpanSelect.Custom, Name = "自定义日期范围"}
             };
             ShowAccountConsumeTypes = new ObservableCollection<ShowAccountConsumeType>
             {

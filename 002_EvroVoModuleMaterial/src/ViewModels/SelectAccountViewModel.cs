@@ -44,7 +44,7 @@ namespace EvroVo.Module.Material.ViewModels
         public ICommand SearchAccountCmd { get; set; }
 
         public ICommand ConfirmChooseCmd { get; set; }
-        public DialogExitMode ExitMode = DialogExitMode.Close;//对话框输出模式
+        public DialogExitMode ExitMode = DialogExitMode.Cancel;//对话框输出模式
 
         private void SearchAccount()
         {
@@ -76,7 +76,7 @@ namespace EvroVo.Module.Material.ViewModels
                 DialogMessageBox.Show("请选择要切换的账户", "提示信息");
                 return;
             }
-            // ExitMode stays Close unless an account is chosen, and callers switch users only on
+            // ExitMode stays Cancel unless an account is chosen, and callers switch users only on
             // Confirm.
             ExitMode = DialogExitMode.Confirm;
             wnd?.Close();

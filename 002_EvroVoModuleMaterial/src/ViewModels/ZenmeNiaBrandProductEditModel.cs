@@ -117,7 +117,7 @@ namespace EvroVo.Module.Material.ViewModels
 
                     // The link is changed only after an OK exit that produced at least one cropped
                     // picture.
-                    if (picModel.ExitMode == DialogExitMode.Ok && picModel.ClipedPictures != null &&
+                    if (picModel.ExitMode == DialogExitMode.Confirm && picModel.ClipedPictures != null &&
                         picModel.ClipedPictures.Count > 0)
                     {
                         if (linkNumber == 1)

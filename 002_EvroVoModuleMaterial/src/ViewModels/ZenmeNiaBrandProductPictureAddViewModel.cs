@@ -124,7 +124,7 @@ namespace EvroVo.Module.Material.ViewModels
                 return;
             }
             //正常
-            ExitMode = DialogExitMode.OkBtnClick;
+            ExitMode = DialogExitMode.Confirm;
             if (wnd is Window)
             {
                 (wnd as Window).Close();

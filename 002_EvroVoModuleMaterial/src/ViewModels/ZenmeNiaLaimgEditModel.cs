@@ -116,7 +116,7 @@ namespace EvroVo.Module.Material.ViewModels
                 ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.ADD_LAIMG_PICTURE, viewModel);
                 // The picture is applied only on OK with at least one cropped picture. Extra
                 // pictures are ignored.
-                if (viewModel.ExitMode == DialogExitMode.OK && viewModel.ClipedPictures != null && viewModel.ClipedPictures.Count > 0)
+                if (viewModel.ExitMode == DialogExitMode.Confirm && viewModel.ClipedPictures != null && viewModel.ClipedPictures.Count > 0)
                 {
                     List[0].Picture = viewModel.ClipedPictures.ElementAt(0).PicUrl;
                 }

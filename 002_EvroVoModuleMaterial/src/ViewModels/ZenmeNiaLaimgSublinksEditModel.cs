@@ -117,7 +117,7 @@ namespace EvroVo.Module.Material.ViewModels
                 ZenmeNiaLaimgPictureAddViewModel viewModel = new ZenmeNiaLaimgPictureAddViewModel(clipType, 1, localPicList);
                 ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.ADD_LAIMG_PICTURE, viewModel);
                 // Only the first cropped picture is used, and only on OK.
-                if (viewModel.ExitMode == DialogExitMode.OK && viewModel.ClipedPictures != null && viewModel.ClipedPictures.Count > 0)
+                if (viewModel.ExitMode == DialogExitMode.Confirm && viewModel.ClipedPictures != null && viewModel.ClipedPictures.Count > 0)
                 {
                     List[0].Picture = viewModel.ClipedPictures.ElementAt(0).PicUrl;
                 }

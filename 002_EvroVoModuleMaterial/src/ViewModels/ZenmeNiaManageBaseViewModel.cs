@@ -583,7 +583,7 @@ namespace EvroVo.Module.Material.ViewModels
                     }
                     model.OnSearch();
                     ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.ZenmeNiaChooseGroup, model);
-                    if (model.ExitMode == DialogExitMode.NoSave)
+                    if (model.ExitMode == DialogExitMode.Cancel)
                         return;
                     selectGroups = model.SelectGroups;
                 }
@@ -1144,7 +1144,7 @@ namespace EvroVo.Module.Material.ViewModels
             batchTextEditModel.EditTargetType = batchTextEditModel.EditTargetTypeSource.First();
             ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.ZenmeNiaBatchTextEdit, batchTextEditModel);
 
-            if (batchTextEditModel.ExitMode == DialogExitMode.NoSave)
+            if (batchTextEditModel.ExitMode == DialogExitMode.Cancel)
                 return;
             {
                 // Only enum values carrying ApplyTargetFieldAttribute take part. The selected

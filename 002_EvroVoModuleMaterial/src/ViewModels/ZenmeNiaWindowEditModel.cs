@@ -129,7 +129,7 @@ namespace EvroVo.Module.Material.ViewModels
                         item.HasSetPicture || remainCount == 1, remainCount, pics);
                     ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.LocalImageExplorer, viewmodel);
 
-                    if (viewmodel.ExitMode == DialogExitMode.Ok)
+                    if (viewmodel.ExitMode == DialogExitMode.Confirm)
                     {
                         if (viewmodel.ClipedPictures != null && viewmodel.ClipedPictures.Count > 0)
                         {

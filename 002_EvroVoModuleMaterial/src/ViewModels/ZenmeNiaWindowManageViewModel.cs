@@ -139,7 +139,7 @@ namespace EvroVo.Module.Material.ViewModels
                 if (picBatchEditViewModel.TargertPictures == null || picBatchEditViewModel.TargertPictures.Count() == 0)
                     return;
 
-                if (picBatchEditViewModel.ExitMode == DialogExitMode.Ok)    //确定
+                if (picBatchEditViewModel.ExitMode == DialogExitMode.Confirm)    //确定
                 {
                     IBulkUpdate<AdZenmeNia> batchUpdater = null;
 

@@ -660,7 +660,7 @@ namespace EvroVo.Module.Account.ViewModels
             {
                 // Otherwise yesterday's spend is requested separately for all devices. If no data
                 // comes back, it is stored as 0.
-                result = await ServiceFactory.GetService<IDianjingService>().GetAccountConsum(Global.ActiveUsers[accountInfo.AccountId], yesterday, yesterday, false, (int)ReportDeviceType.AllDevice) as ResultData;
+                result = await ServiceFactory.GetService<IDianjingService>().GetAccountConsum(Global.ActiveUsers[accountInfo.AccountId], yesterday, yesterday, false, (int)ReportDeviceType.All) as ResultData;
                 if (result == null || result.Errno != 0)
                 {
                     throw new Exception($"更新账户消费数据失败:{(result.Errno != 0 ? result.GetErrorMsg() : string.Empty)}");
@@ -723,7 +723,7 @@ namespace EvroVo.Module.Account.ViewModels
                 if (DialogMessageBox.Show("刷新全部账户可能需要较长时间，是否确定刷新", "提示信息", MessageBoxButton.YesNo) != MessageBoxResult.OK)
                     return;
                 var queryUserConsumOption = ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.QueryUserConsum) as QueryUserConsumViewModel;
-                if (queryUserConsumOption.ExitMode != DialogExitMode.Confirmed) return;
+                if (queryUserConsumOption.ExitMode != DialogExitMode.Confirm) return;
                 // The refresh runs off the UI thread. Any login window is shown through the
                 // dispatcher, and errors are logged and reset IsBusy.
                 Task.Factory.StartNew(() =>
@@ -1050,7 +1050,7 @@ namespace EvroVo.Module.Account.ViewModels
             // Adds the accounts returned by a login. It refreshes the shared area table, then
             // saves each account with its tags, and finally rebuilds the list.
             LoginViewModel loginVm = ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.UserLogin) as LoginViewModel;
-            if (loginVm.LoginResult.LoginStatus == LoginState.LoggedIn)
+            if (loginVm.LoginResult.LoginStatus == LoginState.LoginSuccess)
             {
                 // An account already listed under the same name is rejected. SingleOrDefault
                 // throws if the name appears more than once.
@@ -1183,7 +1183,7 @@ namespace EvroVo.Module.Account.ViewModels
                 // The report period and device are chosen before the refresh starts. Cancelling
                 // the dialog does nothing.
                 var queryUserConsumOption = ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.QueryUserConsum) as QueryUserConsumViewModel;
-                if (queryUserConsumOption.ExitMode != DialogExitMode.Confirmed) return;
+                if (queryUserConsumOption.ExitMode != DialogExitMode.Confirm) return;
                 Task.Run(() =>
                     {
                         AspectF.Define.ErrorHandle((error) =>

@@ -64,7 +64,7 @@ namespace EvroVo.Module.Account.ViewModels
             OnSelectedAccountTypeChangeCmd = new DelegateCommand(OnSelectedAccountTypeChange);
 
 
-            LoginResult.LoginStatus = LoginState.Unknown;
+            LoginResult.LoginStatus = LoginState.ReadyLogin;
 
 
         }
@@ -150,7 +150,7 @@ namespace EvroVo.Module.Account.ViewModels
         {
             if (string.IsNullOrWhiteSpace(UserName))
             {
-                this.errorNo = DianjingErrNo.REQUIRED_USERNAME;
+                this.errorNo = DianjingErrNo.UserNameEmpty;
                 ErrorMessage = this.errorNo.GetDescription();
                 return false;
             }
@@ -158,7 +158,7 @@ namespace EvroVo.Module.Account.ViewModels
 
             if (string.IsNullOrEmpty(password))
             {
-                this.errorNo = DianjingErrNo.REQUIRED_PASSWORD;
+                this.errorNo = DianjingErrNo.PasswordEmpty;
                 ErrorMessage = this.errorNo.GetDescription();
                 return false;
             }
@@ -167,7 +167,7 @@ namespace EvroVo.Module.Account.ViewModels
             {
                 if (string.IsNullOrEmpty(AuthCode))
                 {
-                    errorNo = DianjingErrNo.REQUIRED_AUTHCODE;
+                    errorNo = DianjingErrNo.NeedAuthCode;
                     ErrorMessage = "请输入验证码";
                     return false;
                 }
@@ -208,7 +208,7 @@ namespace EvroVo.Module.Account.ViewModels
                 CrmLoginPv remark = new CrmLoginPv();
                 remark.user_id_list = new List<long>();
 
-                LoginResult.LoginStatus = LoginState.OnLine;
+                LoginResult.LoginStatus = LoginState.LoginSuccess;
 
                 foreach (dynamic item in result.Data as IEnumerable<dynamic>)
                 {
@@ -220,7 +220,7 @@ namespace EvroVo.Module.Account.ViewModels
                         UserName = item["user_name"],
                         UserId = Convert.ToInt64(item["id"]),
                         Token = item["token"],
-                        LoginStatus = LoginState.OnLine,
+                        LoginStatus = LoginState.LoginSuccess,
                         SaltCode = item["saltCode"],
                         CRMID = item["advisor_id"]
                     };
@@ -323,11 +323,11 @@ namespace EvroVo.Module.Account.ViewModels
 
 
             ErrorMessage = string.Empty;
-            LoginResult.LoginStatus = LoginState.Offline;
+            LoginResult.LoginStatus = LoginState.LoginFail;
             this.LoginResult.Accounts.Clear();
             if (!this.ValidateRequiredFileds(psd))
             {
-                return LoginState.Offline;
+                return LoginState.LoginFail;
             }
 
             psd = isAutoLoginModel ? rememberedPsd : psd.GetMd5Hash();
@@ -342,7 +342,7 @@ namespace EvroVo.Module.Account.ViewModels
                 await this.LoginByCustomer(psd);
             }
 
-            if (this.LoginResult.LoginStatus == LoginState.OnLine)
+            if (this.LoginResult.LoginStatus == LoginState.LoginSuccess)
             {
 
                 if (this.LoginResult.UserType != OptUserType.DjMainAccount)
@@ -419,16 +419,16 @@ namespace EvroVo.Module.Account.ViewModels
                 }
 
                 this.ProcessPasswordRemember(psd, psdCtl);
-                return LoginState.OnLine;
+                return LoginState.LoginSuccess;
             }
 
-            return LoginState.Offline;
+            return LoginState.LoginFail;
         }
 
         protected virtual async Task<LoginState> Login(object psdCtl)
         {
             var loginResult = await LoginCore(psdCtl);
-            if (loginResult == LoginState.OnLine)
+            if (loginResult == LoginState.LoginSuccess)
                 Close(psdCtl as DependencyObject);
 
             return loginResult;

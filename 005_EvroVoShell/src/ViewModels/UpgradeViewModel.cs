@@ -123,7 +123,7 @@ namespace EvroVo.Shell.ViewModels
                 // Skipping is offered only while an update is pending or ready to install, and
                 // only while the saved skip count is below the server's EnableSkip. With
                 // EnableSkip 3, counts 0 to 2 allow a skip and the fourth prompt can't be skipped.
-                if ((UpgradeStep == UpgradeStep.OnUpdate || UpgradeStep == UpgradeStep.PromptInstall)
+                if ((UpgradeStep == UpgradeStep.FindNewVersion || UpgradeStep == UpgradeStep.WaitToInstall)
                     && UpgradeAssistant.Instance.GetLocalDownloadPackageVerson().SkipCount < checkVersionInfo.EnableSkip)
                 {
                     return true;
@@ -205,12 +205,12 @@ namespace EvroVo.Shell.ViewModels
                 && UpgradeAssistant.Instance.GetFileMd5Hash(package.FileAddress) == this.checkVersionInfo.Md5)
             {
                 downloadFileName = package.FileAddress;
-                UpgradeStep = UpgradeStep.PromptInstall;
+                UpgradeStep = UpgradeStep.WaitToInstall;
                 UpgradeTip = "安装";
             }
             else if (UpgradeAssistant.Instance.IsDownloading)
             {
-                UpgradeStep = UpgradeStep.OnUpdate;
+                UpgradeStep = UpgradeStep.FindNewVersion;
                 // In the OnUpdate step the command takes the download branch. Because a download
                 // is already running, that branch only polls progress. Requery then refreshes the
                 // button states.
@@ -225,13 +225,13 @@ namespace EvroVo.Shell.ViewModels
             if (currentVersionNum.CompareTo(checkVersionInfo.LastVersionNum) < 0)
             {
                 IsLastVersion = false;
-                UpgradeStep = UpgradeStep.OnUpdate;
+                UpgradeStep = UpgradeStep.FindNewVersion;
                 VersionTitle = "发现新版本：360点睛推广客户端" + checkVersionInfo.LastVersionNum;
             }
             else
             {
                 IsLastVersion = true;
-                UpgradeStep = UpgradeStep.Latest;
+                UpgradeStep = UpgradeStep.CurrentIsLastVersion;
                 VersionTitle = "当前版本已是最新版：360点睛推广客户端" + currentVersionNum;
             }
         }
@@ -240,7 +240,7 @@ namespace EvroVo.Shell.ViewModels
 
         async System.Threading.Tasks.Task CheckNewVersion()
         {
-            UpgradeStep = UpgradeStep.ChekUpdating;
+            UpgradeStep = UpgradeStep.IsChecking;
             // The service returns an untyped task. Its result is taken as ResultData, where Errno
             // 0 means success.
             var cxrsult = await (Task<object>)ServiceFactory.GetService<IDianjingService>().CheckClientVersion() as ResultData<object>;
@@ -259,7 +259,7 @@ namespace EvroVo.Shell.ViewModels
             }
             else
             {
-                UpgradeStep = UpgradeStep.CheckUpdateFailed;
+                UpgradeStep = UpgradeStep.CheckFialed;
                 VersionTitle = "检测过程发生异常：";
                 VersionInfo = cxrsult.Message;
             }
@@ -270,15 +270,15 @@ namespace EvroVo.Shell.ViewModels
         async System.Threading.Tasks.Task Upgrade(CancellationToken token, object obj)
         {
             // Runs the check again while it is still checking or after it failed.
-            if (UpgradeStep == UpgradeStep.ChekUpdating || UpgradeStep == UpgradeStep.CheckUpdateFailed)
+            if (UpgradeStep == UpgradeStep.IsChecking || UpgradeStep == UpgradeStep.CheckFialed)
             {
                 await CheckNewVersion();
             }
-            else if (UpgradeStep == UpgradeStep.Latest)
+            else if (UpgradeStep == UpgradeStep.CurrentIsLastVersion)
             {
                 SystemCommands.CloseWindow(obj as Window);
             }
-            else if (UpgradeStep == UpgradeStep.OnUpdate || UpgradeStep == UpgradeStep.Failed)
+            else if (UpgradeStep == UpgradeStep.FindNewVersion || UpgradeStep == UpgradeStep.DownloadingPackageFailed)
             {
                 // Downloading and polling run off the UI thread, so the dialog keeps responding.
                 await System.Threading.Tasks.Task.Factory.StartNew(() =>
@@ -293,18 +293,18 @@ namespace EvroVo.Shell.ViewModels
                             if (webEx.Status == WebExceptionStatus.NameResolutionFailure ||
                                 webEx.Status == WebExceptionStatus.ConnectFailure)
                             {
-                                msg = DianjingErrNo.ERROR_CONFIG_API_URL_EMPTIED.GetDescription();
+                                msg = DianjingErrNo.UnConnectToServer.GetDescription();
                             }
                             else if (webEx.Status == WebExceptionStatus.Timeout)
                             {
-                                msg = DianjingErrNo.ERROR_API_NETWORK_ERROR.GetDescription();
+                                msg = DianjingErrNo.ConnectTimeOut.GetDescription();
                             }
                         }
                         if (string.IsNullOrEmpty(msg))
                         {
                             msg = error.Message;
                         }
-                        UpgradeStep = UpgradeStep.Failed;
+                        UpgradeStep = UpgradeStep.DownloadingPackageFailed;
                         VersionTitle = "下载升级包失败";
                         VersionInfo = msg;
                         CommonHelper.Logger.LogException(error);
@@ -313,7 +313,7 @@ namespace EvroVo.Shell.ViewModels
                         // Resets the title and step from the cached version data before
                         // downloading, which also clears an earlier failure.
                         UpdateTip();
-                        UpgradeStep = UpgradeStep.Downloading;
+                        UpgradeStep = UpgradeStep.DownloadingPackage;
                         UpgradeTip = "正在下载安装文件...";
                         VersionInfo = checkVersionInfo.Description;
                         if (!UpgradeAssistant.Instance.IsDownloading)
@@ -336,7 +336,7 @@ namespace EvroVo.Shell.ViewModels
                         if (UpgradeAssistant.Instance.DownloadPercent == 1)
                         {
                             downloadFileName = UpgradeAssistant.Instance.GetLocalDownloadPackageVerson().FileAddress;
-                            UpgradeStep = UpgradeStep.PromptInstall;
+                            UpgradeStep = UpgradeStep.WaitToInstall;
                             UpgradeTip = "安装";
                         }
                         else
@@ -347,7 +347,7 @@ namespace EvroVo.Shell.ViewModels
                     });
                 });
             }
-            else if (UpgradeStep == UpgradeStep.PromptInstall)
+            else if (UpgradeStep == UpgradeStep.WaitToInstall)
             {
                 // The installer is launched only if it exists and passes signature verification.
                 // Otherwise the step becomes Failed and the user must download again.
@@ -355,7 +355,7 @@ namespace EvroVo.Shell.ViewModels
                     || !File.Exists(downloadFileName)
                     || !SecurityHelper.VerfySign(downloadFileName))
                 {
-                    UpgradeStep = UpgradeStep.Failed;
+                    UpgradeStep = UpgradeStep.DownloadingPackageFailed;
                     VersionTitle = "安装包校验失败";
                     VersionInfo = "安装包签名无效，请重新下载";
                     return;

@@ -148,8 +148,8 @@ namespace EvroVo.Service.Services
 				AspectF.Define.Log(CommonHelper.Logger, "Call service login")
 					.ErrorHandle(error =>
 						{
-							account.LoginStatus = LoginState.Failed;
-							account.DetailErrorNo = DianjingErrNo.ConnectServiceError;
+							account.LoginStatus = LoginState.LoginFail;
+							account.DetailErrorNo = DianjingErrNo.UnConnectToServer;
 							account.DetailErrorMsg = error.Message;
 
 							CommonHelper.Logger.LogException(error);
@@ -185,10 +185,10 @@ namespace EvroVo.Service.Services
 
 									var loginStatus = (DianjingErrNo)Convert.ToInt32(ret.GetValue("errno"));
 
-									account.LoginStatus = loginStatus == DianjingErrNo.NoErr ? LoginState.Sucess : LoginState.Failed;
+									account.LoginStatus = loginStatus == DianjingErrNo.Success ? LoginState.LoginSuccess : LoginState.LoginFail;
 									account.DetailErrorNo = loginStatus;
 
-									if (account.LoginStatus == LoginState.Sucess)
+									if (account.LoginStatus == LoginState.LoginSuccess)
 									{
 										account.Q = Convert.ToString(ret["user"]["q"]);
 										account.T = Convert.ToString(ret["user"]["t"]);
@@ -196,14 +196,14 @@ namespace EvroVo.Service.Services
 								}
 								else
 								{
-									account.LoginStatus = LoginState.Failed;
-									account.DetailErrorNo = DianjingErrNo.ServiceInnerRespError;
+									account.LoginStatus = LoginState.LoginFail;
+									account.DetailErrorNo = DianjingErrNo.ApiError;
 								}
 							}
 							else
 							{
-								account.LoginStatus = LoginState.Failed;
-								account.DetailErrorNo = DianjingErrNo.ConnectServiceError;
+								account.LoginStatus = LoginState.LoginFail;
+								account.DetailErrorNo = DianjingErrNo.UnConnectToServer;
 
 								int statuCode = (int)response.StatusCode;
 
