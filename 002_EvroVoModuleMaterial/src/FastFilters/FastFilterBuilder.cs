@@ -53,21 +53,21 @@ namespace EvroVo.Module.Material.FastFilters
             {
                 switch (materialType)
                 {
-                    case MaterialType.Plan:
+                    case MaterialType.AdPlan:
                         // The null-conditional keeps SqlFilter null for filters that have no SQL
                         // condition.
                         materialSqlFilter = sqlFilter?.Replace("{#MATERIALTABLE#}", "AdPlan");
                         break;
-                    case MaterialType.Group:
+                    case MaterialType.AdGroup:
                         materialSqlFilter = sqlFilter?.Replace("{#MATERIALTABLE#}", "g");
                         break;
-                    case MaterialType.Word:
+                    case MaterialType.Keyword:
                         materialSqlFilter = sqlFilter?.Replace("{#MATERIALTABLE#}", "k");
                         break;
-                    case MaterialType.Idea:
+                    case MaterialType.Creativity:
                         materialSqlFilter = sqlFilter?.Replace("{#MATERIALTABLE#}", "AdAdvert");
                         break;
-                    case MaterialType.ZenmeNia:
+                    case MaterialType.Zenmenia:
                         materialSqlFilter = sqlFilter?.Replace("{#MATERIALTABLE#}", "AdZenmeNia");
                         break;
                 }
@@ -85,27 +85,27 @@ namespace EvroVo.Module.Material.FastFilters
 
         private static FastFilter BuildFilterMaterialWaitToUpload()
         {
-            return CommonBuild(FastFilterType.MaterialWaitToUpload, new[] { MaterialType.Plan, MaterialType.Group, MaterialType.Idea, MaterialType.Word }, "本地未发布的物料：全部", null
+            return CommonBuild(FastFilterType.MaterialWaitToUpload, new[] { MaterialType.AdPlan, MaterialType.AdGroup, MaterialType.Creativity, MaterialType.Keyword }, "本地未发布的物料：全部", null
                 , " {#MATERIALTABLE#}.LocalStatus!=0 ", null, model => model.LocalStatus != null && model.LocalStatus != LocalOperateState.NoOperation);
         }
         private static FastFilter BuildFilterMaterialLocalAdd()
         {
-            return CommonBuild(FastFilterType.MaterialLocalAdd, new[] { MaterialType.Plan, MaterialType.Group, MaterialType.Idea, MaterialType.Word }, "本地未发布的物料：新增", null
+            return CommonBuild(FastFilterType.MaterialLocalAdd, new[] { MaterialType.AdPlan, MaterialType.AdGroup, MaterialType.Creativity, MaterialType.Keyword }, "本地未发布的物料：新增", null
                 , " {#MATERIALTABLE#}.LocalStatus=1 ", null, model => model.LocalStatus != null && model.LocalStatus == LocalOperateState.Add);
         }
         private static FastFilter BuildFilterMaterialLocalModify()
         {
-            return CommonBuild(FastFilterType.MaterialLocalModify, new[] { MaterialType.Plan, MaterialType.Group, MaterialType.Idea, MaterialType.Word }, "本地未发布的物料：修改", null
+            return CommonBuild(FastFilterType.MaterialLocalModify, new[] { MaterialType.AdPlan, MaterialType.AdGroup, MaterialType.Creativity, MaterialType.Keyword }, "本地未发布的物料：修改", null
                 , " {#MATERIALTABLE#}.LocalStatus=2 ", null, model => model.LocalStatus != null && model.LocalStatus == LocalOperateState.Modify);
         }
         private static FastFilter BuildFilterMaterialLocalDelete()
         {
-            return CommonBuild(FastFilterType.MaterialLocalDelete, new[] { MaterialType.Plan, MaterialType.Group, MaterialType.Idea, MaterialType.Word }, "本地未发布的物料：删除", null
+            return CommonBuild(FastFilterType.MaterialLocalDelete, new[] { MaterialType.AdPlan, MaterialType.AdGroup, MaterialType.Creativity, MaterialType.Keyword }, "本地未发布的物料：删除", null
                 , " {#MATERIALTABLE#}.LocalStatus=-1 ", null, model => model.LocalStatus != null && model.LocalStatus == LocalOperateState.Delete);
         }
         private static FastFilter BuildFilteMaterialHasError()
         {
-            return CommonBuild(FastFilterType.MaterialHasError, new[] { MaterialType.Plan, MaterialType.Group, MaterialType.Idea, MaterialType.Word }, "有错误的物料", null
+            return CommonBuild(FastFilterType.MaterialHasError, new[] { MaterialType.AdPlan, MaterialType.AdGroup, MaterialType.Creativity, MaterialType.Keyword }, "有错误的物料", null
                 , " {#MATERIALTABLE#}.IsError=1 ", null, model => model.IsError != null && model.IsError);
         }
         private static FastFilter BuildFilterKeyWordLowerThanLeft3Price()
@@ -113,12 +113,12 @@ namespace EvroVo.Module.Material.FastFilters
             // A keyword price of 0 means the keyword uses its group's bid, so the SQL compares
             // g.Price instead. For example, k.Price 0, g.Price 1.5 and Left3Price 2.0 match,
             // because 1.5 < 2.0.
-            return CommonBuild(FastFilterType.KeyWordLowerThanLeft3Price, new[] { MaterialType.Word }, FastFilterType.KeyWordLowerThanLeft3Price.GetDescription(), "g.", "case when k.Price=0 then g.Price<k.Left3Price else k.Price<k.Left3Price end"
+            return CommonBuild(FastFilterType.KeyWordLowerThanLeft3Price, new[] { MaterialType.Keyword }, FastFilterType.KeyWordLowerThanLeft3Price.GetDescription(), "g.", "case when k.Price=0 then g.Price<k.Left3Price else k.Price<k.Left3Price end"
                 , () =>
                 {
                     // The before-action switches the material tab to the keyword list so the
                     // filtered rows are shown there.
-                    TabNavigateHelper.RequestNavigate("MaterialTabView", (int)MaterialType.Word);
+                    TabNavigateHelper.RequestNavigate("MaterialTabView", (int)MaterialType.Keyword);
                 }, model =>
                 {
                     // The in-memory check expects every model to be an AdSearchKeywordsModel. Any
@@ -133,10 +133,10 @@ namespace EvroVo.Module.Material.FastFilters
         {
             // Same rule as the Left3Price filter, but compared against LeftPrice. A zero keyword
             // price falls back to the group price.
-            return CommonBuild(FastFilterType.KeyWordLowerThanLeftPrice, new[] { MaterialType.Word }, FastFilterType.KeyWordLowerThanLeftPrice.GetDescription(), "g.", "case when k.Price=0 then g.Price<k.LeftPrice else k.Price<k.LeftPrice end"
+            return CommonBuild(FastFilterType.KeyWordLowerThanLeftPrice, new[] { MaterialType.Keyword }, FastFilterType.KeyWordLowerThanLeftPrice.GetDescription(), "g.", "case when k.Price=0 then g.Price<k.LeftPrice else k.Price<k.LeftPrice end"
                 , () =>
                 {
-                    TabNavigateHelper.RequestNavigate("MaterialTabView", (int)MaterialType.Word);
+                    TabNavigateHelper.RequestNavigate("MaterialTabView", (int)MaterialType.Keyword);
                 }, model =>
                 {
                     var keyword = model as AdSearchKeywordsModel;
@@ -146,10 +146,10 @@ namespace EvroVo.Module.Material.FastFilters
         private static FastFilter BuildFilterKeyWordLowerThanMinPrice()
         {
             // Same fallback rule, compared against the minimum price.
-            return CommonBuild(FastFilterType.KeyWordLowerThanMinPrice, new[] { MaterialType.Word }, FastFilterType.KeyWordLowerThanMinPrice.GetDescription(), "g.", "case when k.Price=0 then g.Price<k.MinPrice else k.Price<k.MinPrice end"
+            return CommonBuild(FastFilterType.KeyWordLowerThanMinPrice, new[] { MaterialType.Keyword }, FastFilterType.KeyWordLowerThanMinPrice.GetDescription(), "g.", "case when k.Price=0 then g.Price<k.MinPrice else k.Price<k.MinPrice end"
                 , () =>
                 {
-                    TabNavigateHelper.RequestNavigate("MaterialTabView", (int)MaterialType.Word);
+                    TabNavigateHelper.RequestNavigate("MaterialTabView", (int)MaterialType.Keyword);
                 }, model =>
                 {
                     var keyword = model as AdSearchKeywordsModel;
@@ -160,11 +160,11 @@ namespace EvroVo.Module.Material.FastFilters
         {
             // This filter has neither SQL nor an in-memory check. It passes only the target-field
             // prefix, so the selection is tied to that prefix.
-            return CommonBuild(FastFilterType.IdeaRepeated, new[] { MaterialType.Idea }, FastFilterType.IdeaRepeated.GetDescription(), "RepeatIdeaByGroup."
+            return CommonBuild(FastFilterType.IdeaRepeated, new[] { MaterialType.Creativity }, FastFilterType.IdeaRepeated.GetDescription(), "RepeatIdeaByGroup."
                 , null
                 , () =>
                 {
-                    TabNavigateHelper.RequestNavigate("MaterialTabView", (int)MaterialType.Idea);
+                    TabNavigateHelper.RequestNavigate("MaterialTabView", (int)MaterialType.Creativity);
                 });
 
         }
@@ -172,11 +172,11 @@ namespace EvroVo.Module.Material.FastFilters
         {
             // Keyword duplicates are selected by the "Rp." target-field prefix alone. No SQL or
             // in-memory check is given.
-            return CommonBuild(FastFilterType.KeyWordRepeated, new[] { MaterialType.Word }, FastFilterType.KeyWordRepeated.GetDescription(), "Rp."
+            return CommonBuild(FastFilterType.KeyWordRepeated, new[] { MaterialType.Keyword }, FastFilterType.KeyWordRepeated.GetDescription(), "Rp."
                 , null
                 , () =>
                 {
-                    TabNavigateHelper.RequestNavigate("MaterialTabView", (int)MaterialType.Word);
+                    TabNavigateHelper.RequestNavigate("MaterialTabView", (int)MaterialType.Keyword);
                 });
         }
         private static FastFilter BuildFilterIdeaNotContainWildcard()
@@ -184,40 +184,40 @@ namespace EvroVo.Module.Material.FastFilters
             // The pattern '%{%}%' matches text with a '{' followed later by a '}'. Description2
             // can be NULL, and NULL not like gives NULL rather than true, so the ISNULL branch
             // keeps ads whose second description is empty.
-            return CommonBuild(FastFilterType.IdeaNotContainWildcard, new[] { MaterialType.Idea }, FastFilterType.IdeaNotContainWildcard.GetDescription(), null
+            return CommonBuild(FastFilterType.IdeaNotContainWildcard, new[] { MaterialType.Creativity }, FastFilterType.IdeaNotContainWildcard.GetDescription(), null
                 , " AdAdvert.Caption not like '%{%}%' and AdAdvert.Description1 not like '%{%}%' and (AdAdvert.Description2 ISNULL Or AdAdvert.Description2 not like '%{%}%') "
                 , () =>
                 {
-                    TabNavigateHelper.RequestNavigate("MaterialTabView", (int)MaterialType.Idea);
+                    TabNavigateHelper.RequestNavigate("MaterialTabView", (int)MaterialType.Creativity);
                 });
         }
         private static FastFilter BuildFilterGroupHasNoKeyword()
         {
             // Group filters rely only on their target-field prefix and have no SQL or in-memory
             // check.
-            return CommonBuild(FastFilterType.GroupHasNoKeyword, new[] { MaterialType.Group }, FastFilterType.GroupHasNoKeyword.GetDescription(), "NoneKeyword."
+            return CommonBuild(FastFilterType.GroupHasNoKeyword, new[] { MaterialType.AdGroup }, FastFilterType.GroupHasNoKeyword.GetDescription(), "NoneKeyword."
                 , null
                 , () =>
                 {
-                    TabNavigateHelper.RequestNavigate("MaterialTabView", (int)MaterialType.Group);
+                    TabNavigateHelper.RequestNavigate("MaterialTabView", (int)MaterialType.AdGroup);
                 });
         }
         private static FastFilter BuildFilterGroupHasNoIdea()
         {
-            return CommonBuild(FastFilterType.GroupHasNoIdea, new[] { MaterialType.Group }, FastFilterType.GroupHasNoIdea.GetDescription(), "NoneIdea."
+            return CommonBuild(FastFilterType.GroupHasNoIdea, new[] { MaterialType.AdGroup }, FastFilterType.GroupHasNoIdea.GetDescription(), "NoneIdea."
                 , null
                 , () =>
                 {
-                    TabNavigateHelper.RequestNavigate("MaterialTabView", (int)MaterialType.Group);
+                    TabNavigateHelper.RequestNavigate("MaterialTabView", (int)MaterialType.AdGroup);
                 });
         }
         private static FastFilter BuildFilterGroupHasNoValidIdea()
         {
-            return CommonBuild(FastFilterType.GroupHasNoValidIdea, new[] { MaterialType.Group }, FastFilterType.GroupHasNoValidIdea.GetDescription(), "ValidIdeas."
+            return CommonBuild(FastFilterType.GroupHasNoValidIdea, new[] { MaterialType.AdGroup }, FastFilterType.GroupHasNoValidIdea.GetDescription(), "ValidIdeas."
                 , null
                 , () =>
                 {
-                    TabNavigateHelper.RequestNavigate("MaterialTabView", (int)MaterialType.Group);
+                    TabNavigateHelper.RequestNavigate("MaterialTabView", (int)MaterialType.AdGroup);
                 });
         }
         #endregion

@@ -168,10 +168,10 @@ namespace EvroVo.Module.Material.Helpers
                 // Material types without a case publish nothing.
                 switch (materialType)
                 {
-                    case MaterialType.Plan:
+                    case MaterialType.AdPlan:
                         Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.推广计划列表添加列, 1));
                         return;
-                    case MaterialType.Group:
+                    case MaterialType.AdGroup:
                         Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.推广组列表添加列, 1));
                         return;
                     case MaterialType.Keyword:
@@ -186,10 +186,10 @@ namespace EvroVo.Module.Material.Helpers
                                 Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.关键词列表是否可通配创意, 1));
                         }
                         return;
-                    case MaterialType.Idea:
+                    case MaterialType.Creativity:
                         Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.创意列表添加列, 1));
                         return;
-                    case MaterialType.ZenmeNia:
+                    case MaterialType.Zenmenia:
                         Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.风舞计划列表添加列, 1));
                         return;
                 }

@@ -772,7 +772,7 @@ namespace EvroVo.Module.Material.ViewModels
                                 progressBar.Value++;
                                 AdModel.ValidatePlan(item, true);
                                 await planRepository.InsertAsync(item);
-                                updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.Plan, MaterialOperateType.Add, item.ID));
+                                updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.Plan, MaterialOperateType.Insert, item.ID));
                             }
                         }
                         // 批量保存新增组
@@ -797,7 +797,7 @@ namespace EvroVo.Module.Material.ViewModels
                                 groupRepository.Insert(group);
                                 // The notify model carries the plan-local ID so that views can
                                 // refresh the right plan.
-                                updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.Group, MaterialOperateType.Add, group.ID, false, group.AdPlanLocalID));
+                                updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.Group, MaterialOperateType.Insert, group.ID, false, group.AdPlanLocalID));
                             }
                         }
                         if (IsUpdateGroup && UpdateGroups != null && UpdateGroups.Count > 0)
@@ -831,7 +831,7 @@ namespace EvroVo.Module.Material.ViewModels
                                 item.UpdateLocalStatus();
                                 update.LocalStatus = (int?)item.LocalStatus;
                                 groupRepository.UpdatePart(update);
-                                updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.Group, MaterialOperateType.Edit, group.ID, true, item.AdPlanLocalID));
+                                updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.Group, MaterialOperateType.Modify, group.ID, true, item.AdPlanLocalID));
                             }
                         }
                         // Nothing is saved until Commit, so an exception before this point leaves

@@ -272,20 +272,20 @@ namespace EvroVo.Module.Material.ViewModels
             this.isMobileVisitUrl = true;
             // Ad types other than the four handled leave both labels null and
             // IsMobileVisitUrlVisible false.
-            if (adType == MaterialType.PCMobileImageAdv)
+            if (adType == MaterialType.Keyword)
             {
                 this.VisitUrlContent = "访问网址";
                 this.MobileVisitUrlContent = "移动访问网址";
                 this.IsMobileVisitUrlVisible = true;
             }
-            else if (adType == MaterialType.PCMobileTextAdv)
+            else if (adType == MaterialType.Creativity)
             {
                 this.VisitUrlContent = "链接网址";
                 this.MobileVisitUrlContent = "移动链接网址";
                 this.IsMobileVisitUrlVisible = true;
             }
-            else if (adType == MaterialType.OriginalBody ||
-                     adType == MaterialType.Picture)
+            else if (adType == MaterialType.Zenmenia ||
+                     adType == MaterialType.Zenmenia)
             {
                 this.VisitUrlContent = "链接网址";
                 this.IsMobileVisitUrlVisible = false;

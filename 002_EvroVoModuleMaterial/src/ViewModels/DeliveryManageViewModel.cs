@@ -998,13 +998,13 @@ namespace EvroVo.Module.Material.ViewModels
             // takes priority, so at most one of the two flags is true.
             var isSelectionPlanRemoved = NavigationSelection != null
                         && (NavigationSelection as IEnumerable<object>).Count() >= 1
-                        && tmuPlans.FirstOrDefault(b => b.MaterialOperate == MaterialOperateType.Remove && b.MaterialID ==
+                        && tmuPlans.FirstOrDefault(b => b.MaterialOperate == MaterialOperateType.Delete && b.MaterialID ==
                             ((NavigationSelection as IEnumerable<object>).First() as Node).ID) != null;
 
             var isSelectionGroupRemoved = !isSelectionPlanRemoved &&
                                           (NavigationSelection != null
                         && (NavigationSelection as IEnumerable<object>).Count() == 2
-                        && tmuGroups.FirstOrDefault(b => b.MaterialOperate == MaterialOperateType.Remove && b.MaterialID ==
+                        && tmuGroups.FirstOrDefault(b => b.MaterialOperate == MaterialOperateType.Delete && b.MaterialID ==
                             ((NavigationSelection as IEnumerable<object>).Last() as Node).ID) != null);
 
             // Past 20000 group changes, the whole tree is rebuilt instead of being patched item by
@@ -1074,13 +1074,13 @@ namespace EvroVo.Module.Material.ViewModels
             else
                 switch (materialType)
                 {
-                    case MaterialType.Plan:
+                    case MaterialType.AdPlan:
                         _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.DeliverManageImportPlan, 1));
                         break;
-                    case MaterialType.Group:
+                    case MaterialType.AdGroup:
                         _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.DeliverManageImportGroup, 1));
                         break;
-                    case MaterialType.Idea:
+                    case MaterialType.Creativity:
                         _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.DeliverManageImportIdea, 1));
                         break;
                     case MaterialType.Keyword:

@@ -331,7 +331,7 @@ namespace EvroVo.Module.Material.ViewModels
                                         var dbModel = Mapper.Map<AdGroup>(group);
                                         AdModel.ValidateGroup(dbModel, group.AdPlanExpAmt, false);
                                         bulkUpdater.Update(dbModel);
-                                        notifyEvents.Add(new MaterialUpdateModel { MaterialType = MaterialNotifyType.Group, MaterialOperate = MaterialOperateType.Update, MaterialID = group.ID });
+                                        notifyEvents.Add(new MaterialUpdateModel { MaterialType = MaterialNotifyType.Group, MaterialOperate = MaterialOperateType.Modify, MaterialID = group.ID });
                                     }
                                 }
                             }

@@ -123,7 +123,7 @@ namespace EvroVo.Module.Material.ViewModels
             };
             // Must run after ColumnSelectSource is built, because it registers that list's items
             // for column-visibility counting.
-            MaterialDataGridPVHelper.Instance.RegistColumnVisibilityChangedPVCount(MaterialType.Idea, ColumnSelectSource);
+            MaterialDataGridPVHelper.Instance.RegistColumnVisibilityChangedPVCount(MaterialType.Creativity, ColumnSelectSource);
 
             UploadCmd = new DelegateCommand(OnUpload);
             ExportCmd = new DelegateCommand(OnExport);
@@ -368,7 +368,7 @@ namespace EvroVo.Module.Material.ViewModels
                                     Name = "PictureId",
                                     PropertyType = typeof(long),
                                 };
-                                var cce = progressBar.UpdateMaterialItemPropertyValue(index, pic, MaterialType.Idea);
+                                var cce = progressBar.UpdateMaterialItemPropertyValue(index, pic, MaterialType.Creativity);
                                 if (progressBar.IsEditCancel || cce.IsCancel)
                                 {
                                     // Cancelling inside the picture step ends the whole batch, not
@@ -400,7 +400,7 @@ namespace EvroVo.Module.Material.ViewModels
                         Name = "Description1",
                         PropertyType = typeof(string),
                     };
-                    var descCCE = progressBar.UpdateMaterialItemPropertyValue(index, desc1, MaterialType.Idea);
+                    var descCCE = progressBar.UpdateMaterialItemPropertyValue(index, desc1, MaterialType.Creativity);
                     if (progressBar.IsEditCancel || descCCE.IsCancel)
                     {
                         break;
@@ -424,7 +424,7 @@ namespace EvroVo.Module.Material.ViewModels
                         Name = "Description2",
                         PropertyType = typeof(string),
                     };
-                    var desc2Cce = progressBar.UpdateMaterialItemPropertyValue(index, desc2, MaterialType.Idea);
+                    var desc2Cce = progressBar.UpdateMaterialItemPropertyValue(index, desc2, MaterialType.Creativity);
                     if (progressBar.IsEditCancel || desc2Cce.IsCancel)
                     {
                         break;
@@ -510,7 +510,7 @@ namespace EvroVo.Module.Material.ViewModels
                                     Name = "PictureId",
                                     PropertyType = typeof(long),
                                 };
-                                var cce = progressBar.UpdateMaterialItemPropertyValue(index, pic, MaterialType.Idea);
+                                var cce = progressBar.UpdateMaterialItemPropertyValue(index, pic, MaterialType.Creativity);
                                 if (progressBar.IsEditCancel || cce.IsCancel)
                                 {
                                     break;
@@ -534,7 +534,7 @@ namespace EvroVo.Module.Material.ViewModels
                         Name = "Caption",
                         PropertyType = typeof(string),
                     };
-                    var captionCCE = progressBar.UpdateMaterialItemPropertyValue(index, caption, MaterialType.Idea);
+                    var captionCCE = progressBar.UpdateMaterialItemPropertyValue(index, caption, MaterialType.Creativity);
                     if (progressBar.IsEditCancel || captionCCE.IsCancel)
                     {
                         break;
@@ -551,7 +551,7 @@ namespace EvroVo.Module.Material.ViewModels
                         Name = "Description1",
                         PropertyType = typeof(string),
                     };
-                    var descCCE = progressBar.UpdateMaterialItemPropertyValue(index, desc1, MaterialType.Idea);
+                    var descCCE = progressBar.UpdateMaterialItemPropertyValue(index, desc1, MaterialType.Creativity);
                     if (progressBar.IsEditCancel || descCCE.IsCancel)
                     {
                         break;
@@ -575,7 +575,7 @@ namespace EvroVo.Module.Material.ViewModels
                         Name = "Description2",
                         PropertyType = typeof(string),
                     };
-                    var desc2Cce = progressBar.UpdateMaterialItemPropertyValue(index, desc2, MaterialType.Idea);
+                    var desc2Cce = progressBar.UpdateMaterialItemPropertyValue(index, desc2, MaterialType.Creativity);
                     if (progressBar.IsEditCancel || desc2Cce.IsCancel)
                     {
                         break;

@@ -219,7 +219,7 @@ namespace EvroVo.Module.Material.ViewModels
                              changedModel.ID = entity.ID;
                              changedModel.LocalUpdateTime = entity.LocalUpdateTime;
                              addIDs.Add(new MaterialIdModel() { MaterialID = entity.ID, DirectParentID = entity.AdGroupLocalID, UpperParentID = entity.AdPlanLocalID });
-                             updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.Keyword, MaterialOperateType.New, entity.ID, true, entity.AdGroupLocalID, entity.AdPlanLocalID));
+                             updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.Keyword, MaterialOperateType.Insert, entity.ID, true, entity.AdGroupLocalID, entity.AdPlanLocalID));
                              return;
                          }
                          // The local status is recalculated before being copied onto the entity,
@@ -229,7 +229,7 @@ namespace EvroVo.Module.Material.ViewModels
                          changedModel.LocalUpdateTime = entity.LocalUpdateTime = DateTime.Now;
                          // update 操作
                          updater.Update(entity);
-                         updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.Keyword, MaterialOperateType.Edit, entity.ID, true, entity.AdGroupLocalID, entity.AdPlanLocalID));
+                         updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.Keyword, MaterialOperateType.Modify, entity.ID, true, entity.AdGroupLocalID, entity.AdPlanLocalID));
                          #endregion
                      }, 20000, 100000);
                     #region 发布推送修改消息

@@ -97,7 +97,7 @@ namespace EvroVo.Module.Material.ViewModels
 
                                         bulkUpdater.Update(dbModel);
 
-                                        updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.Keywords, MaterialOperateType.Update, dbModel.ID,true, model.AdGroupLocalID, model.AdPlanLocalID));
+                                        updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.Keyword, MaterialOperateType.Modify, dbModel.ID,true, model.AdGroupLocalID, model.AdPlanLocalID));
                                     }
                                     break;
                                 case LocalOperateState.Add:
@@ -106,7 +106,7 @@ namespace EvroVo.Module.Material.ViewModels
                                     // from its backups.
                                     repository.Delete(dbModel.ID);
 
-                                    updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.Keywords, MaterialOperateType.Delete, dbModel.ID, true, model.AdGroupLocalID, model.AdPlanLocalID));
+                                    updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.Keyword, MaterialOperateType.Delete, dbModel.ID, true, model.AdGroupLocalID, model.AdPlanLocalID));
                                     // These IDs are dropped from DataProvider after the commit, so
                                     // the list no longer holds positions for rows that are gone.
                                     deleteIDs.Add(dbModel.ID);
@@ -154,11 +154,11 @@ namespace EvroVo.Module.Material.ViewModels
                                         // Only a revert from Delete sends LocalStatus in
                                         // ModifiedFileds, so listeners can show the row as live
                                         // again.
-                                        updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.Keywords, MaterialOperateType.Update, dbModel.ID,true, model.AdGroupLocalID, model.AdPlanLocalID) { ModifiedFileds = new Dictionary<AdModelField, object> { { AdModelField.LocalStatus, LocalOperateState.Normal } } });
+                                        updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.Keyword, MaterialOperateType.Modify, dbModel.ID,true, model.AdGroupLocalID, model.AdPlanLocalID) { ModifiedFileds = new Dictionary<AdModelField, object> { { AdModelField.LocalStatus, LocalOperateState.Normal } } });
                                     }
                                     else
                                     {
-                                        updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.Keywords, MaterialOperateType.Update, dbModel.ID,true, model.AdGroupLocalID, model.AdPlanLocalID));
+                                        updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.Keyword, MaterialOperateType.Modify, dbModel.ID,true, model.AdGroupLocalID, model.AdPlanLocalID));
                                     }
                                     break;
                                 default:
@@ -175,7 +175,7 @@ namespace EvroVo.Module.Material.ViewModels
 
                 if (updateModels.Count > 0)
                 {
-                    _ea.GetEvent<MaterialItemsSourceChangedEvent>().Publish(new MaterialItemsSourceChangedParameter(MaterialNotifyType.Keywords, updateModels, true));
+                    _ea.GetEvent<MaterialItemsSourceChangedEvent>().Publish(new MaterialItemsSourceChangedParameter(MaterialNotifyType.Keyword, updateModels, true));
                 }
 
                 // This runs even when nothing was deleted, in which case it gets an empty list.
@@ -230,7 +230,7 @@ namespace EvroVo.Module.Material.ViewModels
 
                             repository.UpdatePart(dbModel);
 
-                            updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.Keywords, MaterialOperateType.Update, dbModel.ID, true, model.AdGroupLocalID, model.AdPlanLocalID) { ModifiedFileds = new Dictionary<AdModelField, object> { { AdModelField.LocalStatus, LocalOperateState.Delete } } });
+                            updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.Keyword, MaterialOperateType.Modify, dbModel.ID, true, model.AdGroupLocalID, model.AdPlanLocalID) { ModifiedFileds = new Dictionary<AdModelField, object> { { AdModelField.LocalStatus, LocalOperateState.Delete } } });
 
                             // The original is withdrawn from the existence tracking before its
                             // copy with the same keyword is inserted.
@@ -268,7 +268,7 @@ namespace EvroVo.Module.Material.ViewModels
                                 DirectParentID = dbModel.AdGroupLocalID,
                                 UpperParentID = dbModel.AdPlanLocalID
                             });
-                            updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.Keywords, MaterialOperateType.Add, dbModel.ID, true, model.AdGroupLocalID, model.AdPlanLocalID));
+                            updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.Keyword, MaterialOperateType.Insert, dbModel.ID, true, model.AdGroupLocalID, model.AdPlanLocalID));
                         }, 20000);
 
                     // Both changes for every row, the Delete flag on the original and the inserted
@@ -279,7 +279,7 @@ namespace EvroVo.Module.Material.ViewModels
 
                 if (updateModels.Count > 0)
                 {
-                    _ea.GetEvent<MaterialItemsSourceChangedEvent>().Publish(new MaterialItemsSourceChangedParameter(MaterialNotifyType.Keywords, updateModels, true));
+                    _ea.GetEvent<MaterialItemsSourceChangedEvent>().Publish(new MaterialItemsSourceChangedParameter(MaterialNotifyType.Keyword, updateModels, true));
                 }
 
                 // The new copies are appended to DataProvider only after the commit. The originals

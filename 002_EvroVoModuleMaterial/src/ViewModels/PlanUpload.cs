@@ -122,7 +122,7 @@ namespace EvroVo.Module.Material.ViewModels
                     int completeCount = 0, successCount = 0, errorCount = 0, deleteCount = 0;
                     // The flag is set before the request, so a refresh is requested even when the
                     // delete fails.
-                    notifyType |= MaterialNotifyType.Plan | MaterialNotifyType.Query;
+                    notifyType |= MaterialNotifyType.Plan | MaterialNotifyType.RefreshUI;
                     ResultData result = Service.BatchDeletePlan(DeleteList);
                     if (result.Errno == 0)
                     {
@@ -177,7 +177,7 @@ namespace EvroVo.Module.Material.ViewModels
                 Model.UploadPV.Do(UploadPV.Uploadlayout.PlanAdd, AddList.Count, () =>
                 {
                     int completeCount = 0, successCount = 0, errorCount = 0, addSuccessCount = 0;
-                    notifyType |= MaterialNotifyType.Plan | MaterialNotifyType.Query;
+                    notifyType |= MaterialNotifyType.Plan | MaterialNotifyType.RefreshUI;
                     List<AdPlan> addSuccessList = new List<AdPlan>();
                     foreach (var item in AddList)
                     {
@@ -230,7 +230,7 @@ namespace EvroVo.Module.Material.ViewModels
                                 // local plan and the AdPlanID on its groups are committed
                                 // together.
                                 repo.UpdateBackup(item);
-                                updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.Plan, MaterialOperateType.Add, item.ID, true));
+                                updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.Plan, MaterialOperateType.Insert, item.ID, true));
                                 // Passes the new platform AdPlanID on to the plan's groups in the
                                 // local store.
                                 repoGroup.BatchUpdateAdPlanID(item);
@@ -265,7 +265,7 @@ namespace EvroVo.Module.Material.ViewModels
                 Model.UploadPV.Do(UploadPV.Uploadlayout.PlanUpdate, UpdateList.Count, () =>
                 {
                     int updateCount = 0;
-                    notifyType |= MaterialNotifyType.Plan | MaterialNotifyType.Query;
+                    notifyType |= MaterialNotifyType.Plan | MaterialNotifyType.RefreshUI;
                     List<AdPlan> successList = new List<AdPlan>();
                     foreach (var item in UpdateList)
                     {
@@ -354,7 +354,7 @@ namespace EvroVo.Module.Material.ViewModels
                                 repo.UpdateBackup(item);
                                 // This is marked as an Add operation, the same as newly created
                                 // plans.
-                                updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.Plan, MaterialOperateType.Add, item.ID, true));
+                                updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.Plan, MaterialOperateType.Insert, item.ID, true));
                                 updateCount++;
                             }
                             uow.Commit();

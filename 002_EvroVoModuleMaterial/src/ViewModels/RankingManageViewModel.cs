@@ -414,9 +414,9 @@ namespace EvroVo.Module.Material.ViewModels
             _ea.GetEvent<MaterialItemsSourceChangedEvent>().Subscribe(OnMaterialSourceShowChange, ThreadOption.PublisherThread, true, filter =>
             {
                 return filter != null &&
-                (filter.MaterialType.Has(MaterialNotifyType.MaterialAdPlan)
-                || filter.MaterialType.Has(MaterialNotifyType.MaterialAdGroup)
-                || (filter.MaterialType.Has(MaterialNotifyType.MaterialAdCreative) && !filter.SkipBySource)
+                (filter.MaterialType.Has(MaterialNotifyType.Plan)
+                || filter.MaterialType.Has(MaterialNotifyType.Group)
+                || (filter.MaterialType.Has(MaterialNotifyType.Idea) && !filter.SkipBySource)
                 );
             });
             Service = ServiceFactory.GetService<IDianjingService>();
@@ -673,14 +673,14 @@ namespace EvroVo.Module.Material.ViewModels
 
                         //用于通知
                         progressBar.Value++;
-                        updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.MaterialAdSearchKeywords, MaterialOperateType.Item_Update, uploadEntity.ID));
+                        updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.Keyword, MaterialOperateType.Modify, uploadEntity.ID));
                     }
                     unitOfWork.Commit();
                     keywordRepository.Dispose();
                 }
                 if (updateModels.Count > 0)
                 {
-                    _ea.GetEvent<MaterialItemsSourceChangedEvent>().Publish(new MaterialItemsSourceChangedParameter(MaterialNotifyType.MaterialAdSearchKeywords, updateModels));
+                    _ea.GetEvent<MaterialItemsSourceChangedEvent>().Publish(new MaterialItemsSourceChangedParameter(MaterialNotifyType.Keyword, updateModels));
                 }
                 UpdateEditModel();
             }, true);
@@ -849,14 +849,14 @@ namespace EvroVo.Module.Material.ViewModels
                         keyword.LocalUpdateTime = uploadEntity.LocalUpdateTime;
 
                         //用于通知
-                        updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.MaterialAdSearchKeywords, MaterialOperateType.Item_Update, uploadEntity.ID));
+                        updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.Keyword, MaterialOperateType.Modify, uploadEntity.ID));
                     }
                     unitOfWork.Commit();
                     keywordRepository.Dispose();
                 }
                 if (updateModels.Count > 0)
                 {
-                    _ea.GetEvent<MaterialItemsSourceChangedEvent>().Publish(new MaterialItemsSourceChangedParameter(MaterialNotifyType.MaterialAdSearchKeywords, updateModels));
+                    _ea.GetEvent<MaterialItemsSourceChangedEvent>().Publish(new MaterialItemsSourceChangedParameter(MaterialNotifyType.Keyword, updateModels));
                 }
                 UpdateEditModel();
             }, true);
@@ -987,7 +987,7 @@ namespace EvroVo.Module.Material.ViewModels
             {
                 switch (m.MaterialType)
                 {
-                    case MaterialNotifyType.MaterialAdPlan:
+                    case MaterialNotifyType.Plan:
                         // Despite the dictionary names, plan IDs go in hasKeyworkds, group IDs in
                         // plans and creative IDs in groups; the match below relies on that
                         // pairing.
@@ -995,29 +995,29 @@ namespace EvroVo.Module.Material.ViewModels
                         {
                             if (m.IsModifySubItems)
                             {
-                                if (m.MaterialOperate == MaterialOperateType.Item_Update || m.MaterialOperate == MaterialOperateType.Item_Delete)
+                                if (m.MaterialOperate == MaterialOperateType.Modify || m.MaterialOperate == MaterialOperateType.Delete)
                                 {
                                     hasKeyworkds.Add(m.MaterialID, m);
                                 }
                             }
                         }
                         break;
-                    case MaterialNotifyType.MaterialAdGroup:
+                    case MaterialNotifyType.Group:
                         if (!plans.ContainsKey(m.MaterialID))
                         {
                             if (m.IsModifySubItems)
                             {
-                                if (m.MaterialOperate == MaterialOperateType.Item_Update || m.MaterialOperate == MaterialOperateType.Item_Delete)
+                                if (m.MaterialOperate == MaterialOperateType.Modify || m.MaterialOperate == MaterialOperateType.Delete)
                                 {
                                     plans.Add(m.MaterialID, m);
                                 }
                             }
                         }
                         break;
-                    case MaterialNotifyType.MaterialAdCreative:
+                    case MaterialNotifyType.Idea:
                         if (!groups.ContainsKey(m.MaterialID))
                         {
-                            if (m.MaterialOperate == MaterialOperateType.Item_Update || m.MaterialOperate == MaterialOperateType.Item_Delete)
+                            if (m.MaterialOperate == MaterialOperateType.Modify || m.MaterialOperate == MaterialOperateType.Delete)
                             {
                                 groups.Add(m.MaterialID, m);
                             }
@@ -1193,11 +1193,11 @@ namespace EvroVo.Module.Material.ViewModels
                                         // so unchanged rows raise no notifications.
                                         if (localK.DisplayStatus != localK.OnlineDisplayStatus)
                                         {
-                                            updateModelType |= MaterialNotifyType.MaterialAdSearchKeywords;
+                                            updateModelType |= MaterialNotifyType.Keyword;
                                             localK.DisplayStatus = localK.OnlineDisplayStatus;
                                             keywordRepo.UpdateDisplayStatus(localK.ID, onlineK.kw_status);
-                                            updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.MaterialAdSearchKeywords,
-                                                MaterialOperateType.Item_Update, localK.ID));
+                                            updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.Keyword,
+                                                MaterialOperateType.Modify, localK.ID));
                                         }
                                         // Removing at i and breaking at once keeps the loop index
                                         // valid; each online row matches at most one local row.
@@ -1305,9 +1305,9 @@ namespace EvroVo.Module.Material.ViewModels
                                                 // group below looks up its plan's local ID in
                                                 // planMap by AdPlanID.
                                                 planMap.Add(uploadEntity.AdPlanID, uploadEntity);
-                                                updateModelType |= MaterialNotifyType.MaterialAdPlan;
-                                                updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.MaterialAdPlan,
-                                                    MaterialOperateType.Item_Add, uploadEntity.ID));
+                                                updateModelType |= MaterialNotifyType.Plan;
+                                                updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.Plan,
+                                                    MaterialOperateType.Insert, uploadEntity.ID));
                                             }
                                         }
 
@@ -1353,9 +1353,9 @@ namespace EvroVo.Module.Material.ViewModels
                                                 uploadEntity.LocalUpdateTime = DateTime.Now;
                                                 groupRepo.Insert(uploadEntity);
                                                 groupMap.Add(uploadEntity.AdGroupID, uploadEntity);
-                                                updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.MaterialAdGroup,
-                                                    MaterialOperateType.Item_Add, uploadEntity.ID, false, uploadEntity.AdPlanLocalID));
-                                                updateModelType |= MaterialNotifyType.MaterialAdGroup;
+                                                updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.Group,
+                                                    MaterialOperateType.Insert, uploadEntity.ID, false, uploadEntity.AdPlanLocalID));
+                                                updateModelType |= MaterialNotifyType.Group;
                                             }
                                         }
 
@@ -1385,9 +1385,9 @@ namespace EvroVo.Module.Material.ViewModels
                                                 uploadEntity.LocalUpdateTime = DateTime.Now;
 
                                                 keywordRepo.Insert(uploadEntity);
-                                                updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.MaterialAdSearchKeywords,
-                                                    MaterialOperateType.Item_Add, uploadEntity.ID, false, uploadEntity.AdGroupLocalID, uploadEntity.AdPlanLocalID));
-                                                updateModelType |= MaterialNotifyType.MaterialAdSearchKeywords;
+                                                updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.Keyword,
+                                                    MaterialOperateType.Insert, uploadEntity.ID, false, uploadEntity.AdGroupLocalID, uploadEntity.AdPlanLocalID));
+                                                updateModelType |= MaterialNotifyType.Keyword;
                                             }
 
                                             //本地这次更新可能会有重叠的数据  需要再次查询并且覆盖掉

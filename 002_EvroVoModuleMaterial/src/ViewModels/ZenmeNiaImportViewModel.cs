@@ -427,7 +427,7 @@ namespace EvroVo.Module.Material.ViewModels
                                             bulkInsert.Insert(entity);
                                             successCount++;
                                             sw.WriteLine(CommonHelper.FormatResult(resultTitles, readFields, "导入成功！"));
-                                            modifyList.Add(new MaterialUpdateModel { MaterialType = MaterialNotifyType.ZenmeNia, MaterialID = entity.ID, DirectParentID = entity.AdGroupLocalID, UpperParentID = entity.AdPlanLocalID, MaterialOperate = MaterialOperateType.Add });
+                                            modifyList.Add(new MaterialUpdateModel { MaterialType = MaterialNotifyType.ZenmeNia, MaterialID = entity.ID, DirectParentID = entity.AdGroupLocalID, UpperParentID = entity.AdPlanLocalID, MaterialOperate = MaterialOperateType.Insert });
                                         }
                                         else
                                         {

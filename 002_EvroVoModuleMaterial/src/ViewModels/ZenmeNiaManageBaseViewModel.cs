@@ -87,7 +87,7 @@ namespace EvroVo.Module.Material.ViewModels
             set
             {
                 SetProperty(ref zenmeNiaItems, value);
-                FastFilterManager.Config((int)EvroVo.Domain.Models.MaterialType.adfengwu, zenmeNiaItems, null);
+                FastFilterManager.Config((int)EvroVo.Domain.Models.MaterialType.Zenmenia, zenmeNiaItems, null);
             }
         }
 
@@ -187,7 +187,7 @@ namespace EvroVo.Module.Material.ViewModels
         protected virtual void Initialize()
         {
             ConfigColumnDisplayModel();
-            MaterialDataGridPVHelper.Instance.RegistColumnVisibilityChangedPVCount(MaterialType.adfengwu, ColumnSelectSource);
+            MaterialDataGridPVHelper.Instance.RegistColumnVisibilityChangedPVCount(MaterialType.Zenmenia, ColumnSelectSource);
 
 
             //初始化命令绑定
@@ -266,7 +266,7 @@ namespace EvroVo.Module.Material.ViewModels
             // Style rows are matched on their own ID. Every stored field is copied from the fresh
             // record, and the JSON body is parsed again, or the list is cleared when Data is
             // empty, so that List stays consistent with Data.
-            DoMaterialSourceChangeProcess<ZenmeNiaModel>(materialItemsSourceChangedParameter, MaterialNotifyType.materiaadfengwu,
+            DoMaterialSourceChangeProcess<ZenmeNiaModel>(materialItemsSourceChangedParameter, MaterialNotifyType.ZenmeNia,
                 b => b.ID,
                 (item, tagert) =>
                 {
@@ -318,7 +318,7 @@ namespace EvroVo.Module.Material.ViewModels
                     delayedZenmeniaItems.InsertRange(0, insertItems);
                 });
 
-            DoMaterialSourceChangeProcess<AdPlan>(materialItemsSourceChangedParameter, MaterialNotifyType.plan,
+            DoMaterialSourceChangeProcess<AdPlan>(materialItemsSourceChangedParameter, MaterialNotifyType.Plan,
                 b => b.AdPlanLocalID,
                 (item, tagert) =>
                 {
@@ -327,7 +327,7 @@ namespace EvroVo.Module.Material.ViewModels
                 }
                 );
 
-            DoMaterialSourceChangeProcess<AdGroupModel>(materialItemsSourceChangedParameter, MaterialNotifyType.group,
+            DoMaterialSourceChangeProcess<AdGroupModel>(materialItemsSourceChangedParameter, MaterialNotifyType.Group,
                 b => b.AdGroupLocalID,
                 (item, tagert) =>
                 {
@@ -349,7 +349,7 @@ namespace EvroVo.Module.Material.ViewModels
             // they are skipped when nothing is loaded. Style notifications may insert rows, so
             // they go on even into an empty list.
             if (materialItemsSourceChangedParameter == null
-                || (targertType != MaterialNotifyType.materiaadfengwu && (ZenmeNiaItems == null || ZenmeNiaItems.Count() == 0)))
+                || (targertType != MaterialNotifyType.ZenmeNia && (ZenmeNiaItems == null || ZenmeNiaItems.Count() == 0)))
                 return;
             var updatedMaterial = materialItemsSourceChangedParameter.MaterialUpdateModels?.Where(b => b.MaterialType == targertType);
             if (updatedMaterial == null || updatedMaterial.Count() == 0)
@@ -358,19 +358,19 @@ namespace EvroVo.Module.Material.ViewModels
             ISelectRepository<TModel> repository = null;
             switch (targertType)
             {
-                case MaterialNotifyType.plan:
+                case MaterialNotifyType.Plan:
                     repository = DBContext.GetRepository<IAdPlanRepository>() as ISelectRepository<TModel>;
                     break;
-                case MaterialNotifyType.group:
+                case MaterialNotifyType.Group:
                     repository = DBContext.GetRepository<IAdGroupRepository>() as ISelectRepository<TModel>;
                     break;
-                case MaterialNotifyType.advert:
+                case MaterialNotifyType.Idea:
                     repository = DBContext.GetRepository<IAdAdvertRepository>() as ISelectRepository<TModel>;
                     break;
-                case MaterialNotifyType.keyword:
+                case MaterialNotifyType.Keyword:
                     repository = DBContext.GetRepository<IAdSearchKeywordsRepository>() as ISelectRepository<TModel>;
                     break;
-                case MaterialNotifyType.materiaadfengwu:
+                case MaterialNotifyType.ZenmeNia:
                     repository = DBContext.GetRepository<IAdZenmeNiaRepository>() as ISelectRepository<TModel>;
                     break;
                 default:
@@ -386,13 +386,13 @@ namespace EvroVo.Module.Material.ViewModels
                 if (insertAction != null)
                 {
                     var insertItems = repository.FindItemsByIds(
-                            updatedMaterial.Where(b => b.MaterialOperate == MaterialOperateType.add)
+                            updatedMaterial.Where(b => b.MaterialOperate == MaterialOperateType.Insert)
                             .Select(b => b.MaterialID));
                     insertAction(delayedZenmeniaItems, insertItems);
                 }
 
 
-                var toRemoveIds = updatedMaterial.Where(b => b.MaterialOperate == MaterialOperateType.deleteDirect).Select(b => b.MaterialID).OrderBy(b => b).ToList();
+                var toRemoveIds = updatedMaterial.Where(b => b.MaterialOperate == MaterialOperateType.Delete).Select(b => b.MaterialID).OrderBy(b => b).ToList();
                 // toRemoveIds is sorted just above so that BinarySearch can test each loaded row's
                 // key against it; without the OrderBy the search would miss ids.
                 var delteItems = delayedZenmeniaItems.Where(b => toRemoveIds.BinarySearch(predicate(b)) >= 0)
@@ -415,7 +415,7 @@ namespace EvroVo.Module.Material.ViewModels
             // ID, which predicate maps back onto each row, for example AdPlanLocalID for plan
             // changes.
             var toUpdateItems =
-                repository.FindItemsByIds(updatedMaterial.Where(b => b.MaterialOperate == MaterialOperateType.edit)
+                repository.FindItemsByIds(updatedMaterial.Where(b => b.MaterialOperate == MaterialOperateType.Modify)
                 .Select(b => b.MaterialID))
                 .ToDictionary(b => b.ID);
             if (updateAction != null)
@@ -489,7 +489,7 @@ namespace EvroVo.Module.Material.ViewModels
                     batchUpdater.Update(tagert);
                 }
 
-                return MaterialOperateType.edit;
+                return MaterialOperateType.Modify;
             });
 
             // Rebuilding the edit model lets it show the committed value again instead of the
@@ -636,7 +636,7 @@ namespace EvroVo.Module.Material.ViewModels
                     var isFromSelf = parameterModel.SourceUserID == Global.CurrentUser.UserId;
                     List<MaterialUpdateModel> updateModels = new List<MaterialUpdateModel>();
 
-                    var materialType = MaterialNotifyType.materiaadfengwu;
+                    var materialType = MaterialNotifyType.ZenmeNia;
 
                     foreach (var targertZenmenia in targertZenmeNiaItems)
                     {
@@ -654,9 +654,9 @@ namespace EvroVo.Module.Material.ViewModels
                                 {
                                     updateModels.Add(new MaterialUpdateModel
                                     {
-                                        MaterialType = MaterialNotifyType.materiaadfengwu,
+                                        MaterialType = MaterialNotifyType.ZenmeNia,
                                         MaterialID = oldId,
-                                        MaterialOperate = MaterialOperateType.deleteDirect
+                                        MaterialOperate = MaterialOperateType.Delete
                                     });
                                 }
                             }
@@ -668,9 +668,9 @@ namespace EvroVo.Module.Material.ViewModels
                                 {
                                     updateModels.Add(new MaterialUpdateModel
                                     {
-                                        MaterialType = MaterialNotifyType.materiaadfengwu,
+                                        MaterialType = MaterialNotifyType.ZenmeNia,
                                         MaterialID = targertZenmenia.ID,
-                                        MaterialOperate = MaterialOperateType.edit
+                                        MaterialOperate = MaterialOperateType.Modify
                                     });
                                 }
                             }
@@ -697,9 +697,9 @@ namespace EvroVo.Module.Material.ViewModels
                                 targertRepository.Update(obj);
                                 updateModels.Add(new MaterialUpdateModel
                                 {
-                                    MaterialType = MaterialNotifyType.materiaadfengwu,
+                                    MaterialType = MaterialNotifyType.ZenmeNia,
                                     MaterialID = exist.ID,
-                                    MaterialOperate = MaterialOperateType.edit
+                                    MaterialOperate = MaterialOperateType.Modify
                                 });
                             }
                             else
@@ -731,9 +731,9 @@ namespace EvroVo.Module.Material.ViewModels
                                 targertRepository.Insert(tagert);
                                 updateModels.Add(new MaterialUpdateModel
                                 {
-                                    MaterialType = MaterialNotifyType.materiaadfengwu,
+                                    MaterialType = MaterialNotifyType.ZenmeNia,
                                     MaterialID = tagert.ID,
-                                    MaterialOperate = MaterialOperateType.add
+                                    MaterialOperate = MaterialOperateType.Insert
                                 });
                             }
                         }
@@ -770,18 +770,18 @@ namespace EvroVo.Module.Material.ViewModels
                     case LocalOperateState.add:
                         repository.Delete(item.ID);
                         ProcessExists(repository, item, isAddError: false);
-                        return MaterialOperateType.deleteDirect;
+                        return MaterialOperateType.Delete;
                     case LocalOperateState.edit:
                         item.RestoreToOriginal();
                         item.LocalUpdateTime = DateTime.Now;
                         batchUpdater.Update(item.ToEntity());
-                        return MaterialOperateType.edit;
+                        return MaterialOperateType.Modify;
                     case LocalOperateState.delete:
                         item.RestoreToOriginal();
                         item.LocalUpdateTime = DateTime.Now;
                         batchUpdater.Update(item.ToEntity());
                         ProcessExists(repository, item, isAddError: true);
-                        return MaterialOperateType.edit;
+                        return MaterialOperateType.Modify;
                 }
                 return null;
             });
@@ -804,7 +804,7 @@ namespace EvroVo.Module.Material.ViewModels
                     if (batchUpdater == null)
                         batchUpdater = repository.GetBulkUpdate(new string[] { "LocalStatus", "IsError", "Errors", "LocalUpdateTime" });
                     batchUpdater.Update(item.ToEntity());
-                    return MaterialOperateType.edit;
+                    return MaterialOperateType.Modify;
                 }
                 return null;
             });
@@ -823,7 +823,7 @@ namespace EvroVo.Module.Material.ViewModels
                 {
                     repository.Delete(item.ID);
                     ProcessExists(repository, item, isAddError: false);
-                    return MaterialOperateType.deleteDirect;
+                    return MaterialOperateType.Delete;
                 }
                 else if (item.LocalStatus != LocalOperateState.delete)
                 {
@@ -835,7 +835,7 @@ namespace EvroVo.Module.Material.ViewModels
                         batchUpdater = repository.GetBulkUpdate(new string[] { "LocalStatus", "IsError", "Errors", "LocalUpdateTime" });
                     batchUpdater.Update(item.ToEntity());
                     ProcessExists(repository, item, isAddError: false);
-                    return MaterialOperateType.edit;
+                    return MaterialOperateType.Modify;
                 }
                 return null;
             });
@@ -893,7 +893,7 @@ namespace EvroVo.Module.Material.ViewModels
                             {
                                 updateModels.Add(new MaterialUpdateModel
                                 {
-                                    MaterialType = MaterialNotifyType.materiaadfengwu,
+                                    MaterialType = MaterialNotifyType.ZenmeNia,
                                     MaterialID = item.ID,
                                     DirectParentID = item.AdGroupLocalID,
                                     UpperParentID = item.AdPlanLocalID,
@@ -907,7 +907,7 @@ namespace EvroVo.Module.Material.ViewModels
                         worker.Commit();
 
                         if (updateModels.Count > 0)
-                            _ea.GetEvent<MaterialItemsSourceChangedEvent>().Publish(new MaterialItemsSourceChangedParameter(MaterialNotifyType.materiaadfengwu, updateModels));
+                            _ea.GetEvent<MaterialItemsSourceChangedEvent>().Publish(new MaterialItemsSourceChangedParameter(MaterialNotifyType.ZenmeNia, updateModels));
                     }
                 }, true);
                 progressBar.ShowDialog();
@@ -1231,7 +1231,7 @@ namespace EvroVo.Module.Material.ViewModels
                         batchUpdater.Update(item.ToEntity());
                     }
 
-                    return MaterialOperateType.edit;
+                    return MaterialOperateType.Modify;
                 });
                 // The bulk updater is disposed here, after the batch has finished.
                 batchUpdater?.Dispose();
@@ -1268,7 +1268,7 @@ namespace EvroVo.Module.Material.ViewModels
                     batchUpdater.Update(item.ToEntity());
                 }
 
-                return MaterialOperateType.edit;
+                return MaterialOperateType.Modify;
             });
             UpdateEditMode();
         }

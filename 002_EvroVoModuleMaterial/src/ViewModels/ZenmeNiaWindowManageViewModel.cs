@@ -192,7 +192,7 @@ namespace EvroVo.Module.Material.ViewModels
                         //加入待更新的批量队列
                         batchUpdater.Update(winZenmeNia.ToEntity());
 
-                        return MaterialOperateType.Update;
+                        return MaterialOperateType.Modify;
                     });
 
                     //最后执行

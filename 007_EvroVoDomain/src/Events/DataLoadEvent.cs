@@ -17,6 +17,8 @@ namespace EvroVo.Domain.Events
         Keyword = 8,
         Ranking = 16,
         ZenmeNia = 32,
+        None = 0,
+        RefreshUI = 64,
     }
 
     public enum MaterialOperateType
