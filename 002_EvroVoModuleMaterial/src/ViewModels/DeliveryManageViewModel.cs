@@ -1058,7 +1058,7 @@ namespace EvroVo.Module.Material.ViewModels
         {
             //埋点
             _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.DeliverManageUpload, 1));
-            ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.AccountSearch, null);
+            ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.MaterialUpload, null);
         }
 
         /// <summary>
@@ -1088,12 +1088,12 @@ namespace EvroVo.Module.Material.ViewModels
                         break;
                 }
 
-            ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.AccountDownload, null);
+            ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.Import, null);
         }
 
         private void OnExport()
         {
-            ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.AccountExport, null);
+            ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.Export, null);
         }
 
         /// <summary>
@@ -1101,7 +1101,7 @@ namespace EvroVo.Module.Material.ViewModels
         /// </summary>
         private void ConfigRepeatKeyword()
         {
-            ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.KeywordsRepeat, null);
+            ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.ConfigRepeatKeywordSet, null);
         }
         #endregion
     }

@@ -218,7 +218,7 @@ namespace EvroVo.Module.Material.ViewModels
         private void OnSwitchUser()
         {
            
-            var selectChildWnd = (ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.SwitchUser, this) as SelectAccountViewModel);
+            var selectChildWnd = (ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.SelectAccount, this) as SelectAccountViewModel);
             if (selectChildWnd.ExitMode == DialogExitMode.Confirm)
             {
                 IEventAggregator eventAggregator = Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetService(typeof(IEventAggregator)) as IEventAggregator;

@@ -205,11 +205,11 @@ namespace EvroVo.Module.Material.ViewModels
             // with no current user nothing is shown.
             if (Global.CurrentUser != null && Global.CurrentUser.LoginStatus != LoginState.LoginSuccess)
             {
-                ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.WillLoginNotice, Global.CurrentUser?.UserId);
+                ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.Login, Global.CurrentUser?.UserId);
             }
             if (Global.CurrentUser != null && Global.CurrentUser.LoginStatus == LoginState.LoginSuccess)
             {
-                ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.DownloadMaterialWarning, null);
+                ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.MaterialDownload, null);
             }
         }
 
@@ -217,7 +217,7 @@ namespace EvroVo.Module.Material.ViewModels
         {
             // Records the button click before opening the upload notice.
             _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.CreativeUploadButtonClick));
-            ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.CreativeUploadNotice, null);
+            ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.MaterialUpload, null);
         }
 
     }

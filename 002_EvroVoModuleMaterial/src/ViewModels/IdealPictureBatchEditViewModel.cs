@@ -127,7 +127,7 @@ namespace EvroVo.Module.Material.ViewModels
                 var onlineGids = GetGroupOnlineIds(targertGroupIds);
                 _IdealPictureAddVM = new IdealPictureAddViewModel(null, null, onlineGids, true, selectedFiles);
 
-                ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.Solvinor_IdealPictureAdd, _IdealPictureAddVM);
+                ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.IdeaPictureAdd, _IdealPictureAddVM);
 
                 // New pictures replace the previous selection only when the add dialog is
                 // confirmed. On cancel, the earlier selection is kept.
@@ -146,7 +146,7 @@ namespace EvroVo.Module.Material.ViewModels
                 _IdealPictureAddVM = new IdealPictureAddViewModel(null, null, onlineGids, true, null);
 
                 _IdealPictureAddVM.SelectedTabIndex = 2;//图库
-                ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.Solvinor_IdealPictureAdd, _IdealPictureAddVM);
+                ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.IdeaPictureAdd, _IdealPictureAddVM);
 
                 if (_IdealPictureAddVM.ExitMode == DialogExitMode.Confirm)
                 {

@@ -250,7 +250,7 @@ namespace EvroVo.Module.Material.ViewModels
             {
                 // With no rows selected, the recommendation browser opens on its own and nothing
                 // is applied.
-                ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.Recommends, CreativeRecommendType.Title);
+                ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.IdeaRecommand, CreativeRecommendType.Title);
                 return;
             }
             Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.IdeaRecommendTitle));
@@ -277,7 +277,7 @@ namespace EvroVo.Module.Material.ViewModels
                 }
             }
             var hoAccIds = DBContext.GetRepository<IAdGroupRepository>().FindOnlineIds(selectGroupIds.ToList());
-            var viewModel = ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.RecommendTitle, new IdeaRecommandTitleViewModel(DataGridSelectionMode.Single, hoAccIds)) as IdeaRecommandTitleViewModel;
+            var viewModel = ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.IdeaRecommandTitle, new IdeaRecommandTitleViewModel(DataGridSelectionMode.Single, hoAccIds)) as IdeaRecommandTitleViewModel;
             // A cancel or an empty pick leaves the edit model untouched.
             if (viewModel.ExitMode == DialogExitMode.Cancel || viewModel.SelectedItems == null || viewModel.SelectedItems.Count() == 0)
             {
@@ -294,7 +294,7 @@ namespace EvroVo.Module.Material.ViewModels
         {
             if (SelectedIdealIndexs == null || SelectedIdealIndexs.Count() == 0)
             {
-                ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.Recommends, CreativeRecommendType.Desc);
+                ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.IdeaRecommand, CreativeRecommendType.Desc);
                 return;
             }
             Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.IdeaRecommendDesc));
@@ -317,7 +317,7 @@ namespace EvroVo.Module.Material.ViewModels
                 }
             }
             var hoAccIds = DBContext.GetRepository<IAdGroupRepository>().FindOnlineIds(selectGroupIds.ToList());
-            var viewModel = ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.RecommendDesc, new IdeaRecommandDescViewModel(DataGridSelectionMode.Single, hoAccIds)) as IdeaRecommandDescViewModel;
+            var viewModel = ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.IdeaRecommandDesc, new IdeaRecommandDescViewModel(DataGridSelectionMode.Single, hoAccIds)) as IdeaRecommandDescViewModel;
             if (viewModel.ExitMode == DialogExitMode.Cancel || viewModel.SelectedItems == null || viewModel.SelectedItems.Count() == 0)
             {
                 return;
@@ -447,7 +447,7 @@ namespace EvroVo.Module.Material.ViewModels
         {
             if (SelectedIdealIndexs == null || SelectedIdealIndexs.Count() == 0)
             {
-                ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.Recommends, CreativeRecommendType.TitleAndDesc);
+                ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.IdeaRecommand, CreativeRecommendType.TitleAndDesc);
                 return;
             }
             Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.IdeaRecommend));
@@ -470,7 +470,7 @@ namespace EvroVo.Module.Material.ViewModels
                 }
             }
             var hoAccIds = DBContext.GetRepository<IAdGroupRepository>().FindOnlineIds(selectGroupIds.ToList());
-            var viewModel = ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.RecommendItems, new IdeaRecommandViewModel(DataGridSelectionMode.Single, hoAccIds)) as IdeaRecommandViewModel;
+            var viewModel = ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.IdeaRecommand, new IdeaRecommandViewModel(DataGridSelectionMode.Single, hoAccIds)) as IdeaRecommandViewModel;
             if (viewModel.ExitMode == DialogExitMode.Cancel || viewModel.SelectedItems == null || viewModel.SelectedItems.Count() == 0)
             {
                 return;

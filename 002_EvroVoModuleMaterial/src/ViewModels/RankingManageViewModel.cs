@@ -891,7 +891,7 @@ namespace EvroVo.Module.Material.ViewModels
 
         private void ProcessManageKeywords()
         {
-            ManageKeywordsViewModel viewModel = ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.PreferenceKeywords, Keywords) as ManageKeywordsViewModel;
+            ManageKeywordsViewModel viewModel = ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.ManageKeywords, Keywords) as ManageKeywordsViewModel;
             if (viewModel.Result == System.Windows.MessageBoxResult.OK)
             {
                 BindData();

@@ -683,7 +683,7 @@ namespace EvroVo.Module.Material.ViewModels
         {
             var userRepository = DBContext.GetRepository<IUserRepository>();
             var item = userRepository.GetItemByKey(new AdUser {ID = Global.CurrentUser.UserId});
-            var viewModel = ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.IP排除列表设置,
+            var viewModel = ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.AccountIpExcludeSet,
                 new IpExcludeSetViewModel(item.ExcludeIps, item.IpExcludeLimit)) as IpExcludeSetViewModel;
             if (viewModel.ExitMode == DialogExitMode.Confirm)
             {
@@ -703,7 +703,7 @@ namespace EvroVo.Module.Material.ViewModels
         private void SetAccountDailyBudget()
         {
             var viewModel =
-                ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.设置账户每日限额,
+                ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.AccountDailyBudgetSet,
                     new AccountDailyBudgetSetViewModle
                     {
                         LimitDailyBudget = DayQuota != decimal.Zero, DailyBudget = DayQuota
@@ -971,8 +971,8 @@ namespace EvroVo.Module.Material.ViewModels
             // second check then re-reads the state, so data is fetched only if that login
             // succeeded.
             if (Global.CurrentUser == null || Global.CurrentUser.LoginStatus != LoginState.LoginSuccess) //登录
-                if (ModalInteractManager.Instance.IsModalWindowRegistered(ModalInteractType.CurrentAccountLogin))
-                    ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.CurrentAccountLogin,
+                if (ModalInteractManager.Instance.IsModalWindowRegistered(ModalInteractType.Login))
+                    ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.Login,
                         Global.CurrentUser?.UserId);
             if (Global.CurrentUser != null && Global.CurrentUser.LoginStatus == LoginState.LoginSuccess)
             {

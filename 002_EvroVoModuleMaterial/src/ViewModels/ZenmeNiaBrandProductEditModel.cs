@@ -112,7 +112,7 @@ namespace EvroVo.Module.Material.ViewModels
                     var picModel = new ZenmeNiaBrandProductPictureAddViewModel(ClipScaleOptions.BrandProductScale,
                                                                              1, selectedFiles);
 
-                    ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.OpenBrandProductPicAddModelWindow,
+                    ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.ZenmeNiaBrandProductPictureAdd,
                                                                   picModel);
 
                     // The link is changed only after an OK exit that produced at least one cropped

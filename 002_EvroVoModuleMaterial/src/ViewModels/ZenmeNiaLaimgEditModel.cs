@@ -113,7 +113,7 @@ namespace EvroVo.Module.Material.ViewModels
                     return;
 
                 ZenmeNiaLaimgPictureAddViewModel viewModel = new ZenmeNiaLaimgPictureAddViewModel(clipType, 1, localPicList);
-                ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.ADD_LAIMG_PICTURE, viewModel);
+                ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.ZenmeNiaLaimgPictureAdd, viewModel);
                 // The picture is applied only on OK with at least one cropped picture. Extra
                 // pictures are ignored.
                 if (viewModel.ExitMode == DialogExitMode.Confirm && viewModel.ClipedPictures != null && viewModel.ClipedPictures.Count > 0)

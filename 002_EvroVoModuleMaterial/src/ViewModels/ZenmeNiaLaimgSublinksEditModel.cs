@@ -115,7 +115,7 @@ namespace EvroVo.Module.Material.ViewModels
                     return;
 
                 ZenmeNiaLaimgPictureAddViewModel viewModel = new ZenmeNiaLaimgPictureAddViewModel(clipType, 1, localPicList);
-                ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.ADD_LAIMG_PICTURE, viewModel);
+                ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.ZenmeNiaLaimgPictureAdd, viewModel);
                 // Only the first cropped picture is used, and only on OK.
                 if (viewModel.ExitMode == DialogExitMode.Confirm && viewModel.ClipedPictures != null && viewModel.ClipedPictures.Count > 0)
                 {

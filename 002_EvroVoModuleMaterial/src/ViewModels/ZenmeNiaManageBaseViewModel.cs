@@ -1308,13 +1308,13 @@ namespace EvroVo.Module.Material.ViewModels
                 }
             }
             var model = new UploadViewModel(_ea, OptLayer.ZenmeNia, adZenmeniaIds: uploadIds);
-            ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.Upload, model);
+            ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.MaterialUpload, model);
         }
 
         private void OnImport()
         {
             _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.materialadfengwuImport));
-            ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.ZenmeniaImport);
+            ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.ZenmeNiaImport);
         }
 
         private void OnExport()

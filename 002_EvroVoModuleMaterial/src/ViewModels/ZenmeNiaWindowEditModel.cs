@@ -127,7 +127,7 @@ namespace EvroVo.Module.Material.ViewModels
                 {
                     var viewmodel = new ZenmeNiaWindowPictureAddViewModel(Device == ZenmeNiaDeviceType.PC ? ClipScaleOptions.ForWindow : ClipScaleOptions.ForM16x9,
                         item.HasSetPicture || remainCount == 1, remainCount, pics);
-                    ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.LocalImageExplorer, viewmodel);
+                    ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.ZenmeNiaWindowPictureAdd, viewmodel);
 
                     if (viewmodel.ExitMode == DialogExitMode.Confirm)
                     {

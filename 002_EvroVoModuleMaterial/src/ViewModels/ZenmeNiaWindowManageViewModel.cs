@@ -132,7 +132,7 @@ namespace EvroVo.Module.Material.ViewModels
             {
                 //有编辑图片的模态窗口
                 var picBatchEditViewModel = new ZenmeNiaWindowPictureBatchEditViewModel(CurrentDevice == ZenmeNiaDeviceType.ZenmeNia_Window_Both ? ClipScaleOptions.Scale_780_540_HalfAndHalf : ClipScaleOptions.Scale_480_320);
-                ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.ShowCropPictureInteractView, picBatchEditViewModel);
+                ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.ZenmeNiaWindowPictureBatchEdit, picBatchEditViewModel);
 
                 // Closing the dialog without producing pictures leaves every item untouched,
                 // whatever exit mode was chosen.

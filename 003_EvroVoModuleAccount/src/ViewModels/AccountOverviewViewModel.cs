@@ -613,7 +613,7 @@ namespace EvroVo.Module.Account.ViewModels
             {
                 Application.Current.Dispatcher.Invoke(() =>
                 {
-                    ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.UserLogin, accountInfo.AccountId);
+                    ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.Login, accountInfo.AccountId);
                 });
             }
             //登录不成功不进行刷新
@@ -748,7 +748,7 @@ namespace EvroVo.Module.Account.ViewModels
                             {
                                 Application.Current.Dispatcher.Invoke(() =>
                                 {
-                                    ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.UserLogin, accounts.First().AccountId);
+                                    ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.Login, accounts.First().AccountId);
                                 });
                                 isActive = true;
                             }
@@ -1049,7 +1049,7 @@ namespace EvroVo.Module.Account.ViewModels
         {
             // Adds the accounts returned by a login. It refreshes the shared area table, then
             // saves each account with its tags, and finally rebuilds the list.
-            LoginViewModel loginVm = ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.UserLogin) as LoginViewModel;
+            LoginViewModel loginVm = ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.Login) as LoginViewModel;
             if (loginVm.LoginResult.LoginStatus == LoginState.LoginSuccess)
             {
                 // An account already listed under the same name is rejected. SingleOrDefault
@@ -1204,7 +1204,7 @@ namespace EvroVo.Module.Account.ViewModels
                             {
                                 Application.Current.Dispatcher.Invoke(() =>
                                 {
-                                    ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.UserLogin, o.AccountId);
+                                    ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.Login, o.AccountId);
                                 });
                             }
                             //登录不成功不进行刷新
