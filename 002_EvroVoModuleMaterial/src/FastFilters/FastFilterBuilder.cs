@@ -86,12 +86,12 @@ namespace EvroVo.Module.Material.FastFilters
         private static FastFilter BuildFilterMaterialWaitToUpload()
         {
             return CommonBuild(FastFilterType.MaterialWaitToUpload, new[] { MaterialType.AdPlan, MaterialType.AdGroup, MaterialType.Creativity, MaterialType.Keyword }, "本地未发布的物料：全部", null
-                , " {#MATERIALTABLE#}.LocalStatus!=0 ", null, model => model.LocalStatus != null && model.LocalStatus != LocalOperateState.NoOperation);
+                , " {#MATERIALTABLE#}.LocalStatus!=0 ", null, model => model.LocalStatus != null && model.LocalStatus != LocalOperateState.Default);
         }
         private static FastFilter BuildFilterMaterialLocalAdd()
         {
             return CommonBuild(FastFilterType.MaterialLocalAdd, new[] { MaterialType.AdPlan, MaterialType.AdGroup, MaterialType.Creativity, MaterialType.Keyword }, "本地未发布的物料：新增", null
-                , " {#MATERIALTABLE#}.LocalStatus=1 ", null, model => model.LocalStatus != null && model.LocalStatus == LocalOperateState.Add);
+                , " {#MATERIALTABLE#}.LocalStatus=1 ", null, model => model.LocalStatus != null && model.LocalStatus == LocalOperateState.New);
         }
         private static FastFilter BuildFilterMaterialLocalModify()
         {

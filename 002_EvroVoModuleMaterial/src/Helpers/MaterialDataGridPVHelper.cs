@@ -118,39 +118,39 @@ namespace EvroVo.Module.Material.Helpers
                 {
                     if (f.IsActive)
                     {
-                        if (f.FilterDescription == FastFilterType.鼎橙工具.GetDescription())
+                        if (f.FilterDescription == FastFilterType.DingchengTool.GetDescription())
                         {
                             Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.快捷筛选鼎橙工具, 1));
                         }
-                        else if (f.FilterDescription == FastFilterType.无线速配.GetDescription())
+                        else if (f.FilterDescription == FastFilterType.WirelessQuickMatch.GetDescription())
                         {
                             Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.快捷筛选无线速配, 1));
                         }
-                        else if (f.FilterDescription == FastFilterType.最近添加的关键词.GetDescription())
+                        else if (f.FilterDescription == FastFilterType.MaterialLocalAdd.GetDescription())
                         {
                             Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.快捷筛选最近添加的关键词, 1));
                         }
-                        else if (f.FilterDescription == FastFilterType.最近添加的推广计划.GetDescription())
+                        else if (f.FilterDescription == FastFilterType.MaterialLocalAdd.GetDescription())
                         {
                             Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.快捷筛选最近添加的推广计划, 1));
                         }
-                        else if (f.FilterDescription == FastFilterType.最近修改的关键词.GetDescription())
+                        else if (f.FilterDescription == FastFilterType.MaterialLocalModify.GetDescription())
                         {
                             Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.快捷筛选最近修改的关键词, 1));
                         }
-                        else if (f.FilterDescription == FastFilterType.最近修改的推广计划.GetDescription())
+                        else if (f.FilterDescription == FastFilterType.MaterialLocalModify.GetDescription())
                         {
                             Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.快捷筛选最近修改的推广计划, 1));
                         }
-                        else if (f.FilterDescription == FastFilterType.审核未通过.GetDescription())
+                        else if (f.FilterDescription == FastFilterType.MediaAuditStatusFilter.GetDescription())
                         {
                             Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.快捷筛选审核未通过, 1));
                         }
-                        else if (f.FilterDescription == FastFilterType.添加失败.GetDescription())
+                        else if (f.FilterDescription == FastFilterType.MaterialHasError.GetDescription())
                         {
                             Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.快捷筛选添加失败, 1));
                         }
-                        else if (f.FilterDescription == FastFilterType.提交添加.GetDescription())
+                        else if (f.FilterDescription == FastFilterType.MaterialLocalAdd.GetDescription())
                         {
                             Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.快捷筛选提交添加, 1));
                         }

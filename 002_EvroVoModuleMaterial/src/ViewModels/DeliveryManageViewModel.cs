@@ -583,13 +583,13 @@ namespace EvroVo.Module.Material.ViewModels
             {
                 new Node()
                 {
-                    ID = (int)FastFilterType.CreativeChanged,
-                    Name = FastFilterType.CreativeChanged.GetDescription(),
+                    ID = (int)FastFilterType.MaterialWaitToUpload,
+                    Name = FastFilterType.MaterialWaitToUpload.GetDescription(),
                     Children =
                     {
-                        fc(FastFilterType.CreativeChangedFilter100),
-                        fc(FastFilterType.CreativeChangedFilter200),
-                        fc(FastFilterType.CreativeChangedFilter300) ,
+                        fc(FastFilterType.MaterialLocalAdd),
+                        fc(FastFilterType.MaterialLocalModify),
+                        fc(FastFilterType.MaterialLocalDelete) ,
                     }
                 },
                 fc(FastFilterType.CreativeQualityFilter),
@@ -597,7 +597,7 @@ namespace EvroVo.Module.Material.ViewModels
                 fc(FastFilterType.KeywordStatusFilter),
                 fc(FastFilterType.MaterialEnableFilter),
                 fc(FastFilterType.MediaAuditStatusFilter),
-                fc(FastFilterType.ReportFailedMaterialFilter)
+                fc(FastFilterType.MaterialHasError)
             };
 
             foreach (var fastFilter in FastFiltersSource)

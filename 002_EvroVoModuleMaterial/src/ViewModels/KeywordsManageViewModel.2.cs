@@ -111,9 +111,9 @@ namespace EvroVo.Module.Material.ViewModels
                                  MatchType = item.MatchType,
                                  Status = item.Status,
                                  Tag = item.Tag,
-                                 TagStatus = String.IsNullOrEmpty(item.Tag) ? TagStatus.None : TagStatus.Created,
+                                 TagStatus = String.IsNullOrEmpty(item.Tag) ? TagStatus.Default : TagStatus.Modify,
                                  DeepLinkUrl = item.DeepLinkUrl,
-                                 LocalStatus = LocalOperateState.Add,
+                                 LocalStatus = LocalOperateState.New,
                              };
                          }
                          switch (viewModel.EditTargetType)
@@ -124,7 +124,7 @@ namespace EvroVo.Module.Material.ViewModels
                              case KeywordBatchEditTargetType.Keyword:
                                  {
                                      // 关键词
-                                     if (changedModel.LocalStatus != LocalOperateState.Add)
+                                     if (changedModel.LocalStatus != LocalOperateState.New)
                                      {
                                          return;
                                      }

@@ -82,15 +82,15 @@ namespace EvroVo.Module.Material.ViewModels
                             dbModel.ID = model.ID;
                             switch (model.LocalStatus)
                             {
-                                case LocalOperateState.Normal:
+                                case LocalOperateState.Default:
                                     // For a Normal row, only a pending tag edit is reverted.
                                     // Untouched Normal rows produce no write and no notification.
-                                    if (model.TagStatus == TagStatus.HasModify)
+                                    if (model.TagStatus == TagStatus.Modify)
                                     {
                                         dbModel.Tag = model.Tag = model.TagBackup;
-                                        model.TagStatus = TagStatus.Normal;
+                                        model.TagStatus = TagStatus.Default;
 
-                                        dbModel.TagStatus = (int)TagStatus.Normal;
+                                        dbModel.TagStatus = (int)TagStatus.Default;
                                         dbModel.LocalUpdateTime = model.LocalUpdateTime = DateTime.Now;
                                         model.IsError = dbModel.IsError = false;
                                         model.Errors = dbModel.Errors = "";
@@ -100,7 +100,7 @@ namespace EvroVo.Module.Material.ViewModels
                                         updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.Keyword, MaterialOperateType.Modify, dbModel.ID,true, model.AdGroupLocalID, model.AdPlanLocalID));
                                     }
                                     break;
-                                case LocalOperateState.Add:
+                                case LocalOperateState.New:
                                     // A row that was only ever added locally has nothing to revert
                                     // to, so the row is removed outright instead of being restored
                                     // from its backups.
@@ -113,7 +113,7 @@ namespace EvroVo.Module.Material.ViewModels
                                     this.ProcessExists(model, false);
                                     break;
                                 case LocalOperateState.Delete:
-                                case LocalOperateState.HasModify:
+                                case LocalOperateState.Modify:
                                     // The state is captured here because the assignment below
                                     // overwrites model.LocalStatus with Normal before the Delete
                                     // check runs.
@@ -126,11 +126,11 @@ namespace EvroVo.Module.Material.ViewModels
                                     dbModel.Url = model.Url = model.UrlBackup;
                                     dbModel.MUrl = model.MUrl = model.MUrlBackup;
                                     dbModel.DeepLinkUrl = model.DeepLinkUrl = model.DeepLinkUrlBackup;
-                                    dbModel.LocalStatus = (int)(model.LocalStatus = LocalOperateState.Normal);
+                                    dbModel.LocalStatus = (int)(model.LocalStatus = LocalOperateState.Default);
                                     dbModel.Tag = model.Tag = model.TagBackup;
-                                    model.TagStatus = TagStatus.Normal;
+                                    model.TagStatus = TagStatus.Default;
 
-                                    dbModel.TagStatus = (int)TagStatus.Normal;
+                                    dbModel.TagStatus = (int)TagStatus.Default;
                                     dbModel.LocalUpdateTime = model.LocalUpdateTime = DateTime.Now;
                                     model.IsError = dbModel.IsError = false;
                                     model.Errors = dbModel.Errors = "";
@@ -154,7 +154,7 @@ namespace EvroVo.Module.Material.ViewModels
                                         // Only a revert from Delete sends LocalStatus in
                                         // ModifiedFileds, so listeners can show the row as live
                                         // again.
-                                        updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.Keyword, MaterialOperateType.Modify, dbModel.ID,true, model.AdGroupLocalID, model.AdPlanLocalID) { ModifiedFileds = new Dictionary<AdModelField, object> { { AdModelField.LocalStatus, LocalOperateState.Normal } } });
+                                        updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.Keyword, MaterialOperateType.Modify, dbModel.ID,true, model.AdGroupLocalID, model.AdPlanLocalID) { ModifiedFileds = new Dictionary<AdModelField, object> { { AdModelField.LocalStatus, LocalOperateState.Default } } });
                                     }
                                     else
                                     {
@@ -214,7 +214,7 @@ namespace EvroVo.Module.Material.ViewModels
                             // Rows that are already copies, or that are already marked deleted,
                             // are skipped. This keeps a repeated copy from stacking duplicates or
                             // copying a deleted original.
-                            if (model.LocalStatus == LocalOperateState.Add || model.LocalStatus == LocalOperateState.Delete)
+                            if (model.LocalStatus == LocalOperateState.New || model.LocalStatus == LocalOperateState.Delete)
                             {
                                 return;
                             }
@@ -250,9 +250,9 @@ namespace EvroVo.Module.Material.ViewModels
                                 MUrl = model.MUrl,
                                 DeepLinkUrl = model.DeepLinkUrl,
                                 Status = (int?)model.Status,
-                                LocalStatus = (int)LocalOperateState.Add,
+                                LocalStatus = (int)LocalOperateState.New,
                                 Tag = model.Tag,
-                                TagStatus = (int)(string.IsNullOrEmpty(model.Tag) ? TagStatus.Normal : TagStatus.HasModify)
+                                TagStatus = (int)(string.IsNullOrEmpty(model.Tag) ? TagStatus.Default : TagStatus.Modify)
                             };
 
                             // Validation runs on the new entity before insert, so whatever it sets

@@ -657,7 +657,7 @@ namespace EvroVo.Module.Material.ViewModels
                         }
 
                         // Only rows that have local changes are revalidated.
-                        if (keyword.LocalStatus != LocalOperateState.未修改)
+                        if (keyword.LocalStatus != LocalOperateState.Default)
                         {
                             AdModel.ValidateKeywords(jsonEntity, keyword.AdPlanExpAmt, (int?)keyword.AdPlanDevice);
                             keyword.IsError = uploadEntity.IsError = jsonEntity.IsError;
@@ -1380,7 +1380,7 @@ namespace EvroVo.Module.Material.ViewModels
                                                 uploadEntity.AdPlanID = group.AdPlanID;
                                                 uploadEntity.AdGroupLocalID = group.ID;
                                                 uploadEntity.AdGroupID = group.AdGroupID;
-                                                uploadEntity.TagStatus = (int)TagStatus.NoTag;
+                                                uploadEntity.TagStatus = (int)TagStatus.Default;
                                                 uploadEntity.KeywordByteLength = CommonHelper.GetUnicodeLength(uploadEntity.Keyword);
                                                 uploadEntity.LocalUpdateTime = DateTime.Now;
 

@@ -647,7 +647,7 @@ namespace EvroVo.Module.Material.ViewModels
                         // the current account, whose list this view shows.
                         if (isCut)
                         {
-                            if (targertZenmenia.LocalStatus.HasValue && targertZenmenia.LocalStatus.Value == LocalOperateState.add)
+                            if (targertZenmenia.LocalStatus.HasValue && targertZenmenia.LocalStatus.Value == LocalOperateState.New)
                             {
                                 sourceRepository.Delete(targertZenmenia.ID);
                                 if (isFromSelf)
@@ -662,7 +662,7 @@ namespace EvroVo.Module.Material.ViewModels
                             }
                             else
                             {
-                                targertZenmenia.LocalStatus = LocalOperateState.delete;
+                                targertZenmenia.LocalStatus = LocalOperateState.Delete;
                                 sourceRepository.Update(targertZenmenia.ToEntity());
                                 if (isFromSelf)
                                 {
@@ -708,7 +708,7 @@ namespace EvroVo.Module.Material.ViewModels
                                 // and inserting it with ID 0, so the database assigns a fresh ID.
                                 // The server id and display state are cleared because the copy
                                 // does not yet exist on the server.
-                                targertZenmenia.LocalStatus = LocalOperateState.add;
+                                targertZenmenia.LocalStatus = LocalOperateState.New;
                                 targertZenmenia.AdZenmeNiaID = 0;
                                 targertZenmenia.LocalUpdateTime = DateTime.Now;
                                 targertZenmenia.AdPlanLocalID = group.AdPlanLocalID;
@@ -765,18 +765,18 @@ namespace EvroVo.Module.Material.ViewModels
                 // notification.
                 switch (item.LocalStatus)
                 {
-                    case LocalOperateState.none:
+                    case LocalOperateState.Default:
                         break;
-                    case LocalOperateState.add:
+                    case LocalOperateState.New:
                         repository.Delete(item.ID);
                         ProcessExists(repository, item, isAddError: false);
                         return MaterialOperateType.Delete;
-                    case LocalOperateState.edit:
+                    case LocalOperateState.Modify:
                         item.RestoreToOriginal();
                         item.LocalUpdateTime = DateTime.Now;
                         batchUpdater.Update(item.ToEntity());
                         return MaterialOperateType.Modify;
-                    case LocalOperateState.delete:
+                    case LocalOperateState.Delete:
                         item.RestoreToOriginal();
                         item.LocalUpdateTime = DateTime.Now;
                         batchUpdater.Update(item.ToEntity());
@@ -795,9 +795,9 @@ namespace EvroVo.Module.Material.ViewModels
             {
                 // Only rows that are in sync with the server are flagged as edited, so the next
                 // upload sends them again. Rows with other pending states are left as they are.
-                if (item.LocalStatus == LocalOperateState.none)
+                if (item.LocalStatus == LocalOperateState.Default)
                 {
-                    item.LocalStatus = LocalOperateState.edit;
+                    item.LocalStatus = LocalOperateState.Modify;
                     item.Errors = null;
                     item.IsError = false;
                     item.LocalUpdateTime = DateTime.Now;
@@ -819,15 +819,15 @@ namespace EvroVo.Module.Material.ViewModels
                 // A row that was only added locally has nothing on the server, so it is removed at
                 // once. Any other row not already marked is flagged for deletion. ProcessExists
                 // then refreshes the error state of the matching sibling row.
-                if (item.LocalStatus.HasValue && item.LocalStatus == LocalOperateState.add)
+                if (item.LocalStatus.HasValue && item.LocalStatus == LocalOperateState.New)
                 {
                     repository.Delete(item.ID);
                     ProcessExists(repository, item, isAddError: false);
                     return MaterialOperateType.Delete;
                 }
-                else if (item.LocalStatus != LocalOperateState.delete)
+                else if (item.LocalStatus != LocalOperateState.Delete)
                 {
-                    item.LocalStatus = LocalOperateState.delete;
+                    item.LocalStatus = LocalOperateState.Delete;
                     item.Errors = null;
                     item.IsError = false;
                     item.LocalUpdateTime = DateTime.Now;
@@ -1210,7 +1210,7 @@ namespace EvroVo.Module.Material.ViewModels
                     }
 
                     // Rows marked for deletion are not revalidated, so their error state is kept.
-                    if (item.LocalStatus != LocalOperateState.delete)
+                    if (item.LocalStatus != LocalOperateState.Delete)
                     {
                         var validateResult = ZenmeNiaValidator.Validate(item, save: false, isBatch: true);
                         item.IsError = !validateResult.Item1;
@@ -1302,7 +1302,7 @@ namespace EvroVo.Module.Material.ViewModels
             {
                 // Only rows with a pending local change are uploaded. Rows that are in sync or
                 // have no status are skipped, so the id list may be empty.
-                if (item.LocalStatus != null && item.LocalStatus.Value != LocalOperateState.none)
+                if (item.LocalStatus != null && item.LocalStatus.Value != LocalOperateState.Default)
                 {
                     uploadIds.Add(item.ID);
                 }

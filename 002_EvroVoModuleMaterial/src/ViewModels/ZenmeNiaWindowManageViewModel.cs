@@ -168,7 +168,7 @@ namespace EvroVo.Module.Material.ViewModels
                         }
 
                         //重新验证
-                        if (winZenmeNia.LocalStatus != LocalOperateState.AddNew)
+                        if (winZenmeNia.LocalStatus != LocalOperateState.New)
                         {//新建的视为未修改
                             var valResult = ZenmeNiaValidator.Validate(winZenmeNia, false, true);
                             winZenmeNia.IsError = !valResult.Item1;

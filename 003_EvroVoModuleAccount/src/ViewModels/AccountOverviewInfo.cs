@@ -31,7 +31,7 @@ namespace EvroVo.Module.Account.ViewModels
             get
             {
                 // Owner names are hidden for 阿里组织结构用户 accounts.
-                return this.UserType == OptUserType.阿里组织结构用户 ? string.Empty : this.BelongsCustomerServiceName;
+                return this.UserType == OptUserType.AliOrganizationUser ? string.Empty : this.BelongsCustomerServiceName;
             }
         }
 

@@ -1127,7 +1127,7 @@ namespace EvroVo.Module.Account.ViewModels
                             // The contact name is the login name only for CampaignMgr and Agent
                             // logins. Otherwise it is empty, and the account falls outside every
                             // named contact group.
-                            updater.User.CrmName = (user.UserType == OptUserType.CampaignMgr || user.UserType == OptUserType.Agent) ? loginVm.UserName : string.Empty;
+                            updater.User.CrmName = (user.UserType == OptUserType.CRM || user.UserType == OptUserType.CRM) ? loginVm.UserName : string.Empty;
                             updater.SaveToDB()
                             .UpdateCurrentUserAndBroadCastAccountInfoChangedEvent();
                             var accountTagsResult = dianjingService.GetKeywordTagList(Global.ActiveUsers[user.UserId])

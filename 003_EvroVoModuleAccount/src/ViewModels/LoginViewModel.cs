@@ -229,7 +229,7 @@ namespace EvroVo.Module.Account.ViewModels
                     {
                         account.CrmRoleId = item["crm_role_id"];
                     }
-                    account.UserType = OptUserType.CrmAccount;
+                    account.UserType = OptUserType.CRM;
 
                     string areaIdStr = item["area_id"];
                     account.AreaID = !string.IsNullOrEmpty(areaIdStr) ? Convert.ToInt32(areaIdStr) : 0;
@@ -256,7 +256,7 @@ namespace EvroVo.Module.Account.ViewModels
 
                 }
 
-                this.LoginResult.UserType = OptUserType.CrmAccount;
+                this.LoginResult.UserType = OptUserType.CRM;
                 this.LoginResult.AdvisorId = this.LoginResult.Accounts.FirstOrDefault().CRMID;
                 pv.remark = remark.ToString();
                 _ea.GetEvent<PVAddEvent>().Publish(pv);
@@ -295,11 +295,11 @@ namespace EvroVo.Module.Account.ViewModels
                     config.OfflineUsers.Add(offlineUser);
                 }
 
-                if (userType == OptUserType.DjMainAccount && this.LoginResult.Accounts.Count > 0)
+                if (userType == OptUserType.Dianjing && this.LoginResult.Accounts.Count > 0)
                 {
                     offlineUser.ID = this.LoginResult.Accounts.First().UserId;
                 }
-                else if (userType != OptUserType.DjMainAccount && !string.IsNullOrEmpty(this.LoginResult.AdvisorId))
+                else if (userType != OptUserType.Dianjing && !string.IsNullOrEmpty(this.LoginResult.AdvisorId))
                 {
                     offlineUser.ID = Convert.ToInt64(this.LoginResult.AdvisorId);
                 }
@@ -345,7 +345,7 @@ namespace EvroVo.Module.Account.ViewModels
             if (this.LoginResult.LoginStatus == LoginState.LoginSuccess)
             {
 
-                if (this.LoginResult.UserType != OptUserType.DjMainAccount)
+                if (this.LoginResult.UserType != OptUserType.Dianjing)
                 {
                     using (var uow = DBContext.CreateUnitOfWork(false))
                     {
@@ -370,7 +370,7 @@ namespace EvroVo.Module.Account.ViewModels
                                     {
                                         item.CrmIDs = string.Empty;
                                         item.CrmName = string.Empty;
-                                        item.OptUserType = OptUserType.DjMainAccount;
+                                        item.OptUserType = OptUserType.Dianjing;
 
                                         userRepo.Update(item);
                                         hasUpdate = true;
@@ -448,7 +448,7 @@ namespace EvroVo.Module.Account.ViewModels
 
             if (NeedCheckExistID != null && config.OfflineUsers.Count > 0)
             {
-                var user = config.OfflineUsers.FirstOrDefault(b => b.ID == NeedCheckExistID.Value && b.AccountType == OptUserType.DjMainAccount);
+                var user = config.OfflineUsers.FirstOrDefault(b => b.ID == NeedCheckExistID.Value && b.AccountType == OptUserType.Dianjing);
                 if (user == null)
                 {
                     //根据名片就查询对应的跑车名片
@@ -458,12 +458,12 @@ namespace EvroVo.Module.Account.ViewModels
                         .GetItemByKey(new AdUser { ID = NeedCheckExistID.Value });
                     if (long.TryParse(item.CrmIDs, out crmID))
                     {
-                        user = config.OfflineUsers.FirstOrDefault(b => b.ID == crmID && b.AccountType != OptUserType.DjMainAccount);
+                        user = config.OfflineUsers.FirstOrDefault(b => b.ID == crmID && b.AccountType != OptUserType.Dianjing);
                     }
                 }
                 if (user != null)
                 {
-                    SelectedAccountType = user.AccountType == OptUserType.DjMainAccount || user.AccountType == OptUserType.AreaAccount ?
+                    SelectedAccountType = user.AccountType == OptUserType.Dianjing || user.AccountType == OptUserType.SuperDianjingUser ?
                         AccountType.Dianjing :
                         AccountType.CRM;
 

@@ -46,6 +46,20 @@ namespace EvroVo.Domain.Models
         [Description("不含有效创意的推广组")]
         GroupHasNoValidIdea = 13,
         [Description("有错误的物料")]
-        MaterialHasError = 14
+        MaterialHasError = 14,
+        [Description("创意质量")]
+        CreativeQualityFilter = 15,
+        [Description("物料数据")]
+        MaterialDataFilter = 16,
+        [Description("关键词状态")]
+        KeywordStatusFilter = 17,
+        [Description("物料启用状态")]
+        MaterialEnableFilter = 18,
+        [Description("审核未通过")]
+        MediaAuditStatusFilter = 19,
+        [Description("鼎橙工具")]
+        DingchengTool = 20,
+        [Description("无线速配")]
+        WirelessQuickMatch = 21
     }
 }

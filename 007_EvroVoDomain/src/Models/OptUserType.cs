@@ -17,6 +17,10 @@ namespace EvroVo.Domain.Models
         /// <summary>
         /// 超级点睛用户
         /// </summary>
-        SuperDianjingUser = 4
+        SuperDianjingUser = 4,
+        /// <summary>
+        /// 阿里组织结构用户
+        /// </summary>
+        AliOrganizationUser = 5
     }
 }
