@@ -553,7 +553,7 @@ namespace EvroVo.Module.Material.ViewModels
             treeTmp = null;
             // 查询符合条件到普通推广计划集合
             var plans = await this.AdPlanRepository.FindItemsAsync(
-                Global.CurrentUser.UserId, SearchKey, PlanType.Normal);
+                Global.CurrentUser.UserId, SearchKey, PlanType.NormalPlan);
             if (plans != null && plans.Count() > 0)
             {
                 foreach (var plan in plans)

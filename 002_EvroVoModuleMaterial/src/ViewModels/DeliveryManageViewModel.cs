@@ -65,7 +65,7 @@ namespace EvroVo.Module.Material.ViewModels
         private IList accountNavigationSelection;
         private DelegateCommand<object> navigationSelectChangeCmd;
 
-        private PlanTreeOrderType selectedOrderType = PlanTreeOrderType.LastCreateDateDesc;
+        private PlanTreeOrderType selectedOrderType = PlanTreeOrderType.OrderByTime;
 
         #endregion Fields
 

@@ -32,7 +32,7 @@ namespace EvroVo.Module.Material.ViewModels
         /// <summary>
         /// 操作对象
         /// </summary>
-        private IdeaBatchEditTargetType editTargetType = IdeaBatchEditTargetType.Title;
+        private IdeaBatchEditTargetType editTargetType = IdeaBatchEditTargetType.Caption;
         /// <summary>
         /// 确定按钮
         /// </summary>

@@ -44,7 +44,7 @@ namespace EvroVo.Module.Material.ViewModels
             }
         }
 
-        private PicBatchEditType editType = PicBatchEditType.Unknown;
+        private PicBatchEditType editType = PicBatchEditType.None;
 
         public PicBatchEditType EditType
         {
@@ -182,7 +182,7 @@ namespace EvroVo.Module.Material.ViewModels
                 {
                     // A replace that fails authorization returns early without setting an error,
                     // so the caller sees neither success nor an error message.
-                    if (EditType == PicBatchEditType.Replace && !Global.Auth())
+                    if (EditType == PicBatchEditType.ReplaceTargert && !Global.Auth())
                     {
                         return;
                     }
@@ -215,7 +215,7 @@ namespace EvroVo.Module.Material.ViewModels
                                 groupDSModels = adGroupRepo.FindItemsByIds(targertGroupIds, false, false);
                             }
 
-                            bool hasUpdateCreativeWithPcAdapter = TargertPictures != null && TargertPictures.Any(b => b.Type == PicType.UpImg);
+                            bool hasUpdateCreativeWithPcAdapter = TargertPictures != null && TargertPictures.Any(b => b.Type == PicType.PC);
                             double progressCounter = 0.0;
                             bool isReplaceMarkFuncGroup = false;
                             // If no group matches, the loop body never runs, so the division by a
@@ -232,10 +232,10 @@ namespace EvroVo.Module.Material.ViewModels
                                 // When replacing with new uploads that include an image of type
                                 // UpImg, groups whose plan runs only on mobile are skipped
                                 // entirely. Their old picture is neither unbound nor replaced.
-                                if (!(EditType == PicBatchEditType.Replace && hasUpdateCreativeWithPcAdapter && group.AdPlanDevice == ReleaseDeviceType.MobOnly))
+                                if (!(EditType == PicBatchEditType.ReplaceTargert && hasUpdateCreativeWithPcAdapter && group.AdPlanDevice == ReleaseDeviceType.Mobile))
                                 {
                                     var picGroupModel = string.IsNullOrEmpty(group.Picture) ? new AdPictureGroupBindDataSourceModel() : JsonConvert.DeserializeObject<AdPictureGroupBindDataSourceModel>(group.Picture);
-                                    if (EditType == PicBatchEditType.Replace || EditType == PicBatchEditType.UnBind)
+                                    if (EditType == PicBatchEditType.ReplaceTargert || EditType == PicBatchEditType.UnBindTargert)
                                     {
                                         // Matching is against every picture ID that shares the
                                         // source picture's MD5, so a binding of a duplicate copy
@@ -256,11 +256,11 @@ namespace EvroVo.Module.Material.ViewModels
                                             for (int i = sourceImgItems.Count() - 1; i >= 0; i--)
                                             {
                                                 var sourceImg = sourceImgItems.ElementAt(i);
-                                                if (sourceImg.Status == PicState.Add)
+                                                if (sourceImg.Status == PicState.NewCreate)
                                                 {
                                                     picGroupModel.Remove(sourceImg);
                                                 }
-                                                else if (sourceImg.Status == PicState.Normal)
+                                                else if (sourceImg.Status == PicState.Valid)
                                                 {
                                                     sourceImg.Status = PicState.Delete;
                                                 }
@@ -271,18 +271,18 @@ namespace EvroVo.Module.Material.ViewModels
                                     {
                                         for (int i = picGroupModel.Count - 1; i >= 0; i--)
                                         {
-                                            if (picGroupModel[i].Status == PicState.Add)
+                                            if (picGroupModel[i].Status == PicState.NewCreate)
                                             {
                                                 picGroupModel.RemoveAt(i);
                                             }
-                                            else if (picGroupModel[i].Status == PicState.Normal)
+                                            else if (picGroupModel[i].Status == PicState.Valid)
                                             {
                                                 picGroupModel[i].Status = PicState.Delete;
                                             }
                                         }
                                     }
 
-                                    if (EditType == PicBatchEditType.Replace && isReplaceMarkFuncGroup && TargertPictures != null)
+                                    if (EditType == PicBatchEditType.ReplaceTargert && isReplaceMarkFuncGroup && TargertPictures != null)
                                     {
                                         foreach (var toAddPicture in TargertPictures)
                                         {
@@ -297,14 +297,14 @@ namespace EvroVo.Module.Material.ViewModels
                                                 sourceImg.Tags = toAddPicture.Tags;
                                                 if (sourceImg.Status == PicState.Delete)
                                                 {
-                                                    sourceImg.Status = PicState.Normal;
+                                                    sourceImg.Status = PicState.Valid;
                                                 }
                                             }
                                             else
                                             {
                                                 // Mobile-only groups never receive UpImg pictures,
                                                 // even when they did hold the source picture.
-                                                if (!(group.AdPlanDevice == ReleaseDeviceType.MobOnly && toAddPicture.Type == PicType.UpImg))
+                                                if (!(group.AdPlanDevice == ReleaseDeviceType.Mobile && toAddPicture.Type == PicType.PC))
                                                 {
                                                     picGroupModel.Add(toAddPicture);
                                                 }
@@ -321,12 +321,12 @@ namespace EvroVo.Module.Material.ViewModels
                                         group.Picture = newPicGroup;
                                         // The group counts as in sync only when the new bindings
                                         // match the backup copy.
-                                        group.PictureStatus = CommonHelper.CompareJsonArray(group.Picture, group.PictureBackup) ? PictureStatus.Sync : PictureStatus.NonSync;
+                                        group.PictureStatus = CommonHelper.CompareJsonArray(group.Picture, group.PictureBackup) ? PictureStatus.Default : PictureStatus.Modify;
                                         // PicAmount packs three counts of non-deleted bindings
                                         // into one number: total times 10000, images times 100,
                                         // plus videos. For example, 3 live bindings of which 2 are
                                         // images and 1 is a video give 30000 + 200 + 1 = 30201.
-                                        group.PicAmount = picGroupModel.Count(b => b.Status != PicState.Delete) * 10000 + picGroupModel.Count(b => b.Type == PicType.UpImg && b.Status != PicState.Delete) * 100 + picGroupModel.Count(b => b.Type == PicType.UpVideo && b.Status != PicState.Delete);
+                                        group.PicAmount = picGroupModel.Count(b => b.Status != PicState.Delete) * 10000 + picGroupModel.Count(b => b.Type == PicType.PC && b.Status != PicState.Delete) * 100 + picGroupModel.Count(b => b.Type == PicType.Mobile && b.Status != PicState.Delete);
                                         group.PicStatusCode = AdPictureGroupBindDataSourceModel.GetPicStatuesCode(picGroupModel);
                                         var dbModel = Mapper.Map<AdGroup>(group);
                                         AdModel.ValidateGroup(dbModel, group.AdPlanExpAmt, false);
@@ -368,7 +368,7 @@ namespace EvroVo.Module.Material.ViewModels
             {
                 string message = null;
 
-                if (EditType == PicBatchEditType.Unknown)
+                if (EditType == PicBatchEditType.None)
                 {
                     message = "请选择修改方式";
                 }
@@ -382,7 +382,7 @@ namespace EvroVo.Module.Material.ViewModels
                     {
                         message = "未选定推广组，修改不成功";
                     }
-                    else if (EditType == PicBatchEditType.Replace)
+                    else if (EditType == PicBatchEditType.ReplaceTargert)
                     {
                         // Starts from an empty picture, so without a source ID the MD5 comparison
                         // is made against an unset key.

@@ -56,17 +56,17 @@ namespace EvroVo.Module.Material.ViewModels
                             updateFieldNames.Add(nameof(AdSearchKeywords.Keyword));
                             updateFieldNames.Add(nameof(AdSearchKeywords.KeywordByteLength));
                             break;
-                        case KeywordBatchEditTargetType.PcAdress:
+                        case KeywordBatchEditTargetType.Url:
                             updateFieldNames.Add(nameof(AdSearchKeywords.Url));
                             break;
-                        case KeywordBatchEditTargetType.PhoneAdress:
+                        case KeywordBatchEditTargetType.MUrl:
                             updateFieldNames.Add(nameof(AdSearchKeywords.MUrl));
                             break;
-                        case KeywordBatchEditTargetType.PcPhoneAdress:
+                        case KeywordBatchEditTargetType.UrlAndMurl:
                             updateFieldNames.Add(nameof(AdSearchKeywords.Url));
                             updateFieldNames.Add(nameof(AdSearchKeywords.MUrl));
                             break;
-                        case KeywordBatchEditTargetType.DeepLinkPhoneAdress:
+                        case KeywordBatchEditTargetType.DeepLinkUrl:
                             updateFieldNames.Add(nameof(AdSearchKeywords.DeepLinkUrl));
                             break;
                         default:
@@ -145,7 +145,7 @@ namespace EvroVo.Module.Material.ViewModels
                                      changedModel.Keyword = keyword;
                                      break;
                                  }
-                             case KeywordBatchEditTargetType.PcAdress:
+                             case KeywordBatchEditTargetType.Url:
                                  {
                                      // PC网址
                                      string url = this.GetEditText(changedModel.Url, viewModel);
@@ -158,7 +158,7 @@ namespace EvroVo.Module.Material.ViewModels
                                      changedModel.Url = url;
                                      break;
                                  }
-                             case KeywordBatchEditTargetType.PhoneAdress:
+                             case KeywordBatchEditTargetType.MUrl:
                                  {
                                      // 手机网址
                                      string mUrl = this.GetEditText(changedModel.MUrl, viewModel);
@@ -169,7 +169,7 @@ namespace EvroVo.Module.Material.ViewModels
                                      changedModel.MUrl = mUrl;
                                      break;
                                  }
-                             case KeywordBatchEditTargetType.DeepLinkPhoneAdress:
+                             case KeywordBatchEditTargetType.DeepLinkUrl:
                                  {
                                      // DeepLinkUrl
                                      string deepLinkUrl = this.GetEditText(changedModel.DeepLinkUrl, viewModel);
@@ -180,7 +180,7 @@ namespace EvroVo.Module.Material.ViewModels
                                      changedModel.DeepLinkUrl = deepLinkUrl;
                                      break;
                                  }
-                             case KeywordBatchEditTargetType.PcPhoneAdress:
+                             case KeywordBatchEditTargetType.UrlAndMurl:
                                  {
                                      // PC网址和手机网址
                                      string url = this.GetEditText(changedModel.Url, viewModel);

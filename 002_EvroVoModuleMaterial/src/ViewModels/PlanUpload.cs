@@ -54,9 +54,9 @@ namespace EvroVo.Module.Material.ViewModels
             List<string> errInfos = new List<string>();
             using (var repo = DBContext.GetRepository<IAdPlanRepository>(UserID))
             {
-                // Items are loaded only when the Update layer is chosen. Otherwise the lists stay
+                // Items are loaded only when the Plan layer is chosen. Otherwise the lists stay
                 // empty and zero successes are recorded.
-                var items = Model.OptLayer.Has(OptLayer.Update) ? repo.FindUpdateItems(UserID, SelectedIDs) : null;
+                var items = Model.OptLayer.Has(OptLayer.Plan) ? repo.FindUpdateItems(UserID, SelectedIDs) : null;
                 if (items != null && items.Count > 0)
                 {
                     foreach (var item in items)

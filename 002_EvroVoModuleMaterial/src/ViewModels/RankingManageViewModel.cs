@@ -1333,7 +1333,7 @@ namespace EvroVo.Module.Material.ViewModels
                                                     // with 2 general and 1 mobile give 30201. This only
                                                     // stays unambiguous while each count is below 100.
                                                     uploadEntity.PicAmount = uploadEntity.PicAmountBackup =
-                                                        g.picture.Count * 10000 + g.picture.Count(b => b.Type == PicType.GENERAL) * 100 + g.picture.Count(b => b.Type == PicType.MOBILE);
+                                                        g.picture.Count * 10000 + g.picture.Count(b => b.Type == PicType.PC) * 100 + g.picture.Count(b => b.Type == PicType.Mobile);
                                                     uploadEntity.PicStatusCode = uploadEntity.PicStatusCodeBackup = AdPictureGroupBindDataSourceModel.GetPicStatuesCode(g.picture);
                                                     foreach (var pic in g.picture)
                                                     {

@@ -11,7 +11,7 @@ namespace EvroVo.Module.Material.ViewModels
     public class ZenmeNiaAllEditModel : ZenmeNiaEditModel<ZenmeNiaItemModel>
     {
 
-        public ZenmeNiaAllEditModel(IEnumerable<long> batchItems = null, int initEditItemCount = 0, ZenmeNiaDeviceType deviceType = ZenmeNiaDeviceType.LCD)
+        public ZenmeNiaAllEditModel(IEnumerable<long> batchItems = null, int initEditItemCount = 0, ZenmeNiaDeviceType deviceType = ZenmeNiaDeviceType.PC)
             : base(null, initEditItemCount, deviceType)
         {
             if (batchItems != null && batchItems.Count() > 0)

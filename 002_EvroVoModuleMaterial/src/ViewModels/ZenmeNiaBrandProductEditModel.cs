@@ -50,7 +50,7 @@ namespace EvroVo.Module.Material.ViewModels
 
         public ZenmeNiaBrandProductEditModel(IEnumerable<object> batchItems = null,
                                            int initEditItemCount = 1,
-                                           ZenmeNiaDeviceType deviceType = ZenmeNiaDeviceType.Computer) :
+                                           ZenmeNiaDeviceType deviceType = ZenmeNiaDeviceType.PC) :
             base(batchItems, initEditItemCount, deviceType)
         {
             #region Command 实例化

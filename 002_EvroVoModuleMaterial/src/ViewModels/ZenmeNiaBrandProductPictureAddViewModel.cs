@@ -46,7 +46,7 @@ namespace EvroVo.Module.Material.ViewModels
                 OriginPicUrl = ClipingPictureSource.OriginPicUrl,
                 OriginPicMd5 = ClipingPictureSource.OriginPicMd5,
                 PicID = -1,
-                AuditStatus = PicAuditStatus.PicModify,
+                AuditStatus = PicAuditStatus.ModifyWaitToAudit,
                 Md5Key = ClipingPictureSource.Md5Key
             };
             clipResult.CroppedImageSource = CroppedImage;
@@ -65,7 +65,7 @@ namespace EvroVo.Module.Material.ViewModels
                     // CopyFrom overwrites the fields set above, so the audit status has to be set
                     // again after it.
                     clipResult.CopyFrom(ClipingPictureSource);
-                    clipResult.AuditStatus = PicAuditStatus.PicModify;
+                    clipResult.AuditStatus = PicAuditStatus.ModifyWaitToAudit;
                 }
                 // Takes the full source bitmap rather than the crop, which keeps the original
                 // pixels in this case.
@@ -111,7 +111,7 @@ namespace EvroVo.Module.Material.ViewModels
                  {
                      IsBusy = true;
                      BusyIndicateMsg = "正在处理图片裁剪...";
-                     UploadPictures(ClipedPictures, PicSearchOptionSource.DirectUploadWithMd5Check);
+                     UploadPictures(ClipedPictures, PicSearchOptionSource.ZenmeNia);
                  });
                  // Resets the busy flag on both paths; a null message means the upload succeeded.
                  IsBusy = false;

@@ -203,11 +203,11 @@ namespace EvroVo.Module.Material.ViewModels
             }
             else if (filter == true)
             {
-                DeviceType = ReleaseDeviceType.PC;
+                DeviceType = ReleaseDeviceType.PCAndMobile;
             }
             else if (filter == false)
             {
-                DeviceType = ReleaseDeviceType.移动端;
+                DeviceType = ReleaseDeviceType.Mobile;
             }
             OnSearch();
         }

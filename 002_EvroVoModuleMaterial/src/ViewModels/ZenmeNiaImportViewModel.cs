@@ -27,7 +27,7 @@ namespace EvroVo.Module.Material.ViewModels
     {
         private IEventAggregator _ea;
 
-        private ZenmeNiaType _SelectZenmeNiaType = ZenmeNiaType.AdaptionPictureEidited;
+        private ZenmeNiaType _SelectZenmeNiaType = ZenmeNiaType.Guide;
         public ZenmeNiaType SelectZenmeNiaType
         {
             get { return _SelectZenmeNiaType; }
@@ -284,7 +284,7 @@ namespace EvroVo.Module.Material.ViewModels
                                             }
 
                                             //商品推荐
-                                            if (firstItem.AdType == ZenmeNiaTypeWithoutAll.ZenmeNia_Goods)
+                                            if (firstItem.AdType == ZenmeNiaTypeWithoutAll.LaimgSublinks)
                                             {
                                                 if (!string.IsNullOrEmpty(firstItem.Data))
                                                 {
@@ -330,7 +330,7 @@ namespace EvroVo.Module.Material.ViewModels
                                                 }
                                             }
                                             //橱窗推荐
-                                            else if (firstItem.AdType == ZenmeNiaTypeWithoutAll.ZenmeNia_Goods_Window)
+                                            else if (firstItem.AdType == ZenmeNiaTypeWithoutAll.Window)
                                             {
                                                 if (!string.IsNullOrEmpty(firstItem.Data))
                                                 {
@@ -392,7 +392,7 @@ namespace EvroVo.Module.Material.ViewModels
                                                 errorCount++;
                                                 continue;
                                             }
-                                            else if (groupItem.AdPlanType == PlanType.Product)
+                                            else if (groupItem.AdPlanType == PlanType.DynamicGoodsPlan)
                                             {
                                                 sw.WriteLine(CommonHelper.FormatResult(resultTitles, readFields, "导入失败！商品计划只能添加动态凤舞创意！"));
                                                 errorCount++;
@@ -418,7 +418,7 @@ namespace EvroVo.Module.Material.ViewModels
                                             // New goods and window records never carry pictures
                                             // from the CSV, so they are stored flagged as errors
                                             // until pictures are added.
-                                            if (model.Item1.AdType == ZenmeNiaTypeWithoutAll.ZenmeNia_Goods_Window || model.Item1.AdType == ZenmeNiaTypeWithoutAll.ZenmeNia_Goods)
+                                            if (model.Item1.AdType == ZenmeNiaTypeWithoutAll.Window || model.Item1.AdType == ZenmeNiaTypeWithoutAll.LaimgSublinks)
                                             {
                                                 entity.IsError = true;
                                                 entity.Errors = "商品图片不能为空";

@@ -61,7 +61,7 @@ namespace EvroVo.Module.Material.ViewModels
         /// Defaults to mobile, the only device the image ad list offers.
         /// </summary>
         public ZenmeNiaLaimgEditModel(IEnumerable<object> batchItems = null, int initEditItemCount = 1
-            , ZenmeNiaDeviceType deviceType = ZenmeNiaDeviceType.MOBILE)
+            , ZenmeNiaDeviceType deviceType = ZenmeNiaDeviceType.Mobile)
             : base(batchItems, initEditItemCount, deviceType)
         {
            

@@ -48,7 +48,7 @@ namespace EvroVo.Module.Material.ViewModels
 
         public override ZenmeNiaType CurrentZenmeNiaType
         {
-            get { return ZenmeNiaType.LAIMG; }
+            get { return ZenmeNiaType.Laimg; }
         }
 
         public ZenmeNiaLaimgManageViewModel(IEventAggregator ea)
@@ -56,9 +56,9 @@ namespace EvroVo.Module.Material.ViewModels
         {
             // Mobile is both the starting device and the only item in the device list, so the user
             // has no device choice.
-            CurrentDevice = ZenmeNiaDeviceType.MOBILE;
+            CurrentDevice = ZenmeNiaDeviceType.Mobile;
             ObservableCollection<ZenmeNiaDeviceType> items = new ObservableCollection<ZenmeNiaDeviceType>();
-            items.Add(ZenmeNiaDeviceType.MOBILE);
+            items.Add(ZenmeNiaDeviceType.Mobile);
             DeviceItems = items;
 
         }

@@ -36,7 +36,7 @@ namespace EvroVo.Module.Material.ViewModels
         #region Prpoerty
         public override ZenmeNiaType CurrentZenmeNiaType
         {
-            get { return ZenmeNiaType.LAIMGSUBLINKS; }
+            get { return ZenmeNiaType.LaimgSublinks; }
         }
 
         public ZenmeNiaLaimgSublinksEditModel PCEditModel
@@ -69,9 +69,9 @@ namespace EvroVo.Module.Material.ViewModels
             {
                 new ZenmeNiaModel<ZenmeNiaLaimgSublinksItemModel>
                 {
-                    Device = ZenmeNiaDeviceType.MOBILE
+                    Device = ZenmeNiaDeviceType.Mobile
                 }  
-            }, initEditItemCount: 1, deviceType: ZenmeNiaDeviceType.MOBILE);
+            }, initEditItemCount: 1, deviceType: ZenmeNiaDeviceType.Mobile);
         }
 
         /// <summary>

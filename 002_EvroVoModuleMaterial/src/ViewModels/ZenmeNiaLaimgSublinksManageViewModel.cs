@@ -21,7 +21,7 @@ namespace EvroVo.Module.Material.ViewModels
         #region Property
         public override ZenmeNiaType CurrentZenmeNiaType
         {
-            get { return ZenmeNiaType.LAIMGSUBLINKS; }
+            get { return ZenmeNiaType.LaimgSublinks; }
         }
         #endregion
 
@@ -122,7 +122,7 @@ namespace EvroVo.Module.Material.ViewModels
                 },
             };
             // Adds mobile to the device list the base provides.
-            DeviceItems.Add(ZenmeNiaDeviceType.MOBILE);
+            DeviceItems.Add(ZenmeNiaDeviceType.Mobile);
         }
 
         /// <summary>
@@ -141,7 +141,7 @@ namespace EvroVo.Module.Material.ViewModels
                 ColumnSelectSource[i].IsChecked = false;
                 //移动设备时不显示子链描述及第4个子链，pc设备显示全部列，修改时间列始终可显示
                 ColumnSelectSource[i].IsShow = CurrentDevice == ZenmeNiaDeviceType.PC
-                    || (CurrentDevice == ZenmeNiaDeviceType.MOBILE && !(i > 13 || (i - 4) % 3 == 0))
+                    || (CurrentDevice == ZenmeNiaDeviceType.Mobile && !(i > 13 || (i - 4) % 3 == 0))
                     || i == 17;//17=修改时间列
             }
 

@@ -49,6 +49,6 @@ namespace EvroVo.Module.Material.ViewModels
             base.OnNext(win);
         }
 
-        public override ZenmeNiaType CurrentZenmeNiaType => ZenmeNiaType.链接;
+        public override ZenmeNiaType CurrentZenmeNiaType => ZenmeNiaType.Link;
     }
 }

@@ -81,6 +81,6 @@ namespace EvroVo.Module.Material.ViewModels
             this.DoBatchTextEditCore<ZenmeNiaLinkBatchEditTargetType>("长子链", '1', 10, false);
         }
 
-        public override ZenmeNiaType CurrentZenmeNiaType => ZenmeNiaType.链接;
+        public override ZenmeNiaType CurrentZenmeNiaType => ZenmeNiaType.Link;
     }
 }

@@ -70,6 +70,6 @@ namespace EvroVo.Module.Material.ViewModels
             EditModel.Tag = "点击查看";
         }
 
-        public override ZenmeNiaType CurrentZenmeNiaType => ZenmeNiaType.老客户营销;
+        public override ZenmeNiaType CurrentZenmeNiaType => ZenmeNiaType.List;
     }
 }

@@ -62,7 +62,7 @@ namespace EvroVo.Module.Material.ViewModels
 
         public int InitEditItemCount { get => initEditItemCount; set => SetProperty(ref initEditItemCount, value); }
 
-        private ZenmeNiaDeviceType? _CurrentDevice = ZenmeNiaDeviceType.pc_adaptive;
+        private ZenmeNiaDeviceType? _CurrentDevice = ZenmeNiaDeviceType.PC;
         public override ZenmeNiaDeviceType? CurrentDevice
         {
             get { return _CurrentDevice; }
@@ -73,7 +73,7 @@ namespace EvroVo.Module.Material.ViewModels
             }
         }
 
-        private ObservableCollection<ZenmeNiaDeviceType> _DeviceItems = new ObservableCollection<ZenmeNiaDeviceType>() { ZenmeNiaDeviceType.pc_adaptive };
+        private ObservableCollection<ZenmeNiaDeviceType> _DeviceItems = new ObservableCollection<ZenmeNiaDeviceType>() { ZenmeNiaDeviceType.PC };
         public ObservableCollection<ZenmeNiaDeviceType> DeviceItems
         {
             get { return _DeviceItems; }
@@ -304,7 +304,7 @@ namespace EvroVo.Module.Material.ViewModels
                 {
                     //根据广告类型、设备过滤
                     var insertItems = newItems
-                    .Where(b => (CurrentZenmeNiaType == ZenmeNiaType.all || b.AdType == (ZenmeNiaTypeWithoutAll)CurrentZenmeNiaType)
+                    .Where(b => (CurrentZenmeNiaType == ZenmeNiaType.All || b.AdType == (ZenmeNiaTypeWithoutAll)CurrentZenmeNiaType)
                     && (!CurrentDevice.HasValue || b.Device == CurrentDevice))
                     .Where(b => !_planId.HasValue || (_planId.Value == b.AdPlanLocalID
                     && (!_groupId.HasValue || _groupId.Value == b.AdGroupLocalID)))
@@ -554,9 +554,9 @@ namespace EvroVo.Module.Material.ViewModels
                         model.IsCanShowDevice = false;
                         model.ZenmeNiaDevice = firstItem.Device;
                         model.ZenmeNiaType = firstItem.AdType;
-                        if (firstItem.Device == ZenmeNiaDeviceType.pc_adaptive)
+                        if (firstItem.Device == ZenmeNiaDeviceType.PC)
                         {
-                            model.DeviceType = ReleaseDeviceType.computer;
+                            model.DeviceType = ReleaseDeviceType.PCAndMobile;
                         }
                     }
                     else
@@ -565,7 +565,7 @@ namespace EvroVo.Module.Material.ViewModels
                         var containHigher = false;
                         foreach (var zenmenia in targertZenmeNiaItems)
                         {
-                            if (zenmenia.Device == ZenmeNiaDeviceType.mobile_advence)
+                            if (zenmenia.Device == ZenmeNiaDeviceType.Mobile)
                             {
                                 containHigher = true;
                                 break;
@@ -574,7 +574,7 @@ namespace EvroVo.Module.Material.ViewModels
                         if (!containHigher)
                         {
                             model.IsCanShowDevice = false;
-                            model.DeviceType = ReleaseDeviceType.computer;
+                            model.DeviceType = ReleaseDeviceType.PCAndMobile;
                         }
                         else
                         {
@@ -591,7 +591,7 @@ namespace EvroVo.Module.Material.ViewModels
                 {
                     var group = groupRepository.FindByID(_groupId.Value);
                     //商品计划不允许
-                    if (group.AdPlanType == PlanType.product)
+                    if (group.AdPlanType == PlanType.DynamicGoodsPlan)
                     {
                         DialogMessageBox.Show("商品计划只能添加动态凤舞创意", "提示信息");
                         return;
@@ -607,9 +607,9 @@ namespace EvroVo.Module.Material.ViewModels
             {
                 // One PC style together with any phone-only target group aborts the whole paste
                 // before anything is written.
-                if (selectGroups.Any(g => g.AdPlanDevice == ReleaseDeviceType.phone))
+                if (selectGroups.Any(g => g.AdPlanDevice == ReleaseDeviceType.Mobile))
                 {
-                    if (targertZenmeNiaItems.Any(b => b.Device == ZenmeNiaDeviceType.pc_adaptive))
+                    if (targertZenmeNiaItems.Any(b => b.Device == ZenmeNiaDeviceType.PC))
                     {
                         DialogMessageBox.Show("PC高级样式不可复制到仅移动推广组", "提示信息");
                         return;

@@ -49,7 +49,7 @@ namespace EvroVo.Module.Material.ViewModels
 
         public override ZenmeNiaType CurrentZenmeNiaType
         {
-            get { return ZenmeNiaType.QUESTION; }
+            get { return ZenmeNiaType.Question; }
         }
 
         public ICommand BatchTextEditCmd { get; set; }
@@ -123,7 +123,7 @@ namespace EvroVo.Module.Material.ViewModels
                 },
             };
             // Adds mobile to the device list the base provides.
-            DeviceItems.Add(ZenmeNiaDeviceType.MOBILE);
+            DeviceItems.Add(ZenmeNiaDeviceType.Mobile);
         }
     }
 }

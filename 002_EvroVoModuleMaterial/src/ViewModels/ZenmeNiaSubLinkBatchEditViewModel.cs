@@ -30,7 +30,7 @@ namespace EvroVo.Module.Material.ViewModels
         #region Prpoerty
         public override ZenmeNiaType CurrentZenmeNiaType
         {
-            get { return ZenmeNiaType.SUBLINKS; }
+            get { return ZenmeNiaType.SubLink; }
         }
 
         public ZenmeNiaSubLinkEditModel PCEditModel
@@ -66,7 +66,7 @@ namespace EvroVo.Module.Material.ViewModels
             {
                 new ZenmeNiaModel<ZenmeNiaSubLinkItemModel>
                 {
-                    Device = ZenmeNiaDeviceType.MOBILE
+                    Device = ZenmeNiaDeviceType.Mobile
                 }  
             }, initEditItemCount: 2, deviceType: ZenmeNiaDeviceType.PC);
         }

@@ -74,6 +74,6 @@ namespace EvroVo.Module.Material.ViewModels
             UpdateEditMode();
         }
 
-        public override ZenmeNiaType CurrentZenmeNiaType => ZenmeNiaType.短子链;
+        public override ZenmeNiaType CurrentZenmeNiaType => ZenmeNiaType.SubLink;
     }
 }

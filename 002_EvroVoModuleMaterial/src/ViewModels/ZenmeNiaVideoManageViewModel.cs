@@ -18,7 +18,7 @@ namespace EvroVo.Module.Material.ViewModels
     {
         public override ZenmeNiaType CurrentZenmeNiaType
         {
-            get { return ZenmeNiaType.ZenmeNiaVideo; }
+            get { return ZenmeNiaType.Video; }
         }
 
         public ICommand BatchTextEditCmd { get; set; }

@@ -15,7 +15,7 @@ namespace EvroVo.Module.Material.ViewModels
     {
         public override ZenmeNiaType CurrentZenmeNiaType
         {
-            get { return ZenmeNiaType.ZenmeNiaWindow; }
+            get { return ZenmeNiaType.Window; }
         }
 
         private ZenmeNiaWindowEditModel _PCEditModel;
@@ -45,7 +45,7 @@ namespace EvroVo.Module.Material.ViewModels
             _PCEditModel = new ZenmeNiaWindowEditModel(
                 new List<ZenmeNiaModel<ZenmeNiaWindowItemModel>>() { new ZenmeNiaModel<ZenmeNiaWindowItemModel>() { Device = ZenmeNiaDeviceType.PC } }, 4, ZenmeNiaDeviceType.PC);
             _MEditModel = new ZenmeNiaWindowEditModel(
-                new List<ZenmeNiaModel<ZenmeNiaWindowItemModel>>() { new ZenmeNiaModel<ZenmeNiaWindowItemModel>() { Device = ZenmeNiaDeviceType.Phone } }, 3, ZenmeNiaDeviceType.Phone);
+                new List<ZenmeNiaModel<ZenmeNiaWindowItemModel>>() { new ZenmeNiaModel<ZenmeNiaWindowItemModel>() { Device = ZenmeNiaDeviceType.Mobile } }, 3, ZenmeNiaDeviceType.Mobile);
         }
 
         public override void OnNext(object win)

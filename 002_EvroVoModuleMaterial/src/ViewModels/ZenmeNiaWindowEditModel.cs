@@ -38,7 +38,7 @@ namespace EvroVo.Module.Material.ViewModels
             {
                 // Only phone windows can grow, and only while there are fewer than 8 items; a null
                 // List also counts as room to add.
-                return innerZenmeniaModel.Device == ZenmeNiaDeviceType.Phone && (List == null || List.Count < 8);
+                return innerZenmeniaModel.Device == ZenmeNiaDeviceType.Mobile && (List == null || List.Count < 8);
             }
         }
         public ZenmeNiaDeviceType Device
@@ -74,7 +74,7 @@ namespace EvroVo.Module.Material.ViewModels
             {
                 List.Add(new ZenmeNiaWindowItemModel()
                 {
-                    Device = ZenmeNiaDeviceType.Phone
+                    Device = ZenmeNiaDeviceType.Mobile
                 });
                 if (o != null)
                 {

@@ -29,7 +29,7 @@ namespace EvroVo.Module.Material.ViewModels
         {
             get
             {
-                return ZenmeNiaType.ZenmeNia_Window;
+                return ZenmeNiaType.Window;
             }
         }
 
@@ -72,12 +72,12 @@ namespace EvroVo.Module.Material.ViewModels
             };
 
             //设置当前设备选择源
-            DeviceItems.Add(ZenmeNiaDeviceType.ZenmeNia_Window_Both);
+            DeviceItems.Add(ZenmeNiaDeviceType.Mobile);
         }
 
         protected override void OnDeviceChange()
         {
-            if(CurrentDevice == ZenmeNiaDeviceType.ZenmeNia_Window_Computer)
+            if(CurrentDevice == ZenmeNiaDeviceType.PC)
             {
                 // Computer layout edits four products, other layouts three.
                 InitEditItemCount = 4;
@@ -98,7 +98,7 @@ namespace EvroVo.Module.Material.ViewModels
             for (int i = 14; i <= 16; i++)
             {
                 if(ColumnSelectSource.Count > i)
-                    ColumnSelectSource[i].IsShow = CurrentDevice == ZenmeNiaDeviceType.ZenmeNia_Window_Computer;
+                    ColumnSelectSource[i].IsShow = CurrentDevice == ZenmeNiaDeviceType.PC;
             }
 
             // Steps by 3 over 6, 9, 12, 15: the description column of each product. Descriptions
@@ -106,7 +106,7 @@ namespace EvroVo.Module.Material.ViewModels
             for (int i = 6; i <= 15; i += 3)
             {
                 if(ColumnSelectSource.Count > i)
-                    ColumnSelectSource[i].IsShow = CurrentDevice == ZenmeNiaDeviceType.ZenmeNia_Window_Computer;
+                    ColumnSelectSource[i].IsShow = CurrentDevice == ZenmeNiaDeviceType.PC;
             }
 
             // The grid source is rebuilt before the edit mode so the edit view sees the items for
@@ -119,7 +119,7 @@ namespace EvroVo.Module.Material.ViewModels
         {
             // The count passed is 4 on the computer layout and 8 otherwise, which differs from
             // InitEditItemCount (4 or 3) set on device change.
-            DoBatchTextEditCore<ZenmeNiaWindowBatchEditTargetType>("商品", '1', CurrentDevice == ZenmeNiaDeviceType.ZenmeNia_Window_Computer ? 4 : 8, false);
+            DoBatchTextEditCore<ZenmeNiaWindowBatchEditTargetType>("商品", '1', CurrentDevice == ZenmeNiaDeviceType.PC ? 4 : 8, false);
         }
 
         void OnBatchPictureEdit()
@@ -131,7 +131,7 @@ namespace EvroVo.Module.Material.ViewModels
             else
             {
                 //有编辑图片的模态窗口
-                var picBatchEditViewModel = new ZenmeNiaWindowPictureBatchEditViewModel(CurrentDevice == ZenmeNiaDeviceType.ZenmeNia_Window_Both ? ClipScaleOptions.Scale_780_540_HalfAndHalf : ClipScaleOptions.Scale_480_320);
+                var picBatchEditViewModel = new ZenmeNiaWindowPictureBatchEditViewModel(CurrentDevice == ZenmeNiaDeviceType.Mobile ? ClipScaleOptions.Scale_780_540_HalfAndHalf : ClipScaleOptions.Scale_480_320);
                 ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.ZenmeNiaWindowPictureBatchEdit, picBatchEditViewModel);
 
                 // Closing the dialog without producing pictures leaves every item untouched,

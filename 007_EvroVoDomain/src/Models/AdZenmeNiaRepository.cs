@@ -585,7 +585,7 @@ namespace EvroVo.Domain.Models
             {
                 conditons.Add("f.AdUserID=" + model.AdUserID.ToString());
             }
-            if (model.ZenmeNiaType != ZenmeNiaType.Nothing)
+            if (model.ZenmeNiaType != ZenmeNiaType.All)
             {
                 conditons.Add("f.AdType=" + ((int)model.ZenmeNiaType).ToString());
             }
@@ -655,7 +655,7 @@ namespace EvroVo.Domain.Models
             {
                 conditons.Add("AdUserID=" + model.AdUserID.ToString());
             }
-            if (model.ZenmeNiaType != ZenmeNiaType.Nothing)
+            if (model.ZenmeNiaType != ZenmeNiaType.All)
             {
                 conditons.Add("AdType=" + ((int)model.ZenmeNiaType).ToString());
             }

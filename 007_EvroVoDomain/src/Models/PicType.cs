@@ -13,6 +13,10 @@ namespace EvroVo.Domain.Models {
         /// <summary>
         /// 移动端
         /// </summary>        
-        Mobile = 2
+        Mobile = 2,
+        /// <summary>
+        /// 凤舞
+        /// </summary>
+        ZenmeNia = 3
     }
 }
