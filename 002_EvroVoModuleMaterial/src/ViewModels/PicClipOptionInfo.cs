@@ -42,17 +42,17 @@ namespace EvroVo.Module.Material.ViewModels
             // 600 by 600; poster limits equal their minimums, so posters keep one exact size.
             cnfMap = new Dictionary<PictureClipScale, PicClipOptionInfo>()
             {
-                {PictureClipScale.素材广告页,new PicClipOptionInfo {ClipScaleType=PictureClipScale.素材广告页, Scale=121d/75d,ScaleDeviation=new Tuple<double, double>(1.6,1.63),MinWidth=121,MinHeight=75,CanSaveMaxWidth=121*3,CanSaveMaxHeigth=75*3,
+                {PictureClipScale.PC,new PicClipOptionInfo {ClipScaleType=PictureClipScale.PC, Scale=121d/75d,ScaleDeviation=new Tuple<double, double>(1.6,1.63),MinWidth=121,MinHeight=75,CanSaveMaxWidth=121*3,CanSaveMaxHeigth=75*3,
                                                                                     CanSaveMaxSize =1024*100, CanSaveGifMaxSize =1024*600}},     //广告大图,
-                {PictureClipScale.旧外链广告大图,new PicClipOptionInfo {ClipScaleType=PictureClipScale.旧外链广告大图, Scale=121d/75d,ScaleDeviation=new Tuple<double, double>(1.6,1.63),MinWidth=121,MinHeight=75,CanSaveMaxWidth=121*3,CanSaveMaxHeigth=75*3,
+                {PictureClipScale.OldOutlinkAdPicture,new PicClipOptionInfo {ClipScaleType=PictureClipScale.OldOutlinkAdPicture, Scale=121d/75d,ScaleDeviation=new Tuple<double, double>(1.6,1.63),MinWidth=121,MinHeight=75,CanSaveMaxWidth=121*3,CanSaveMaxHeigth=75*3,
                                                                                     CanSaveMaxSize =1024*100} },   //广告大图,
-                {PictureClipScale.公众头像,new PicClipOptionInfo { ClipScaleType=PictureClipScale.公众头像 , Scale=1,ScaleDeviation=new Tuple<double, double>(1,1),MinWidth=200,MinHeight=200,CanSaveMaxWidth=200*3,CanSaveMaxHeigth=200*3,
+                {PictureClipScale.Mobile,new PicClipOptionInfo { ClipScaleType=PictureClipScale.Mobile , Scale=1,ScaleDeviation=new Tuple<double, double>(1,1),MinWidth=200,MinHeight=200,CanSaveMaxWidth=200*3,CanSaveMaxHeigth=200*3,
                                                                                     CanSaveMaxSize =1024*100}},     //头像
-                {PictureClipScale.用户头像,new PicClipOptionInfo { ClipScaleType=PictureClipScale.用户头像 , Scale=1,ScaleDeviation=new Tuple<double, double>(1,1),MinWidth=200,MinHeight=200,CanSaveMaxWidth=200*3,CanSaveMaxHeigth=200*3,
+                {PictureClipScale.UserAvatar,new PicClipOptionInfo { ClipScaleType=PictureClipScale.UserAvatar , Scale=1,ScaleDeviation=new Tuple<double, double>(1,1),MinWidth=200,MinHeight=200,CanSaveMaxWidth=200*3,CanSaveMaxHeigth=200*3,
                                                                                     CanSaveMaxSize =1024*100}},     //头像
-                {PictureClipScale.pc海报图,new PicClipOptionInfo {ClipScaleType=PictureClipScale.pc海报图, Scale=518d/292d,MinWidth=518,MinHeight=292,CanSaveMaxWidth=518,CanSaveMaxHeigth=292,
+                {PictureClipScale.LaimgPC,new PicClipOptionInfo {ClipScaleType=PictureClipScale.LaimgPC, Scale=518d/292d,MinWidth=518,MinHeight=292,CanSaveMaxWidth=518,CanSaveMaxHeigth=292,
                                                                                     CanSaveMaxSize =1024*300}},
-                {PictureClipScale.移动海报图,new PicClipOptionInfo {ClipScaleType=PictureClipScale.移动海报图, Scale=660d/220d,MinWidth=660,MinHeight=220,CanSaveMaxWidth=660,CanSaveMaxHeigth=220,
+                {PictureClipScale.LaimgMobile,new PicClipOptionInfo {ClipScaleType=PictureClipScale.LaimgMobile, Scale=660d/220d,MinWidth=660,MinHeight=220,CanSaveMaxWidth=660,CanSaveMaxHeigth=220,
                                                                                     CanSaveMaxSize =1024*300}},
             };
 
@@ -71,19 +71,19 @@ namespace EvroVo.Module.Material.ViewModels
             // preset; the other options must match exactly or the call throws.
             if ((clipScaleOptions & ClipScaleOptions.PCClipScale) == ClipScaleOptions.PCClipScale)
             {
-                return GetClipConfig(PictureClipScale.素材广告页);
+                return GetClipConfig(PictureClipScale.PC);
             }
             if (clipScaleOptions == ClipScaleOptions.MobileClipScale)
             {
-                return GetClipConfig(PictureClipScale.公众头像);
+                return GetClipConfig(PictureClipScale.Mobile);
             }
             if (clipScaleOptions == ClipScaleOptions.LaimgPCScale)
             {
-                return GetClipConfig(PictureClipScale.pc海报图);
+                return GetClipConfig(PictureClipScale.LaimgPC);
             }
             if (clipScaleOptions == ClipScaleOptions.LaimgMobileScale)
             {
-                return GetClipConfig(PictureClipScale.移动海报图);
+                return GetClipConfig(PictureClipScale.LaimgMobile);
             }
             throw new Exception("未知的裁剪类型");
         }

@@ -134,7 +134,7 @@ namespace EvroVo.Module.Material.ViewModels
         public ZenmeNiaBrandProductPictureAddViewModel(ClipScaleOptions canClipScaleOptions, int canClipMaxCount, IEnumerable<String> files = null)
             : base(canClipScaleOptions, files)
         {
-            ImageClipScale = PictureClipScale.ZenmeNiaWindow;
+            ImageClipScale = PictureClipScale.BrandProduct;
             CanClipMaxCount = canClipMaxCount;
             // A maximum of one means replace mode.
             IsClipAlwaysReplace = canClipMaxCount == 1;
@@ -147,7 +147,7 @@ namespace EvroVo.Module.Material.ViewModels
         /// <returns></returns>
         public override PictureClipScale PicTypeToPictureClipScaleType(PicType pictype)
         {
-            return PictureClipScale.ZenmeNiaWindow;
+            return PictureClipScale.BrandProduct;
         }
 
         /// <summary>

@@ -38,6 +38,10 @@ namespace EvroVo.Domain.Models {
         BrandPromotion = 6,
 
         [Description("品牌商品比例180:180")]
-        BrandProduct = 7
+        BrandProduct = 7,
+        [Description("旧外链广告大图比例121:75")]
+        OldOutlinkAdPicture = 8,
+        [Description("用户头像比例1:1")]
+        UserAvatar = 9
     }
 }
