@@ -97,7 +97,7 @@ namespace EvroVo.Shell
             // Marking the exception handled keeps the dispatcher running, so choosing Yes or
             // Cancel continues the session.
             e.Handled = true;
-            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.Error, 1, e.Exception));
+            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.Exception, 1, e.Exception));
             if(CommonHelper.Logger!=null)
             {
                 CommonHelper.Logger.LogException(e.Exception);

@@ -82,10 +82,10 @@ namespace EvroVo.Module.Material.Helpers
                     switch (filter.Header.ToString())
                     {
                         case "关键词":
-                            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.关键词列, 1));
+                            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.KeywordRecommandToolWordFilter, 1));
                             break;
                         case "推荐理由":
-                            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.推荐理由列, 1));
+                            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.KeywordRecommandToolCauseFilter, 1));
                             break;
                     }
                 }
@@ -94,16 +94,16 @@ namespace EvroVo.Module.Material.Helpers
                     switch (filter.Header.ToString())
                     {
                         case "推广计划":
-                            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.推广计划列表, 1));
+                            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.FilterPlan, 1));
                             break;
                         case "推广组":
-                            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.推广组列表, 1));
+                            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.FilterGroup, 1));
                             break;
                         case "关键词":
-                            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.关键词列表, 1));
+                            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.FilterKeywords, 1));
                             break;
                         case "修改时间":
-                            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.修改时间列表, 1));
+                            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.FilterUpdateTime, 1));
                             break;
                     }
                 }
@@ -120,39 +120,39 @@ namespace EvroVo.Module.Material.Helpers
                     {
                         if (f.FilterDescription == FastFilterType.DingchengTool.GetDescription())
                         {
-                            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.快捷筛选鼎橙工具, 1));
+                            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.DingchengToolFilter, 1));
                         }
                         else if (f.FilterDescription == FastFilterType.WirelessQuickMatch.GetDescription())
                         {
-                            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.快捷筛选无线速配, 1));
+                            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.WirelessQuickMatchFilter, 1));
                         }
                         else if (f.FilterDescription == FastFilterType.MaterialLocalAdd.GetDescription())
                         {
-                            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.快捷筛选最近添加的关键词, 1));
+                            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.InsertFilter, 1));
                         }
                         else if (f.FilterDescription == FastFilterType.MaterialLocalAdd.GetDescription())
                         {
-                            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.快捷筛选最近添加的推广计划, 1));
+                            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.InsertFilter, 1));
                         }
                         else if (f.FilterDescription == FastFilterType.MaterialLocalModify.GetDescription())
                         {
-                            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.快捷筛选最近修改的关键词, 1));
+                            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.UpdateFilter, 1));
                         }
                         else if (f.FilterDescription == FastFilterType.MaterialLocalModify.GetDescription())
                         {
-                            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.快捷筛选最近修改的推广计划, 1));
+                            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.UpdateFilter, 1));
                         }
                         else if (f.FilterDescription == FastFilterType.MediaAuditStatusFilter.GetDescription())
                         {
-                            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.快捷筛选审核未通过, 1));
+                            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.AuditRejectFilter, 1));
                         }
                         else if (f.FilterDescription == FastFilterType.MaterialHasError.GetDescription())
                         {
-                            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.快捷筛选添加失败, 1));
+                            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.HasErrorsFilter, 1));
                         }
                         else if (f.FilterDescription == FastFilterType.MaterialLocalAdd.GetDescription())
                         {
-                            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.快捷筛选提交添加, 1));
+                            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.InsertFilter, 1));
                         }
                     }
                 }
@@ -169,13 +169,13 @@ namespace EvroVo.Module.Material.Helpers
                 switch (materialType)
                 {
                     case MaterialType.AdPlan:
-                        Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.推广计划列表添加列, 1));
+                        Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.DefinePlan, 1));
                         return;
                     case MaterialType.AdGroup:
-                        Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.推广组列表添加列, 1));
+                        Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.DefineGroup, 1));
                         return;
                     case MaterialType.Keyword:
-                        Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.关键词列表添加列, 1));
+                        Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.DefineKeywords, 1));
 
                         // This column publishes a second, more specific event on top of the
                         // general keyword-column count.
@@ -183,14 +183,14 @@ namespace EvroVo.Module.Material.Helpers
                         if (c != null)
                         {
                             if (c.ColumnDisplayTitle == "是否可通配创意")
-                                Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.关键词列表是否可通配创意, 1));
+                                Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.DefineIsWildcard, 1));
                         }
                         return;
                     case MaterialType.Creativity:
-                        Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.创意列表添加列, 1));
+                        Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.DefineAdvert, 1));
                         return;
                     case MaterialType.Zenmenia:
-                        Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.风舞计划列表添加列, 1));
+                        Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.DefineZenmeNia, 1));
                         return;
                 }
             }

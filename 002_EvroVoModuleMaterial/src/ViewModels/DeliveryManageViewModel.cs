@@ -679,7 +679,7 @@ namespace EvroVo.Module.Material.ViewModels
             var selectId = (DataReportSpanSelect)selectedReportSpanItem.ID;
             if (selectedReportSpanItem.ID != -1)
             {
-                Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.ReportTimeSpanSelect, 1));
+                Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.DataReport, 1));
             }
 
             var today = DateTime.Today;
@@ -890,7 +890,7 @@ namespace EvroVo.Module.Material.ViewModels
             catch (Exception ex)
             {
                 CommonHelper.Logger.LogException(ex);
-                Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.LoadFailed, 1, ex));
+                Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.Exception, 1, ex));
             }
 
             // The views are marked for reload even when the search failed. They then refetch for
@@ -1057,7 +1057,7 @@ namespace EvroVo.Module.Material.ViewModels
         private void OnUpload()
         {
             //埋点
-            _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.DeliverManageUpload, 1));
+            _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.Upload, 1));
             ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.MaterialUpload, null);
         }
 
@@ -1070,21 +1070,21 @@ namespace EvroVo.Module.Material.ViewModels
             // A null material type records the generic import page view. Each known type records
             // its own. All paths then open the same download dialog.
             if (materialType == null)
-                _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.DeliverManageImport, 1));
+                _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.ImportAccount, 1));
             else
                 switch (materialType)
                 {
                     case MaterialType.AdPlan:
-                        _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.DeliverManageImportPlan, 1));
+                        _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.ImportPlan, 1));
                         break;
                     case MaterialType.AdGroup:
-                        _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.DeliverManageImportGroup, 1));
+                        _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.ImportGroup, 1));
                         break;
                     case MaterialType.Creativity:
-                        _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.DeliverManageImportIdea, 1));
+                        _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.ImportAdvert, 1));
                         break;
                     case MaterialType.Keyword:
-                        _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.DeliverManageImportKeyword, 1));
+                        _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.ImportKeywords, 1));
                         break;
                 }
 

@@ -216,7 +216,7 @@ namespace EvroVo.Module.Material.ViewModels
         private void OnUpload()
         {
             // Records the button click before opening the upload notice.
-            _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.CreativeUploadButtonClick));
+            _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.Upload));
             ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.MaterialUpload, null);
         }
 

@@ -175,7 +175,7 @@ namespace EvroVo.Module.Material.ViewModels
                     CommonHelper.Logger.LogException(error);
                     Application.Current.Dispatcher.Invoke(() =>
                     {
-                        Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.TagUsageInBtn, 1, error));
+                        Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.Exception, 1, error));
                     });
                     errorMsg = error.Message;
                 }).Do(() =>

@@ -253,7 +253,7 @@ namespace EvroVo.Module.Material.ViewModels
                 ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.IdeaRecommand, CreativeRecommendType.Title);
                 return;
             }
-            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.IdeaRecommendTitle));
+            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.CreativeEditGetRecommandTitle));
             if (!Global.Auth())
             {
                 return;
@@ -297,7 +297,7 @@ namespace EvroVo.Module.Material.ViewModels
                 ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.IdeaRecommand, CreativeRecommendType.Desc);
                 return;
             }
-            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.IdeaRecommendDesc));
+            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.CreativeEditGetRecommandDesc));
             if (!Global.Auth())
             {
                 return;
@@ -450,7 +450,7 @@ namespace EvroVo.Module.Material.ViewModels
                 ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.IdeaRecommand, CreativeRecommendType.TitleAndDesc);
                 return;
             }
-            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.IdeaRecommend));
+            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.CreativeEditGetRecommand));
             if (!Global.Auth())
             {
                 return;
@@ -594,7 +594,7 @@ namespace EvroVo.Module.Material.ViewModels
 
         private void BatchPictureEdit(object selectItems)
         {
-            _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.MaterialBatchEditPicture));
+            _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.BatchPictureEdit));
             // A false result, such as a cancelled or failed edit, leaves the cached binding map as
             // it was.
             if (ImageEditModel.BatchPictureEdit(selectItems))

@@ -377,7 +377,7 @@ namespace EvroVo.Module.Material.ViewModels
                                                       // A PV event is published once for each keyword that
                                                       // takes the suggested price. Keywords without a
                                                       // suggestion are skipped and publish nothing.
-                                                      _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType._50014, 1));
+                                                      _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.KeywordsLeftPriceAccept, 1));
                                                       entity.Price = model.DisplayLeftPrice;
                                                   }
                                                   else
@@ -389,7 +389,7 @@ namespace EvroVo.Module.Material.ViewModels
                                                   // 页首前三
                                                   if (model.DisplayLeft3Price != null)
                                                   {
-                                                      _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType._50013, 1));
+                                                      _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.KeywordsLeft3PriceAccept, 1));
                                                       entity.Price = model.DisplayLeft3Price;
                                                   }
                                                   else
@@ -401,7 +401,7 @@ namespace EvroVo.Module.Material.ViewModels
                                                   // 保底价格
                                                   if (model.DisplayMinPrice != null)
                                                   {
-                                                      _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType._50015, 1));
+                                                      _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.KeywordsMinPriceAccept, 1));
                                                       entity.Price = model.DisplayMinPrice;
                                                   }
                                                   else

@@ -168,7 +168,7 @@ namespace EvroVo.Module.Material.ViewModels
 									case BatchPriceSuggest.Left:
 										if (model.DisplayLeftPrice != null)
 										{
-											_ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.批量修改价格左侧1_2, 1));
+											_ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.KeywordsLeftPriceAccept, 1));
 											keywords.Price = model.DisplayLeftPrice;
 										}
 										else return;
@@ -176,7 +176,7 @@ namespace EvroVo.Module.Material.ViewModels
 									case BatchPriceSuggest.Left3:
 										if (model.DisplayLeft3Price != null)
 										{
-											_ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.批量修改价格左侧1_3, 1));
+											_ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.KeywordsLeft3PriceAccept, 1));
 											keywords.Price = model.DisplayLeft3Price;
 										}
 										else return;
@@ -184,7 +184,7 @@ namespace EvroVo.Module.Material.ViewModels
 									case BatchPriceSuggest.Min:
 										if (model.DisplayMinPrice != null)
 										{
-											_ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.批量修改价格首位, 1));
+											_ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.KeywordsMinPriceAccept, 1));
 											keywords.Price = model.DisplayMinPrice;
 										}
 										else return;

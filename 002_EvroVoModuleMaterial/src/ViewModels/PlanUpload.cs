@@ -146,7 +146,7 @@ namespace EvroVo.Module.Material.ViewModels
                         }
                         if (deleteCount > 0)
                         {
-                            Model.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.DeleteAdPlan, deleteCount));
+                            Model.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.PlanUploadDelete, deleteCount));
                         }
                     }
                     else
@@ -250,7 +250,7 @@ namespace EvroVo.Module.Material.ViewModels
                     // throws.
                     if (addSuccessCount > 0)
                     {
-                        Model.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.AddAdPlan, addSuccessCount));
+                        Model.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.PlanUploadInsert, addSuccessCount));
                     }
                 });
             }
@@ -363,7 +363,7 @@ namespace EvroVo.Module.Material.ViewModels
                     }
                     if (updateCount > 0)
                     {
-                        Model.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.UpdateAdPlan, updateCount));
+                        Model.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.PlanUploadUpdate, updateCount));
                     }
                 });
             }

@@ -447,7 +447,7 @@ namespace EvroVo.Module.Material.ViewModels
         /// </summary>
         private void OnLoaded()
         {
-            _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.UIRankKeywords));
+            _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.Ranking));
 
             if (Global.CurrentUser == null)
             {

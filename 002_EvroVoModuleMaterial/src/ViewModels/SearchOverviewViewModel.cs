@@ -459,7 +459,7 @@ namespace EvroVo.Module.Material.ViewModels
         public void OnNevigateTo()
         {
             _ea.GetEvent<PVAddEvent>()
-                .Publish(new PVModel(PVType.搜索推广综合界面, 1, null));
+                .Publish(new PVModel(PVType.SearchOverviewTab, 1, null));
         }
 
         public void OnNevigateFrom()
@@ -729,7 +729,7 @@ namespace EvroVo.Module.Material.ViewModels
         /// <summary>还原账户</summary>
         private void RestoreAccount()
         {
-            _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.还原账户按钮, 1, null));
+            _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.RestoreAccount, 1, null));
             // The call passes 414 as an extra argument and compares the result against OK, not
             // Yes, to decide whether to proceed.
             if (DialogMessageBox.Show("确定要执行还原操作吗？提醒：还原操作将会撤销所选范围内所有未发布更改，并使物料恢复为上一次与服务器同步后的状态。", "提示信息",

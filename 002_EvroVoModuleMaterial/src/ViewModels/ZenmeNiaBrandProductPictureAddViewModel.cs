@@ -105,7 +105,7 @@ namespace EvroVo.Module.Material.ViewModels
                  {
                      IsBusy = false;
                      CommonHelper.Logger.LogException(error);
-                     Application.Current.Dispatcher.Invoke(() => { Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.PictureHandleCancelOrUploadFaildCount, 1, error)); });
+                     Application.Current.Dispatcher.Invoke(() => { Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.Exception, 1, error)); });
                      errormsg = error.Message;
                  }).Do(() =>
                  {

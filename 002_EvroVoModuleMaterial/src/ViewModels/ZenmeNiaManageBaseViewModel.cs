@@ -753,7 +753,7 @@ namespace EvroVo.Module.Material.ViewModels
 
         private void RestoreSelectZenmeniaItems()
         {
-            _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.adfengwuRestore));
+            _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.RestoreZenmeNia));
             IBulkUpdate<AdZenmeNia> batchUpdater = null;
             BatchOperateOnSelectedItems("请勾选需要还原的高级样式", "确定要执行还原操作吗？提醒：还原操作将会撤销所选范围内所有未发布更改，并使物料恢复为上一次与服务器同步后的状态。",
             (repository, item) =>
@@ -1128,7 +1128,7 @@ namespace EvroVo.Module.Material.ViewModels
 
         protected void DoBatchTextEditCore<TZenmeNiaBatchEditTargetType>(string categoryCaption, char beginSuffix, int count, bool selectCategoryIndexApplyOnChild = false) where TZenmeNiaBatchEditTargetType : IConvertible
         {
-            _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.fengwubatchtextedit));
+            _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.BatchTextZenmeNia));
             //检测勾选
             if (SelectedZenmeniaItems == null || SelectedZenmeniaItems.Count() == 0)
             {
@@ -1290,7 +1290,7 @@ namespace EvroVo.Module.Material.ViewModels
 
         protected virtual void OnUpload()
         {
-            _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.materialadfengwuUpload));
+            _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.UploadZenmeNia));
             if (SelectedZenmeniaItems == null || SelectedZenmeniaItems.Count() == 0)
             {
                 DialogMessageBox.Show("请勾选需要上传的高级样式", "提示信息");
@@ -1313,7 +1313,7 @@ namespace EvroVo.Module.Material.ViewModels
 
         private void OnImport()
         {
-            _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.materialadfengwuImport));
+            _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.ImportZenmeNia));
             ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.ZenmeNiaImport);
         }
 

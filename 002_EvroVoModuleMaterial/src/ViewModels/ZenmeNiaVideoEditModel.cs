@@ -285,7 +285,7 @@ namespace EvroVo.Module.Material.ViewModels
                             }
                             catch (Exception ex)
                             {
-                                Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.FileProcessFailed, 1, ex));
+                                Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.Exception, 1, ex));
                                 DialogMessageBox.Show(fp + "图片解析异常，" + ex.Message + "请重新选择。", "提示信息", MessageBoxButton.OK, 300);
                                 // One unreadable picture aborts the whole selection.
                                 return;

@@ -705,7 +705,7 @@ namespace EvroVo.Module.Account.ViewModels
         /// </summary>
         private void OnLoad()
         {
-            eventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.AccountManageLoaded));
+            eventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.AccountTab));
         }
 
         /// <summary>
@@ -714,7 +714,7 @@ namespace EvroVo.Module.Account.ViewModels
         /// <param name="customName"></param>
         private void OnBatchRefresh(object customName)
         {
-            eventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.AccountRefresh));
+            eventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.AccountData));
             var strCustomName = customName as String;
             // Runs only for a non-empty contact name, after asking for confirmation and a report
             // period.
@@ -1179,7 +1179,7 @@ namespace EvroVo.Module.Account.ViewModels
             FreshAccountCmd = new DelegateCommand<AccountOverviewInfo>((o) =>
             {
                 //埋PV
-                eventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.AccountRefresh));
+                eventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.AccountData));
                 // The report period and device are chosen before the refresh starts. Cancelling
                 // the dialog does nothing.
                 var queryUserConsumOption = ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.QueryUserConsum) as QueryUserConsumViewModel;

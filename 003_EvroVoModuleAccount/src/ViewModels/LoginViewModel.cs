@@ -202,7 +202,7 @@ namespace EvroVo.Module.Account.ViewModels
             else
             {
 
-                var pv = new PVModel(PVType.LoginDj, 1);
+                var pv = new PVModel(PVType.CrmLogin, 1);
                 pv.ad_user_id = 0;
 
                 CrmLoginPv remark = new CrmLoginPv();

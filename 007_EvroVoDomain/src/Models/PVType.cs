@@ -502,8 +502,15 @@ namespace EvroVo.Domain.Models
         [Description("CreativeBatchAdd_GetRecommandDesc")] CreativeBatchAddGetRecommandDesc = 110006,
         [Description("CreativeBatchAdd_GetRecommand")] CreativeBatchAddGetRecommand = 110007,
         [Description("CreativeRecommand_FiltHighCtr")] CreativeRecommandFiltHighCtr = 110008,
-        [Description("CreativeRecommand_Download")] CreativeRecommandDownload = 110009
+        [Description("CreativeRecommand_Download")] CreativeRecommandDownload = 110009,
 
         #endregion 100000-110009.行业推荐
+
+        /// <summary>
+        /// Quick filters without a code above; they take unused numbers in the filter block.
+        /// </summary>
+        [Description("Filter_AuditReject")] AuditRejectFilter = 10126,
+        [Description("Filter_DingchengTool")] DingchengToolFilter = 10127,
+        [Description("Filter_WirelessQuickMatch")] WirelessQuickMatchFilter = 10128
     }
 }
