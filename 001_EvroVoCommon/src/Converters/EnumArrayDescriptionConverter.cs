@@ -2,6 +2,7 @@ using System;
 using System.Windows.Data;
 using System.Text;
 using System.Collections;
+using NewLife;
 using System.Globalization;
 
 namespace EvroVo.Common.Converters

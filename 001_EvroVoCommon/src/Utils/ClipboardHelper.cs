@@ -6,8 +6,8 @@ namespace EvroVo.Common.Utils
     public static class ClipboardHelper
     {
         /// <summary>
-        /// Retries the action up to 10 times with a 2 argument between tries; returns false only
-        /// when every try failed.
+        /// Tries the action up to 3 times (2 retries, 10 ms apart); returns false only when every
+        /// try failed.
         /// </summary>
         private static bool SafeOperate(Action action)
         {
@@ -28,7 +28,7 @@ namespace EvroVo.Common.Utils
         }
 
         /// <summary>
-        /// Has no failure callback, so the result after exhausted retries depends on Retry.
+        /// Has no failure callback, so after the last failed try Retry throws its error.
         /// </summary>
         private static TReturn SafeOperate<TReturn>(Func<TReturn> action)
         {
