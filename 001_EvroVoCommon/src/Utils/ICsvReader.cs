@@ -1,5 +1,3 @@
-using Dapper;
-
 namespace EvroVo.Common.Utils
 {
     /// <summary>
