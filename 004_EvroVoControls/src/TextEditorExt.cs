@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using ICSharpCode.AvalonEdit;
-using ICSharpCode.AvalonEdit.Highlighting;
 using System.Windows;
 using EvroVo.Common.Utils;
 using ICSharpCode.AvalonEdit.Document;
