@@ -16,6 +16,7 @@ namespace EvroVo.Controls
         {
             InitializeComponent();
             this.PreviewKeyDown += CommonProgressBar_PreviewKeyDown;
+            this.Closed += (s, e) => IsEditCancel = true;
             this.Owner = Application.Current.MainWindow;
         }
 
@@ -33,6 +34,54 @@ namespace EvroVo.Controls
         {
             viewModel = new CommonProgressBarViewModel(maximum, isShowValue, msg, value);
             this.DataContext = viewModel;
+        }
+
+        /// <summary>
+        /// Set once the window is closed, so work still running stops.
+        /// </summary>
+        public bool IsEditCancel { get; private set; }
+
+        /// <summary>
+        /// Shows the value as its percentage of MaxValue. This and MaxValue and Text make the view
+        /// model when the window was built without one.
+        /// </summary>
+        public bool IsPercent
+        {
+            get { return EnsureViewModel().IsShowValue; }
+            set { EnsureViewModel().IsShowValue = value; }
+        }
+
+        public double MaxValue
+        {
+            get { return EnsureViewModel().Maximum; }
+            set { EnsureViewModel().Maximum = value; }
+        }
+
+        public string Text
+        {
+            get { return EnsureViewModel().Msg; }
+            set { EnsureViewModel().Msg = value; }
+        }
+
+        /// <summary>
+        /// Shows a message about the current item at the given place.
+        /// </summary>
+        public void UpdateCurrentItemInfo(string info, UIPostion postion)
+        {
+            if (postion == UIPostion.ProgressTip)
+            {
+                Msg = info;
+            }
+        }
+
+        private CommonProgressBarViewModel EnsureViewModel()
+        {
+            if (viewModel == null)
+            {
+                viewModel = new CommonProgressBarViewModel(0, true, null, 0);
+                this.DataContext = viewModel;
+            }
+            return viewModel;
         }
 
         public double Value
