@@ -6,16 +6,16 @@ namespace System.Windows.Interactivity
 {
     public static class Interaction
     {
-        private static readonly DependencyProperty BehaviorsProperty = DependencyProperty.RegisterAttached(
+        private static readonly DependencyProperty ShadowBehaviorsProperty = DependencyProperty.RegisterAttached(
             "ShadowBehaviors", typeof(BehaviorCollection), typeof(Interaction), new PropertyMetadata(null));
 
         public static BehaviorCollection GetBehaviors(DependencyObject obj)
         {
-            var behaviors = (BehaviorCollection)obj.GetValue(BehaviorsProperty);
+            var behaviors = (BehaviorCollection)obj.GetValue(ShadowBehaviorsProperty);
             if (behaviors == null)
             {
                 behaviors = new BehaviorCollection(obj);
-                obj.SetValue(BehaviorsProperty, behaviors);
+                obj.SetValue(ShadowBehaviorsProperty, behaviors);
             }
             return behaviors;
         }
