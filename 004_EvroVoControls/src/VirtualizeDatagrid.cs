@@ -112,7 +112,7 @@ namespace EvroVo.Controls
             ItemsSource = rows;
             ItemsCount = rows?.Count ?? 0;
 
-            if (keptSelection != null && keptSelection.Count > 0)
+            if (rows != null && keptSelection != null && keptSelection.Count > 0)
             {
                 foreach (var index in keptSelection.Where(i => i < rows.Count))
                 {
