@@ -1,11 +1,15 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 
 namespace Lannemex.Weldetro
 {
     class Config
     {
-        public string LogServerAddress { get; set; } = "https://log.collector.example/pstat/plog.php";
+        /// <summary>
+        /// The collector's address, read from the appSettings key "stat_log_address"; none when the key is absent.
+        /// </summary>
+        public string LogServerAddress { get; set; } = ConfigurationManager.AppSettings["stat_log_address"];
 
         /// <summary>
         /// Timer period, and the minimum gap between non-forced uploads.

@@ -39,13 +39,13 @@ namespace Lannemex.Weldetro
 
         private LiteDatabase Database => _database;
 
-        private LiteCollection<PerferenceRecord> GetSettingsCollection()
+        private ILiteCollection<PerferenceRecord> GetSettingsCollection()
         {
             var table = Database.GetCollection<PerferenceRecord>("settings");
             return table;
         }
 
-        private LiteCollection<LogRecord> GetLogsCollection()
+        private ILiteCollection<LogRecord> GetLogsCollection()
         {
             var table = Database.GetCollection<LogRecord>("logs");
 
@@ -75,7 +75,7 @@ namespace Lannemex.Weldetro
             // A null value deletes the key, so later reads return the caller's default.
             if (value == null)
             {
-                collection.Delete(x => x.Id == key);
+                collection.DeleteMany(x => x.Id == key);
                 return;
             }
 
@@ -108,7 +108,7 @@ namespace Lannemex.Weldetro
             var collection = GetLogsCollection();
             foreach (var item in recordIds)
             {
-                collection.Delete(x => x.Id == item);
+                collection.DeleteMany(x => x.Id == item);
             }
         }
 
@@ -149,10 +149,10 @@ namespace Lannemex.Weldetro
 
                     if (string.IsNullOrEmpty(_password))
                     {
-                        _database.Shrink();
+                        _database.Rebuild();
                     } else
                     {
-                        _database.Shrink(_password);
+                        _database.Rebuild(new LiteDB.Engine.RebuildOptions { Password = _password });
                     }
                     
                 }

@@ -7,7 +7,7 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Windows.Forms;
 using Crc32C;
-using IGME.Gme_api_help;
+using static IGME.Gme_api_help;
 using log4net;
 using Newtonsoft.Json;
 

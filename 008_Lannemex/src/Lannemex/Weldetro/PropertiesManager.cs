@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography;
 using Crc32C;
-using IGME.Gme_api_help;
+using static IGME.Gme_api_help;
 using log4net;
 using Newtonsoft.Json;
 

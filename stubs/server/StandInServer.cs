@@ -1,0 +1,109 @@
+// Stand-in for the ad platform's servers: an HttpListener on 127.0.0.1 with a route table
+// (path -> handler). Each area (statistics collector, and later the API, sign-in, file host)
+// keeps its own store and adds its routes from its own file.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Text;
+using System.Threading;
+
+namespace EvroVo.StandIn.Server
+{
+    public class StandInServer
+    {
+        private readonly Dictionary<string, Action<HttpListenerContext>> _routes =
+            new Dictionary<string, Action<HttpListenerContext>>(StringComparer.OrdinalIgnoreCase);
+
+        private HttpListener _listener;
+        private Thread _thread;
+
+        public StandInServer()
+        {
+            Stats = new StatCollector(this);
+        }
+
+        /// <summary>The statistics collector and the packages it received.</summary>
+        public StatCollector Stats { get; }
+
+        /// <summary>e.g. "http://127.0.0.1:8080/"; null until started.</summary>
+        public string BaseAddress { get; private set; }
+
+        public void Map(string path, Action<HttpListenerContext> handler)
+        {
+            _routes[path] = handler;
+        }
+
+        public void Start(int port)
+        {
+            BaseAddress = "http://127.0.0.1:" + port + "/";
+            _listener = new HttpListener();
+            _listener.Prefixes.Add(BaseAddress);
+            _listener.Start();
+            _thread = new Thread(Listen) { IsBackground = true, Name = "stand-in server" };
+            _thread.Start();
+        }
+
+        public void Stop()
+        {
+            _listener.Close();
+            _thread.Join();
+        }
+
+        private void Listen()
+        {
+            while (true)
+            {
+                HttpListenerContext context;
+                try
+                {
+                    context = _listener.GetContext();
+                }
+                catch (Exception) when (!_listener.IsListening)
+                {
+                    return;
+                }
+                ThreadPool.QueueUserWorkItem(_ => Handle(context));
+            }
+        }
+
+        private void Handle(HttpListenerContext context)
+        {
+            try
+            {
+                Action<HttpListenerContext> handler;
+                if (_routes.TryGetValue(context.Request.Url.AbsolutePath, out handler))
+                {
+                    handler(context);
+                }
+                else
+                {
+                    Reply(context, 404, "not found: " + context.Request.Url.AbsolutePath, "text/plain");
+                }
+            }
+            catch (Exception e)
+            {
+                Console.Error.WriteLine(e);
+                Reply(context, 500, e.Message, "text/plain");
+            }
+        }
+
+        public static string ReadBody(HttpListenerRequest request)
+        {
+            using (var reader = new StreamReader(request.InputStream, request.ContentEncoding ?? Encoding.UTF8))
+            {
+                return reader.ReadToEnd();
+            }
+        }
+
+        public static void Reply(HttpListenerContext context, int status, string body, string contentType)
+        {
+            var bytes = Encoding.UTF8.GetBytes(body ?? "");
+            context.Response.StatusCode = status;
+            context.Response.ContentType = contentType + "; charset=utf-8";
+            context.Response.ContentLength64 = bytes.Length;
+            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+            context.Response.Close();
+        }
+    }
+}
