@@ -83,8 +83,9 @@ namespace EvroVo.StandIn.Server
             }
             catch (Exception e)
             {
+                // A failing handler may have answered in part already: the connection is dropped.
                 Console.Error.WriteLine(e);
-                Reply(context, 500, e.Message, "text/plain");
+                context.Response.Abort();
             }
         }
 
