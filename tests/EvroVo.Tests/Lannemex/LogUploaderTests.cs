@@ -114,7 +114,7 @@ namespace EvroVo.Tests.Lannemex
         }
 
         [Fact]
-        public void HeaderHashIsCrc32C()
+        public void Crc32CGivesTheStandardCheckValue()
         {
             Assert.Equal(0xE3069283u, Crc32CAlgorithm.Compute(Encoding.ASCII.GetBytes("123456789")));
         }
