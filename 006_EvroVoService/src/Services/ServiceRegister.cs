@@ -1,4 +1,4 @@
-using Microsoft.Practices.Unity;
+using Unity;
 using EvroVo.Domain.Models;
 using EvroVo.Domain.Services;
 

@@ -19,6 +19,7 @@ using Org.BouncyCastle.Crypto.Parameters;
 using Org.BouncyCastle.OpenSsl;
 using RestSharp;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Security.Cryptography;
 
 namespace EvroVo.Service.Services
@@ -27,7 +28,7 @@ namespace EvroVo.Service.Services
 	{
 		private class UCenterConfig
 		{
-			public static string host = "https://passport.360.cn/";
+			public static string host = ConfigurationManager.AppSettings["ucenter_url"];
 			public static string action = "request.php";
 			/// <summary>
 			/// 该值来源于360账户管理系统中的“API自动化SDK接入”页面中的“SDK版本号”
@@ -36,11 +37,11 @@ namespace EvroVo.Service.Services
 			/// <summary>
 			/// 该值来源于360账户管理系统中的“后台账户接入”页面中的“产品标识”
 			/// </summary>
-			public static string invokedFrom = "YOUR_PRODUCT_ID";
+			public static string invokedFrom = ConfigurationManager.AppSettings["ucenter_from"];
 			/// <summary>
 			/// 该值来源于360账户管理系统中的“后台账户接入”页面中的“参数签名密钥”
 			/// </summary>
-			public static string signKey = "YOUR_SIGN_KEY";
+			public static string signKey = ConfigurationManager.AppSettings["ucenter_sign_key"];
 			/// <summary>
 			/// 该值来源于360账户管理系统中的“后台账户接入”页面中的“通信加密密钥”
 			/// </summary>

@@ -1,0 +1,9 @@
+namespace EvroVo.Domain.Services
+{
+    /// <summary>
+    /// Marker of the services the container hands out.
+    /// </summary>
+    public interface IService
+    {
+    }
+}
