@@ -57,7 +57,7 @@ namespace EvroVo.Service.Services
             {
                 if (string.IsNullOrEmpty(ApiUrl))
                 {
-                    result.Errno = (int)DianjingErrNo.ERROR_CONFIG_API_URL_EMPTIED;
+                    result.Errno = (int)DianjingErrNo.UnConnectToServer;
                     return result;
                 }
 
