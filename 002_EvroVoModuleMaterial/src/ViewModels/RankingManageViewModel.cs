@@ -414,9 +414,9 @@ namespace EvroVo.Module.Material.ViewModels
             _ea.GetEvent<MaterialItemsSourceChangedEvent>().Subscribe(OnMaterialSourceShowChange, ThreadOption.PublisherThread, true, filter =>
             {
                 return filter != null &&
-                (filter.MaterialType.Has(MaterialNotifyType.MaterialAdPlan)
-                || filter.MaterialType.Has(MaterialNotifyType.MaterialAdGroup)
-                || (filter.MaterialType.Has(MaterialNotifyType.MaterialAdCreative) && !filter.SkipBySource)
+                (filter.MaterialType.Has(MaterialNotifyType.Plan)
+                || filter.MaterialType.Has(MaterialNotifyType.Group)
+                || (filter.MaterialType.Has(MaterialNotifyType.Idea) && !filter.SkipBySource)
                 );
             });
             Service = ServiceFactory.GetService<IDianjingService>();
@@ -447,7 +447,7 @@ namespace EvroVo.Module.Material.ViewModels
         /// </summary>
         private void OnLoaded()
         {
-            _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.UIRankKeywords));
+            _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.Ranking));
 
             if (Global.CurrentUser == null)
             {
@@ -657,7 +657,7 @@ namespace EvroVo.Module.Material.ViewModels
                         }
 
                         // Only rows that have local changes are revalidated.
-                        if (keyword.LocalStatus != LocalOperateState.未修改)
+                        if (keyword.LocalStatus != LocalOperateState.Default)
                         {
                             AdModel.ValidateKeywords(jsonEntity, keyword.AdPlanExpAmt, (int?)keyword.AdPlanDevice);
                             keyword.IsError = uploadEntity.IsError = jsonEntity.IsError;
@@ -673,14 +673,14 @@ namespace EvroVo.Module.Material.ViewModels
 
                         //用于通知
                         progressBar.Value++;
-                        updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.MaterialAdSearchKeywords, MaterialOperateType.Item_Update, uploadEntity.ID));
+                        updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.Keyword, MaterialOperateType.Modify, uploadEntity.ID));
                     }
                     unitOfWork.Commit();
                     keywordRepository.Dispose();
                 }
                 if (updateModels.Count > 0)
                 {
-                    _ea.GetEvent<MaterialItemsSourceChangedEvent>().Publish(new MaterialItemsSourceChangedParameter(MaterialNotifyType.MaterialAdSearchKeywords, updateModels));
+                    _ea.GetEvent<MaterialItemsSourceChangedEvent>().Publish(new MaterialItemsSourceChangedParameter(MaterialNotifyType.Keyword, updateModels));
                 }
                 UpdateEditModel();
             }, true);
@@ -746,12 +746,12 @@ namespace EvroVo.Module.Material.ViewModels
                                 //加价
                                 switch (viewModel.RaiseUnitType)
                                 {
-                                    case BatchPriceUnitType.Percentage:
+                                    case BatchPriceUnitType.Rate:
                                         // A percentage is applied to the current price; for
                                         // example 2.00 raised by 10 gives 2.20.
                                         price *= (1 + viewModel.RaisePrice.Value / 100);
                                         break;
-                                    case BatchPriceUnitType.Element:
+                                    case BatchPriceUnitType.Yuan:
                                         price += viewModel.RaisePrice.Value;
                                         break;
                                 }
@@ -777,12 +777,12 @@ namespace EvroVo.Module.Material.ViewModels
                                 {
                                     switch (viewModel.LowerUnitType)
                                     {
-                                        case BatchPriceUnitType.Percentage:
+                                        case BatchPriceUnitType.Rate:
                                             // For example 2.00 lowered by 10% gives 1.80; a floor,
                                             // if set, is then applied.
                                             price *= (1 - viewModel.LowerPrice.Value / 100);
                                             break;
-                                        case BatchPriceUnitType.Element:
+                                        case BatchPriceUnitType.Yuan:
                                             price -= viewModel.LowerPrice.Value;
                                             break;
                                     }
@@ -801,9 +801,9 @@ namespace EvroVo.Module.Material.ViewModels
                                 {
                                     switch (viewModel.BatchPriceSuggest)
                                     {
-                                        case BatchPriceSuggest.TopLeft:
-                                        case BatchPriceSuggest.TopLeft3:
-                                            if (viewModel.BatchPriceSuggest == BatchPriceSuggest.TopLeft)
+                                        case BatchPriceSuggest.Left:
+                                        case BatchPriceSuggest.Left3:
+                                            if (viewModel.BatchPriceSuggest == BatchPriceSuggest.Left)
                                             {
                                                 if (keyword.DisplayLeftPrice != null && price < keyword.DisplayLeftPrice.Value)
                                                 {
@@ -818,7 +818,7 @@ namespace EvroVo.Module.Material.ViewModels
                                                 }
                                             }
                                             break;
-                                        case BatchPriceSuggest.BottomLeft:
+                                        case BatchPriceSuggest.Min:
                                             if (keyword.DisplayMinPrice != null && price < keyword.DisplayMinPrice.Value)
                                             {
                                                 price = keyword.DisplayMinPrice.Value;
@@ -849,14 +849,14 @@ namespace EvroVo.Module.Material.ViewModels
                         keyword.LocalUpdateTime = uploadEntity.LocalUpdateTime;
 
                         //用于通知
-                        updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.MaterialAdSearchKeywords, MaterialOperateType.Item_Update, uploadEntity.ID));
+                        updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.Keyword, MaterialOperateType.Modify, uploadEntity.ID));
                     }
                     unitOfWork.Commit();
                     keywordRepository.Dispose();
                 }
                 if (updateModels.Count > 0)
                 {
-                    _ea.GetEvent<MaterialItemsSourceChangedEvent>().Publish(new MaterialItemsSourceChangedParameter(MaterialNotifyType.MaterialAdSearchKeywords, updateModels));
+                    _ea.GetEvent<MaterialItemsSourceChangedEvent>().Publish(new MaterialItemsSourceChangedParameter(MaterialNotifyType.Keyword, updateModels));
                 }
                 UpdateEditModel();
             }, true);
@@ -891,7 +891,7 @@ namespace EvroVo.Module.Material.ViewModels
 
         private void ProcessManageKeywords()
         {
-            ManageKeywordsViewModel viewModel = ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.PreferenceKeywords, Keywords) as ManageKeywordsViewModel;
+            ManageKeywordsViewModel viewModel = ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.ManageKeywords, Keywords) as ManageKeywordsViewModel;
             if (viewModel.Result == System.Windows.MessageBoxResult.OK)
             {
                 BindData();
@@ -987,7 +987,7 @@ namespace EvroVo.Module.Material.ViewModels
             {
                 switch (m.MaterialType)
                 {
-                    case MaterialNotifyType.MaterialAdPlan:
+                    case MaterialNotifyType.Plan:
                         // Despite the dictionary names, plan IDs go in hasKeyworkds, group IDs in
                         // plans and creative IDs in groups; the match below relies on that
                         // pairing.
@@ -995,29 +995,29 @@ namespace EvroVo.Module.Material.ViewModels
                         {
                             if (m.IsModifySubItems)
                             {
-                                if (m.MaterialOperate == MaterialOperateType.Item_Update || m.MaterialOperate == MaterialOperateType.Item_Delete)
+                                if (m.MaterialOperate == MaterialOperateType.Modify || m.MaterialOperate == MaterialOperateType.Delete)
                                 {
                                     hasKeyworkds.Add(m.MaterialID, m);
                                 }
                             }
                         }
                         break;
-                    case MaterialNotifyType.MaterialAdGroup:
+                    case MaterialNotifyType.Group:
                         if (!plans.ContainsKey(m.MaterialID))
                         {
                             if (m.IsModifySubItems)
                             {
-                                if (m.MaterialOperate == MaterialOperateType.Item_Update || m.MaterialOperate == MaterialOperateType.Item_Delete)
+                                if (m.MaterialOperate == MaterialOperateType.Modify || m.MaterialOperate == MaterialOperateType.Delete)
                                 {
                                     plans.Add(m.MaterialID, m);
                                 }
                             }
                         }
                         break;
-                    case MaterialNotifyType.MaterialAdCreative:
+                    case MaterialNotifyType.Idea:
                         if (!groups.ContainsKey(m.MaterialID))
                         {
-                            if (m.MaterialOperate == MaterialOperateType.Item_Update || m.MaterialOperate == MaterialOperateType.Item_Delete)
+                            if (m.MaterialOperate == MaterialOperateType.Modify || m.MaterialOperate == MaterialOperateType.Delete)
                             {
                                 groups.Add(m.MaterialID, m);
                             }
@@ -1193,11 +1193,11 @@ namespace EvroVo.Module.Material.ViewModels
                                         // so unchanged rows raise no notifications.
                                         if (localK.DisplayStatus != localK.OnlineDisplayStatus)
                                         {
-                                            updateModelType |= MaterialNotifyType.MaterialAdSearchKeywords;
+                                            updateModelType |= MaterialNotifyType.Keyword;
                                             localK.DisplayStatus = localK.OnlineDisplayStatus;
                                             keywordRepo.UpdateDisplayStatus(localK.ID, onlineK.kw_status);
-                                            updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.MaterialAdSearchKeywords,
-                                                MaterialOperateType.Item_Update, localK.ID));
+                                            updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.Keyword,
+                                                MaterialOperateType.Modify, localK.ID));
                                         }
                                         // Removing at i and breaking at once keeps the loop index
                                         // valid; each online row matches at most one local row.
@@ -1305,9 +1305,9 @@ namespace EvroVo.Module.Material.ViewModels
                                                 // group below looks up its plan's local ID in
                                                 // planMap by AdPlanID.
                                                 planMap.Add(uploadEntity.AdPlanID, uploadEntity);
-                                                updateModelType |= MaterialNotifyType.MaterialAdPlan;
-                                                updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.MaterialAdPlan,
-                                                    MaterialOperateType.Item_Add, uploadEntity.ID));
+                                                updateModelType |= MaterialNotifyType.Plan;
+                                                updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.Plan,
+                                                    MaterialOperateType.Insert, uploadEntity.ID));
                                             }
                                         }
 
@@ -1333,7 +1333,7 @@ namespace EvroVo.Module.Material.ViewModels
                                                     // with 2 general and 1 mobile give 30201. This only
                                                     // stays unambiguous while each count is below 100.
                                                     uploadEntity.PicAmount = uploadEntity.PicAmountBackup =
-                                                        g.picture.Count * 10000 + g.picture.Count(b => b.Type == PicType.GENERAL) * 100 + g.picture.Count(b => b.Type == PicType.MOBILE);
+                                                        g.picture.Count * 10000 + g.picture.Count(b => b.Type == PicType.PC) * 100 + g.picture.Count(b => b.Type == PicType.Mobile);
                                                     uploadEntity.PicStatusCode = uploadEntity.PicStatusCodeBackup = AdPictureGroupBindDataSourceModel.GetPicStatuesCode(g.picture);
                                                     foreach (var pic in g.picture)
                                                     {
@@ -1353,9 +1353,9 @@ namespace EvroVo.Module.Material.ViewModels
                                                 uploadEntity.LocalUpdateTime = DateTime.Now;
                                                 groupRepo.Insert(uploadEntity);
                                                 groupMap.Add(uploadEntity.AdGroupID, uploadEntity);
-                                                updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.MaterialAdGroup,
-                                                    MaterialOperateType.Item_Add, uploadEntity.ID, false, uploadEntity.AdPlanLocalID));
-                                                updateModelType |= MaterialNotifyType.MaterialAdGroup;
+                                                updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.Group,
+                                                    MaterialOperateType.Insert, uploadEntity.ID, false, uploadEntity.AdPlanLocalID));
+                                                updateModelType |= MaterialNotifyType.Group;
                                             }
                                         }
 
@@ -1380,14 +1380,14 @@ namespace EvroVo.Module.Material.ViewModels
                                                 uploadEntity.AdPlanID = group.AdPlanID;
                                                 uploadEntity.AdGroupLocalID = group.ID;
                                                 uploadEntity.AdGroupID = group.AdGroupID;
-                                                uploadEntity.TagStatus = (int)TagStatus.NoTag;
+                                                uploadEntity.TagStatus = (int)TagStatus.Default;
                                                 uploadEntity.KeywordByteLength = CommonHelper.GetUnicodeLength(uploadEntity.Keyword);
                                                 uploadEntity.LocalUpdateTime = DateTime.Now;
 
                                                 keywordRepo.Insert(uploadEntity);
-                                                updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.MaterialAdSearchKeywords,
-                                                    MaterialOperateType.Item_Add, uploadEntity.ID, false, uploadEntity.AdGroupLocalID, uploadEntity.AdPlanLocalID));
-                                                updateModelType |= MaterialNotifyType.MaterialAdSearchKeywords;
+                                                updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.Keyword,
+                                                    MaterialOperateType.Insert, uploadEntity.ID, false, uploadEntity.AdGroupLocalID, uploadEntity.AdPlanLocalID));
+                                                updateModelType |= MaterialNotifyType.Keyword;
                                             }
 
                                             //本地这次更新可能会有重叠的数据  需要再次查询并且覆盖掉

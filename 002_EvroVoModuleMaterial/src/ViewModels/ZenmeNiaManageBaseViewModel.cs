@@ -62,7 +62,7 @@ namespace EvroVo.Module.Material.ViewModels
 
         public int InitEditItemCount { get => initEditItemCount; set => SetProperty(ref initEditItemCount, value); }
 
-        private ZenmeNiaDeviceType? _CurrentDevice = ZenmeNiaDeviceType.pc_adaptive;
+        private ZenmeNiaDeviceType? _CurrentDevice = ZenmeNiaDeviceType.PC;
         public override ZenmeNiaDeviceType? CurrentDevice
         {
             get { return _CurrentDevice; }
@@ -73,7 +73,7 @@ namespace EvroVo.Module.Material.ViewModels
             }
         }
 
-        private ObservableCollection<ZenmeNiaDeviceType> _DeviceItems = new ObservableCollection<ZenmeNiaDeviceType>() { ZenmeNiaDeviceType.pc_adaptive };
+        private ObservableCollection<ZenmeNiaDeviceType> _DeviceItems = new ObservableCollection<ZenmeNiaDeviceType>() { ZenmeNiaDeviceType.PC };
         public ObservableCollection<ZenmeNiaDeviceType> DeviceItems
         {
             get { return _DeviceItems; }
@@ -87,7 +87,7 @@ namespace EvroVo.Module.Material.ViewModels
             set
             {
                 SetProperty(ref zenmeNiaItems, value);
-                FastFilterManager.Config((int)EvroVo.Domain.Models.MaterialType.adfengwu, zenmeNiaItems, null);
+                FastFilterManager.Config((int)EvroVo.Domain.Models.MaterialType.Zenmenia, zenmeNiaItems, null);
             }
         }
 
@@ -187,7 +187,7 @@ namespace EvroVo.Module.Material.ViewModels
         protected virtual void Initialize()
         {
             ConfigColumnDisplayModel();
-            MaterialDataGridPVHelper.Instance.RegistColumnVisibilityChangedPVCount(MaterialType.adfengwu, ColumnSelectSource);
+            MaterialDataGridPVHelper.Instance.RegistColumnVisibilityChangedPVCount(MaterialType.Zenmenia, ColumnSelectSource);
 
 
             //初始化命令绑定
@@ -266,7 +266,7 @@ namespace EvroVo.Module.Material.ViewModels
             // Style rows are matched on their own ID. Every stored field is copied from the fresh
             // record, and the JSON body is parsed again, or the list is cleared when Data is
             // empty, so that List stays consistent with Data.
-            DoMaterialSourceChangeProcess<ZenmeNiaModel>(materialItemsSourceChangedParameter, MaterialNotifyType.materiaadfengwu,
+            DoMaterialSourceChangeProcess<ZenmeNiaModel>(materialItemsSourceChangedParameter, MaterialNotifyType.ZenmeNia,
                 b => b.ID,
                 (item, tagert) =>
                 {
@@ -304,7 +304,7 @@ namespace EvroVo.Module.Material.ViewModels
                 {
                     //根据广告类型、设备过滤
                     var insertItems = newItems
-                    .Where(b => (CurrentZenmeNiaType == ZenmeNiaType.all || b.AdType == (ZenmeNiaTypeWithoutAll)CurrentZenmeNiaType)
+                    .Where(b => (CurrentZenmeNiaType == ZenmeNiaType.All || b.AdType == (ZenmeNiaTypeWithoutAll)CurrentZenmeNiaType)
                     && (!CurrentDevice.HasValue || b.Device == CurrentDevice))
                     .Where(b => !_planId.HasValue || (_planId.Value == b.AdPlanLocalID
                     && (!_groupId.HasValue || _groupId.Value == b.AdGroupLocalID)))
@@ -318,7 +318,7 @@ namespace EvroVo.Module.Material.ViewModels
                     delayedZenmeniaItems.InsertRange(0, insertItems);
                 });
 
-            DoMaterialSourceChangeProcess<AdPlan>(materialItemsSourceChangedParameter, MaterialNotifyType.plan,
+            DoMaterialSourceChangeProcess<AdPlan>(materialItemsSourceChangedParameter, MaterialNotifyType.Plan,
                 b => b.AdPlanLocalID,
                 (item, tagert) =>
                 {
@@ -327,7 +327,7 @@ namespace EvroVo.Module.Material.ViewModels
                 }
                 );
 
-            DoMaterialSourceChangeProcess<AdGroupModel>(materialItemsSourceChangedParameter, MaterialNotifyType.group,
+            DoMaterialSourceChangeProcess<AdGroupModel>(materialItemsSourceChangedParameter, MaterialNotifyType.Group,
                 b => b.AdGroupLocalID,
                 (item, tagert) =>
                 {
@@ -349,7 +349,7 @@ namespace EvroVo.Module.Material.ViewModels
             // they are skipped when nothing is loaded. Style notifications may insert rows, so
             // they go on even into an empty list.
             if (materialItemsSourceChangedParameter == null
-                || (targertType != MaterialNotifyType.materiaadfengwu && (ZenmeNiaItems == null || ZenmeNiaItems.Count() == 0)))
+                || (targertType != MaterialNotifyType.ZenmeNia && (ZenmeNiaItems == null || ZenmeNiaItems.Count() == 0)))
                 return;
             var updatedMaterial = materialItemsSourceChangedParameter.MaterialUpdateModels?.Where(b => b.MaterialType == targertType);
             if (updatedMaterial == null || updatedMaterial.Count() == 0)
@@ -358,19 +358,19 @@ namespace EvroVo.Module.Material.ViewModels
             ISelectRepository<TModel> repository = null;
             switch (targertType)
             {
-                case MaterialNotifyType.plan:
+                case MaterialNotifyType.Plan:
                     repository = DBContext.GetRepository<IAdPlanRepository>() as ISelectRepository<TModel>;
                     break;
-                case MaterialNotifyType.group:
+                case MaterialNotifyType.Group:
                     repository = DBContext.GetRepository<IAdGroupRepository>() as ISelectRepository<TModel>;
                     break;
-                case MaterialNotifyType.advert:
+                case MaterialNotifyType.Idea:
                     repository = DBContext.GetRepository<IAdAdvertRepository>() as ISelectRepository<TModel>;
                     break;
-                case MaterialNotifyType.keyword:
+                case MaterialNotifyType.Keyword:
                     repository = DBContext.GetRepository<IAdSearchKeywordsRepository>() as ISelectRepository<TModel>;
                     break;
-                case MaterialNotifyType.materiaadfengwu:
+                case MaterialNotifyType.ZenmeNia:
                     repository = DBContext.GetRepository<IAdZenmeNiaRepository>() as ISelectRepository<TModel>;
                     break;
                 default:
@@ -386,13 +386,13 @@ namespace EvroVo.Module.Material.ViewModels
                 if (insertAction != null)
                 {
                     var insertItems = repository.FindItemsByIds(
-                            updatedMaterial.Where(b => b.MaterialOperate == MaterialOperateType.add)
+                            updatedMaterial.Where(b => b.MaterialOperate == MaterialOperateType.Insert)
                             .Select(b => b.MaterialID));
                     insertAction(delayedZenmeniaItems, insertItems);
                 }
 
 
-                var toRemoveIds = updatedMaterial.Where(b => b.MaterialOperate == MaterialOperateType.deleteDirect).Select(b => b.MaterialID).OrderBy(b => b).ToList();
+                var toRemoveIds = updatedMaterial.Where(b => b.MaterialOperate == MaterialOperateType.Delete).Select(b => b.MaterialID).OrderBy(b => b).ToList();
                 // toRemoveIds is sorted just above so that BinarySearch can test each loaded row's
                 // key against it; without the OrderBy the search would miss ids.
                 var delteItems = delayedZenmeniaItems.Where(b => toRemoveIds.BinarySearch(predicate(b)) >= 0)
@@ -415,7 +415,7 @@ namespace EvroVo.Module.Material.ViewModels
             // ID, which predicate maps back onto each row, for example AdPlanLocalID for plan
             // changes.
             var toUpdateItems =
-                repository.FindItemsByIds(updatedMaterial.Where(b => b.MaterialOperate == MaterialOperateType.edit)
+                repository.FindItemsByIds(updatedMaterial.Where(b => b.MaterialOperate == MaterialOperateType.Modify)
                 .Select(b => b.MaterialID))
                 .ToDictionary(b => b.ID);
             if (updateAction != null)
@@ -489,7 +489,7 @@ namespace EvroVo.Module.Material.ViewModels
                     batchUpdater.Update(tagert);
                 }
 
-                return MaterialOperateType.edit;
+                return MaterialOperateType.Modify;
             });
 
             // Rebuilding the edit model lets it show the committed value again instead of the
@@ -554,9 +554,9 @@ namespace EvroVo.Module.Material.ViewModels
                         model.IsCanShowDevice = false;
                         model.ZenmeNiaDevice = firstItem.Device;
                         model.ZenmeNiaType = firstItem.AdType;
-                        if (firstItem.Device == ZenmeNiaDeviceType.pc_adaptive)
+                        if (firstItem.Device == ZenmeNiaDeviceType.PC)
                         {
-                            model.DeviceType = ReleaseDeviceType.computer;
+                            model.DeviceType = ReleaseDeviceType.PCAndMobile;
                         }
                     }
                     else
@@ -565,7 +565,7 @@ namespace EvroVo.Module.Material.ViewModels
                         var containHigher = false;
                         foreach (var zenmenia in targertZenmeNiaItems)
                         {
-                            if (zenmenia.Device == ZenmeNiaDeviceType.mobile_advence)
+                            if (zenmenia.Device == ZenmeNiaDeviceType.Mobile)
                             {
                                 containHigher = true;
                                 break;
@@ -574,7 +574,7 @@ namespace EvroVo.Module.Material.ViewModels
                         if (!containHigher)
                         {
                             model.IsCanShowDevice = false;
-                            model.DeviceType = ReleaseDeviceType.computer;
+                            model.DeviceType = ReleaseDeviceType.PCAndMobile;
                         }
                         else
                         {
@@ -583,7 +583,7 @@ namespace EvroVo.Module.Material.ViewModels
                     }
                     model.OnSearch();
                     ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.ZenmeNiaChooseGroup, model);
-                    if (model.ExitMode == DialogExitMode.NoSave)
+                    if (model.ExitMode == DialogExitMode.Cancel)
                         return;
                     selectGroups = model.SelectGroups;
                 }
@@ -591,7 +591,7 @@ namespace EvroVo.Module.Material.ViewModels
                 {
                     var group = groupRepository.FindByID(_groupId.Value);
                     //商品计划不允许
-                    if (group.AdPlanType == PlanType.product)
+                    if (group.AdPlanType == PlanType.DynamicGoodsPlan)
                     {
                         DialogMessageBox.Show("商品计划只能添加动态凤舞创意", "提示信息");
                         return;
@@ -607,9 +607,9 @@ namespace EvroVo.Module.Material.ViewModels
             {
                 // One PC style together with any phone-only target group aborts the whole paste
                 // before anything is written.
-                if (selectGroups.Any(g => g.AdPlanDevice == ReleaseDeviceType.phone))
+                if (selectGroups.Any(g => g.AdPlanDevice == ReleaseDeviceType.Mobile))
                 {
-                    if (targertZenmeNiaItems.Any(b => b.Device == ZenmeNiaDeviceType.pc_adaptive))
+                    if (targertZenmeNiaItems.Any(b => b.Device == ZenmeNiaDeviceType.PC))
                     {
                         DialogMessageBox.Show("PC高级样式不可复制到仅移动推广组", "提示信息");
                         return;
@@ -636,7 +636,7 @@ namespace EvroVo.Module.Material.ViewModels
                     var isFromSelf = parameterModel.SourceUserID == Global.CurrentUser.UserId;
                     List<MaterialUpdateModel> updateModels = new List<MaterialUpdateModel>();
 
-                    var materialType = MaterialNotifyType.materiaadfengwu;
+                    var materialType = MaterialNotifyType.ZenmeNia;
 
                     foreach (var targertZenmenia in targertZenmeNiaItems)
                     {
@@ -647,30 +647,30 @@ namespace EvroVo.Module.Material.ViewModels
                         // the current account, whose list this view shows.
                         if (isCut)
                         {
-                            if (targertZenmenia.LocalStatus.HasValue && targertZenmenia.LocalStatus.Value == LocalOperateState.add)
+                            if (targertZenmenia.LocalStatus.HasValue && targertZenmenia.LocalStatus.Value == LocalOperateState.New)
                             {
                                 sourceRepository.Delete(targertZenmenia.ID);
                                 if (isFromSelf)
                                 {
                                     updateModels.Add(new MaterialUpdateModel
                                     {
-                                        MaterialType = MaterialNotifyType.materiaadfengwu,
+                                        MaterialType = MaterialNotifyType.ZenmeNia,
                                         MaterialID = oldId,
-                                        MaterialOperate = MaterialOperateType.deleteDirect
+                                        MaterialOperate = MaterialOperateType.Delete
                                     });
                                 }
                             }
                             else
                             {
-                                targertZenmenia.LocalStatus = LocalOperateState.delete;
+                                targertZenmenia.LocalStatus = LocalOperateState.Delete;
                                 sourceRepository.Update(targertZenmenia.ToEntity());
                                 if (isFromSelf)
                                 {
                                     updateModels.Add(new MaterialUpdateModel
                                     {
-                                        MaterialType = MaterialNotifyType.materiaadfengwu,
+                                        MaterialType = MaterialNotifyType.ZenmeNia,
                                         MaterialID = targertZenmenia.ID,
-                                        MaterialOperate = MaterialOperateType.edit
+                                        MaterialOperate = MaterialOperateType.Modify
                                     });
                                 }
                             }
@@ -697,9 +697,9 @@ namespace EvroVo.Module.Material.ViewModels
                                 targertRepository.Update(obj);
                                 updateModels.Add(new MaterialUpdateModel
                                 {
-                                    MaterialType = MaterialNotifyType.materiaadfengwu,
+                                    MaterialType = MaterialNotifyType.ZenmeNia,
                                     MaterialID = exist.ID,
-                                    MaterialOperate = MaterialOperateType.edit
+                                    MaterialOperate = MaterialOperateType.Modify
                                 });
                             }
                             else
@@ -708,7 +708,7 @@ namespace EvroVo.Module.Material.ViewModels
                                 // and inserting it with ID 0, so the database assigns a fresh ID.
                                 // The server id and display state are cleared because the copy
                                 // does not yet exist on the server.
-                                targertZenmenia.LocalStatus = LocalOperateState.add;
+                                targertZenmenia.LocalStatus = LocalOperateState.New;
                                 targertZenmenia.AdZenmeNiaID = 0;
                                 targertZenmenia.LocalUpdateTime = DateTime.Now;
                                 targertZenmenia.AdPlanLocalID = group.AdPlanLocalID;
@@ -731,9 +731,9 @@ namespace EvroVo.Module.Material.ViewModels
                                 targertRepository.Insert(tagert);
                                 updateModels.Add(new MaterialUpdateModel
                                 {
-                                    MaterialType = MaterialNotifyType.materiaadfengwu,
+                                    MaterialType = MaterialNotifyType.ZenmeNia,
                                     MaterialID = tagert.ID,
-                                    MaterialOperate = MaterialOperateType.add
+                                    MaterialOperate = MaterialOperateType.Insert
                                 });
                             }
                         }
@@ -753,7 +753,7 @@ namespace EvroVo.Module.Material.ViewModels
 
         private void RestoreSelectZenmeniaItems()
         {
-            _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.adfengwuRestore));
+            _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.RestoreZenmeNia));
             IBulkUpdate<AdZenmeNia> batchUpdater = null;
             BatchOperateOnSelectedItems("请勾选需要还原的高级样式", "确定要执行还原操作吗？提醒：还原操作将会撤销所选范围内所有未发布更改，并使物料恢复为上一次与服务器同步后的状态。",
             (repository, item) =>
@@ -765,23 +765,23 @@ namespace EvroVo.Module.Material.ViewModels
                 // notification.
                 switch (item.LocalStatus)
                 {
-                    case LocalOperateState.none:
+                    case LocalOperateState.Default:
                         break;
-                    case LocalOperateState.add:
+                    case LocalOperateState.New:
                         repository.Delete(item.ID);
                         ProcessExists(repository, item, isAddError: false);
-                        return MaterialOperateType.deleteDirect;
-                    case LocalOperateState.edit:
+                        return MaterialOperateType.Delete;
+                    case LocalOperateState.Modify:
                         item.RestoreToOriginal();
                         item.LocalUpdateTime = DateTime.Now;
                         batchUpdater.Update(item.ToEntity());
-                        return MaterialOperateType.edit;
-                    case LocalOperateState.delete:
+                        return MaterialOperateType.Modify;
+                    case LocalOperateState.Delete:
                         item.RestoreToOriginal();
                         item.LocalUpdateTime = DateTime.Now;
                         batchUpdater.Update(item.ToEntity());
                         ProcessExists(repository, item, isAddError: true);
-                        return MaterialOperateType.edit;
+                        return MaterialOperateType.Modify;
                 }
                 return null;
             });
@@ -795,16 +795,16 @@ namespace EvroVo.Module.Material.ViewModels
             {
                 // Only rows that are in sync with the server are flagged as edited, so the next
                 // upload sends them again. Rows with other pending states are left as they are.
-                if (item.LocalStatus == LocalOperateState.none)
+                if (item.LocalStatus == LocalOperateState.Default)
                 {
-                    item.LocalStatus = LocalOperateState.edit;
+                    item.LocalStatus = LocalOperateState.Modify;
                     item.Errors = null;
                     item.IsError = false;
                     item.LocalUpdateTime = DateTime.Now;
                     if (batchUpdater == null)
                         batchUpdater = repository.GetBulkUpdate(new string[] { "LocalStatus", "IsError", "Errors", "LocalUpdateTime" });
                     batchUpdater.Update(item.ToEntity());
-                    return MaterialOperateType.edit;
+                    return MaterialOperateType.Modify;
                 }
                 return null;
             });
@@ -819,15 +819,15 @@ namespace EvroVo.Module.Material.ViewModels
                 // A row that was only added locally has nothing on the server, so it is removed at
                 // once. Any other row not already marked is flagged for deletion. ProcessExists
                 // then refreshes the error state of the matching sibling row.
-                if (item.LocalStatus.HasValue && item.LocalStatus == LocalOperateState.add)
+                if (item.LocalStatus.HasValue && item.LocalStatus == LocalOperateState.New)
                 {
                     repository.Delete(item.ID);
                     ProcessExists(repository, item, isAddError: false);
-                    return MaterialOperateType.deleteDirect;
+                    return MaterialOperateType.Delete;
                 }
-                else if (item.LocalStatus != LocalOperateState.delete)
+                else if (item.LocalStatus != LocalOperateState.Delete)
                 {
-                    item.LocalStatus = LocalOperateState.delete;
+                    item.LocalStatus = LocalOperateState.Delete;
                     item.Errors = null;
                     item.IsError = false;
                     item.LocalUpdateTime = DateTime.Now;
@@ -835,7 +835,7 @@ namespace EvroVo.Module.Material.ViewModels
                         batchUpdater = repository.GetBulkUpdate(new string[] { "LocalStatus", "IsError", "Errors", "LocalUpdateTime" });
                     batchUpdater.Update(item.ToEntity());
                     ProcessExists(repository, item, isAddError: false);
-                    return MaterialOperateType.edit;
+                    return MaterialOperateType.Modify;
                 }
                 return null;
             });
@@ -893,7 +893,7 @@ namespace EvroVo.Module.Material.ViewModels
                             {
                                 updateModels.Add(new MaterialUpdateModel
                                 {
-                                    MaterialType = MaterialNotifyType.materiaadfengwu,
+                                    MaterialType = MaterialNotifyType.ZenmeNia,
                                     MaterialID = item.ID,
                                     DirectParentID = item.AdGroupLocalID,
                                     UpperParentID = item.AdPlanLocalID,
@@ -907,7 +907,7 @@ namespace EvroVo.Module.Material.ViewModels
                         worker.Commit();
 
                         if (updateModels.Count > 0)
-                            _ea.GetEvent<MaterialItemsSourceChangedEvent>().Publish(new MaterialItemsSourceChangedParameter(MaterialNotifyType.materiaadfengwu, updateModels));
+                            _ea.GetEvent<MaterialItemsSourceChangedEvent>().Publish(new MaterialItemsSourceChangedParameter(MaterialNotifyType.ZenmeNia, updateModels));
                     }
                 }, true);
                 progressBar.ShowDialog();
@@ -1059,7 +1059,7 @@ namespace EvroVo.Module.Material.ViewModels
                     }
                     break;
                 case IdeaEditType.Append:
-                    if (batchTextEditModel.AppendType == BatchEditAppendType.preppend)
+                    if (batchTextEditModel.AppendType == BatchEditAppendType.Start)
                     {
                         // Prepend inserts at index 0, and append inserts at the end. For example,
                         // with "new", "abc" becomes "newabc" or "abcnew".
@@ -1128,7 +1128,7 @@ namespace EvroVo.Module.Material.ViewModels
 
         protected void DoBatchTextEditCore<TZenmeNiaBatchEditTargetType>(string categoryCaption, char beginSuffix, int count, bool selectCategoryIndexApplyOnChild = false) where TZenmeNiaBatchEditTargetType : IConvertible
         {
-            _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.fengwubatchtextedit));
+            _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.BatchTextZenmeNia));
             //检测勾选
             if (SelectedZenmeniaItems == null || SelectedZenmeniaItems.Count() == 0)
             {
@@ -1144,7 +1144,7 @@ namespace EvroVo.Module.Material.ViewModels
             batchTextEditModel.EditTargetType = batchTextEditModel.EditTargetTypeSource.First();
             ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.ZenmeNiaBatchTextEdit, batchTextEditModel);
 
-            if (batchTextEditModel.ExitMode == DialogExitMode.NoSave)
+            if (batchTextEditModel.ExitMode == DialogExitMode.Cancel)
                 return;
             {
                 // Only enum values carrying ApplyTargetFieldAttribute take part. The selected
@@ -1210,7 +1210,7 @@ namespace EvroVo.Module.Material.ViewModels
                     }
 
                     // Rows marked for deletion are not revalidated, so their error state is kept.
-                    if (item.LocalStatus != LocalOperateState.delete)
+                    if (item.LocalStatus != LocalOperateState.Delete)
                     {
                         var validateResult = ZenmeNiaValidator.Validate(item, save: false, isBatch: true);
                         item.IsError = !validateResult.Item1;
@@ -1231,7 +1231,7 @@ namespace EvroVo.Module.Material.ViewModels
                         batchUpdater.Update(item.ToEntity());
                     }
 
-                    return MaterialOperateType.edit;
+                    return MaterialOperateType.Modify;
                 });
                 // The bulk updater is disposed here, after the batch has finished.
                 batchUpdater?.Dispose();
@@ -1268,7 +1268,7 @@ namespace EvroVo.Module.Material.ViewModels
                     batchUpdater.Update(item.ToEntity());
                 }
 
-                return MaterialOperateType.edit;
+                return MaterialOperateType.Modify;
             });
             UpdateEditMode();
         }
@@ -1290,7 +1290,7 @@ namespace EvroVo.Module.Material.ViewModels
 
         protected virtual void OnUpload()
         {
-            _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.materialadfengwuUpload));
+            _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.UploadZenmeNia));
             if (SelectedZenmeniaItems == null || SelectedZenmeniaItems.Count() == 0)
             {
                 DialogMessageBox.Show("请勾选需要上传的高级样式", "提示信息");
@@ -1302,19 +1302,19 @@ namespace EvroVo.Module.Material.ViewModels
             {
                 // Only rows with a pending local change are uploaded. Rows that are in sync or
                 // have no status are skipped, so the id list may be empty.
-                if (item.LocalStatus != null && item.LocalStatus.Value != LocalOperateState.none)
+                if (item.LocalStatus != null && item.LocalStatus.Value != LocalOperateState.Default)
                 {
                     uploadIds.Add(item.ID);
                 }
             }
             var model = new UploadViewModel(_ea, OptLayer.ZenmeNia, adZenmeniaIds: uploadIds);
-            ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.Upload, model);
+            ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.MaterialUpload, model);
         }
 
         private void OnImport()
         {
-            _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.materialadfengwuImport));
-            ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.ZenmeniaImport);
+            _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.ImportZenmeNia));
+            ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.ZenmeNiaImport);
         }
 
         private void OnExport()

@@ -38,7 +38,7 @@ namespace EvroVo.Module.Material.ViewModels
             {
                 // Only phone windows can grow, and only while there are fewer than 8 items; a null
                 // List also counts as room to add.
-                return innerZenmeniaModel.Device == ZenmeNiaDeviceType.Phone && (List == null || List.Count < 8);
+                return innerZenmeniaModel.Device == ZenmeNiaDeviceType.Mobile && (List == null || List.Count < 8);
             }
         }
         public ZenmeNiaDeviceType Device
@@ -74,7 +74,7 @@ namespace EvroVo.Module.Material.ViewModels
             {
                 List.Add(new ZenmeNiaWindowItemModel()
                 {
-                    Device = ZenmeNiaDeviceType.Phone
+                    Device = ZenmeNiaDeviceType.Mobile
                 });
                 if (o != null)
                 {
@@ -127,9 +127,9 @@ namespace EvroVo.Module.Material.ViewModels
                 {
                     var viewmodel = new ZenmeNiaWindowPictureAddViewModel(Device == ZenmeNiaDeviceType.PC ? ClipScaleOptions.ForWindow : ClipScaleOptions.ForM16x9,
                         item.HasSetPicture || remainCount == 1, remainCount, pics);
-                    ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.LocalImageExplorer, viewmodel);
+                    ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.ZenmeNiaWindowPictureAdd, viewmodel);
 
-                    if (viewmodel.ExitMode == DialogExitMode.Ok)
+                    if (viewmodel.ExitMode == DialogExitMode.Confirm)
                     {
                         if (viewmodel.ClipedPictures != null && viewmodel.ClipedPictures.Count > 0)
                         {
