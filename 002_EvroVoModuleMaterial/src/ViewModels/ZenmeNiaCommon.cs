@@ -39,7 +39,7 @@ namespace EvroVo.Module.Material.ViewModels
     [TypeConverter(typeof(EnumDescriptionTypeConverter))]
     public enum ZenmeNiaVideoBatchEditTargetType
     {
-        [Description("链接网址"), ApplyTargetField(nameof(ZenmeNiaVideoItemModel.Url))]
+        [Description("链接网址"), ApplyTargetField(nameof(ZenmeniaVideoItemModel.Url))]
         Url = 4,
     }
 }

@@ -1,4 +1,3 @@
-using EvroVo.Common.Extensions;
 using EvroVo.Domain.Data;
 using EvroVo.Domain.Data.Repositories;
 using EvroVo.Domain.Events;

@@ -1,4 +1,3 @@
-using EvroVo.Domain.Models.ExRpt;
 using System;
 
 namespace EvroVo.Domain.Models

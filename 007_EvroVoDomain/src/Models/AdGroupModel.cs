@@ -2,8 +2,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Prism.Mvvm;
 using System;
-using Microsoft.Practices.Unity;
-using EvroVo.Common.Extensions;
+using Unity;
 using System.ComponentModel.DataAnnotations;
 
 namespace EvroVo.Domain.Models

@@ -1,6 +1,5 @@
 using EvroVo.Common.Utils;
 using EvroVo.Controls.Data;
-using EvroVo.Domain.Utils;
 using EvroVo.Domain.Validation;
 using Prism.Mvvm;
 using System;

@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using EvroVo.Common.Extensions;
 using EvroVo.Domain.Data;
 using System.IO;
 

@@ -96,7 +96,7 @@ namespace EvroVo.Domain.Models
         internal void RegisterEventSubscribe()
         {
             IEventAggregator eventAggregator =
-                Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetService(typeof(IEventAggregator)) as IEventAggregator;
+                CommonServiceLocator.ServiceLocator.Current.GetService(typeof(IEventAggregator)) as IEventAggregator;
             // The Contains checks keep each handler subscribed only once when this is called
             // again. A duplicate start handler would add the same worker twice and throw.
             if (!eventAggregator.GetEvent<CurrentUseChangeEvent>().Contains(OnCurrentUseChange))

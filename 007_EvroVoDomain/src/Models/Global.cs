@@ -1,5 +1,5 @@
-using Microsoft.Practices.ServiceLocation;
-using Microsoft.Practices.Unity;
+using CommonServiceLocator;
+using Unity;
 using Newtonsoft.Json;
 using EvroVo.Common.Utils;
 using EvroVo.Domain.Events;

@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using EvroVo.Domain.Options;
 
 namespace EvroVo.Domain.Models
 {

@@ -1,4 +1,3 @@
-using EvroVo.Common.Attributes;
 using System;
 using System.ComponentModel;
 

@@ -1,4 +1,3 @@
-using EvroVo.Common.Attributes;
 using EvroVo.Common.Converters;
 
 namespace EvroVo.Domain.Models

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Prism.Events;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using EvroVo.Domain.Events;
 using System.Threading;
 using EvroVo.Domain.Services;

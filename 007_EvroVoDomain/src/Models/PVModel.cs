@@ -1,6 +1,5 @@
 using EvroVo.Common.Utils;
 using EvroVo.Domain.Services;
-using EvroVo.Domain.Services.Dto;
 using System;
 using System.Collections.Generic;
 using System.Net.NetworkInformation;

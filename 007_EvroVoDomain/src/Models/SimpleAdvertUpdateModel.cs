@@ -1,8 +1,6 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using EvroVo.Common.Utils;
-using EvroVo.Domain.Adapters;
-using EvroVo.Domain.PassDB;
 using EvroVo.Domain.Services;
 using Prism.Mvvm;
 

@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using EvroVo.Common;
-using EvroVo.Domain.Api;
 using System;
 using System.ComponentModel.DataAnnotations;
 using System.IO;

@@ -1,6 +1,6 @@
 namespace EvroVo.Domain.Services
 {
-    using Microsoft.Practices.Unity;
+    using Unity;
     using EvroVo.Domain.Models;
 
     public class ServiceFactory

@@ -7,7 +7,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using EvroVo.Domain.Data;
 using EvroVo.Domain.Data.Repositories;
-using EvroVo.Common.Extensions;
 using EvroVo.Controls.Virtualize;
 using EvroVo.Domain.Events;
 using EvroVo.Domain.Models.Dto;

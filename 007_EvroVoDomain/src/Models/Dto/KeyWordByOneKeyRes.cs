@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using EvroVo.Domain.Data.Models.AdModels;
 
 namespace EvroVo.Domain.Models.Dto
 {

@@ -1,4 +1,3 @@
-using EvroVo.Common.Log;
 using Lannemex.Weldetro;
 using System.Security.Principal;
 
