@@ -195,7 +195,7 @@ namespace EvroVo.Module.Material.ViewModels
         {
             // At most five accounts may download at once; the sixth request is refused with a
             // message.
-            if( BackGroundWorkManager.Instance.GetBackGroundWorkerCount(BackGroundWorkerType.AdUserMaterialDownload,WorkerState.Working)>= 5)
+            if( BackGroundWorkManager.Instance.GetBackGroundWorkerCount(BackGroundWorkerType.Download,WorkerState.Running)>= 5)
             {
                 DialogMessageBox.Show(string.Format("当前已有{0}个账户在下载，请稍后提交", 5), "提示信息", MessageBoxButton.OK);
                 return;
@@ -203,13 +203,13 @@ namespace EvroVo.Module.Material.ViewModels
 
             // A user who is not logged in gets the login notice instead of the download warning;
             // with no current user nothing is shown.
-            if (Global.CurrentUser != null && Global.CurrentUser.LoginStatus != LoginState.Logined)
+            if (Global.CurrentUser != null && Global.CurrentUser.LoginStatus != LoginState.LoginSuccess)
             {
-                ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.WillLoginNotice, Global.CurrentUser?.UserId);
+                ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.Login, Global.CurrentUser?.UserId);
             }
-            if (Global.CurrentUser != null && Global.CurrentUser.LoginStatus == LoginState.Logined)
+            if (Global.CurrentUser != null && Global.CurrentUser.LoginStatus == LoginState.LoginSuccess)
             {
-                ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.DownloadMaterialWarning, null);
+                ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.MaterialDownload, null);
             }
         }
 
@@ -217,7 +217,7 @@ namespace EvroVo.Module.Material.ViewModels
         {
             // Records the button click before opening the upload notice.
             _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.CreativeUploadButtonClick));
-            ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.CreativeUploadNotice, null);
+            ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.MaterialUpload, null);
         }
 
     }

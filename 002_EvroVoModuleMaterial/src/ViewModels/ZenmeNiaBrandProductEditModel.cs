@@ -112,12 +112,12 @@ namespace EvroVo.Module.Material.ViewModels
                     var picModel = new ZenmeNiaBrandProductPictureAddViewModel(ClipScaleOptions.BrandProductScale,
                                                                              1, selectedFiles);
 
-                    ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.OpenBrandProductPicAddModelWindow,
+                    ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.ZenmeNiaBrandProductPictureAdd,
                                                                   picModel);
 
                     // The link is changed only after an OK exit that produced at least one cropped
                     // picture.
-                    if (picModel.ExitMode == DialogExitMode.Ok && picModel.ClipedPictures != null &&
+                    if (picModel.ExitMode == DialogExitMode.Confirm && picModel.ClipedPictures != null &&
                         picModel.ClipedPictures.Count > 0)
                     {
                         if (linkNumber == 1)

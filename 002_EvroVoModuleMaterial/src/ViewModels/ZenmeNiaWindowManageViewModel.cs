@@ -132,14 +132,14 @@ namespace EvroVo.Module.Material.ViewModels
             {
                 //有编辑图片的模态窗口
                 var picBatchEditViewModel = new ZenmeNiaWindowPictureBatchEditViewModel(CurrentDevice == ZenmeNiaDeviceType.ZenmeNia_Window_Both ? ClipScaleOptions.Scale_780_540_HalfAndHalf : ClipScaleOptions.Scale_480_320);
-                ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.ShowCropPictureInteractView, picBatchEditViewModel);
+                ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.ZenmeNiaWindowPictureBatchEdit, picBatchEditViewModel);
 
                 // Closing the dialog without producing pictures leaves every item untouched,
                 // whatever exit mode was chosen.
                 if (picBatchEditViewModel.TargertPictures == null || picBatchEditViewModel.TargertPictures.Count() == 0)
                     return;
 
-                if (picBatchEditViewModel.ExitMode == DialogExitMode.Ok)    //确定
+                if (picBatchEditViewModel.ExitMode == DialogExitMode.Confirm)    //确定
                 {
                     IBulkUpdate<AdZenmeNia> batchUpdater = null;
 
@@ -168,7 +168,7 @@ namespace EvroVo.Module.Material.ViewModels
                         }
 
                         //重新验证
-                        if (winZenmeNia.LocalStatus != LocalOperateState.AddNew)
+                        if (winZenmeNia.LocalStatus != LocalOperateState.New)
                         {//新建的视为未修改
                             var valResult = ZenmeNiaValidator.Validate(winZenmeNia, false, true);
                             winZenmeNia.IsError = !valResult.Item1;
@@ -192,7 +192,7 @@ namespace EvroVo.Module.Material.ViewModels
                         //加入待更新的批量队列
                         batchUpdater.Update(winZenmeNia.ToEntity());
 
-                        return MaterialOperateType.Update;
+                        return MaterialOperateType.Modify;
                     });
 
                     //最后执行

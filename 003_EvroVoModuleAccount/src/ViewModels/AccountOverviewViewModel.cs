@@ -613,7 +613,7 @@ namespace EvroVo.Module.Account.ViewModels
             {
                 Application.Current.Dispatcher.Invoke(() =>
                 {
-                    ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.UserLogin, accountInfo.AccountId);
+                    ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.Login, accountInfo.AccountId);
                 });
             }
             //登录不成功不进行刷新
@@ -660,7 +660,7 @@ namespace EvroVo.Module.Account.ViewModels
             {
                 // Otherwise yesterday's spend is requested separately for all devices. If no data
                 // comes back, it is stored as 0.
-                result = await ServiceFactory.GetService<IDianjingService>().GetAccountConsum(Global.ActiveUsers[accountInfo.AccountId], yesterday, yesterday, false, (int)ReportDeviceType.AllDevice) as ResultData;
+                result = await ServiceFactory.GetService<IDianjingService>().GetAccountConsum(Global.ActiveUsers[accountInfo.AccountId], yesterday, yesterday, false, (int)ReportDeviceType.All) as ResultData;
                 if (result == null || result.Errno != 0)
                 {
                     throw new Exception($"更新账户消费数据失败:{(result.Errno != 0 ? result.GetErrorMsg() : string.Empty)}");
@@ -723,7 +723,7 @@ namespace EvroVo.Module.Account.ViewModels
                 if (DialogMessageBox.Show("刷新全部账户可能需要较长时间，是否确定刷新", "提示信息", MessageBoxButton.YesNo) != MessageBoxResult.OK)
                     return;
                 var queryUserConsumOption = ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.QueryUserConsum) as QueryUserConsumViewModel;
-                if (queryUserConsumOption.ExitMode != DialogExitMode.Confirmed) return;
+                if (queryUserConsumOption.ExitMode != DialogExitMode.Confirm) return;
                 // The refresh runs off the UI thread. Any login window is shown through the
                 // dispatcher, and errors are logged and reset IsBusy.
                 Task.Factory.StartNew(() =>
@@ -748,7 +748,7 @@ namespace EvroVo.Module.Account.ViewModels
                             {
                                 Application.Current.Dispatcher.Invoke(() =>
                                 {
-                                    ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.UserLogin, accounts.First().AccountId);
+                                    ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.Login, accounts.First().AccountId);
                                 });
                                 isActive = true;
                             }
@@ -1049,8 +1049,8 @@ namespace EvroVo.Module.Account.ViewModels
         {
             // Adds the accounts returned by a login. It refreshes the shared area table, then
             // saves each account with its tags, and finally rebuilds the list.
-            LoginViewModel loginVm = ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.UserLogin) as LoginViewModel;
-            if (loginVm.LoginResult.LoginStatus == LoginState.LoggedIn)
+            LoginViewModel loginVm = ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.Login) as LoginViewModel;
+            if (loginVm.LoginResult.LoginStatus == LoginState.LoginSuccess)
             {
                 // An account already listed under the same name is rejected. SingleOrDefault
                 // throws if the name appears more than once.
@@ -1127,7 +1127,7 @@ namespace EvroVo.Module.Account.ViewModels
                             // The contact name is the login name only for CampaignMgr and Agent
                             // logins. Otherwise it is empty, and the account falls outside every
                             // named contact group.
-                            updater.User.CrmName = (user.UserType == OptUserType.CampaignMgr || user.UserType == OptUserType.Agent) ? loginVm.UserName : string.Empty;
+                            updater.User.CrmName = (user.UserType == OptUserType.CRM || user.UserType == OptUserType.CRM) ? loginVm.UserName : string.Empty;
                             updater.SaveToDB()
                             .UpdateCurrentUserAndBroadCastAccountInfoChangedEvent();
                             var accountTagsResult = dianjingService.GetKeywordTagList(Global.ActiveUsers[user.UserId])
@@ -1183,7 +1183,7 @@ namespace EvroVo.Module.Account.ViewModels
                 // The report period and device are chosen before the refresh starts. Cancelling
                 // the dialog does nothing.
                 var queryUserConsumOption = ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.QueryUserConsum) as QueryUserConsumViewModel;
-                if (queryUserConsumOption.ExitMode != DialogExitMode.Confirmed) return;
+                if (queryUserConsumOption.ExitMode != DialogExitMode.Confirm) return;
                 Task.Run(() =>
                     {
                         AspectF.Define.ErrorHandle((error) =>
@@ -1204,7 +1204,7 @@ namespace EvroVo.Module.Account.ViewModels
                             {
                                 Application.Current.Dispatcher.Invoke(() =>
                                 {
-                                    ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.UserLogin, o.AccountId);
+                                    ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.Login, o.AccountId);
                                 });
                             }
                             //登录不成功不进行刷新
