@@ -1,0 +1,59 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using CommonServiceLocator;
+using EvroVo.Domain.Models;
+using Prism.Events;
+using Unity;
+
+namespace EvroVo.Tests.Domain
+{
+    /// <summary>
+    /// What the Bootstrapper gives Global before anything touches it: a synchronization context
+    /// (Global's static constructor takes its TaskScheduler from it) and a service locator over
+    /// Global.Container that resolves the event aggregator.
+    /// </summary>
+    internal static class DomainTestContext
+    {
+        private static readonly object Gate = new object();
+        private static bool ready;
+
+        public static void Ensure()
+        {
+            lock (Gate)
+            {
+                if (ready)
+                {
+                    return;
+                }
+                if (SynchronizationContext.Current == null)
+                {
+                    SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
+                }
+                Global.Container.RegisterInstance<IEventAggregator>(new EventAggregator());
+                ServiceLocator.SetLocatorProvider(() => new ContainerLocator(Global.Container));
+                ready = true;
+            }
+        }
+
+        private class ContainerLocator : ServiceLocatorImplBase
+        {
+            private readonly IUnityContainer container;
+
+            public ContainerLocator(IUnityContainer container)
+            {
+                this.container = container;
+            }
+
+            protected override object DoGetInstance(Type serviceType, string key)
+            {
+                return container.Resolve(serviceType, key);
+            }
+
+            protected override IEnumerable<object> DoGetAllInstances(Type serviceType)
+            {
+                return container.ResolveAll(serviceType);
+            }
+        }
+    }
+}
