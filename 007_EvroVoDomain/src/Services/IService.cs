@@ -1,7 +1,7 @@
 namespace EvroVo.Domain.Services
 {
     /// <summary>
-    /// Marker of the services the container hands out.
+    /// Marker for the clients of the remote services.
     /// </summary>
     public interface IService
     {
