@@ -1,9 +1,9 @@
 using Dapper.FastCrud;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Resolution;
 using EvroVo.Domain.Attribute;
 using EvroVo.Domain.Data.Repositories;
 using EvroVo.Domain.Models;
-using EvroVo.Domain.Models.VO;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -52,6 +52,7 @@ namespace EvroVo.Domain.Data
             Global.Container.RegisterType<ISettingRepository, SettingRepository>();
             Global.Container.RegisterType<IAreaRepository, AreaRepository>();
             Global.Container.RegisterType<IPictureRepository, PictureRepository>();
+            Global.Container.RegisterType<IPictureBindRepository, PictureRepository>();
             Global.Container.RegisterType<IAdZenmeNiaRepository, AdZenmeNiaRepository>();
             Global.Container.RegisterType<ITagRepository, TagRepository>();
             Global.Container.RegisterType<ICreativeIndustryRepository, CreativeIndustryRepository>();
@@ -257,13 +258,13 @@ namespace EvroVo.Domain.Data
             var connection = DBConnectionHander.Instance.GetGlobalConenction(repType, userID);
             // The override name "connection" must match the constructor parameter name of the
             // registered repository, or Unity will not apply it.
-            return Global.Container.Resolve<TRepository>(new Microsoft.Practices.Unity.ParameterOverride("connection", connection));
+            return Global.Container.Resolve<TRepository>(new ParameterOverride("connection", connection));
         }
         internal static TRepository GetRepository<TRepository>(IDbConnection connection) where TRepository : IRepository
         {
             // Uses the caller's connection instead of the shared one, for example inside a unit of
             // work.
-            return Global.Container.Resolve<TRepository>(new Microsoft.Practices.Unity.ParameterOverride("connection", connection));
+            return Global.Container.Resolve<TRepository>(new ParameterOverride("connection", connection));
         }
         #endregion
     }

@@ -61,10 +61,38 @@ namespace EvroVo.Domain.Data
                 var con = DBConnectionHander.Instance.CreateConnection(repType, userID);
                 // An interrupted page yields no rows, so the combined result can be partial
                 // without any error.
-                var result = SafeQueryIgnoreInterrupt(() => con.Query<T>(new CommandDefinition(sql, null, null, null, null, CommandFlags.Buffered, cancellationToken, stepCallback))).ToArray();
+                var result = SafeQueryIgnoreInterrupt(() => con.QueryWithProgress<T>(new CommandDefinition(sql, null, null, null, null, CommandFlags.Buffered, cancellationToken), stepCallback)).ToArray();
                 con.Close();
                 return result;
             });
+        }
+
+        /// <summary>
+        /// 查询并读完结果；其间连接每执行一段SQLite指令就回调一次进度（累计次数），
+        /// 命令的取消标记一旦置位就中断语句（SQLiteErrorCode.Interrupt）
+        /// </summary>
+        public static IEnumerable<T> QueryWithProgress<T>(this IDbConnection connection, CommandDefinition command, Action<long> stepCallback)
+        {
+            var sqlite = (connection as CustomDBConnection)?.Connection ?? connection as SQLiteConnection;
+            long step = 0;
+            SQLiteProgressEventHandler handler = (sender, e) =>
+            {
+                if (command.CancellationToken.IsCancellationRequested)
+                {
+                    sqlite.Cancel();
+                    return;
+                }
+                stepCallback?.Invoke(++step);
+            };
+            if (sqlite != null) sqlite.Progress += handler;
+            try
+            {
+                return connection.Query<T>(command).ToList();
+            }
+            finally
+            {
+                if (sqlite != null) sqlite.Progress -= handler;
+            }
         }
 
         /// <summary>

@@ -609,14 +609,13 @@ namespace EvroVo.Domain.Models
             {
                 return DBHelper.QueryByMultiTask<T>(DBRepositoryType.MaterialData, model.AdUserID, sqlTemplate, total, cancellationToken, stepCallback);
             }
-            return DBHelper.SafeQueryIgnoreInterrupt<T>(() => dbConnection.Query<T>(
+            return DBHelper.SafeQueryIgnoreInterrupt<T>(() => dbConnection.QueryWithProgress<T>(
                                 new CommandDefinition(sqlTemplate,
                                                      transaction:null,
                                                      commandTimeout:null,
                                                      commandType:null,
                                                      flags: CommandFlags.None,
-                                                     cancellationToken: cancellationToken,
-                                                     progress: stepCallback)));
+                                                     cancellationToken: cancellationToken), stepCallback));
         }
 
         /// <summary>

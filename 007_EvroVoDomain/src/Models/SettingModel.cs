@@ -85,7 +85,7 @@ namespace EvroVo.Domain.Models
         /// </summary>
         public void UpdateReportPath()
         {
-            this.Repository.UpdateReportPath(new Data.Setting
+            this.Repository.UpdateReportPath(new Setting
             {
                 ID = this.ID,
                 ReportPath = this.ReportPath
@@ -94,7 +94,7 @@ namespace EvroVo.Domain.Models
 
         public void UpdateIsRequireClosed()
         {
-            this.Repository.UpdateIsRequireClosed(new Data.Setting
+            this.Repository.UpdateIsRequireClosed(new Setting
             {
                 ID = this.ID,
                 IsRequireClosed = this.IsRequireClosed
@@ -109,7 +109,7 @@ namespace EvroVo.Domain.Models
             // Current and this are the same object, since the constructor is private and only
             // Current creates an instance.
             Current.IsCloseZenmeNiaTip = true;
-            this.Repository.UpdateIsCloseZenmeNiaTip(new Data.Setting
+            this.Repository.UpdateIsCloseZenmeNiaTip(new Setting
             {
                 ID = this.ID,
                 IsCloseZenmeNiaTip = Current.IsCloseZenmeNiaTip
@@ -119,7 +119,7 @@ namespace EvroVo.Domain.Models
         public void UpdateIsClosePCSetting()
         {
             Current.IsClosePCSetting = true;
-            this.Repository.UpdateIsClosePCSetting(new Data.Setting
+            this.Repository.UpdateIsClosePCSetting(new Setting
             {
                 ID = this.ID,
                 IsClosePCSetting = Current.IsClosePCSetting
@@ -132,7 +132,7 @@ namespace EvroVo.Domain.Models
         public void UpdateDBVersion()
         {
             Current.IsClosePCSetting = true;
-            this.Repository.UpdateDBVersion(new Data.Setting
+            this.Repository.UpdateDBVersion(new Setting
             {
                 ID = this.ID,
                 DBVersion=Current.DBVersion,

@@ -1,6 +1,7 @@
 using Dapper;
 using Dapper.FastCrud;
 using EvroVo.Common;
+using Utils = EvroVo.Common.Utils;
 using EvroVo.Domain.Models;
 using EvroVo.Domain.Models.Dto;
 using Lannemex.Weldetro;
@@ -533,8 +534,8 @@ namespace EvroVo.Domain.Data.Repositories
             //删除推广组
 
             var sqlAdPlan = $"DELETE FROM {TableName} WHERE ID={id}";
-            var sqlSelectKeyword = $"Select ID FROM {AdSearchKeywordRepository.TableName} WHERE AdGroupLocalID={id}";
-            var sqlDeleteKeyword = $"DELETE FROM {AdSearchKeywordRepository.TableName} WHERE AdGroupLocalID={id}";
+            var sqlSelectKeyword = $"Select ID FROM {AdSearchKeywordsRepository.TableName} WHERE AdGroupLocalID={id}";
+            var sqlDeleteKeyword = $"DELETE FROM {AdSearchKeywordsRepository.TableName} WHERE AdGroupLocalID={id}";
             var sqlDeleteAdvert = $"DELETE FROM {AdAdvertRepository.TableName} WHERE AdGroupLocalID={id}";
             var sqlDeleteZenmenia = $"DELETE FROM {AdZenmeNiaRepository.TableName} WHERE AdGroupLocalID={id}";
 
@@ -829,7 +830,7 @@ namespace EvroVo.Domain.Data.Repositories
 
 
             if (cancellationToken.IsCancellationRequested) return null;
-            return dbConnection.Query<AdGroupModel>(new CommandDefinition(sql, model, cancellationToken: cancellationToken, prgsCallback: stepCallback));
+            return dbConnection.QueryWithProgress<AdGroupModel>(new CommandDefinition(sql, model, cancellationToken: cancellationToken), stepCallback);
         }
 
         /// <summary>
@@ -1395,7 +1396,7 @@ namespace EvroVo.Domain.Data.Repositories
                             query += $" Left Join {AdGroupRptRepository.TableName} as r on r.{nameof(AdGroupRpt.AdGroupID)}=g.{nameof(AdGroup.AdGroupID)}";
                             break;
                         case "NONEKEYWORD":
-                            query += $" Left Join {AdSearchKeywordRepository.TableName} on {AdSearchKeywordRepository.TableName}.{nameof(AdSearchKeyword.AdGroupLocalID)}= g.ID";
+                            query += $" Left Join {AdSearchKeywordsRepository.TableName} on {AdSearchKeywordsRepository.TableName}.{nameof(AdSearchKeywords.AdGroupLocalID)}= g.ID";
                             where_sql += " group by g.ID  having count(AdSearchKeywords.ID) =0 ";
                             break;
                         case "NONEIDEA":

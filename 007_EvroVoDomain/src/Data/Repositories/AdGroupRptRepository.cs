@@ -10,6 +10,8 @@ namespace EvroVo.Domain.Data.Repositories
     /// </summary>
     public class AdGroupRptRepository : RepositoryBase<AdGroupRpt>, IAdGroupRptRepository
     {
+        public const string TableName = "AdGroupRpt";
+
         public AdGroupRptRepository(IDbConnection connection) : base(connection)
         {
         }

@@ -7,11 +7,8 @@ using System.Linq;
 using System.Runtime.Serialization.Json;
 using EvroVo.Domain.Models;
 using EvroVo.Common.Utils;
-using EvroVo.Domain.Data.ResultModels;
 using System.Collections.ObjectModel;
 using RestSharp;
-using EvroVo.Domain.Data.Entities;
-using EvroVo.Common.Models;
 
 namespace EvroVo.Domain.Data.Repositories
 {

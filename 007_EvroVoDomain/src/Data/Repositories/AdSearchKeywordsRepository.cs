@@ -2,9 +2,6 @@
 using Dapper;
 using Dapper.FastCrud;
 using EvroVo.Common.Utils;
-using EvroVo.Domain.Data.Mappings;
-using EvroVo.Domain.Extensions;
-using EvroVo.Domain.Helpers;
 using EvroVo.Domain.Models;
 using EvroVo.Domain.Models.Dto;
 using System;
@@ -825,7 +822,7 @@ namespace EvroVo.Domain.Data.Repositories
             if (total > 20000)
                 return DBHelper.QueryByMultiTask<AdSearchKeywordsModel>(Models.DBRepositoryType.MaterialData, model.AdUserID, sql, total, cancellationToken, stepCallback);
             #endregion
-            return dbConnection.Query<AdSearchKeywordsModel>(new CommandDefinition(sql, null, null, null, null, CommandFlags.None, cancellationToken, stepCallback));
+            return dbConnection.QueryWithProgress<AdSearchKeywordsModel>(new CommandDefinition(sql, null, null, null, null, CommandFlags.None, cancellationToken), stepCallback);
         }
 
         /// <summary>

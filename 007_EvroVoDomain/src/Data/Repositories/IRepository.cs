@@ -7,6 +7,13 @@ using Dapper.FastCrud.Configuration.StatementOptions.Builders;
 namespace EvroVo.Domain.Data.Repositories
 {
     /// <summary>
+    /// 仓储的基接口；仓储用完要释放
+    /// </summary>
+    public interface IRepository : IDisposable
+    {
+    }
+
+    /// <summary>
     /// Generic FastCrud-style operations; statementOptions null means default statement settings.
     /// </summary>
     public interface IRepository<TEntity> : IRepository

@@ -15,7 +15,7 @@ namespace EvroVo.Domain.Data.Repositories
     /// Repository for Picture rows. Writes use INSERT OR REPLACE, so an existing ID is overwritten
     /// rather than rejected.
     /// </summary>
-    public class PictureRepository : RepositoryBase<Picture>, IPictureRepository
+    public class PictureRepository : RepositoryBase<Picture>, IPictureRepository, IPictureBindRepository
     {
         public PictureRepository(IDbConnection connection)
                : base(connection)
@@ -148,6 +148,16 @@ namespace EvroVo.Domain.Data.Repositories
             }
 
             return Data;
+        }
+
+        /// <summary>
+        /// 推广组配图中的图片
+        /// </summary>
+        public IEnumerable<PictureBind> GetBindPictures(PictureBindType bindType, long id)
+        {
+            AdPictureGroupBindDataSourceModel pictures;
+            FindItems(adGroupId: id).TryGetValue(id, out pictures);
+            return (pictures ?? new AdPictureGroupBindDataSourceModel()).Select(p => new PictureBind { PictureId = p.PicID }).ToList();
         }
     }
 }
