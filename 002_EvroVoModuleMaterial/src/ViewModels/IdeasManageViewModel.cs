@@ -123,7 +123,7 @@ namespace EvroVo.Module.Material.ViewModels
             };
             // Must run after ColumnSelectSource is built, because it registers that list's items
             // for column-visibility counting.
-            MaterialDataGridPVHelper.Instance.RegistColumnVisibilityChangedPVCount(MaterialType.Idea, ColumnSelectSource);
+            MaterialDataGridPVHelper.Instance.RegistColumnVisibilityChangedPVCount(MaterialType.Creativity, ColumnSelectSource);
 
             UploadCmd = new DelegateCommand(OnUpload);
             ExportCmd = new DelegateCommand(OnExport);
@@ -250,10 +250,10 @@ namespace EvroVo.Module.Material.ViewModels
             {
                 // With no rows selected, the recommendation browser opens on its own and nothing
                 // is applied.
-                ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.Recommends, CreativeRecommendType.Title);
+                ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.IdeaRecommand, CreativeRecommendType.Title);
                 return;
             }
-            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.IdeaRecommendTitle));
+            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.CreativeEditGetRecommandTitle));
             if (!Global.Auth())
             {
                 return;
@@ -277,7 +277,7 @@ namespace EvroVo.Module.Material.ViewModels
                 }
             }
             var hoAccIds = DBContext.GetRepository<IAdGroupRepository>().FindOnlineIds(selectGroupIds.ToList());
-            var viewModel = ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.RecommendTitle, new IdeaRecommandTitleViewModel(DataGridSelectionMode.Single, hoAccIds)) as IdeaRecommandTitleViewModel;
+            var viewModel = ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.IdeaRecommandTitle, new IdeaRecommandTitleViewModel(DataGridSelectionMode.Single, hoAccIds)) as IdeaRecommandTitleViewModel;
             // A cancel or an empty pick leaves the edit model untouched.
             if (viewModel.ExitMode == DialogExitMode.Cancel || viewModel.SelectedItems == null || viewModel.SelectedItems.Count() == 0)
             {
@@ -294,10 +294,10 @@ namespace EvroVo.Module.Material.ViewModels
         {
             if (SelectedIdealIndexs == null || SelectedIdealIndexs.Count() == 0)
             {
-                ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.Recommends, CreativeRecommendType.Description);
+                ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.IdeaRecommand, CreativeRecommendType.Desc);
                 return;
             }
-            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.IdeaRecommendDesc));
+            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.CreativeEditGetRecommandDesc));
             if (!Global.Auth())
             {
                 return;
@@ -317,7 +317,7 @@ namespace EvroVo.Module.Material.ViewModels
                 }
             }
             var hoAccIds = DBContext.GetRepository<IAdGroupRepository>().FindOnlineIds(selectGroupIds.ToList());
-            var viewModel = ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.RecommendDesc, new IdeaRecommandDescViewModel(DataGridSelectionMode.Single, hoAccIds)) as IdeaRecommandDescViewModel;
+            var viewModel = ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.IdeaRecommandDesc, new IdeaRecommandDescViewModel(DataGridSelectionMode.Single, hoAccIds)) as IdeaRecommandDescViewModel;
             if (viewModel.ExitMode == DialogExitMode.Cancel || viewModel.SelectedItems == null || viewModel.SelectedItems.Count() == 0)
             {
                 return;
@@ -368,7 +368,7 @@ namespace EvroVo.Module.Material.ViewModels
                                     Name = "PictureId",
                                     PropertyType = typeof(long),
                                 };
-                                var cce = progressBar.UpdateMaterialItemPropertyValue(index, pic, MaterialType.Idea);
+                                var cce = progressBar.UpdateMaterialItemPropertyValue(index, pic, MaterialType.Creativity);
                                 if (progressBar.IsEditCancel || cce.IsCancel)
                                 {
                                     // Cancelling inside the picture step ends the whole batch, not
@@ -400,7 +400,7 @@ namespace EvroVo.Module.Material.ViewModels
                         Name = "Description1",
                         PropertyType = typeof(string),
                     };
-                    var descCCE = progressBar.UpdateMaterialItemPropertyValue(index, desc1, MaterialType.Idea);
+                    var descCCE = progressBar.UpdateMaterialItemPropertyValue(index, desc1, MaterialType.Creativity);
                     if (progressBar.IsEditCancel || descCCE.IsCancel)
                     {
                         break;
@@ -424,7 +424,7 @@ namespace EvroVo.Module.Material.ViewModels
                         Name = "Description2",
                         PropertyType = typeof(string),
                     };
-                    var desc2Cce = progressBar.UpdateMaterialItemPropertyValue(index, desc2, MaterialType.Idea);
+                    var desc2Cce = progressBar.UpdateMaterialItemPropertyValue(index, desc2, MaterialType.Creativity);
                     if (progressBar.IsEditCancel || desc2Cce.IsCancel)
                     {
                         break;
@@ -447,10 +447,10 @@ namespace EvroVo.Module.Material.ViewModels
         {
             if (SelectedIdealIndexs == null || SelectedIdealIndexs.Count() == 0)
             {
-                ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.Recommends, CreativeRecommendType.TitleAndDesc);
+                ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.IdeaRecommand, CreativeRecommendType.TitleAndDesc);
                 return;
             }
-            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.IdeaRecommend));
+            Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.CreativeEditGetRecommand));
             if (!Global.Auth())
             {
                 return;
@@ -470,7 +470,7 @@ namespace EvroVo.Module.Material.ViewModels
                 }
             }
             var hoAccIds = DBContext.GetRepository<IAdGroupRepository>().FindOnlineIds(selectGroupIds.ToList());
-            var viewModel = ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.RecommendItems, new IdeaRecommandViewModel(DataGridSelectionMode.Single, hoAccIds)) as IdeaRecommandViewModel;
+            var viewModel = ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.IdeaRecommand, new IdeaRecommandViewModel(DataGridSelectionMode.Single, hoAccIds)) as IdeaRecommandViewModel;
             if (viewModel.ExitMode == DialogExitMode.Cancel || viewModel.SelectedItems == null || viewModel.SelectedItems.Count() == 0)
             {
                 return;
@@ -510,7 +510,7 @@ namespace EvroVo.Module.Material.ViewModels
                                     Name = "PictureId",
                                     PropertyType = typeof(long),
                                 };
-                                var cce = progressBar.UpdateMaterialItemPropertyValue(index, pic, MaterialType.Idea);
+                                var cce = progressBar.UpdateMaterialItemPropertyValue(index, pic, MaterialType.Creativity);
                                 if (progressBar.IsEditCancel || cce.IsCancel)
                                 {
                                     break;
@@ -534,7 +534,7 @@ namespace EvroVo.Module.Material.ViewModels
                         Name = "Caption",
                         PropertyType = typeof(string),
                     };
-                    var captionCCE = progressBar.UpdateMaterialItemPropertyValue(index, caption, MaterialType.Idea);
+                    var captionCCE = progressBar.UpdateMaterialItemPropertyValue(index, caption, MaterialType.Creativity);
                     if (progressBar.IsEditCancel || captionCCE.IsCancel)
                     {
                         break;
@@ -551,7 +551,7 @@ namespace EvroVo.Module.Material.ViewModels
                         Name = "Description1",
                         PropertyType = typeof(string),
                     };
-                    var descCCE = progressBar.UpdateMaterialItemPropertyValue(index, desc1, MaterialType.Idea);
+                    var descCCE = progressBar.UpdateMaterialItemPropertyValue(index, desc1, MaterialType.Creativity);
                     if (progressBar.IsEditCancel || descCCE.IsCancel)
                     {
                         break;
@@ -575,7 +575,7 @@ namespace EvroVo.Module.Material.ViewModels
                         Name = "Description2",
                         PropertyType = typeof(string),
                     };
-                    var desc2Cce = progressBar.UpdateMaterialItemPropertyValue(index, desc2, MaterialType.Idea);
+                    var desc2Cce = progressBar.UpdateMaterialItemPropertyValue(index, desc2, MaterialType.Creativity);
                     if (progressBar.IsEditCancel || desc2Cce.IsCancel)
                     {
                         break;
@@ -594,7 +594,7 @@ namespace EvroVo.Module.Material.ViewModels
 
         private void BatchPictureEdit(object selectItems)
         {
-            _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.MaterialBatchEditPicture));
+            _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.BatchPictureEdit));
             // A false result, such as a cancelled or failed edit, leaves the cached binding map as
             // it was.
             if (ImageEditModel.BatchPictureEdit(selectItems))

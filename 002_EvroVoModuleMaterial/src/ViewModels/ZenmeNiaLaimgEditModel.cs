@@ -61,7 +61,7 @@ namespace EvroVo.Module.Material.ViewModels
         /// Defaults to mobile, the only device the image ad list offers.
         /// </summary>
         public ZenmeNiaLaimgEditModel(IEnumerable<object> batchItems = null, int initEditItemCount = 1
-            , ZenmeNiaDeviceType deviceType = ZenmeNiaDeviceType.MOBILE)
+            , ZenmeNiaDeviceType deviceType = ZenmeNiaDeviceType.Mobile)
             : base(batchItems, initEditItemCount, deviceType)
         {
            
@@ -113,10 +113,10 @@ namespace EvroVo.Module.Material.ViewModels
                     return;
 
                 ZenmeNiaLaimgPictureAddViewModel viewModel = new ZenmeNiaLaimgPictureAddViewModel(clipType, 1, localPicList);
-                ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.ADD_LAIMG_PICTURE, viewModel);
+                ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.ZenmeNiaLaimgPictureAdd, viewModel);
                 // The picture is applied only on OK with at least one cropped picture. Extra
                 // pictures are ignored.
-                if (viewModel.ExitMode == DialogExitMode.OK && viewModel.ClipedPictures != null && viewModel.ClipedPictures.Count > 0)
+                if (viewModel.ExitMode == DialogExitMode.Confirm && viewModel.ClipedPictures != null && viewModel.ClipedPictures.Count > 0)
                 {
                     List[0].Picture = viewModel.ClipedPictures.ElementAt(0).PicUrl;
                 }

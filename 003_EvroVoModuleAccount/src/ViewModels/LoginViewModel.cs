@@ -64,7 +64,7 @@ namespace EvroVo.Module.Account.ViewModels
             OnSelectedAccountTypeChangeCmd = new DelegateCommand(OnSelectedAccountTypeChange);
 
 
-            LoginResult.LoginStatus = LoginState.Unknown;
+            LoginResult.LoginStatus = LoginState.ReadyLogin;
 
 
         }
@@ -80,7 +80,7 @@ namespace EvroVo.Module.Account.ViewModels
                 ErrorMessage = string.Empty;
                 SetProperty(ref selectedAccountType, value);
                 LoginResult.LoginAccountType = value;
-                if (value == AccountType.Customer)
+                if (value == AccountType.CRM)
                     IsNeedAuthCode = false;
                 else
                     IsNeedAuthCode = isDianjingNeedAuthCode;//加载时使用的是最近一次的上
@@ -150,7 +150,7 @@ namespace EvroVo.Module.Account.ViewModels
         {
             if (string.IsNullOrWhiteSpace(UserName))
             {
-                this.errorNo = DianjingErrNo.REQUIRED_USERNAME;
+                this.errorNo = DianjingErrNo.UserNameEmpty;
                 ErrorMessage = this.errorNo.GetDescription();
                 return false;
             }
@@ -158,7 +158,7 @@ namespace EvroVo.Module.Account.ViewModels
 
             if (string.IsNullOrEmpty(password))
             {
-                this.errorNo = DianjingErrNo.REQUIRED_PASSWORD;
+                this.errorNo = DianjingErrNo.PasswordEmpty;
                 ErrorMessage = this.errorNo.GetDescription();
                 return false;
             }
@@ -167,7 +167,7 @@ namespace EvroVo.Module.Account.ViewModels
             {
                 if (string.IsNullOrEmpty(AuthCode))
                 {
-                    errorNo = DianjingErrNo.REQUIRED_AUTHCODE;
+                    errorNo = DianjingErrNo.NeedAuthCode;
                     ErrorMessage = "请输入验证码";
                     return false;
                 }
@@ -202,13 +202,13 @@ namespace EvroVo.Module.Account.ViewModels
             else
             {
 
-                var pv = new PVModel(PVType.LoginDj, 1);
+                var pv = new PVModel(PVType.CrmLogin, 1);
                 pv.ad_user_id = 0;
 
                 CrmLoginPv remark = new CrmLoginPv();
                 remark.user_id_list = new List<long>();
 
-                LoginResult.LoginStatus = LoginState.OnLine;
+                LoginResult.LoginStatus = LoginState.LoginSuccess;
 
                 foreach (dynamic item in result.Data as IEnumerable<dynamic>)
                 {
@@ -220,7 +220,7 @@ namespace EvroVo.Module.Account.ViewModels
                         UserName = item["user_name"],
                         UserId = Convert.ToInt64(item["id"]),
                         Token = item["token"],
-                        LoginStatus = LoginState.OnLine,
+                        LoginStatus = LoginState.LoginSuccess,
                         SaltCode = item["saltCode"],
                         CRMID = item["advisor_id"]
                     };
@@ -229,7 +229,7 @@ namespace EvroVo.Module.Account.ViewModels
                     {
                         account.CrmRoleId = item["crm_role_id"];
                     }
-                    account.UserType = OptUserType.CrmAccount;
+                    account.UserType = OptUserType.CRM;
 
                     string areaIdStr = item["area_id"];
                     account.AreaID = !string.IsNullOrEmpty(areaIdStr) ? Convert.ToInt32(areaIdStr) : 0;
@@ -256,7 +256,7 @@ namespace EvroVo.Module.Account.ViewModels
 
                 }
 
-                this.LoginResult.UserType = OptUserType.CrmAccount;
+                this.LoginResult.UserType = OptUserType.CRM;
                 this.LoginResult.AdvisorId = this.LoginResult.Accounts.FirstOrDefault().CRMID;
                 pv.remark = remark.ToString();
                 _ea.GetEvent<PVAddEvent>().Publish(pv);
@@ -295,11 +295,11 @@ namespace EvroVo.Module.Account.ViewModels
                     config.OfflineUsers.Add(offlineUser);
                 }
 
-                if (userType == OptUserType.DjMainAccount && this.LoginResult.Accounts.Count > 0)
+                if (userType == OptUserType.Dianjing && this.LoginResult.Accounts.Count > 0)
                 {
                     offlineUser.ID = this.LoginResult.Accounts.First().UserId;
                 }
-                else if (userType != OptUserType.DjMainAccount && !string.IsNullOrEmpty(this.LoginResult.AdvisorId))
+                else if (userType != OptUserType.Dianjing && !string.IsNullOrEmpty(this.LoginResult.AdvisorId))
                 {
                     offlineUser.ID = Convert.ToInt64(this.LoginResult.AdvisorId);
                 }
@@ -323,11 +323,11 @@ namespace EvroVo.Module.Account.ViewModels
 
 
             ErrorMessage = string.Empty;
-            LoginResult.LoginStatus = LoginState.Offline;
+            LoginResult.LoginStatus = LoginState.LoginFail;
             this.LoginResult.Accounts.Clear();
             if (!this.ValidateRequiredFileds(psd))
             {
-                return LoginState.Offline;
+                return LoginState.LoginFail;
             }
 
             psd = isAutoLoginModel ? rememberedPsd : psd.GetMd5Hash();
@@ -342,10 +342,10 @@ namespace EvroVo.Module.Account.ViewModels
                 await this.LoginByCustomer(psd);
             }
 
-            if (this.LoginResult.LoginStatus == LoginState.OnLine)
+            if (this.LoginResult.LoginStatus == LoginState.LoginSuccess)
             {
 
-                if (this.LoginResult.UserType != OptUserType.DjMainAccount)
+                if (this.LoginResult.UserType != OptUserType.Dianjing)
                 {
                     using (var uow = DBContext.CreateUnitOfWork(false))
                     {
@@ -370,7 +370,7 @@ namespace EvroVo.Module.Account.ViewModels
                                     {
                                         item.CrmIDs = string.Empty;
                                         item.CrmName = string.Empty;
-                                        item.OptUserType = OptUserType.DjMainAccount;
+                                        item.OptUserType = OptUserType.Dianjing;
 
                                         userRepo.Update(item);
                                         hasUpdate = true;
@@ -419,16 +419,16 @@ namespace EvroVo.Module.Account.ViewModels
                 }
 
                 this.ProcessPasswordRemember(psd, psdCtl);
-                return LoginState.OnLine;
+                return LoginState.LoginSuccess;
             }
 
-            return LoginState.Offline;
+            return LoginState.LoginFail;
         }
 
         protected virtual async Task<LoginState> Login(object psdCtl)
         {
             var loginResult = await LoginCore(psdCtl);
-            if (loginResult == LoginState.OnLine)
+            if (loginResult == LoginState.LoginSuccess)
                 Close(psdCtl as DependencyObject);
 
             return loginResult;
@@ -448,7 +448,7 @@ namespace EvroVo.Module.Account.ViewModels
 
             if (NeedCheckExistID != null && config.OfflineUsers.Count > 0)
             {
-                var user = config.OfflineUsers.FirstOrDefault(b => b.ID == NeedCheckExistID.Value && b.AccountType == OptUserType.DjMainAccount);
+                var user = config.OfflineUsers.FirstOrDefault(b => b.ID == NeedCheckExistID.Value && b.AccountType == OptUserType.Dianjing);
                 if (user == null)
                 {
                     //根据名片就查询对应的跑车名片
@@ -458,14 +458,14 @@ namespace EvroVo.Module.Account.ViewModels
                         .GetItemByKey(new AdUser { ID = NeedCheckExistID.Value });
                     if (long.TryParse(item.CrmIDs, out crmID))
                     {
-                        user = config.OfflineUsers.FirstOrDefault(b => b.ID == crmID && b.AccountType != OptUserType.DjMainAccount);
+                        user = config.OfflineUsers.FirstOrDefault(b => b.ID == crmID && b.AccountType != OptUserType.Dianjing);
                     }
                 }
                 if (user != null)
                 {
-                    SelectedAccountType = user.AccountType == OptUserType.DjMainAccount || user.AccountType == OptUserType.AreaAccount ?
+                    SelectedAccountType = user.AccountType == OptUserType.Dianjing || user.AccountType == OptUserType.SuperDianjingUser ?
                         AccountType.Dianjing :
-                        AccountType.Customer;
+                        AccountType.CRM;
 
                     UserName = user.UserName;
                     string pwd = string.Empty;
