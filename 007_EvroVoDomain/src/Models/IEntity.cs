@@ -1,7 +1,7 @@
 namespace EvroVo.Domain.Models
 {
     /// <summary>
-    /// 数据库实体的标记接口
+    /// Marker for the rows of the local database.
     /// </summary>
     public interface IEntity
     {

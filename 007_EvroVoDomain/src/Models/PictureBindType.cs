@@ -1,13 +1,10 @@
 namespace EvroVo.Domain.Models
 {
     /// <summary>
-    /// 图片绑定的对象类型
+    /// What a picture is bound to.
     /// </summary>
     public enum PictureBindType
     {
-        /// <summary>
-        /// 推广组
-        /// </summary>
         Group
     }
 }
