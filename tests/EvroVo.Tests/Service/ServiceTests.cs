@@ -70,13 +70,16 @@ namespace EvroVo.Tests.Service
             var captcha = service.GetCaptcha().Result;
             var text = fixture.Server.Passport.CaptchaText(captcha.Item1);
             var signedIn = service.Login("dj_demo", md5, text, captcha.Item1).Result;
+            var salt = new DianjingService().GetSaltCode(signedIn).Result as ResultData;
 
             Assert.Equal(DianjingErrNo.PasswordWrong, wrong.DetailErrorNo);
             Assert.Equal(LoginState.LoginFail, wrong.LoginStatus);
             Assert.Equal(DianjingErrNo.NeedAuthCode, withoutCaptcha.DetailErrorNo);
             Assert.NotEmpty(captcha.Item2);
             Assert.Equal(LoginState.LoginSuccess, signedIn.LoginStatus);
-            Assert.NotNull(fixture.Server.Passport.Session(signedIn.Q, signedIn.T));
+            // The API knows the session by its cookies Q and T.
+            Assert.Equal(0, salt.Errno);
+            Assert.Equal(fixture.Server.Passport.Session(signedIn.Q, signedIn.T).Salt, salt.Data);
         }
 
         [Fact]
