@@ -1,6 +1,7 @@
 using System;
 using EvroVo.Common;
 using Prism.Mvvm;
+using NewLife;
 
 namespace EvroVo.Domain {
     public class CommonItem:BindableBase {

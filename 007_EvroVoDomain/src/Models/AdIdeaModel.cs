@@ -1,5 +1,4 @@
 using EvroVo.Domain.Models;
-using Dapper.FastCrud.Mappings;
 using Prism.Mvvm;
 using System;
 using System.Collections.Generic;

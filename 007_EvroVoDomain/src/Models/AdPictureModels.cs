@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Windows.Media.Imaging;
+using NewLife;
 
 namespace EvroVo.Domain.Models
 {

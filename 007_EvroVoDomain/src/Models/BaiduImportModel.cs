@@ -4,6 +4,7 @@ using EvroVo.Common.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using NewLife;
 
 namespace EvroVo.Domain.Models
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using NewLife;
 
 namespace EvroVo.Domain.Models
 {

@@ -41,6 +41,11 @@ namespace EvroVo.Domain.Models {
         public static IEventAggregator EventAggregator => _EventAggregator ?? (_EventAggregator = ServiceLocator.Current.GetService(typeof(IEventAggregator)) as IEventAggregator);
 
         private static Account currentUser = null;
+        /// <summary>
+        /// Name of the signed-in account, raised with CurrentUser.
+        /// </summary>
+        public static string UserName => CurrentUser?.UserName;
+
         public static Account CurrentUser {
             get => currentUser;
             set {

@@ -1,6 +1,7 @@
 using Prism.Mvvm;
 using System;
 using System.ComponentModel;
+using NewLife;
 
 namespace EvroVo.Domain.Models {
     public class Account : BindableBase {

@@ -2,6 +2,7 @@ namespace EvroVo.Domain.Services
 {
     using System;
     using EvroVo.Domain.Models;
+    using NewLife;
 
     public class ResultData<T>
     {

@@ -3,6 +3,7 @@ using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using NewLife;
 
 namespace EvroVo.Domain.Models.Dto
 {

@@ -4,6 +4,7 @@ using System.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using RestSharp.Deserializers;
+using NewLife;
 
 namespace EvroVo.Domain.Models.Dto
 {

@@ -1,5 +1,6 @@
 using Newtonsoft.Json;
 using System.Collections.Generic;
+using NewLife;
 
 namespace EvroVo.Domain.Models.Dto
 {

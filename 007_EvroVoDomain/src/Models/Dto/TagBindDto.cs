@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using NewLife;
 
 namespace EvroVo.Domain.Models.Dto
 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using NewLife;
 
 namespace EvroVo.Domain.Models.Dto
 {
