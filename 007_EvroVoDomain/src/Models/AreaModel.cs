@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Model = EvroVo.Controls.Data.Area;
+using Model = EvroVo.Domain.Models.Area;
 
 namespace EvroVo.Domain.Models
 {

@@ -109,6 +109,18 @@ namespace EvroVo.Domain.Models
             }
         }
         private double downloadPercent;
+
+        /// <summary>
+        /// Folder beside the program, like its DB folder, that keeps the downloaded upgrade packages.
+        /// </summary>
+        private static string UpgradeFileDownloadFolder
+        {
+            get
+            {
+                return Directory.CreateDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Upgrade")).FullName;
+            }
+        }
+
         private UpgradeAssistant()
         {
             System.Windows.Threading.DispatcherTimer timer = new System.Windows.Threading.DispatcherTimer();
