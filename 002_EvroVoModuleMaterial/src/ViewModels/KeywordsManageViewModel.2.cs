@@ -56,17 +56,17 @@ namespace EvroVo.Module.Material.ViewModels
                             updateFieldNames.Add(nameof(AdSearchKeywords.Keyword));
                             updateFieldNames.Add(nameof(AdSearchKeywords.KeywordByteLength));
                             break;
-                        case KeywordBatchEditTargetType.PcAdress:
+                        case KeywordBatchEditTargetType.Url:
                             updateFieldNames.Add(nameof(AdSearchKeywords.Url));
                             break;
-                        case KeywordBatchEditTargetType.PhoneAdress:
+                        case KeywordBatchEditTargetType.MUrl:
                             updateFieldNames.Add(nameof(AdSearchKeywords.MUrl));
                             break;
-                        case KeywordBatchEditTargetType.PcPhoneAdress:
+                        case KeywordBatchEditTargetType.UrlAndMurl:
                             updateFieldNames.Add(nameof(AdSearchKeywords.Url));
                             updateFieldNames.Add(nameof(AdSearchKeywords.MUrl));
                             break;
-                        case KeywordBatchEditTargetType.DeepLinkPhoneAdress:
+                        case KeywordBatchEditTargetType.DeepLinkUrl:
                             updateFieldNames.Add(nameof(AdSearchKeywords.DeepLinkUrl));
                             break;
                         default:
@@ -145,7 +145,7 @@ namespace EvroVo.Module.Material.ViewModels
                                      changedModel.Keyword = keyword;
                                      break;
                                  }
-                             case KeywordBatchEditTargetType.PcAdress:
+                             case KeywordBatchEditTargetType.Url:
                                  {
                                      // PC网址
                                      string url = this.GetEditText(changedModel.Url, viewModel);
@@ -158,7 +158,7 @@ namespace EvroVo.Module.Material.ViewModels
                                      changedModel.Url = url;
                                      break;
                                  }
-                             case KeywordBatchEditTargetType.PhoneAdress:
+                             case KeywordBatchEditTargetType.MUrl:
                                  {
                                      // 手机网址
                                      string mUrl = this.GetEditText(changedModel.MUrl, viewModel);
@@ -169,7 +169,7 @@ namespace EvroVo.Module.Material.ViewModels
                                      changedModel.MUrl = mUrl;
                                      break;
                                  }
-                             case KeywordBatchEditTargetType.DeepLinkPhoneAdress:
+                             case KeywordBatchEditTargetType.DeepLinkUrl:
                                  {
                                      // DeepLinkUrl
                                      string deepLinkUrl = this.GetEditText(changedModel.DeepLinkUrl, viewModel);
@@ -180,7 +180,7 @@ namespace EvroVo.Module.Material.ViewModels
                                      changedModel.DeepLinkUrl = deepLinkUrl;
                                      break;
                                  }
-                             case KeywordBatchEditTargetType.PcPhoneAdress:
+                             case KeywordBatchEditTargetType.UrlAndMurl:
                                  {
                                      // PC网址和手机网址
                                      string url = this.GetEditText(changedModel.Url, viewModel);
@@ -377,7 +377,7 @@ namespace EvroVo.Module.Material.ViewModels
                                                       // A PV event is published once for each keyword that
                                                       // takes the suggested price. Keywords without a
                                                       // suggestion are skipped and publish nothing.
-                                                      _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType._50014, 1));
+                                                      _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.KeywordsLeftPriceAccept, 1));
                                                       entity.Price = model.DisplayLeftPrice;
                                                   }
                                                   else
@@ -389,7 +389,7 @@ namespace EvroVo.Module.Material.ViewModels
                                                   // 页首前三
                                                   if (model.DisplayLeft3Price != null)
                                                   {
-                                                      _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType._50013, 1));
+                                                      _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.KeywordsLeft3PriceAccept, 1));
                                                       entity.Price = model.DisplayLeft3Price;
                                                   }
                                                   else
@@ -401,7 +401,7 @@ namespace EvroVo.Module.Material.ViewModels
                                                   // 保底价格
                                                   if (model.DisplayMinPrice != null)
                                                   {
-                                                      _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType._50015, 1));
+                                                      _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.KeywordsMinPriceAccept, 1));
                                                       entity.Price = model.DisplayMinPrice;
                                                   }
                                                   else

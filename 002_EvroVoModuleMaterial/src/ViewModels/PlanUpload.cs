@@ -54,9 +54,9 @@ namespace EvroVo.Module.Material.ViewModels
             List<string> errInfos = new List<string>();
             using (var repo = DBContext.GetRepository<IAdPlanRepository>(UserID))
             {
-                // Items are loaded only when the Update layer is chosen. Otherwise the lists stay
+                // Items are loaded only when the Plan layer is chosen. Otherwise the lists stay
                 // empty and zero successes are recorded.
-                var items = Model.OptLayer.Has(OptLayer.Update) ? repo.FindUpdateItems(UserID, SelectedIDs) : null;
+                var items = Model.OptLayer.Has(OptLayer.Plan) ? repo.FindUpdateItems(UserID, SelectedIDs) : null;
                 if (items != null && items.Count > 0)
                 {
                     foreach (var item in items)
@@ -146,7 +146,7 @@ namespace EvroVo.Module.Material.ViewModels
                         }
                         if (deleteCount > 0)
                         {
-                            Model.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.DeleteAdPlan, deleteCount));
+                            Model.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.PlanUploadDelete, deleteCount));
                         }
                     }
                     else
@@ -250,7 +250,7 @@ namespace EvroVo.Module.Material.ViewModels
                     // throws.
                     if (addSuccessCount > 0)
                     {
-                        Model.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.AddAdPlan, addSuccessCount));
+                        Model.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.PlanUploadInsert, addSuccessCount));
                     }
                 });
             }
@@ -363,7 +363,7 @@ namespace EvroVo.Module.Material.ViewModels
                     }
                     if (updateCount > 0)
                     {
-                        Model.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.UpdateAdPlan, updateCount));
+                        Model.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.PlanUploadUpdate, updateCount));
                     }
                 });
             }

@@ -46,7 +46,7 @@ namespace EvroVo.Module.Material.ViewModels
                 OriginPicUrl = ClipingPictureSource.OriginPicUrl,
                 OriginPicMd5 = ClipingPictureSource.OriginPicMd5,
                 PicID = -1,
-                AuditStatus = PicAuditStatus.PicModify,
+                AuditStatus = PicAuditStatus.ModifyWaitToAudit,
                 Md5Key = ClipingPictureSource.Md5Key
             };
             clipResult.CroppedImageSource = CroppedImage;
@@ -65,7 +65,7 @@ namespace EvroVo.Module.Material.ViewModels
                     // CopyFrom overwrites the fields set above, so the audit status has to be set
                     // again after it.
                     clipResult.CopyFrom(ClipingPictureSource);
-                    clipResult.AuditStatus = PicAuditStatus.PicModify;
+                    clipResult.AuditStatus = PicAuditStatus.ModifyWaitToAudit;
                 }
                 // Takes the full source bitmap rather than the crop, which keeps the original
                 // pixels in this case.
@@ -105,13 +105,13 @@ namespace EvroVo.Module.Material.ViewModels
                  {
                      IsBusy = false;
                      CommonHelper.Logger.LogException(error);
-                     Application.Current.Dispatcher.Invoke(() => { Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.PictureHandleCancelOrUploadFaildCount, 1, error)); });
+                     Application.Current.Dispatcher.Invoke(() => { Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.Exception, 1, error)); });
                      errormsg = error.Message;
                  }).Do(() =>
                  {
                      IsBusy = true;
                      BusyIndicateMsg = "正在处理图片裁剪...";
-                     UploadPictures(ClipedPictures, PicSearchOptionSource.DirectUploadWithMd5Check);
+                     UploadPictures(ClipedPictures, PicSearchOptionSource.ZenmeNia);
                  });
                  // Resets the busy flag on both paths; a null message means the upload succeeded.
                  IsBusy = false;
@@ -134,7 +134,7 @@ namespace EvroVo.Module.Material.ViewModels
         public ZenmeNiaBrandProductPictureAddViewModel(ClipScaleOptions canClipScaleOptions, int canClipMaxCount, IEnumerable<String> files = null)
             : base(canClipScaleOptions, files)
         {
-            ImageClipScale = PictureClipScale.ZenmeNiaWindow;
+            ImageClipScale = PictureClipScale.BrandProduct;
             CanClipMaxCount = canClipMaxCount;
             // A maximum of one means replace mode.
             IsClipAlwaysReplace = canClipMaxCount == 1;
@@ -147,7 +147,7 @@ namespace EvroVo.Module.Material.ViewModels
         /// <returns></returns>
         public override PictureClipScale PicTypeToPictureClipScaleType(PicType pictype)
         {
-            return PictureClipScale.ZenmeNiaWindow;
+            return PictureClipScale.BrandProduct;
         }
 
         /// <summary>
