@@ -8,6 +8,7 @@ using System.Threading;
 using EvroVo.Domain.Services;
 using EvroVo.Common.Utils;
 using EvroVo.Domain.Models.Weldetro;
+using NewLife;
 
 namespace EvroVo.Domain.Models
 {
