@@ -5,6 +5,7 @@ using Prism.Mvvm;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using NewLife;
 
 namespace EvroVo.Domain.Models
 {

@@ -8,6 +8,7 @@ using EvroVo.Common.Utils;
 using EvroVo.Domain.Models;
 using EvroVo.Domain.Models.Ad.ZenmeNia;
 using EvroVo.Domain.Data;
+using NewLife;
 
 namespace EvroVo.Domain.Validation
 {

@@ -1,11 +1,10 @@
 using System;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
+using System.Runtime.Serialization;
 using AutoMapper;
 using EvroVo.Domain;
 using EvroVo.Domain.Models;
-using EvroVo.Domain.Services;
-using Unity;
+using EvroVo.Domain.Models.Weldetro;
+using Lannemex.Weldetro;
 using Xunit;
 
 namespace EvroVo.Tests.Domain
@@ -13,32 +12,20 @@ namespace EvroVo.Tests.Domain
     [Collection("Global")]
     public class DomainModuleMapTests
     {
-        /// <summary>
-        /// An ad-platform client that answers every call with an empty result (Errno -1), so the
-        /// error-code and PV timers DomainModule.Init starts find nothing to do.
-        /// </summary>
-        private class EmptyService : RealProxy
+        private static readonly Lazy<bool> Initialized = new Lazy<bool>(() =>
         {
-            public EmptyService() : base(typeof(IDianjingService)) { }
-
-            public override IMessage Invoke(IMessage msg)
-            {
-                var call = (IMethodCallMessage)msg;
-                var type = ((System.Reflection.MethodInfo)call.MethodBase).ReturnType;
-                var value = type.IsValueType || type == typeof(void) ? null : Activator.CreateInstance(type);
-                return new ReturnMessage(value, null, 0, call.LogicalCallContext, call);
-            }
-        }
+            DomainTestContext.Ensure();
+            // The statistics agent cannot be built here (it needs the maker's native machine-id
+            // library); an empty one lets PVManager's upload timer run: its upload fails inside a
+            // logged task.
+            typeof(WeldeTro).GetProperty(nameof(WeldeTro.StatAgent)).SetValue(null, FormatterServices.GetUninitializedObject(typeof(QHStatAgent)));
+            DomainModule.Init();
+            return true;
+        });
 
         private static void Init()
         {
-            DomainTestContext.Ensure();
-            if (!Global.Container.IsRegistered<IDianjingService>())
-            {
-                Global.Container.RegisterInstance((IDianjingService)new EmptyService().GetTransparentProxy());
-            }
-            EvroVo.Domain.Models.Weldetro.WeldeTro.Initialize();
-            DomainModule.Init();
+            Assert.True(Initialized.Value);
         }
 
         [Fact]

@@ -1,8 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 using System.Threading;
 using CommonServiceLocator;
 using EvroVo.Domain.Models;
+using EvroVo.Domain.Services;
 using Prism.Events;
 using Unity;
 
@@ -31,8 +35,26 @@ namespace EvroVo.Tests.Domain
                     SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
                 }
                 Global.Container.RegisterInstance<IEventAggregator>(new EventAggregator());
+                Global.Container.RegisterInstance((IDianjingService)new EmptyService().GetTransparentProxy());
                 ServiceLocator.SetLocatorProvider(() => new ContainerLocator(Global.Container));
                 ready = true;
+            }
+        }
+
+        /// <summary>
+        /// Answers every call with an empty result (Errno -1), so the error-code and PV timers
+        /// find nothing to do.
+        /// </summary>
+        private class EmptyService : RealProxy
+        {
+            public EmptyService() : base(typeof(IDianjingService)) { }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                var type = ((MethodInfo)call.MethodBase).ReturnType;
+                var value = type.IsValueType || type == typeof(void) ? null : Activator.CreateInstance(type);
+                return new ReturnMessage(value, null, 0, call.LogicalCallContext, call);
             }
         }
 

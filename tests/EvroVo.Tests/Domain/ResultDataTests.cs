@@ -1,6 +1,5 @@
 using EvroVo.Domain.Models;
 using EvroVo.Domain.Services;
-using Unity;
 using Xunit;
 
 namespace EvroVo.Tests.Domain
@@ -10,13 +9,8 @@ namespace EvroVo.Tests.Domain
     {
         private static ErrorCodeManager Codes()
         {
+            // The map is filled here instead of by ErrorCodeManager's hourly refresh.
             DomainTestContext.Ensure();
-            if (!Global.Container.IsRegistered<IDianjingService>())
-            {
-                // ErrorCodeManager takes the service when first touched; the map is filled here
-                // instead of by its hourly refresh.
-                Global.Container.RegisterFactory<IDianjingService>(c => null);
-            }
             return ErrorCodeManager.Current;
         }
 

@@ -11,13 +11,13 @@ namespace EvroVo.Tests.Domain
     {
         private static ZenmeNiaWindowItemModel Item(string title, string picture)
         {
+            DomainTestContext.Ensure();
+            Global.CurrentUser = new Account { UserId = 9200, Website = "shop.example" };
             return new ZenmeNiaWindowItemModel { Device = ZenmeNiaDeviceType.PC, Title = title, Picture = picture, Url = "http://www.shop.example/" + title.Length };
         }
 
         private static ZenmeNiaModel<ZenmeNiaWindowItemModel> Window(params ZenmeNiaWindowItemModel[] items)
         {
-            DomainTestContext.Ensure();
-            Global.CurrentUser = new Account { UserId = 9200, Website = "shop.example" };
             return new ZenmeNiaModel<ZenmeNiaWindowItemModel> { Device = ZenmeNiaDeviceType.PC, List = new ObservableCollection<ZenmeNiaWindowItemModel>(items) };
         }
 
