@@ -8,6 +8,7 @@ using EvroVo.Common.Validation;
 using EvroVo.Domain.Data;
 using EvroVo.Domain.Models.Ad.ZenmeNia;
 using EvroVo.Domain.Validation;
+using NewLife;
 
 namespace EvroVo.Domain.Models
 {
