@@ -334,8 +334,8 @@ namespace EvroVo.Module.Material.ViewModels
                 var idBuff = 0;
                 foreach (var index in SelectedIdealIndexs)
                 {
-                    var desc1 = recommand.Description;
-                    var desc2 = recommand.Description2;
+                    var desc1 = recommand.Desc1;
+                    var desc2 = recommand.Desc2;
 
                     // Substring test: true when desc1 is empty or is any substring of the
                     // picture-column title, so an empty recommended description also takes this
@@ -485,8 +485,8 @@ namespace EvroVo.Module.Material.ViewModels
                 foreach (var index in SelectedIdealIndexs)
                 {
                     var caption = recommand.Title;
-                    var desc1 = recommand.Description;
-                    var desc2 = recommand.Description2;
+                    var desc1 = recommand.Desc1;
+                    var desc2 = recommand.Desc2;
 
                     // Same substring test as in the description-only flow. When a picture is
                     // applied here, the title is still written but both descriptions become empty.

@@ -21,7 +21,6 @@ using EvroVo.Common.Clips;
 using EvroVo.Controls.Validation;
 using Newtonsoft.Json;
 using EvroVo.Module.Material.Views;
-using FontStyle = EvroVo.Domain.Models.FontStyle;
 using EvroVo.Domain.Models.ReportEnumAndTriliteral;
 using System.Reflection;
 using System.Security.Policy;
