@@ -39,7 +39,7 @@ namespace EvroVo.Common.Utils
         /// Length in bytes as the ad platform counts it: an ASCII character counts one, any other
         /// two. Null counts zero.
         /// </summary>
-        public static int GetUnicodeLength(string str)
+        public static int GetUnicodeLength(this string str)
         {
             if (string.IsNullOrEmpty(str))
             {

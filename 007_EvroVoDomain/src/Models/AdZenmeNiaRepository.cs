@@ -1,4 +1,5 @@
 using Dapper;
+using NewLife;
 using EvroVo.Common.Utils;
 using EvroVo.Domain.Data;
 using EvroVo.Domain.Data.Repositories;

@@ -1,4 +1,5 @@
 using Dapper;
+using NewLife;
 using Dapper.FastCrud;
 using EvroVo.Common;
 using Utils = EvroVo.Common.Utils;

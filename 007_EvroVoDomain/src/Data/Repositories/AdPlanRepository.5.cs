@@ -8,6 +8,7 @@ using System.Collections.ObjectModel;
 using System.Data;
 using System.Linq;
 using System.Threading.Tasks;
+using NewLife;
 
 namespace EvroVo.Domain.Data.Repositories
 {
@@ -157,7 +158,7 @@ namespace EvroVo.Domain.Data.Repositories
             }
             if (isExceptGoodsPlan)
             {
-                where.Add($"p.Type={(int)PlanType.Normal}");
+                where.Add($"p.Type={(int)PlanType.NormalPlan}");
             }
             var having = "";
             var join = "";

@@ -1,5 +1,6 @@
 #region Using
 using Dapper;
+using NewLife;
 using Dapper.FastCrud;
 using EvroVo.Common.Utils;
 using EvroVo.Domain.Models;

@@ -129,7 +129,7 @@ namespace EvroVo.Domain.Data.Repositories
             strSql += " group by AdGroup.ID";
 
             var Data = dbConnection.Query(strSql)
-                .ToDictionary(b => (long)b.GroupID,
+                .ToDictionary<dynamic, long, AdPictureGroupBindDataSourceModel>(b => (long)b.GroupID,
                 b => b.Picture == null || string.IsNullOrEmpty(b.Picture)?null : JsonConvert.DeserializeObject<AdPictureGroupBindDataSourceModel>(b.Picture));
             if (Data != null)
             {
