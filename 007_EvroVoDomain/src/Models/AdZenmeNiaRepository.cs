@@ -1,4 +1,5 @@
 using Dapper;
+using NewLife;
 using EvroVo.Common.Utils;
 using EvroVo.Domain.Data;
 using EvroVo.Domain.Data.Repositories;
@@ -609,14 +610,13 @@ namespace EvroVo.Domain.Models
             {
                 return DBHelper.QueryByMultiTask<T>(DBRepositoryType.MaterialData, model.AdUserID, sqlTemplate, total, cancellationToken, stepCallback);
             }
-            return DBHelper.SafeQueryIgnoreInterrupt<T>(() => dbConnection.Query<T>(
+            return DBHelper.SafeQueryIgnoreInterrupt<T>(() => dbConnection.QueryWithProgress<T>(
                                 new CommandDefinition(sqlTemplate,
                                                      transaction:null,
                                                      commandTimeout:null,
                                                      commandType:null,
                                                      flags: CommandFlags.None,
-                                                     cancellationToken: cancellationToken,
-                                                     progress: stepCallback)));
+                                                     cancellationToken: cancellationToken), stepCallback));
         }
 
         /// <summary>
