@@ -80,7 +80,7 @@ namespace EvroVo.Common.Utils
         /// <summary>
         /// The text without leading and trailing white space (full-width spaces too); null stays null.
         /// </summary>
-        public static string TrimSpace(string str)
+        public static string TrimSpace(this string str)
         {
             return str?.Trim();
         }
@@ -88,7 +88,7 @@ namespace EvroVo.Common.Utils
         /// <summary>
         /// The trimmed text, or an empty string for null.
         /// </summary>
-        public static string TrimNull(string str)
+        public static string TrimNull(this string str)
         {
             return str == null ? string.Empty : str.Trim();
         }
@@ -109,7 +109,7 @@ namespace EvroVo.Common.Utils
         /// <summary>
         /// A value for a CSV file: quoted, with quotes doubled, when it holds a comma, a quote or a line break.
         /// </summary>
-        public static string FormatCsvValue(string value)
+        public static string FormatCsvValue(this string value)
         {
             if (string.IsNullOrEmpty(value))
             {
@@ -181,7 +181,7 @@ namespace EvroVo.Common.Utils
         /// <summary>
         /// Puts "http://" before an address that has no http:// or https:// in front.
         /// </summary>
-        public static string AddHttpPrefix(string url)
+        public static string AddHttpPrefix(this string url)
         {
             if (string.IsNullOrWhiteSpace(url)
                 || url.StartsWith("http://", StringComparison.OrdinalIgnoreCase)
@@ -217,7 +217,7 @@ namespace EvroVo.Common.Utils
         /// True when the address's host is the account's registered site, or one of the allowed
         /// sites (lists split by commas, semicolons, '|' or white space), or a subdomain of one.
         /// </summary>
-        public static bool IsAllowDomain(string url, string website, string allowWebsite, string mobileAllowWebsite)
+        public static bool IsAllowDomain(this string url, string website, string allowWebsite, string mobileAllowWebsite = null)
         {
             var host = GetHost(url);
             if (host == null)
