@@ -3,6 +3,7 @@ using Newtonsoft.Json.Linq;
 using Prism.Mvvm;
 using System;
 using Unity;
+using EvroVo.Common.Extensions;
 using System.ComponentModel.DataAnnotations;
 
 namespace EvroVo.Domain.Models

@@ -1,4 +1,5 @@
 using Newtonsoft.Json;
+using EvroVo.Common.Extensions;
 using EvroVo.Domain.Data;
 using System.IO;
 

@@ -7,6 +7,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using EvroVo.Domain.Data;
 using EvroVo.Domain.Data.Repositories;
+using EvroVo.Common.Extensions;
 using EvroVo.Controls.Virtualize;
 using EvroVo.Domain.Events;
 using EvroVo.Domain.Models.Dto;
