@@ -560,7 +560,7 @@ namespace EvroVo.Domain.Models
                 groupLocalIDLst.Clear();
                 planLocalIDLst.Clear();
             });
-            return (idLst, groupLocalIDLst, planLocalIDLst);
+            return new { IdLst = idLst, GroupLocalIDLst = groupLocalIDLst, PlanLocalIDLst = planLocalIDLst };
         }
 
 

@@ -201,7 +201,7 @@ namespace EvroVo.Domain.Models
             using (var advertRepo = DBContext.GetRepository<IAdAdvertRepository>())
             using (var planRepo = DBContext.GetRepository<IAdPlanRepository>())
             {
-                var query = advertRepo.GetItemsID(adUserID, adPlanId, adGroupId, tables, order, filters);
+                dynamic query = advertRepo.GetItemsID(adUserID, adPlanId, adGroupId, tables, order, filters);
                 this.GroupLocalIds = query.GroupLocalIDLst as List<long>;
                 // These lists can be large and are kept for the provider's lifetime, so spare
                 // capacity is released.

@@ -899,7 +899,7 @@ namespace EvroVo.Domain.Data.Repositories
                 groupLocalIDLst.Clear();
                 planLocalIDLst.Clear();
             });
-            return new { idLst, groupLocalIDLst, planLocalIDLst };
+            return new { IdLst = idLst, GroupLocalIDLst = groupLocalIDLst, PlanLocalIDLst = planLocalIDLst };
         }
 
         /// <summary>
