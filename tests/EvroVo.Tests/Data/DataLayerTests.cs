@@ -66,6 +66,27 @@ namespace EvroVo.Tests.Data
         }
 
         [Fact]
+        public void EveryRegisteredRepositoryResolvesOnItsDatabase()
+        {
+            using (var world = new DataDomain())
+            {
+                var names = (string[])world.Run(() => new IRepository[]
+                {
+                    DBContext.GetRepository<IUserRepository>(), DBContext.GetRepository<IBookReportRepository>(), DBContext.GetRepository<ISettingRepository>(),
+                    DBContext.GetRepository<IAreaRepository>(), DBContext.GetRepository<ICreativeIndustryRepository>(), DBContext.GetRepository<IAdPlanRepository>(User),
+                    DBContext.GetRepository<IAdGroupRepository>(User), DBContext.GetRepository<IAdGroupRptRepository>(User), DBContext.GetRepository<IAdAdvertRepository>(User),
+                    DBContext.GetRepository<IAdAdvertRptRepository>(User), DBContext.GetRepository<IAdSearchKeywordsRepository>(User),
+                    DBContext.GetRepository<IAdSearchKeywordsRptRepository>(User), DBContext.GetRepository<IPictureRepository>(User),
+                    DBContext.GetRepository<IPictureBindRepository>(User), DBContext.GetRepository<IAdZenmeNiaRepository>(User), DBContext.GetRepository<ITagRepository>(User)
+                }.Select(r => r.GetType().Name).ToArray());
+
+                Assert.Equal(new[] { "UserRepository", "BookReportRepository", "SettingRepository", "AreaRepository", "CreativeIndustryRepository", "AdPlanRepository",
+                    "AdGroupRepository", "AdGroupRptRepository", "AdAdvertRepository", "AdAdvertRptRepository", "AdSearchKeywordsRepository",
+                    "AdSearchKeywordsRptRepository", "PictureRepository", "PictureRepository", "AdZenmeNiaRepository", "TagRepository" }, names);
+            }
+        }
+
+        [Fact]
         public void UnitOfWorkKeepsNothingUnlessCommitted()
         {
             using (var world = new DataDomain())
