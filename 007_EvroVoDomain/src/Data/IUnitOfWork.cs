@@ -18,5 +18,15 @@ namespace EvroVo.Domain.Data
         /// without Commit.
         /// </summary>
         void Commit();
+
+        /// <summary>
+        /// 当前用户物料库中加入本事务的批量插入
+        /// </summary>
+        IBulkInsert<TEntity> GetBulkInsert<TEntity>();
+
+        /// <summary>
+        /// 在本事务中对当前用户的物料库执行SQL
+        /// </summary>
+        int Execute(string sql);
     }
 }
