@@ -36,6 +36,12 @@ namespace EvroVo.Tests.Data
 
         public void Dispose()
         {
+            // Mono 6.8 crashes when a later domain loads these assemblies after one was unloaded,
+            // so there the domain stays loaded (its open files do not block the delete on Linux).
+            if (Type.GetType("Mono.Runtime") == null)
+            {
+                AppDomain.Unload(_domain);
+            }
             Directory.Delete(BaseDirectory, true);
         }
 
