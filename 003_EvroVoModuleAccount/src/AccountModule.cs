@@ -1,4 +1,4 @@
-using Microsoft.Practices.Unity;
+using Unity;
 using EvroVo.Common;
 using EvroVo.Controls;
 using EvroVo.Controls.Interfaces;
@@ -11,6 +11,7 @@ using Prism.Modularity;
 using Prism.Regions;
 using Prism.Unity;
 using System.Windows;
+using AccountOverview = EvroVo.Module.Account.Views.AccountOverview;
 
 namespace EvroVo.Module.Account
 {
@@ -66,9 +67,18 @@ namespace EvroVo.Module.Account
                 wnd.ShowDialog();
                 return wnd.DataContext;
             });
+            ModalInteractManager.Instance.Register(ModalInteractType.AccountConsume, (para) =>
+            {
+                AccountConsume wnd = new AccountConsume();
+                wnd.DataContext = para as AccountConsumeViewModel ?? new AccountConsumeViewModel();
+                wnd.Owner = Application.Current.MainWindow;
+                wnd.ShowDialog();
+                return wnd.DataContext;
+            });
             ModalInteractManager.Instance.Register(ModalInteractType.StartPage, (para) =>
             {
                 StartPage startPage = new StartPage();
+                startPage.DataContext = new StartPageViewModel(_eventAggregator);
                 // The main window is hidden and swapped out so the start page owns the session. It
                 // is restored only on a successful login.
                 Application.Current.MainWindow.Hide();
@@ -76,8 +86,6 @@ namespace EvroVo.Module.Account
                 Application.Current.MainWindow = startPage;
                 startPage.ShowDialog();
                 var vm = startPage.DataContext as StartPageViewModel;
-                // Assumes the start page's DataContext is a StartPageViewModel. Any other type
-                // makes vm null and this line throws.
                 if (vm.UserLoginState == LoginState.LoginSuccess)
                 { 
                     Application.Current.MainWindow = mainWindow;

@@ -1,4 +1,4 @@
-using EvroVo.Common.Extensions;
+using NewLife;
 using EvroVo.Domain.Models;
 using OxyPlot;
 using OxyPlot.Axes;

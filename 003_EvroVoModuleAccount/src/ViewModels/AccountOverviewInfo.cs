@@ -1,5 +1,4 @@
 using EvroVo.Domain.Models;
-using EvroVo.Domain.ViewModels;
 using System;
 
 namespace EvroVo.Module.Account.ViewModels

@@ -15,7 +15,7 @@ using System.Windows.Controls;
 using EvroVo.Common.Interfaces;
 using EvroVo.Common.Commands;
 using System.Windows.Media;
-using EvroVo.Common.Extensions;
+using NewLife;
 using EvroVo.Common.Utils;
 using System.Security.Cryptography;
 using EvroVo.Domain.Data.Repositories;
@@ -330,7 +330,7 @@ namespace EvroVo.Module.Account.ViewModels
                 return LoginState.LoginFail;
             }
 
-            psd = isAutoLoginModel ? rememberedPsd : psd.GetMd5Hash();
+            psd = isAutoLoginModel ? rememberedPsd : CommonHelper.GetMd5Hash(psd);
 
 
             if (this.SelectedAccountType == AccountType.Dianjing)

@@ -1,6 +1,9 @@
+using EvroVo.Module.Account.ViewModels;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System.Windows.Data;
 using System.Windows.Media;
 
 namespace EvroVo.Module.Account.Views
@@ -13,6 +16,34 @@ namespace EvroVo.Module.Account.Views
         public AccountOverview()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// Built through the container on navigation, with its view model; each grid column
+        /// that the column chooser offers shows while its entry is checked.
+        /// </summary>
+        public AccountOverview(AccountOverviewViewModel viewModel) : this()
+        {
+            DataContext = viewModel;
+            foreach (var column in accountDg.Columns)
+            {
+                var columnSelect = viewModel.ColumnSelectSource.FirstOrDefault(b => b.ColumnMemberPath == column.SortMemberPath);
+                if (columnSelect != null)
+                {
+                    BindingOperations.SetBinding(column, DataGridColumn.VisibilityProperty,
+                        new Binding("IsChecked") { Source = columnSelect, Converter = new BooleanToVisibilityConverter() });
+                }
+            }
+        }
+
+        private void OnLoaded(object sender, RoutedEventArgs e)
+        {
+            (DataContext as AccountOverviewViewModel)?.OnLoadCmd.Execute();
+        }
+
+        private void OnAccountDgSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            (DataContext as AccountOverviewViewModel)?.SelectionChangeCmd.Execute(accountDg.SelectedItems.Cast<object>().ToList());
         }
 
         /// <summary>

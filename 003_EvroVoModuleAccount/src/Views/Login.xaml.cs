@@ -1,4 +1,6 @@
 using EvroVo.Controls;
+using EvroVo.Module.Account.ViewModels;
+using System.Windows.Controls;
 using System.Windows;
 
 namespace EvroVo.Module.Account.Views
@@ -19,6 +21,19 @@ namespace EvroVo.Module.Account.Views
         private void CloseBtnClick(object sender, RoutedEventArgs e)
         {
             this.Close();
+        }
+
+        /// <summary>
+        /// Hands the password box to the view model, which fills in a remembered password.
+        /// </summary>
+        private void OnPasswordBoxLoaded(object sender, RoutedEventArgs e)
+        {
+            (DataContext as LoginViewModel)?.PasswordBoxLoadCmd.Execute(psd);
+        }
+
+        private void OnAccountTypeSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            (DataContext as LoginViewModel)?.OnSelectedAccountTypeChangeCmd.Execute();
         }
     }
 }

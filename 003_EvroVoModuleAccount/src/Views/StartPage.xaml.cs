@@ -1,4 +1,7 @@
 using EvroVo.Controls;
+using EvroVo.Module.Account.ViewModels;
+using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Input;
 
 namespace EvroVo.Module.Account.Views
@@ -25,6 +28,19 @@ namespace EvroVo.Module.Account.Views
         {
             //屏蔽窗体最大化
             e.Handled = true;
+        }
+
+        /// <summary>
+        /// Hands the password box to the view model, which fills in a remembered password.
+        /// </summary>
+        private void OnPasswordBoxLoaded(object sender, RoutedEventArgs e)
+        {
+            (DataContext as LoginViewModel)?.PasswordBoxLoadCmd.Execute(psd);
+        }
+
+        private void OnAccountTypeSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            (DataContext as LoginViewModel)?.OnSelectedAccountTypeChangeCmd.Execute();
         }
     }
 }

@@ -51,6 +51,7 @@ namespace EvroVo.Shell.Views
                 {
                     MenuLb.SelectedItem = value;
                 }
+                ShowLinks(value);
             }
         }
 
@@ -75,6 +76,28 @@ namespace EvroVo.Shell.Views
             {
                 MenuLb.SelectedItem = SelectedLinkGroup;
             }
+        }
+
+        /// <summary>
+        /// Menu-ListBox选择项改变事件处理程序
+        /// </summary>
+        private void OnSelectedLinkGroupChanged(object sender, SelectionChangedEventArgs e)
+        {
+            SelectedLinkGroup = MenuLb.SelectedItem as LinkGroup;
+        }
+
+        /// <summary>
+        /// Lists the group's links in SubMenuLb with its selected link chosen, which sets
+        /// SelectedSource to that link's source.
+        /// </summary>
+        private void ShowLinks(LinkGroup linkGroup)
+        {
+            if (SubMenuLb == null)
+            {
+                return;
+            }
+            SubMenuLb.ItemsSource = linkGroup?.Links;
+            SubMenuLb.SelectedItem = linkGroup?.SelectedLink;
         }
 
         /// <summary>
