@@ -5,6 +5,7 @@ using EvroVo.Domain.Models;
 using EvroVo.Domain.Models.Dto;
 using EvroVo.Domain.Services;
 using EvroVo.Shell.Helper;
+using static NewLife.EnumHelper;
 using Prism.Commands;
 using Prism.Mvvm;
 using System;
