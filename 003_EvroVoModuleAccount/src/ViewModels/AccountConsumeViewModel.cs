@@ -1,3 +1,4 @@
+using EvroVo.Common.Extensions;
 using NewLife;
 using EvroVo.Domain.Models;
 using OxyPlot;

@@ -17,6 +17,7 @@ using System.Windows;
 using EvroVo.Domain.Services;
 using EvroVo.Domain.Data;
 using System.Windows.Data;
+using EvroVo.Common.Extensions;
 using NewLife;
 using EvroVo.Domain.Data.Repositories;
 using EvroVo.Common;

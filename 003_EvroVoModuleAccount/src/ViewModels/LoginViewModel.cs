@@ -15,6 +15,7 @@ using System.Windows.Controls;
 using EvroVo.Common.Interfaces;
 using EvroVo.Common.Commands;
 using System.Windows.Media;
+using EvroVo.Common.Extensions;
 using NewLife;
 using EvroVo.Common.Utils;
 using System.Security.Cryptography;
