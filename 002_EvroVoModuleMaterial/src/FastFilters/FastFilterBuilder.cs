@@ -1,10 +1,9 @@
 using EvroVo.Common.Utils;
+using NewLife;
 using EvroVo.Controls.SearchFilter;
 using EvroVo.Domain.Models;
 using System;
 using System.Collections.Generic;
-using System.DynamicObjectLink;
-using System.DynamicObjectLink.ConditionItems;
 
 namespace EvroVo.Module.Material.FastFilters
 {
@@ -18,7 +17,8 @@ namespace EvroVo.Module.Material.FastFilters
         static FastFilterBuilder()
         {
             // Only the types registered here can be created. Any other FastFilterType makes
-            // CreateFastFilter return null.
+            // CreateFastFilter return null. The delivery page's filter tree offers the local-change
+            // and error filters, so their builders are registered too.
             ConvenientFilterBulders.Add(FastFilterType.KeyWordLowerThanLeft3Price, BuildFilterKeyWordLowerThanLeft3Price);
             ConvenientFilterBulders.Add(FastFilterType.KeyWordLowerThanLeftPrice, BuildFilterKeyWordLowerThanLeftPrice);
             ConvenientFilterBulders.Add(FastFilterType.KeyWordLowerThanMinPrice, BuildFilterKeyWordLowerThanMinPrice);
@@ -28,6 +28,11 @@ namespace EvroVo.Module.Material.FastFilters
             ConvenientFilterBulders.Add(FastFilterType.GroupHasNoKeyword, BuildFilterGroupHasNoKeyword);
             ConvenientFilterBulders.Add(FastFilterType.GroupHasNoIdea, BuildFilterGroupHasNoIdea);
             ConvenientFilterBulders.Add(FastFilterType.GroupHasNoValidIdea, BuildFilterGroupHasNoValidIdea);
+            ConvenientFilterBulders.Add(FastFilterType.MaterialWaitToUpload, BuildFilterMaterialWaitToUpload);
+            ConvenientFilterBulders.Add(FastFilterType.MaterialLocalAdd, BuildFilterMaterialLocalAdd);
+            ConvenientFilterBulders.Add(FastFilterType.MaterialLocalModify, BuildFilterMaterialLocalModify);
+            ConvenientFilterBulders.Add(FastFilterType.MaterialLocalDelete, BuildFilterMaterialLocalDelete);
+            ConvenientFilterBulders.Add(FastFilterType.MaterialHasError, BuildFilteMaterialHasError);
         }
 
         #region 构建各个快捷筛选
