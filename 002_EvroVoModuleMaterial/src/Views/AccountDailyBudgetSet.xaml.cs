@@ -1,0 +1,13 @@
+namespace EvroVo.Module.Material.Views
+{
+    /// <summary>
+    /// The account's daily budget dialog; its view model is AccountDailyBudgetSetViewModle.
+    /// </summary>
+    public partial class AccountDailyBudgetSet : EvroVo.Controls.DialogWindow
+    {
+        public AccountDailyBudgetSet()
+        {
+            InitializeComponent();
+        }
+    }
+}
