@@ -60,7 +60,7 @@ namespace EvroVo.Module.Material.ViewModels
             //全国的下级
             SubNodes = RootNode.Children;
             //数据绑定
-            RootNode.InitializeRoot(RootNode);
+            RootNode.InitializeRoot(RootNode, true);
             InitSelected();
         }
 
