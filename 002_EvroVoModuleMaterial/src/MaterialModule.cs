@@ -42,11 +42,23 @@ namespace EvroVo.Module.Material
             // Sub-menu 0 of root 2 is the delivery-management page (SetCurrentMenu(2,0)).
             RegisterDeliveryManage();
 
+            // The account bar: current account, download and upload.
+            _container.RegisterTypeForNavigation<GlobalAccount>();
+            _regionManager.RequestNavigate(HeaderRegion, nameof(GlobalAccount));
+
             // Each handler shows its window modally over the main window and returns the view
             // model the caller passed, which the caller reads once the window closes.
             ModalInteractManager.Instance.Register(ModalInteractType.AccountDailyBudgetSet, (para) =>
             {
                 return ShowDialog(new AccountDailyBudgetSet(), para);
+            });
+            ModalInteractManager.Instance.Register(ModalInteractType.AccountIpExcludeSet, (para) =>
+            {
+                return ShowDialog(new IpExcludeSet(), para);
+            });
+            ModalInteractManager.Instance.Register(ModalInteractType.AreaSelect, (para) =>
+            {
+                return ShowDialog(new AreaChoose(), para);
             });
         }
 

@@ -60,7 +60,7 @@ namespace EvroVo.StandIn.Server
         public string this[string key] => Form.TryGetValue(key, out var value) ? value : null;
     }
 
-    public class AdApiStandIn
+    public partial class AdApiStandIn
     {
         private const int ReqExpire = 10010, ParamCallId = 90006, ParamSignature = 90007, PermUserData = 90003,
             InvalidAccessToken = 80102, AccountNotExist = 20301, PasswordWrong = 5009, BudgetBelowMini = 20501,
@@ -107,6 +107,7 @@ namespace EvroVo.StandIn.Server
             Map(server, "client/noticeList", true, c => Notices);
             Map(server, "client/errorCodeList", true, c => new JObject { { "list", ErrorCodes } });
             Map(server, "client/savePv", true, SavePv);
+            MapReferenceData(server);
             server.Map("/_debug/pv", context => StandInServer.Reply(context, 200, JsonConvert.SerializeObject(Pvs), "application/json"));
         }
 

@@ -21,7 +21,15 @@ namespace EvroVo.StandIn.Server
         public StandInServer()
         {
             Stats = new StatCollector(this);
+            Passport = new PassportStandIn(this);
+            Api = new AdApiStandIn(this, Passport);
         }
+
+        /// <summary>The passport sign-in (request.php) and its sessions.</summary>
+        public PassportStandIn Passport { get; }
+
+        /// <summary>The ad platform's API (/eapi/...): accounts, reports, client calls, PVs.</summary>
+        public AdApiStandIn Api { get; }
 
         /// <summary>The statistics collector and the packages it received.</summary>
         public StatCollector Stats { get; }

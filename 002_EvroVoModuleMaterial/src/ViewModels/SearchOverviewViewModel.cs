@@ -15,6 +15,7 @@ using EvroVo.Domain.Events;
 using EvroVo.Domain.Models;
 using EvroVo.Domain.Models.Dto.Advert;
 using EvroVo.Domain.Services;
+using NewLife;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
