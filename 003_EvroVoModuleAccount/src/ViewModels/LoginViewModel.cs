@@ -16,6 +16,7 @@ using EvroVo.Common.Interfaces;
 using EvroVo.Common.Commands;
 using System.Windows.Media;
 using EvroVo.Common.Extensions;
+using NewLife;
 using EvroVo.Common.Utils;
 using System.Security.Cryptography;
 using EvroVo.Domain.Data.Repositories;
@@ -330,7 +331,7 @@ namespace EvroVo.Module.Account.ViewModels
                 return LoginState.LoginFail;
             }
 
-            psd = isAutoLoginModel ? rememberedPsd : psd.GetMd5Hash();
+            psd = isAutoLoginModel ? rememberedPsd : CommonHelper.GetMd5Hash(psd);
 
 
             if (this.SelectedAccountType == AccountType.Dianjing)
