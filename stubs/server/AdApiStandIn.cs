@@ -173,7 +173,7 @@ namespace EvroVo.StandIn.Server
             return form;
         }
 
-        private void Map(StandInServer server, string resource, bool anonymous, Func<ApiCall, object> handler)
+        internal void Map(StandInServer server, string resource, bool anonymous, Func<ApiCall, object> handler)
         {
             server.Map("/eapi/" + resource, context =>
             {

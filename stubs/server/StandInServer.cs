@@ -23,6 +23,7 @@ namespace EvroVo.StandIn.Server
             Stats = new StatCollector(this);
             Passport = new PassportStandIn(this);
             Api = new AdApiStandIn(this, Passport);
+            Material = new MaterialStandIn(this, Api);
         }
 
         /// <summary>The passport sign-in (request.php) and its sessions.</summary>
@@ -30,6 +31,9 @@ namespace EvroVo.StandIn.Server
 
         /// <summary>The ad platform's API (/eapi/...): accounts, reports, client calls, PVs.</summary>
         public AdApiStandIn Api { get; }
+
+        /// <summary>The accounts' material (plans, groups, keywords, creatives, advanced styles) and its download tasks.</summary>
+        public MaterialStandIn Material { get; }
 
         /// <summary>The statistics collector and the packages it received.</summary>
         public StatCollector Stats { get; }

@@ -2,7 +2,6 @@ using System.ComponentModel;
 using System.Windows;
 using Prism.Commands;
 using Prism.Mvvm;
-using EvroVo.Common.Helpers;
 using EvroVo.Controls;
 
 namespace EvroVo.Module.Material.ViewModels

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows;
+using NewLife;
 
 namespace EvroVo.Module.Material.ViewModels
 {

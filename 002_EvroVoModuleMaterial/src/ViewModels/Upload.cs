@@ -3,7 +3,6 @@ using EvroVo.Domain.Data;
 using EvroVo.Domain.Data.Repositories;
 using EvroVo.Domain.Events;
 using EvroVo.Domain.Models;
-using EvroVo.Domain.Models.Chunk;
 using EvroVo.Domain.Models.Dto;
 using EvroVo.Domain.Services;
 using Prism.Mvvm;
@@ -66,16 +65,16 @@ namespace EvroVo.Module.Material.ViewModels
                 // The value is rounded to whole gigabytes before being shown with two decimals.
                 // For example, 8191 becomes 8.00GB. At 1536 or less it rounds to 1 or 0, so it is
                 // shown in MB instead.
-                double gb = Math.Round(NewLife.Runtime.PhysicalMemory / 1024.0);
-                return gb > 1 ? $"{gb:f2}GB" : $"{NewLife.Runtime.PhysicalMemory:f2}MB";
+                double gb = Math.Round((NewLife.MachineInfo.GetCurrent().Memory >> 20) / 1024.0);
+                return gb > 1 ? $"{gb:f2}GB" : $"{(NewLife.MachineInfo.GetCurrent().Memory >> 20):f2}MB";
             }
         }
         public string AvailableMemory
         {
             get
             {
-                double gb = Math.Round(NewLife.Runtime.AvailableMemory / 1024.0);
-                return gb > 1 ? $"{gb:f2}GB" : $"{NewLife.Runtime.AvailableMemory:f2}MB";
+                double gb = Math.Round((NewLife.MachineInfo.GetCurrent().AvailableMemory >> 20) / 1024.0);
+                return gb > 1 ? $"{gb:f2}GB" : $"{(NewLife.MachineInfo.GetCurrent().AvailableMemory >> 20):f2}MB";
             }
         }
         public DateTime StartDate { get; set; }
