@@ -60,6 +60,54 @@ namespace EvroVo.Module.Material
             {
                 return ShowDialog(new AreaChoose(), para);
             });
+
+            // Download and upload (issue 14): the account bar's download asks first, then runs the
+            // download in its progress dialog, which can be sent to the background by switching
+            // account; the upload dialogs run UploadViewModel (the caller's, or one over the whole
+            // account).
+            ModalInteractManager.Instance.Register(ModalInteractType.ConfirmMaterialDownload, (para) =>
+            {
+                return ShowDialog(new ConfirmDownloadMaterial(), para ?? new ConfirmDownloadMaterialViewModel());
+            });
+            ModalInteractManager.Instance.Register(ModalInteractType.MaterialDownload, (para) =>
+            {
+                var account = Global.CurrentUser;
+                var confirm = new ConfirmDownloadMaterialViewModel();
+                using (var repo = EvroVo.Domain.Data.DBContext.GetRepository<EvroVo.Domain.Data.Repositories.IAdPlanRepository>(account.UserId))
+                {
+                    confirm.PlanCount = System.Linq.Enumerable.Count(repo.FindItemsAsync(account.UserId).Result);
+                }
+                ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.ConfirmMaterialDownload, confirm);
+                if (confirm.ExitMode != DialogExitMode.Confirm)
+                {
+                    return confirm;
+                }
+                var indicator = new DownloadProcessIndicatorViewModel(account.UserId) { SubTitle = account.UserName };
+                var downloader = new MaterialDownloader(account);
+                var dispatcher = Application.Current.Dispatcher;
+                indicator.ProcessAction = (steps, tokenSource) => System.Threading.Tasks.Task.Run(() => downloader.Run((step, description) => dispatcher.Invoke(() =>
+                {
+                    steps.GotoStep(step, description);
+                    if (step == MaterialDownloadStep.Complete)
+                    {
+                        indicator.CloseButtonCaption = "完成";
+                    }
+                    indicator.ScrollDetailsInfoToEnd();
+                }), tokenSource.Token));
+                indicator.BeginProcess();
+                indicator.ShowDialog();
+                return indicator;
+            });
+            ModalInteractManager.Instance.Register(ModalInteractType.SelectAccount, (para) =>
+            {
+                return ShowDialog(new SelectAccount(), new SelectAccountViewModel(para as IBackGroundWorker));
+            });
+            ModalInteractManager.Instance.Register(ModalInteractType.MaterialUpload, (para) =>
+            {
+                var model = para as UploadViewModel ?? new UploadViewModel(_eventAggregator);
+                model.Start();
+                return ShowDialog(new Upload(), model);
+            });
         }
 
         /// <summary>

@@ -170,7 +170,7 @@ namespace EvroVo.Module.Material.ViewModels
                 ((FrameworkElement)associatedView).DataContext = null;
                 associatedView.Close();
             }
-            IEventAggregator eventAggregator = Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetService(typeof(IEventAggregator)) as IEventAggregator;
+            IEventAggregator eventAggregator = CommonServiceLocator.ServiceLocator.Current.GetService(typeof(IEventAggregator)) as IEventAggregator;
             // Published so a background manager can track this worker after the window is gone.
             eventAggregator.GetEvent<BackGroundWorkerPostEvent>().Publish(this);
         }
@@ -221,7 +221,7 @@ namespace EvroVo.Module.Material.ViewModels
             var selectChildWnd = (ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.SelectAccount, this) as SelectAccountViewModel);
             if (selectChildWnd.ExitMode == DialogExitMode.Confirm)
             {
-                IEventAggregator eventAggregator = Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetService(typeof(IEventAggregator)) as IEventAggregator;
+                IEventAggregator eventAggregator = CommonServiceLocator.ServiceLocator.Current.GetService(typeof(IEventAggregator)) as IEventAggregator;
                 eventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.SwitchUser, 1));
                 // The dialog goes to the background before the current user changes, so the
                 // running download keeps its OperateUserId and is not tied to the newly selected

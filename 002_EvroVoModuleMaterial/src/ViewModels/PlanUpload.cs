@@ -6,6 +6,7 @@ using EvroVo.Domain.Models;
 using EvroVo.Domain.Models.Dto;
 using EvroVo.Domain.Services;
 using Prism.Mvvm;
+using NewLife;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
