@@ -29,7 +29,7 @@ namespace EvroVo.StandIn.Server
     public class MaterialStandIn
     {
         /// <summary>Sensitive word: an item whose text holds it is refused with this code.</summary>
-        public const int SensitiveWord = 90202, DownloadFailed = 30001, NotExist = 20301;
+        public const int SensitiveWord = 90202, NotExist = 20301;
 
         private readonly StandInServer _server;
         private readonly object _lock = new object();
@@ -87,9 +87,6 @@ namespace EvroVo.StandIn.Server
 
         /// <summary>Text that makes an item refused as a sensitive word ("违禁" unless set).</summary>
         public string SensitiveText { get; set; } = "违禁";
-
-        /// <summary>Accounts whose download tasks fail on the server side.</summary>
-        public HashSet<long> FailingDownloads { get; } = new HashSet<long>();
 
         /// <summary>The material the account holds (created empty on first use).</summary>
         public MaterialStore For(long accountId)
@@ -492,11 +489,11 @@ namespace EvroVo.StandIn.Server
             var store = Store(call);
             var planIds = JArray.Parse(call["plan_ids"] ?? "[]").Select(t => (long)t).ToList();
             var id = ++_nextId;
-            _archives[id] = FailingDownloads.Contains(call.Account.Id) ? null : Archive(store, planIds);
+            _archives[id] = Archive(store, planIds);
             return id;
         }
 
-        /// <summary>{id, status (2 done, 3 failed), url}.</summary>
+        /// <summary>{id, status (2: its data file is ready), url}.</summary>
         private object GetTask(ApiCall call)
         {
             var id = long.Parse(call["task_id"] ?? "0");
@@ -506,8 +503,7 @@ namespace EvroVo.StandIn.Server
             }
             return new JObject
             {
-                { "id", id }, { "status", archive == null ? 3 : 2 },
-                { "url", archive == null ? "" : _server.BaseAddress + "download/archive?task=" + id }, { "size", archive?.Length ?? 0 }
+                { "id", id }, { "status", 2 }, { "url", _server.BaseAddress + "download/archive?task=" + id }, { "size", archive.Length }
             };
         }
 
@@ -588,7 +584,7 @@ namespace EvroVo.StandIn.Server
                         var data = new JObject
                         {
                             { "title", zenmeNia["Title"] }, { "device_type", zenmeNia["device_type"] }, { "ad_type", zenmeNia["ad_type"] },
-                            { "status", StatusOf(zenmeNia) == 1 ? "启用" : "暂停" }, { "data", (zenmeNia["data"] ?? new JObject()).ToString(Formatting.None) }
+                            { "status", StatusOf(zenmeNia) == 1 ? "启用" : "暂停" }, { "audit_status", StatusOf(zenmeNia) == 1 ? "有效" : "暂停投放" }, { "data", (zenmeNia["data"] ?? new JObject()).ToString(Formatting.None) }
                         };
                         Write(csv, new Dictionary<string, string>(groupRow)
                         {

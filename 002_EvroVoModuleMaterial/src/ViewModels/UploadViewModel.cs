@@ -42,10 +42,10 @@ namespace EvroVo.Module.Material.ViewModels
             _advertIds = advertIds;
             _adZenmeniaIds = adZenmeniaIds;
             CancelCmd = new DelegateCommand(() => _tokenSource.Cancel());
-            CloseCmd = new DelegateCommand<Window>(w =>
+            CloseCmd = new DelegateCommand<object>(w =>
             {
                 _tokenSource.Cancel();
-                w?.Close();
+                (w as Window)?.Close();
             });
         }
 
@@ -113,7 +113,7 @@ namespace EvroVo.Module.Material.ViewModels
             }
             else
             {
-                _dispatcher.Invoke(action);
+                _dispatcher.Invoke(DispatcherPriority.Normal, action);
             }
         }
 
