@@ -37,7 +37,7 @@ namespace EvroVo.Domain.Models
             // their error state is cleared. LocalStatus 0 marks the row as matching the last
             // synced state.
             string sql = $@"update {TableName} set IsError=0,Errors=null,LocalStatus=0,Data=DataBackup,Status=StatusBackup,Title=TitleBackup 
-                        where AdUserID = @AdUserID and LocalStatus in ({((int)LocalStatusOption.Delete).ToString()}, {((int)LocalStatusOption.Update).ToString()})";
+                        where AdUserID = @AdUserID and LocalStatus in ({((int)LocalOperateState.Delete).ToString()}, {((int)LocalOperateState.Modify).ToString()})";
             // This local command hides the shared dbCmd field, so the parameters added here stay
             // off the shared command.
             using (var dbCmd = dbConnection.CreateCommand() as SQLiteCommand)
@@ -48,7 +48,7 @@ namespace EvroVo.Domain.Models
                 // The @AdUserID parameter added for the update stays on the command and is reused
                 // by this delete. Create rows have no backup to return to, so they are removed
                 // rather than restored.
-                sql = $@"delete from {TableName} where AdUserID=@AdUserID and LocalStatus={((int)LocalStatusOption.Create).ToString()}";  //新建未同步的创意 需要删除
+                sql = $@"delete from {TableName} where AdUserID=@AdUserID and LocalStatus={((int)LocalOperateState.New).ToString()}";  //新建未同步的创意 需要删除
                 dbCmd.CommandText = sql;
                 dbCmd.ExecuteNonQuery();
             }
@@ -68,7 +68,7 @@ namespace EvroVo.Domain.Models
                         Status,DisplayStatus,LocalStatus,IsError,Errors,AdZenmeNiaID,LocalUpdateTime)
                         VALUES(@AdPlanLocalID, @AdGroupLocalID, @AdPlanID, @AdGroupID, @AdUserID, @Title, @AdType, @Device, @Data, 
                         @Status,@DisplayStatus,{1},@IsError,@Errors,@AdZenmeNiaID,'{2}');SELECT last_insert_rowid();",
-                                                TableName, ((int)LocalStatusOption.Create).ToString(), DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
+                                                TableName, ((int)LocalOperateState.New).ToString(), DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
             var cmd = dbConnection.CreateCommand() as SQLiteCommand;
             cmd.CommandText = insertSql;
             // The parameter builder below sets values by position, not by name. The order of these
@@ -759,7 +759,7 @@ namespace EvroVo.Domain.Models
             if (adPlanLocalIDs != null && adPlanLocalIDs.Count() > 0)
             {
                 var sql = string.Format(sqlTemplat, $"AdPlanLocalID in ({{0}}) And {string.Format("LocalStatus in({0})", string.Join(",",
-                    (int)LocalStatusOption.Delete, (int)LocalStatusOption.Create, (int)LocalStatusOption.Update))}");
+                    (int)LocalOperateState.Delete, (int)LocalOperateState.New, (int)LocalOperateState.Modify))}");
                 CommonHelper.BatchProcess(adPlanLocalIDs,
                     (splitList) => result.AddRange(dbConnection.Query<SimpleModel>(string.Format(sql, string.Join(",", splitList)))));
                 return result;
@@ -767,7 +767,7 @@ namespace EvroVo.Domain.Models
             else if (adGroupLocalIDs != null && adGroupLocalIDs.Count() > 0)
             {
                 var sql = string.Format(sqlTemplat, $"AdGroupLocalID in ({{0}}) And {string.Format("LocalStatus in({0})", string.Join(",",
-                    (int)LocalStatusOption.Delete, (int)LocalStatusOption.Create, (int)LocalStatusOption.Update))}");
+                    (int)LocalOperateState.Delete, (int)LocalOperateState.New, (int)LocalOperateState.Modify))}");
                 CommonHelper.BatchProcess(adGroupLocalIDs,
                     (splitList) => result.AddRange(dbConnection.Query<SimpleModel>(string.Format(sql, string.Join(",", splitList)))));
                 return result;
@@ -775,7 +775,7 @@ namespace EvroVo.Domain.Models
             else if (zenmeNiaIDs != null && zenmeNiaIDs.Count > 0)
             {
                 var sql = string.Format(sqlTemplat, $"ID in ({{0}}) And {string.Format("LocalStatus in({0})", string.Join(",",
-                        (int)LocalStatusOption.Delete, (int)LocalStatusOption.Create, (int)LocalStatusOption.Update))}");
+                        (int)LocalOperateState.Delete, (int)LocalOperateState.New, (int)LocalOperateState.Modify))}");
                 CommonHelper.BatchProcess(zenmeNiaIDs,
                     (splitList) => result.AddRange(dbConnection.Query<SimpleModel>(string.Format(sql, string.Join(",", splitList)))));
                 return result;

@@ -969,7 +969,7 @@ namespace EvroVo.Domain.Data.Repositories
             {
                 // The doubled braces leave a literal {0} in whereInfo, which the batch loop later
                 // fills with each block of IDs.
-                var whereInfo = $"{nameof(AdGroup.AdPlanLocalID)} in ({{0}}) And ({nameof(AdGroup.LocalStatus)} in({ (int)LocalStatus.Error},{(int)LocalStatus.Add},{(int)LocalStatus.Update}) Or {nameof(AdGroup.PictureStatus)}={(int)EntityPictureStatus.Uploaded})";
+                var whereInfo = $"{nameof(AdGroup.AdPlanLocalID)} in ({{0}}) And ({nameof(AdGroup.LocalStatus)} in({ (int)LocalStatus.Error},{(int)LocalStatus.Add},{(int)LocalStatus.Update}) Or {nameof(AdGroup.PictureStatus)}={(int)PictureStatus.Modify})";
                 var sql = string.Format(sqlTemplate, TableName, whereInfo);
                 Utils.CommonHelper.BatchProcess<long>(adPlanLocalIDs, (splitList) =>
                 {
@@ -980,7 +980,7 @@ namespace EvroVo.Domain.Data.Repositories
 
             if (adGroupLocalIDs != null && adGroupLocalIDs.Count() > 0)
             {
-                var whereInfo = $"{nameof(AdGroup.ID)} in ({{0}}) And ({nameof(AdGroup.LocalStatus)} in({ (int)LocalStatus.Error},{(int)LocalStatus.Add},{(int)LocalStatus.Update}) Or {nameof(AdGroup.PictureStatus)}={(int)EntityPictureStatus.Uploaded})";
+                var whereInfo = $"{nameof(AdGroup.ID)} in ({{0}}) And ({nameof(AdGroup.LocalStatus)} in({ (int)LocalStatus.Error},{(int)LocalStatus.Add},{(int)LocalStatus.Update}) Or {nameof(AdGroup.PictureStatus)}={(int)PictureStatus.Modify})";
 
                 var sql = string.Format(sqlTemplate, TableName, whereInfo);
                 Utils.CommonHelper.BatchProcess<long>(adGroupLocalIDs, (splitList) =>
