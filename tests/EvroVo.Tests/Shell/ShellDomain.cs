@@ -16,7 +16,17 @@ namespace EvroVo.Tests.Shell
             var folder = Path.GetDirectoryName(typeof(ShellDomain).Assembly.Location);
             AppDomain.CurrentDomain.AssemblyResolve += (sender, e) =>
                 new AssemblyName(e.Name).Name == "EvroVo.Shell" ? Assembly.LoadFrom(Path.Combine(folder, "EvroVo.Shell.exe")) : null;
-            File.Copy(typeof(ShellDomain).Assembly.Location + ".config", AppDomain.CurrentDomain.SetupInformation.ConfigurationFile, true);
+            var settings = typeof(ShellDomain).Assembly.Location + ".config";
+            var configurationFile = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
+            if (configurationFile == null)
+            {
+                AppDomain.CurrentDomain.SetData("APP_CONFIG_FILE", settings);
+            }
+            else
+            {
+                // Mono names a file in the domain's folder and reads no other.
+                File.Copy(settings, configurationFile, true);
+            }
         }
     }
 }
