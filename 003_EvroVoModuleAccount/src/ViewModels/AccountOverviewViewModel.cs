@@ -1,3 +1,4 @@
+using EvroVo.Common.Extensions;
 using System;
 using System.Text;
 using System.Collections.Generic;
@@ -18,6 +19,7 @@ using EvroVo.Domain.Services;
 using EvroVo.Domain.Data;
 using System.Windows.Data;
 using EvroVo.Common.Extensions;
+using NewLife;
 using EvroVo.Domain.Data.Repositories;
 using EvroVo.Common;
 using System.Windows.Threading;
