@@ -48,7 +48,7 @@ namespace EvroVo.StandIn.Server
             {
                 _privateKey = ((AsymmetricCipherKeyPair)new PemReader(reader).ReadObject()).Private;
             }
-            var demo = new PassportUser { UserName = "dj_demo", Md5Password = Md5("123456"), Qid = "3001" };
+            var demo = new PassportUser { UserName = "dj_demo", Md5Password = Md5("123456"), Qid = "2001" };
             demo.AccountIds.Add(2001);
             _users.Add(demo.UserName, demo);
             server.Map("/request.php", Request);

@@ -193,6 +193,7 @@ namespace EvroVo.Service.Services
 									{
 										account.Q = Convert.ToString(ret["user"]["q"]);
 										account.T = Convert.ToString(ret["user"]["t"]);
+										account.UserId = Convert.ToInt64(ret["user"]["qid"]);
 									}
 								}
 								else

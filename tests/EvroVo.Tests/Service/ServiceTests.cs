@@ -71,6 +71,8 @@ namespace EvroVo.Tests.Service
             var text = fixture.Server.Passport.CaptchaText(captcha.Item1);
             var signedIn = service.Login("dj_demo", md5, text, captcha.Item1).Result;
             var salt = new DianjingService().GetSaltCode(signedIn).Result as ResultData;
+            signedIn.SaltCode = Convert.ToString(salt.Data);
+            var detail = new DianjingService().GetAccountDetail(signedIn).Result as ResultData;
 
             Assert.Equal(DianjingErrNo.PasswordWrong, wrong.DetailErrorNo);
             Assert.Equal(LoginState.LoginFail, wrong.LoginStatus);
@@ -80,6 +82,8 @@ namespace EvroVo.Tests.Service
             // The API knows the session by its cookies Q and T.
             Assert.Equal(0, salt.Errno);
             Assert.Equal(fixture.Server.Passport.Session(signedIn.Q, signedIn.T).Salt, salt.Data);
+            // The passport's qid is the account LoginByDianjingUser reads the details of.
+            Assert.Equal(0, detail.Errno);
         }
 
         [Fact]
