@@ -1,3 +1,4 @@
+using EvroVo.Common.Utils;
 using EvroVo.Controls;
 using EvroVo.Controls.Interfaces;
 using EvroVo.Domain;
@@ -48,7 +49,8 @@ namespace EvroVo.Shell
         /// </summary>
         protected override DependencyObject CreateShell()
         {
-            WeldeTro.Initialize();
+            // Without the maker's native machine-id library the statistics agent can't be built: logged, and the start goes on.
+            AspectF.Define.ErrorHandle(error => CommonHelper.Logger.LogException(error)).Do(WeldeTro.Initialize);
             DomainModule.Init();
             ControlModule.Init();
             DbMetaData.CheckDatabase(-1);

@@ -87,11 +87,11 @@ namespace EvroVo.Domain.Models
 
             if (model.pv_type == PVType.Exception)
             {
-                WeldeTro.StatAgent.OnError(model.exception);
+                WeldeTro.StatAgent?.OnError(model.exception);
             }
             else
             {
-                WeldeTro.StatAgent.OnEvent(model.pv_type.GetDescription(), null, model.pv_value, model.properties);
+                WeldeTro.StatAgent?.OnEvent(model.pv_type.GetDescription(), null, model.pv_value, model.properties);
             }
         }
 
@@ -108,7 +108,8 @@ namespace EvroVo.Domain.Models
         /// <param name="state"></param>
         public void Upload(object state = null)
         {
-            WeldeTro.StatAgent.UploadNow();
+            // StatAgent is null where the agent could not be built (Bootstrapper logs that): the PVs still go to the API.
+            WeldeTro.StatAgent?.UploadNow();
 
             // Skips the run while a previous batch is still being sent. Events added during an
             // upload wait in the fresh Queue.
