@@ -5,20 +5,16 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using EvroVo.Module.Material.Helpers;
-using EvroVo.Common.Services.Advertising;
 using EvroVo.Controls;
-using EvroVo.Controls.Extensions;
 using EvroVo.Domain.Models.Dto;
-using EvroVo.Domain.Models.Global;
+using static EvroVo.Domain.Models.Global;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Prism.Commands;
 using Prism.Events;
-using Prism.Ioc;
 using Prism.Regions;
 using System.Windows;
 using EvroVo.Common.Commands;
-using EvroVo.Common.Extensions;
 using EvroVo.Common.Utils;
 
 namespace EvroVo.Module.Material.ViewModels
@@ -367,7 +363,7 @@ namespace EvroVo.Module.Material.ViewModels
                 // "a".
                 if (title.Contains("-"))
                 {
-                    var splits=title.Split("-");
+                    var splits=title.Split('-');
                     if (splits.Count() >1)
                     {
                         SelectedLevel2Item.OtherInput = splits[1];
@@ -391,7 +387,7 @@ namespace EvroVo.Module.Material.ViewModels
             
                 if (title.Contains("-"))
                 {
-                    var splits=title.Split("-");
+                    var splits=title.Split('-');
                     if (splits.Count()>1)
                     {
                         SelectedLevel3Item.OtherInput = splits[1];

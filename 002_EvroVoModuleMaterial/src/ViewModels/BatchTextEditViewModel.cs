@@ -3,7 +3,7 @@ using Prism.Commands;
 using EvroVo.Common.Utils;
 using EvroVo.Domain.Models;
 using EvroVo.Controls;
-using EvroVo.Common.Prism.Commands;
+using EditType = EvroVo.Module.Material.ViewModels.IdeaEditType;
 
 namespace EvroVo.Module.Material.ViewModels
 {
@@ -109,7 +109,7 @@ namespace EvroVo.Module.Material.ViewModels
             // through.
             if (!isCancel && SelectEditType == EditType.Replace && string.IsNullOrEmpty(TargetContent))
             {
-                DialogMessageBox.Show("查找替换项不能为空", "提示信息", System.Windows.MessageBoxButton.OK, minWidth: 300);
+                DialogMessageBox.Show("查找替换项不能为空", "提示信息", System.Windows.MessageBoxButton.OK, width: 300);
                 return;
             }
 

@@ -1,11 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using EvroVo.Controls;
-using System.Adv.Data;
-using EvroVo.Module.Material.Views.ViewModels.DeliveryManage.AdGroup;
-using EvroVo.Common.Views;
-using System.Adv;
-using EvroVo.Common.Tool;
 
 namespace EvroVo.Module.Material.Views
 {
