@@ -352,7 +352,8 @@ namespace EvroVo.Module.Material.ViewModels.DeliveryManage
                 JsonSource = plan.Schedule,
                 MobileHighQualitySwitch = plan.MobileHighQualitySwitch == 1,
                 MobileHighQualityPremium = plan.MobileHighQualityPremium ?? 0M,
-                MobileHQSVisibility = plan.Device == ReleaseDeviceType.PC ? Visibility.Collapsed : Visibility.Visible
+                // every device setting of a plan (PC+移动, 仅移动) reaches mobile traffic
+                MobileHQSVisibility = Visibility.Visible
             };
             var viewModel = ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.Schedule, info) as ScheduleViewModel;
             if (viewModel == null || viewModel.ExitMode != DialogExitMode.Confirm)
