@@ -1,0 +1,98 @@
+using Unity;
+using EvroVo.Controls;
+using EvroVo.Controls.Interfaces;
+using EvroVo.Domain.Models;
+using EvroVo.Module.Material.ViewModels;
+using EvroVo.Module.Material.Views;
+using Prism.Events;
+using Prism.Modularity;
+using Prism.Regions;
+using Prism.Unity;
+using System.Windows;
+
+namespace EvroVo.Module.Material
+{
+    /// <summary>
+    /// Registers the material pages and the promotion menu (root key 2), puts the account bar into
+    /// the shell's header region, and registers the handlers of the material dialogs.
+    /// </summary>
+    public partial class MaterialModule : IModule
+    {
+        /// <summary>
+        /// The shell's region above the pages, holding the account bar.
+        /// </summary>
+        public const string HeaderRegion = "HeaderRegion";
+
+        private IRegionManager _regionManager;
+        private IUnityContainer _container;
+        private IMenuManager _menuManager;
+        private IEventAggregator _eventAggregator;
+
+        public MaterialModule(IRegionManager regionManager, IUnityContainer container, IMenuManager menuManager, IEventAggregator ea)
+        {
+            _regionManager = regionManager;
+            _container = container;
+            _menuManager = menuManager;
+            _eventAggregator = ea;
+        }
+
+        public void Initialize()
+        {
+            _menuManager.AddRootMenu(2, "推广管理", @"MaterialIcon");
+            // Sub-menu 0 of root 2 is the delivery-management page (SetCurrentMenu(2,0)).
+            RegisterDeliveryManage();
+
+            // Each handler shows its window modally over the main window and returns the view
+            // model the caller passed, which the caller reads once the window closes.
+            ModalInteractManager.Instance.Register(ModalInteractType.AccountDailyBudgetSet, (para) =>
+            {
+                return ShowDialog(new AccountDailyBudgetSet(), para);
+            });
+
+            // ---- issue 10 (i10-plans): the plans and groups tabs' dialogs. The caller passes the
+            // view model, or what it is built from, and reads the returned view model. ----
+            ModalInteractManager.Instance.Register(ModalInteractType.Schedule, (para) =>
+            {
+                var viewModel = para as ScheduleViewModel ?? new ScheduleViewModel(para as ScheduleInfo ?? new ScheduleInfo());
+                return ShowDialog(new Schedule(), viewModel);
+            });
+            ModalInteractManager.Instance.Register(ModalInteractType.BatchTextEdit, (para) =>
+            {
+                return ShowDialog(new BatchTextEdit(), para as BatchTextEditViewModel ?? new BatchTextEditViewModel());
+            });
+            ModalInteractManager.Instance.Register(ModalInteractType.BatchSetTrackUrl, (para) =>
+            {
+                var viewModel = para as BatchSetTrackUrlViewModel ?? new BatchSetTrackUrlViewModel(para is MaterialType ? (MaterialType)para : MaterialType.Keyword);
+                return ShowDialog(new BatchSetTrackUrl(), viewModel);
+            });
+            ModalInteractManager.Instance.Register(ModalInteractType.AdGroupBusiness, (para) =>
+            {
+                // A string is the group's industry tags JSON, the dialog's starting choice.
+                var viewModel = para as AdGroupChooseBusinessViewModel ?? new AdGroupChooseBusinessViewModel(para as string);
+                return ShowDialog(new AdGroupChooseBusiness(), viewModel);
+            });
+            ModalInteractManager.Instance.Register(ModalInteractType.AdGroupBatchPriceEdit, (para) =>
+            {
+                return ShowDialog(new AdGroupBatchPriceEdit(), para as AdGroupBatchPriceEditViewModel ?? new AdGroupBatchPriceEditViewModel(_eventAggregator));
+            });
+            // AdGroupBatchEdit and ChooseGroup (their view models read the local database) are
+            // registered in MaterialModule.PlansGroups.Data.cs.
+            RegisterPlansGroupsDataDialogs();
+            // ---- end of issue 10 ----
+        }
+
+        /// <summary>
+        /// Registers the delivery-management page and its menu entry; written in
+        /// MaterialModule.DeliveryManage.cs, which joins the build with the page.
+        /// </summary>
+        partial void RegisterDeliveryManage();
+
+        private static object ShowDialog(Window wnd, object viewModel)
+        {
+            wnd.DataContext = viewModel;
+            wnd.Owner = Application.Current.MainWindow;
+            wnd.ShowDialog();
+            return wnd.DataContext;
+        }
+    }
+}
