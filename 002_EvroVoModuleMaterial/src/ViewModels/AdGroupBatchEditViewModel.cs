@@ -1,4 +1,4 @@
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Prism.Commands;
 using Prism.Events;
 using EvroVo.Common;
@@ -10,8 +10,6 @@ using EvroVo.Domain.Data.Repositories;
 using EvroVo.Domain.Events;
 using EvroVo.Domain.Models;
 using EvroVo.Domain.Models.Undo;
-using EvroVo.Domain.Models.ViewModels;
-using EvroVo.Module.Common;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -92,7 +90,7 @@ namespace EvroVo.Module.Material.ViewModels
                         // it. IsChecked is read with .Value, so a node whose IsChecked is null
                         // would throw here.
                         treeTmp = Tree;
-                        Tree = Tree.Where(p => p.IsChecked.Value).ToObservableCollection();
+                        Tree = CommonHelper.ToObservableCollectionEx(Tree.Where(p => p.IsChecked.Value));
                     }
                 }
                 else

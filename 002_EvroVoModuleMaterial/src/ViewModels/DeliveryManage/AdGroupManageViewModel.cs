@@ -378,19 +378,52 @@ namespace EvroVo.Module.Material.ViewModels.DeliveryManage
             {
                 return;
             }
-            ApplyBatchPrice(targets, viewModel);
+            switch (viewModel.EditType)
+            {
+                case BatchPriceEditType.Fixed:
+                    ApplyBatchPrice(targets, viewModel.EditType, viewModel.FixedPrice, BatchPriceOptWay.Raise);
+                    break;
+                case BatchPriceEditType.RaisePrice:
+                    ApplyBatchPrice(targets, viewModel.EditType, viewModel.RaisePrice, viewModel.RaisePriceOptWay);
+                    break;
+                case BatchPriceEditType.RaiseRate:
+                    ApplyBatchPrice(targets, viewModel.EditType, viewModel.RaiseRate, viewModel.RaiseRateOptWay);
+                    break;
+            }
         }
 
         /// <summary>
-        /// Gives each group the price the batch edit makes of its own, and saves the changed ones.
+        /// Gives each group the price the batch edit makes of its own, and saves the changed ones:
+        /// a fixed price (amount); or the price raised or lowered by an amount (RaisePrice) or by a
+        /// percentage (RaiseRate). Raised prices stop at 999.99 and lowered ones at 0. Without an
+        /// amount nothing changes.
         /// </summary>
-        public void ApplyBatchPrice(IEnumerable<AdGroupModel> targets, AdGroupBatchPriceEditViewModel viewModel)
+        public void ApplyBatchPrice(IEnumerable<AdGroupModel> targets, BatchPriceEditType editType, decimal? amount, BatchPriceOptWay optWay)
         {
+            if (amount == null)
+            {
+                return;
+            }
             var changed = new List<AdGroupModel>();
             foreach (var group in targets)
             {
-                var price = GetBatchPrice(group.Price, viewModel);
-                if (price == null || price == group.Price)
+                var originPrice = group.Price ?? 0M;
+                decimal price;
+                switch (editType)
+                {
+                    case BatchPriceEditType.Fixed:
+                        price = amount.Value;
+                        break;
+                    case BatchPriceEditType.RaisePrice:
+                        price = Bound(optWay == BatchPriceOptWay.Raise ? originPrice + amount.Value : originPrice - amount.Value);
+                        break;
+                    case BatchPriceEditType.RaiseRate:
+                        price = Bound(optWay == BatchPriceOptWay.Raise ? originPrice * (1M + amount.Value / 100) : originPrice * (1M - amount.Value / 100));
+                        break;
+                    default:
+                        continue;
+                }
+                if (price == group.Price)
                 {
                     continue;
                 }
@@ -400,37 +433,6 @@ namespace EvroVo.Module.Material.ViewModels.DeliveryManage
                 changed.Add(group);
             }
             SaveGroups(changed);
-        }
-
-        /// <summary>
-        /// A fixed price; or the price raised or lowered by an amount or by a percentage. Raised
-        /// prices stop at 999.99 and lowered ones at 0. Null when the chosen way has no amount.
-        /// </summary>
-        internal static decimal? GetBatchPrice(decimal? price, AdGroupBatchPriceEditViewModel viewModel)
-        {
-            var originPrice = price ?? 0M;
-            switch (viewModel.EditType)
-            {
-                case BatchPriceEditType.Fixed:
-                    return viewModel.FixedPrice;
-                case BatchPriceEditType.RaisePrice:
-                    if (viewModel.RaisePrice == null)
-                    {
-                        return null;
-                    }
-                    return Bound(viewModel.RaisePriceOptWay == BatchPriceOptWay.Raise
-                        ? originPrice + viewModel.RaisePrice.Value
-                        : originPrice - viewModel.RaisePrice.Value);
-                case BatchPriceEditType.RaiseRate:
-                    if (viewModel.RaiseRate == null)
-                    {
-                        return null;
-                    }
-                    return Bound(viewModel.RaiseRateOptWay == BatchPriceOptWay.Raise
-                        ? originPrice * (1M + viewModel.RaiseRate.Value / 100)
-                        : originPrice * (1M - viewModel.RaiseRate.Value / 100));
-            }
-            return null;
         }
 
         private static decimal Bound(decimal price)
