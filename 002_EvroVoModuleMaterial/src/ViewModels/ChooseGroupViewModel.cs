@@ -28,7 +28,7 @@ namespace EvroVo.Module.Material.ViewModels
         {
             IsChooseGroup = isChooseGroup;
             SearchCmd = new DelegateCommand(OnSearch);
-            ConfirmCmd = new DelegateCommand<object>(OnConfirm, w => IsSelectionValid).ObservesProperty(() => SelectedNode);
+            ConfirmCmd = new DelegateCommand<object>(OnConfirm, w => IsSelectionValid);
             CancelCmd = new DelegateCommand<object>(OnCancel);
             OnSearch();
         }
@@ -47,7 +47,7 @@ namespace EvroVo.Module.Material.ViewModels
         public Node SelectedNode
         {
             get { return _SelectedNode; }
-            set { SetProperty(ref _SelectedNode, value); }
+            set { SetProperty(ref _SelectedNode, value); ConfirmCmd?.RaiseCanExecuteChanged(); }
         }
 
         public string SearchKey

@@ -456,7 +456,7 @@ namespace EvroVo.Module.Material.ViewModels.DeliveryManage
             foreach (var group in targets)
             {
                 isInnerUpdating = true;
-                group.Title = PlansManageViewModel.GetEditText(group.Title, viewModel);
+                group.Title = PlansGroupsHelper.GetEditText(group.Title, viewModel);
                 isInnerUpdating = false;
             }
             SaveGroups(targets);
@@ -533,7 +533,7 @@ namespace EvroVo.Module.Material.ViewModels.DeliveryManage
                 }
                 foreach (var source in sources)
                 {
-                    var group = PlansManageViewModel.CopyAsNewGroup(source, plan);
+                    var group = PlansGroupsHelper.CopyAsNewGroup(source, plan);
                     var title = group.Title;
                     while (repository.Find(new AdGroupModel() { Title = title, AdUserID = plan.AdUserID, AdPlanLocalID = plan.ID }) != null)
                     {
@@ -603,7 +603,7 @@ namespace EvroVo.Module.Material.ViewModels.DeliveryManage
             var titles = onlineGroups.GroupBy(g => g.AdGroupID).ToDictionary(g => g.Key, g => g.First().Title);
             using (var sw = new StreamWriter(dialog.FileName, false, Encoding.Default))
             {
-                PlansManageViewModel.WriteReport(sw, rs.Data as IEnumerable, titles, isBySummary, "ad_group_id", "推广组");
+                PlansGroupsHelper.WriteReport(sw, rs.Data as IEnumerable, titles, isBySummary, "ad_group_id", "推广组");
             }
             DialogMessageBox.Show("导出完成", "提示信息");
         }

@@ -393,28 +393,9 @@ namespace EvroVo.Module.Material.ViewModels.DeliveryManage
             foreach (var plan in targets)
             {
                 isInnerUpdating = true;
-                plan.Title = GetEditText(plan.Title, viewModel);
+                plan.Title = PlansGroupsHelper.GetEditText(plan.Title, viewModel);
                 isInnerUpdating = false;
                 await SavePlanAsync(plan);
-            }
-        }
-
-        /// <summary>
-        /// The batch text edit of a plan or group name: a find-and-replace of TargetContent, or
-        /// ModifyContent put before or after the name.
-        /// </summary>
-        internal static string GetEditText(string origin, BatchTextEditViewModel viewModel)
-        {
-            origin = origin ?? string.Empty;
-            var modify = viewModel.ModifyContent ?? string.Empty;
-            switch (viewModel.SelectEditType)
-            {
-                case IdeaEditType.Replace:
-                    return string.IsNullOrEmpty(viewModel.TargetContent) ? origin : origin.Replace(viewModel.TargetContent, modify);
-                case IdeaEditType.AllReplace:
-                    return modify;
-                default:
-                    return viewModel.AppendType == BatchEditAppendType.Start ? modify + origin : origin + modify;
             }
         }
         #endregion
@@ -461,7 +442,7 @@ namespace EvroVo.Module.Material.ViewModels.DeliveryManage
                     updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.Plan, MaterialOperateType.Insert, plan.ID, true));
                     foreach (var sourceGroup in sourceGroups[sourceId])
                     {
-                        var group = CopyAsNewGroup(sourceGroup, plan);
+                        var group = PlansGroupsHelper.CopyAsNewGroup(sourceGroup, plan);
                         AdModel.ValidateGroup(group, plan.ExpAmt, true);
                         groupRepository.Insert(group);
                         notifyType |= MaterialNotifyType.Group;
@@ -528,22 +509,6 @@ namespace EvroVo.Module.Material.ViewModels.DeliveryManage
             };
         }
 
-        internal static AdGroup CopyAsNewGroup(AdGroup source, AdPlan plan)
-        {
-            return new AdGroup()
-            {
-                AdUserID = plan.AdUserID,
-                AdPlanLocalID = plan.ID,
-                AdPlanID = plan.AdPlanID,
-                Title = source.Title,
-                Price = source.Price,
-                Negativewords = source.Negativewords,
-                ExactNegativewords = source.ExactNegativewords,
-                IndustryTags = source.IndustryTags,
-                Status = source.Status,
-                LocalStatus = (int)LocalOperateState.New,
-            };
-        }
         #endregion
 
         #region Report
@@ -585,44 +550,11 @@ namespace EvroVo.Module.Material.ViewModels.DeliveryManage
             var titles = onlinePlans.GroupBy(p => p.AdPlanID).ToDictionary(g => g.Key, g => g.First().Title);
             using (var sw = new StreamWriter(dialog.FileName, false, Encoding.Default))
             {
-                WriteReport(sw, rs.Data as IEnumerable, titles, isBySummary, "ad_plan_id", "推广计划");
+                PlansGroupsHelper.WriteReport(sw, rs.Data as IEnumerable, titles, isBySummary, "ad_plan_id", "推广计划");
             }
             DialogMessageBox.Show("导出完成", "提示信息");
         }
 
-        /// <summary>
-        /// One CSV line per report row of the ad platform (idKey names the row's material ID),
-        /// named by the material's title.
-        /// </summary>
-        internal static void WriteReport(TextWriter writer, IEnumerable rows, IDictionary<long, string> titles, bool isBySummary, string idKey, string materialName)
-        {
-            var header = materialName + ",展示次数,点击次数,点击率,平均点击价格,总费用";
-            writer.WriteLine(isBySummary ? header : "日期," + header);
-            if (rows == null)
-            {
-                return;
-            }
-            foreach (var row in rows)
-            {
-                var d = row as IDictionary<string, object>;
-                if (d == null || !d.ContainsKey(idKey))
-                {
-                    continue;
-                }
-                string title;
-                titles.TryGetValue(Convert.ToInt64(d[idKey]), out title);
-                var line = string.Join(",", new[]
-                {
-                    CommonHelper.FormatCsvValue(title),
-                    Convert.ToString(d.ContainsKey("views") ? d["views"] : 0),
-                    Convert.ToString(d.ContainsKey("clicks") ? d["clicks"] : 0),
-                    Convert.ToString(d.ContainsKey("click_rate") ? d["click_rate"] : 0),
-                    Convert.ToString(d.ContainsKey("avg_cost") ? d["avg_cost"] : 0),
-                    Convert.ToString(d.ContainsKey("costs") ? d["costs"] : 0),
-                });
-                writer.WriteLine(isBySummary ? line : Convert.ToString(d.ContainsKey("create_date") ? d["create_date"] : null) + "," + line);
-            }
-        }
         #endregion
     }
 }
