@@ -5,6 +5,7 @@ using EvroVo.Domain.Data;
 using EvroVo.Domain.Models;
 using EvroVo.Domain.Models.Weldetro;
 using EvroVo.Module.Account;
+using EvroVo.Module.Material;
 using EvroVo.Service.Services;
 using EvroVo.Shell.ViewModels;
 using EvroVo.Shell.Views;
@@ -33,7 +34,8 @@ namespace EvroVo.Shell
         protected override void ConfigureModuleCatalog()
         {
             ModuleCatalog.AddModule(typeof(AccountModule));
-            // MaterialModule (002) is added here, after AccountModule, whose menu key 1 it redirects to.
+            // MaterialModule comes after AccountModule, whose menu key 1 it redirects to.
+            ModuleCatalog.AddModule(typeof(MaterialModule));
         }
 
         protected override void ConfigureContainer()
