@@ -4,6 +4,7 @@ using System.Reflection;
 using EvroVo.Domain.Data;
 using EvroVo.Domain.Data.Repositories;
 using EvroVo.Domain.Models;
+using EvroVo.Module.Material.Helpers;
 using EvroVo.Module.Material.ViewModels;
 using EvroVo.Module.Material.ViewModels.DeliveryManage;
 using EvroVo.Tests.Data;
@@ -110,6 +111,42 @@ namespace EvroVo.Tests.Material
                 });
 
                 Assert.Equal(new[] { "g1:推广计划名称不能为空;", "p", "g2" }, r);
+            }
+        }
+
+        [Fact]
+        public void CutGroupsOfAnotherAccountArePastedAsNewGroupsOfThePlanInScopeAndTheSourcesMarkedDeleted()
+        {
+            using (var world = new DataDomain())
+            {
+                var r = (string[])world.Run(() =>
+                {
+                    SignIn();
+                    const long source = 32;
+                    var sourcePlan = new AdPlan { AdUserID = source, AdPlanID = 700, Title = "s", LocalStatus = 0 };
+                    DBContext.GetRepository<IAdPlanRepository>(source).InsertAsync(sourcePlan).Wait();
+                    var sourceGroups = DBContext.GetRepository<IAdGroupRepository>(source);
+                    var online = new AdGroup { AdUserID = source, AdPlanLocalID = sourcePlan.ID, AdGroupID = 701, Title = "online", Price = 1.2m, LocalStatus = 0 };
+                    var local = new AdGroup { AdUserID = source, AdPlanLocalID = sourcePlan.ID, Title = "local", Price = 0.5m };
+                    sourceGroups.Insert(online);
+                    sourceGroups.Insert(local);
+                    var plan = Downloaded("target", 0);
+                    DBContext.GetRepository<IAdPlanRepository>().InsertAsync(plan).Wait();
+
+                    var viewModel = new AdGroupManageViewModel(new EventAggregator());
+                    viewModel.NotifyCurrentUserChanged(new AdModel { AdPlanLocalID = plan.ID });
+                    viewModel.PasteAsync(new MaterialDataGridCopyModel { SourceUserID = source, MaterialIds = new List<long> { online.ID, local.ID } }, true).Wait();
+
+                    var pasted = DBContext.GetRepository<IAdGroupRepository>().FindItemsByAdPlanLocalID(plan.ID).OrderBy(g => g.Title);
+                    var left = DBContext.GetRepository<IAdGroupRepository>(source).FindItems(source).OrderBy(g => g.Title);
+                    return new[]
+                    {
+                        string.Join(",", pasted.Select(g => g.Title + ":" + g.Price + ":" + g.AdGroupID + ":" + g.LocalStatus)),
+                        string.Join(",", left.Select(g => g.Title + ":" + g.LocalStatus))
+                    };
+                });
+
+                Assert.Equal(new[] { "local:0.5:0:1,online:1.2:0:1", "online:-1" }, r);
             }
         }
     }

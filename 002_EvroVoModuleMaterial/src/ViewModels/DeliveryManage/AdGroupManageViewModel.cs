@@ -497,20 +497,21 @@ namespace EvroVo.Module.Material.ViewModels.DeliveryManage
             {
                 return;
             }
+            // Material is not taken from an account while a background worker (download,
+            // upload) runs on it.
             if (BackGroundWorkManager.Instance.IsExistRunningWorker(data.SourceUserID))
             {
-                DialogMessageBox.Show("源账户正在执行后台任务，请稍后再试", "提示信息");
+                ShowSourceAccountBusy();
                 return;
             }
             var planId = scope.AdPlanLocalID;
             if (planId == 0)
             {
-                var chooseViewModel = ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.ChooseGroup, new ChooseGroupViewModel(false)) as ChooseGroupViewModel;
-                if (chooseViewModel == null || chooseViewModel.ExitMode != DialogExitMode.Confirm || chooseViewModel.SelectedNode == null)
+                planId = ChooseTargetPlan();
+                if (planId == 0)
                 {
                     return;
                 }
-                planId = chooseViewModel.SelectedNode.ID;
             }
             await Task.Run(() => PasteInto(data, isCut, planId));
         }
@@ -566,6 +567,23 @@ namespace EvroVo.Module.Material.ViewModels.DeliveryManage
             {
                 _ea.GetEvent<MaterialItemsSourceChangedEvent>().Publish(new MaterialItemsSourceChangedParameter(MaterialNotifyType.Group, updateModels));
             }
+        }
+        private static void ShowSourceAccountBusy()
+        {
+            DialogMessageBox.Show("源账户正在执行后台任务，请稍后再试", "提示信息");
+        }
+
+        /// <summary>
+        /// The plan chosen in the ChooseGroup dialog, 0 when none was.
+        /// </summary>
+        private static long ChooseTargetPlan()
+        {
+            var chooseViewModel = ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.ChooseGroup, new ChooseGroupViewModel(false)) as ChooseGroupViewModel;
+            if (chooseViewModel == null || chooseViewModel.ExitMode != DialogExitMode.Confirm || chooseViewModel.SelectedNode == null)
+            {
+                return 0;
+            }
+            return chooseViewModel.SelectedNode.ID;
         }
         #endregion
 

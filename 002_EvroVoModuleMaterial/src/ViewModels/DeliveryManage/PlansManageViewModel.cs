@@ -411,9 +411,11 @@ namespace EvroVo.Module.Material.ViewModels.DeliveryManage
             {
                 return;
             }
+            // Material is not taken from an account while a background worker (download,
+            // upload) runs on it.
             if (BackGroundWorkManager.Instance.IsExistRunningWorker(data.SourceUserID))
             {
-                DialogMessageBox.Show("源账户正在执行后台任务，请稍后再试", "提示信息");
+                ShowSourceAccountBusy();
                 return;
             }
             var userId = Global.CurrentUser.UserId;
@@ -509,6 +511,10 @@ namespace EvroVo.Module.Material.ViewModels.DeliveryManage
             };
         }
 
+        private static void ShowSourceAccountBusy()
+        {
+            DialogMessageBox.Show("源账户正在执行后台任务，请稍后再试", "提示信息");
+        }
         #endregion
 
         #region Report
