@@ -3,6 +3,8 @@ using EvroVo.Controls;
 using EvroVo.Domain.Models;
 using Prism.Commands;
 using System.CodeDom;
+using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 
 namespace EvroVo.Module.Material.ViewModels
@@ -126,6 +128,37 @@ namespace EvroVo.Module.Material.ViewModels
             ConfirmCmd = new DelegateCommand<object>(OnConfirm);
             CancelCmd = new DelegateCommand<object>(OnCancel);
         }
+        public KeywordBatchTextEditViewModel(Window parentWindow) : this()
+        {
+            ParentWindow = parentWindow;
+        }
+
+        /// <summary>
+        /// Positions of the keywords to edit in DataProvider.IDs.
+        /// </summary>
+        public IList<int> SelectedIndexs { get; set; }
+
+        public KeywordDataSourceProvider DataProvider { get; set; }
+
+        /// <summary>
+        /// The window the dialog is shown over.
+        /// </summary>
+        public Window ParentWindow { get; }
+
+        /// <summary>
+        /// Closes the dialog if it is still open; called from the worker once the edit is done.
+        /// </summary>
+        public void Close()
+        {
+            ParentWindow?.Dispatcher.Invoke(() =>
+            {
+                foreach (var window in ParentWindow.OwnedWindows.OfType<Window>().Where(w => w.DataContext == this).ToList())
+                {
+                    window.Close();
+                }
+            });
+        }
+
         public DelegateCommand<object> ConfirmCmd { get; private set; }
         private void OnConfirm(object win)
         {

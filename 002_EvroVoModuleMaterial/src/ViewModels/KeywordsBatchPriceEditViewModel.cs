@@ -2,6 +2,8 @@ using Prism.Commands;
 using Prism.Events;
 using EvroVo.Domain.Models;
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Windows;
 using Dapper.FastCrud;
@@ -85,6 +87,35 @@ namespace EvroVo.Module.Material.ViewModels
                        
         }
 
+
+        public KeywordsBatchPriceEditViewModel(Window parentWindow) : this(Global.EventAggregator)
+        {
+            ParentWindow = parentWindow;
+        }
+
+        /// <summary>
+        /// Positions of the keywords to edit in the keyword list.
+        /// </summary>
+        public IList<int> SelectedIndexs { get; set; }
+
+        /// <summary>
+        /// The window the dialog is shown over.
+        /// </summary>
+        public Window ParentWindow { get; }
+
+        /// <summary>
+        /// Closes the dialog if it is still open; called from the worker once the edit is done.
+        /// </summary>
+        public void Close()
+        {
+            ParentWindow?.Dispatcher.Invoke(() =>
+            {
+                foreach (var window in ParentWindow.OwnedWindows.OfType<Window>().Where(w => w.DataContext == this).ToList())
+                {
+                    window.Close();
+                }
+            });
+        }
 
         /// <summary>
         /// Stays MessageBoxResult.None, the enum default, when the window is closed without either

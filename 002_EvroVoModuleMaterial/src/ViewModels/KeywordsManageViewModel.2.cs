@@ -17,7 +17,6 @@ using System.IO;
 using Dapper.FastCrud;
 using System.Collections;
 using Newtonsoft.Json.Linq;
-using EvroVo.Domain.Api;
 using EvroVo.Domain.Services;
 using Prism.Commands;
 using AutoMapper;
@@ -43,6 +42,7 @@ namespace EvroVo.Module.Material.ViewModels
             progressBar.IsPercent = true;
             progressBar.MaxValue = selectedIndexs.Count;
             progressBar.Text = "全选处理中...";
+            progressBar.Show();
             ThreadPoolUtil.Share.QueueUserWorkItem(o => {
                 using (IUnitOfWork unitOfWork = DBContext.CreateUnitOfWork())
                 {
@@ -248,7 +248,7 @@ namespace EvroVo.Module.Material.ViewModels
                     DataProvider.Update(addIDs);
                     #endregion
                 }
-                progressBar.Close();
+                progressBar.Dispatcher.Invoke(() => progressBar.Close());
                 viewModel.Close();
             });
         }
@@ -264,6 +264,7 @@ namespace EvroVo.Module.Material.ViewModels
             progressBar.IsPercent = true;
             progressBar.MaxValue = selectedIndexs.Count;
             progressBar.Text = "批量修改出价计算处理中...";
+            progressBar.Show();
             ThreadPoolUtil.Share.QueueUserWorkItem(o => {
                 // 更新DB对应ID数据
                 using (IUnitOfWork unitOfWork = DBContext.CreateUnitOfWork())
@@ -434,7 +435,7 @@ namespace EvroVo.Module.Material.ViewModels
                     // 更新DataProvider IDs
                     DataProvider.Update();
                 }
-                progressBar.Close();
+                progressBar.Dispatcher.Invoke(() => progressBar.Close());
                 viewModel.Close();
             });
         }

@@ -17,8 +17,7 @@ using EvroVo.Common.Utils;
 using EvroVo.Domain.Data;
 using AutoMapper;
 using EvroVo.Domain.Data.Repositories;
-using EvroVo.Common.Lib;
-using System.StringInterpolation;
+using NewLife;
 using System.Collections;
 
 namespace EvroVo.Module.Material.ViewModels
@@ -268,6 +267,10 @@ namespace EvroVo.Module.Material.ViewModels
 						batchOperateProcessor.SendData(keywords.AdSearchKeywordsID).Wait();
 					}
 				});
+				// The last batch, smaller than a full one, goes out once nothing more is sent;
+				// every batch is stored before the commit.
+				batchOperateProcessor.CompleteSendData();
+				batchOperateProcessor.Completion.Wait();
 				uow.Commit();
 
 			}

@@ -14,21 +14,16 @@ using EvroVo.Common.Helpers;
 using EvroVo.Controls;
 using AutoMapper;
 using System.Dynamic;
-using EvroVo.Module.Material.Dialogs;
 using EvroVo.Domain.Models;
-using EvroVo.Module.Material.Events;
 using EvroVo.Domain.Events;
 using EvroVo.Common.Interfaces;
-using EvroVo.Common.Unity;
 using System.Diagnostics.CodeAnalysis;
 using EvroVo.Common;
-using EvroVo.Common.Parameters;
 using Prism.Events;
 using EvroVo.Common.Constants;
 using EvroVo.Domain;
 using EvroVo.Domain.Data;
 using EvroVo.Domain.Data.Repositories;
-using EvroVo.Module.Material.DataCenters;
 
 namespace EvroVo.Module.Material.ViewModels
 {
@@ -180,6 +175,7 @@ namespace EvroVo.Module.Material.ViewModels
 
                 // This runs even when nothing was deleted, in which case it gets an empty list.
                 DataProvider.Update(null, deleteIDs);
+                progressBar.Close();
             });
         }
 
@@ -285,6 +281,7 @@ namespace EvroVo.Module.Material.ViewModels
                 // The new copies are appended to DataProvider only after the commit. The originals
                 // stay listed, now marked Delete.
                 DataProvider.Update(addIDs, null);
+                progressBar.Close();
             });
         }
     }

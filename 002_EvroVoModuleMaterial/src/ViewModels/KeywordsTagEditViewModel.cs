@@ -1,4 +1,3 @@
-using EvroVo.Common.Enums;
 using EvroVo.Common.Validation;
 using EvroVo.Controls;
 using EvroVo.Domain;
