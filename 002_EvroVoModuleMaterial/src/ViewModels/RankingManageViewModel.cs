@@ -1,4 +1,5 @@
 using Dapper.FastCrud;
+using NewLife;
 using Dapper.FastCrud.Configuration.StatementOptions.Builders;
 using Newtonsoft.Json;
 using EvroVo.Common.Utils;
