@@ -4,6 +4,7 @@ using EvroVo.Controls.Presentation;
 using EvroVo.Domain.Events;
 using EvroVo.Domain.Models;
 using EvroVo.Module.Material.FastFilters;
+using NewLife;
 using System.Collections.Generic;
 using System.Windows.Controls;
 

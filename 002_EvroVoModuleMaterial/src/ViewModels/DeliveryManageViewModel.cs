@@ -1,4 +1,4 @@
-using Microsoft.Practices.Unity;
+using Unity;
 using EvroVo.Common.Commands;
 using EvroVo.Common.Interfaces;
 using EvroVo.Common.Utils;
@@ -10,6 +10,7 @@ using EvroVo.Domain.Models;
 using EvroVo.Domain.Models.DataSourceProvider;
 using EvroVo.Module.Material.FastFilters;
 using EvroVo.Module.Material.ViewModels.DeliveryManage;
+using NewLife;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Mvvm;
@@ -745,7 +746,7 @@ namespace EvroVo.Module.Material.ViewModels
             if (CurrentActiveMaterialView != null && (CurrentActiveMaterialView as TabItem).Content is FrameworkElement
                 && ((CurrentActiveMaterialView as TabItem).Content as FrameworkElement).DataContext is IExport)
             {
-                ((((CurrentActiveMaterialView as TabItem).Content as FrameworkElement).DataContext as IExport).DataExport(isBySummary));
+                (((CurrentActiveMaterialView as TabItem).Content as FrameworkElement).DataContext as IExport).DataExport(isBySummary);
             }
         }
 

@@ -1,4 +1,3 @@
-using EvroVo.Common.Events;
 using EvroVo.Domain.Models;
 using System;
 using System.Collections;
