@@ -55,8 +55,15 @@ namespace EvroVo.Module.Material.FastFilters
                 {
                     beforeAction?.Invoke();
                 }
-                var presenter = DataSourceProvider != null ? FilterPresenter.TryGet(DataSourceProvider) : FilterPresenter.TryGet(ItemsSource);
-                presenter?.ApplyFilter(this);
+                // A filter whose material list is not shown yet has nothing to apply to.
+                if (DataSourceProvider != null)
+                {
+                    FilterPresenter.TryGet(DataSourceProvider).ApplyFilter(this);
+                }
+                else if (ItemsSource != null)
+                {
+                    FilterPresenter.TryGet(ItemsSource).ApplyFilter(this);
+                }
                 OnPropertyChanged(nameof(IsActive));
                 if (FilterActiveChangedCommand != null && FilterActiveChangedCommand.CanExecute(this))
                 {

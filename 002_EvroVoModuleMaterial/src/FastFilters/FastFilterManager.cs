@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Windows.Input;
@@ -8,11 +9,17 @@ namespace EvroVo.Module.Material.FastFilters
 {
     /// <summary>
     /// The quick filters of the program, one instance per type, and the lists they apply to: each
-    /// material view gives its list (keyed by material type) as it loads.
+    /// material view gives its list (keyed by material type) as it loads, before or after the
+    /// quick filters are first asked for.
     /// </summary>
     public static class FastFilterManager
     {
         private static readonly Dictionary<FastFilterType, FastFilter> fastFilters = new Dictionary<FastFilterType, FastFilter>();
+
+        /// <summary>
+        /// The list last given for each material type, applied to quick filters built later.
+        /// </summary>
+        private static readonly Dictionary<int, Action<FastFilter>> targets = new Dictionary<int, Action<FastFilter>>();
 
         /// <summary>
         /// The quick filter of this type, built on first use; null for a type no builder makes.
@@ -28,6 +35,10 @@ namespace EvroVo.Module.Material.FastFilters
                     if (fastFilter != null)
                     {
                         fastFilter.Init();
+                        foreach (var target in targets.Values)
+                        {
+                            target(fastFilter);
+                        }
                         fastFilters.Add(fastFilterType, fastFilter);
                     }
                 }
@@ -40,10 +51,7 @@ namespace EvroVo.Module.Material.FastFilters
         /// </summary>
         public static void Config(int materialType, IEnumerable itemsSource, ICommand notifyCmd)
         {
-            foreach (var fastFilter in All())
-            {
-                fastFilter.OnFilterTargertSourceChanged(materialType, itemsSource, notifyCmd);
-            }
+            Config(materialType, fastFilter => fastFilter.OnFilterTargertSourceChanged(materialType, itemsSource, notifyCmd));
         }
 
         /// <summary>
@@ -51,17 +59,20 @@ namespace EvroVo.Module.Material.FastFilters
         /// </summary>
         public static void Config(int materialType, IDataSourceProvider dataProvider, ICommand notifyCmd)
         {
-            foreach (var fastFilter in All())
-            {
-                fastFilter.OnFilterTargertSourceChanged(materialType, dataProvider, notifyCmd);
-            }
+            Config(materialType, fastFilter => fastFilter.OnFilterTargertSourceChanged(materialType, dataProvider, notifyCmd));
         }
 
-        private static List<FastFilter> All()
+        private static void Config(int materialType, Action<FastFilter> target)
         {
+            List<FastFilter> all;
             lock (fastFilters)
             {
-                return new List<FastFilter>(fastFilters.Values);
+                targets[materialType] = target;
+                all = new List<FastFilter>(fastFilters.Values);
+            }
+            foreach (var fastFilter in all)
+            {
+                target(fastFilter);
             }
         }
     }
