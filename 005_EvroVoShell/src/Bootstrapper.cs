@@ -1,3 +1,4 @@
+using EvroVo.Common.Utils;
 using EvroVo.Controls;
 using EvroVo.Controls.Interfaces;
 using EvroVo.Domain;
@@ -5,6 +6,7 @@ using EvroVo.Domain.Data;
 using EvroVo.Domain.Models;
 using EvroVo.Domain.Models.Weldetro;
 using EvroVo.Module.Account;
+using EvroVo.Module.Material;
 using EvroVo.Service.Services;
 using EvroVo.Shell.ViewModels;
 using EvroVo.Shell.Views;
@@ -33,7 +35,8 @@ namespace EvroVo.Shell
         protected override void ConfigureModuleCatalog()
         {
             ModuleCatalog.AddModule(typeof(AccountModule));
-            // MaterialModule (002) is added here, after AccountModule, whose menu key 1 it redirects to.
+            // MaterialModule comes after AccountModule, whose menu key 1 it redirects to.
+            ModuleCatalog.AddModule(typeof(MaterialModule));
         }
 
         protected override void ConfigureContainer()
@@ -48,7 +51,8 @@ namespace EvroVo.Shell
         /// </summary>
         protected override DependencyObject CreateShell()
         {
-            WeldeTro.Initialize();
+            // Without the maker's native machine-id library the statistics agent can't be built: logged, and the start goes on.
+            AspectF.Define.ErrorHandle(error => CommonHelper.Logger.LogException(error)).Do(WeldeTro.Initialize);
             DomainModule.Init();
             ControlModule.Init();
             DbMetaData.CheckDatabase(-1);

@@ -14,7 +14,7 @@ namespace EvroVo.Module.Material.ViewModels
 {
     /// <summary>
     /// Uploads the chosen plans' (or groups') changed groups, then binds the pictures of groups
-    /// whose picture changed (PictureStatus Uploaded): pictures added are bound, pictures
+    /// whose picture changed (PictureStatus Modify): pictures added are bound, pictures
     /// dropped are unbound. A new group's online id is passed on to its keywords, creatives and
     /// advanced styles.
     /// </summary>
@@ -48,7 +48,7 @@ namespace EvroVo.Module.Material.ViewModels
                     return null;
                 }
                 var groups = repo.FindUpdateItems(items.Select(p => p.ID).ToList());
-                PictureList = groups.Where(p => p.PictureStatus == (int)EntityPictureStatus.Uploaded && p.IsError != true).ToList();
+                PictureList = groups.Where(p => p.PictureStatus == (int)PictureStatus.Modify && p.IsError != true).ToList();
                 return groups.Where(p => p.LocalStatus != (int)LocalStatus.Normal).ToList();
             }
         }

@@ -298,7 +298,7 @@ namespace EvroVo.Module.Material.ViewModels
             {
                 AdPlanLocalID = plan.ID, AdPlanID = plan.AdPlanID, AdGroupID = long.Parse(row.ID), AdUserID = plan.AdUserID, Title = row.GroupTitle,
                 Price = ToDecimal(row.GroupPrice), Negativewords = ToText(row.GroupNegativewords), ExactNegativewords = ToText(row.GroupAccurateNegativewords),
-                Picture = picture, PicAmount = picture == null ? 0 : Newtonsoft.Json.Linq.JArray.Parse(picture).Count, PictureStatus = picture == null ? (int?)null : (int)EntityPictureStatus.Uploaded,
+                Picture = picture, PicAmount = picture == null ? 0 : Newtonsoft.Json.Linq.JArray.Parse(picture).Count,
                 IndustryTags = ToText(row.GroupIndustryTags), Status = ToInt(row.GroupStatus), DisplayStatus = ToInt(row.GroupSystemStatus)
             };
         }
