@@ -8,6 +8,7 @@ using Prism.Events;
 using Prism.Modularity;
 using Prism.Regions;
 using Prism.Unity;
+using System.Collections.Generic;
 using System.Windows;
 
 namespace EvroVo.Module.Material
@@ -59,6 +60,32 @@ namespace EvroVo.Module.Material
             ModalInteractManager.Instance.Register(ModalInteractType.AreaSelect, (para) =>
             {
                 return ShowDialog(new AreaChoose(), para);
+            });
+
+            // Keywords and rankings (issue 11): the ranking page under the promotion menu, the
+            // ranking dialogs, and the keyword dialogs (the keywords tab opens these through
+            // DialogHost; the handlers are their place for other callers).
+            _container.RegisterTypeForNavigation<RankingManage>();
+            _menuManager.AddSubMenu(2, "排名查询", nameof(RankingManage));
+            ModalInteractManager.Instance.Register(ModalInteractType.RankingBatchPriceEdit, (para) =>
+            {
+                return ShowDialog(new RankingBatchPriceEdit(), para ?? new RankingBatchPriceEditViewModel(_eventAggregator));
+            });
+            ModalInteractManager.Instance.Register(ModalInteractType.ManageKeywords, (para) =>
+            {
+                return ShowDialog(new ManageKeywords(), para as ManageKeywordsViewModel ?? new ManageKeywordsViewModel(para as IEnumerable<RankingModel>));
+            });
+            ModalInteractManager.Instance.Register(ModalInteractType.KeywordBatchTextEdit, (para) =>
+            {
+                return ShowDialog(new KeywordBatchTextEdit(), para ?? new KeywordBatchTextEditViewModel(Application.Current.MainWindow));
+            });
+            ModalInteractManager.Instance.Register(ModalInteractType.KeywordsBatchPriceEdit, (para) =>
+            {
+                return ShowDialog(new KeywordsBatchPriceEdit(), para ?? new KeywordsBatchPriceEditViewModel(_eventAggregator));
+            });
+            ModalInteractManager.Instance.Register(ModalInteractType.EditKeywordsTag, (para) =>
+            {
+                return ShowDialog(new KeywordsTagEdit(), para as KeywordsTagEditViewModel ?? new KeywordsTagEditViewModel(false, para as string));
             });
         }
 
