@@ -108,6 +108,7 @@ namespace EvroVo.StandIn.Server
             Map(server, "client/errorCodeList", true, c => new JObject { { "list", ErrorCodes } });
             Map(server, "client/savePv", true, SavePv);
             MapReferenceData(server);
+            MapRanking(server);
             server.Map("/_debug/pv", context => StandInServer.Reply(context, 200, JsonConvert.SerializeObject(Pvs), "application/json"));
         }
 
