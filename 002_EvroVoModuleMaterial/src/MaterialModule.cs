@@ -62,6 +62,37 @@ namespace EvroVo.Module.Material
                 return ShowDialog(new AreaChoose(), para);
             });
 
+            // ---- issue 10 (i10-plans): the plans and groups tabs' dialogs. The caller passes the
+            // view model, or what it is built from, and reads the returned view model. ----
+            ModalInteractManager.Instance.Register(ModalInteractType.Schedule, (para) =>
+            {
+                var viewModel = para as ScheduleViewModel ?? new ScheduleViewModel(para as ScheduleInfo ?? new ScheduleInfo());
+                return ShowDialog(new Schedule(), viewModel);
+            });
+            ModalInteractManager.Instance.Register(ModalInteractType.BatchTextEdit, (para) =>
+            {
+                return ShowDialog(new BatchTextEdit(), para as BatchTextEditViewModel ?? new BatchTextEditViewModel());
+            });
+            ModalInteractManager.Instance.Register(ModalInteractType.BatchSetTrackUrl, (para) =>
+            {
+                var viewModel = para as BatchSetTrackUrlViewModel ?? new BatchSetTrackUrlViewModel(para is MaterialType ? (MaterialType)para : MaterialType.Keyword);
+                return ShowDialog(new BatchSetTrackUrl(), viewModel);
+            });
+            ModalInteractManager.Instance.Register(ModalInteractType.AdGroupBusiness, (para) =>
+            {
+                // A string is the group's industry tags JSON, the dialog's starting choice.
+                var viewModel = para as AdGroupChooseBusinessViewModel ?? new AdGroupChooseBusinessViewModel(para as string);
+                return ShowDialog(new AdGroupChooseBusiness(), viewModel);
+            });
+            ModalInteractManager.Instance.Register(ModalInteractType.AdGroupBatchPriceEdit, (para) =>
+            {
+                return ShowDialog(new AdGroupBatchPriceEdit(), para as AdGroupBatchPriceEditViewModel ?? new AdGroupBatchPriceEditViewModel(_eventAggregator));
+            });
+            // AdGroupBatchEdit and ChooseGroup (their view models read the local database) are
+            // registered in MaterialModule.PlansGroups.Data.cs.
+            RegisterPlansGroupsDataDialogs();
+            // ---- end of issue 10 ----
+
             // Keywords and rankings (issue 11): the ranking page under the promotion menu, the
             // ranking dialogs, and the keyword dialogs (the keywords tab opens these through
             // DialogHost; the handlers are their place for other callers).
