@@ -2,12 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Prism.Events;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using EvroVo.Domain.Events;
 using System.Threading;
 using EvroVo.Domain.Services;
 using EvroVo.Common.Utils;
 using EvroVo.Domain.Models.Weldetro;
+using NewLife;
 
 namespace EvroVo.Domain.Models
 {
