@@ -172,7 +172,7 @@ namespace EvroVo.StandIn.Server
             return form;
         }
 
-        private void Map(StandInServer server, string resource, bool anonymous, Func<ApiCall, object> handler)
+        internal void Map(StandInServer server, string resource, bool anonymous, Func<ApiCall, object> handler)
         {
             server.Map("/eapi/" + resource, context =>
             {
@@ -198,7 +198,7 @@ namespace EvroVo.StandIn.Server
         /// <summary>Checks timestamp, call_id, session and signature, and finds the call's account.</summary>
         private ApiCall Open(HttpListenerRequest request, bool anonymous)
         {
-            var call = new ApiCall { Form = ParseForm(StandInServer.ReadBody(request)) };
+            var call = new ApiCall { Form = CreativeStandIn.ReadForm(request) };
             if (!long.TryParse(call["timestamp"], out var timestamp) || Math.Abs(DateTimeOffset.UtcNow.ToUnixTimeSeconds() - timestamp) > 600)
             {
                 throw new ApiException(ReqExpire, "request expired");

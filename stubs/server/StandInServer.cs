@@ -23,6 +23,7 @@ namespace EvroVo.StandIn.Server
             Stats = new StatCollector(this);
             Passport = new PassportStandIn(this);
             Api = new AdApiStandIn(this, Passport);
+            Creative = new CreativeStandIn(this, Api);
         }
 
         /// <summary>The passport sign-in (request.php) and its sessions.</summary>
@@ -30,6 +31,9 @@ namespace EvroVo.StandIn.Server
 
         /// <summary>The ad platform's API (/eapi/...): accounts, reports, client calls, PVs.</summary>
         public AdApiStandIn Api { get; }
+
+        /// <summary>Creative recommendations, the picture gallery and the picture host.</summary>
+        public CreativeStandIn Creative { get; }
 
         /// <summary>The statistics collector and the packages it received.</summary>
         public StatCollector Stats { get; }

@@ -1,7 +1,6 @@
 using EvroVo.Common.Validation;
 using EvroVo.Controls;
 using EvroVo.Domain.Models;
-using EvroVo.Domain.Models.PermissionPackingServiceAsync;
 using Prism.Commands;
 using System;
 using System.Windows;

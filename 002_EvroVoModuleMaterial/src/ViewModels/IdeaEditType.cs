@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using EvroVo.Common.Converters;
-using EvroVo.Common.Helpers;
 
 namespace EvroVo.Module.Material.ViewModels
 {

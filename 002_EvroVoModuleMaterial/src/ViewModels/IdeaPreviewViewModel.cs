@@ -1,15 +1,12 @@
 using Prism.Mvvm;
 using EvroVo.Domain.Data;
 using EvroVo.Domain.Data.Repositories;
-using EvroVo.Domain.Models.IdeaServiceAsync;
 using Prism.Commands;
 using Prism.Events;
 using EvroVo.Domain.Events;    
 using Microsoft.Win32;
 using EvroVo.Controls;
 using EvroVo.Domain.Models;
-using EvroVo.Common.Extends;
-using EvroVo.Domain.Models.SysConfigServiceAsync;
 
 namespace  EvroVo.Module.Material.ViewModels
 {

@@ -1,10 +1,8 @@
 using Dapper.FastCrud;
-using Microsoft.Practices.Unity;
+using Unity;
 using Prism.Commands;
 using Prism.Events;
-using Prism.Interactivity.InteractionRequest;
 using Prism.Mvvm;
-using EvroVo.Common.Events;
 using EvroVo.Common.Interfaces;
 using EvroVo.Common.Utils;
 using EvroVo.Controls;
@@ -12,12 +10,8 @@ using EvroVo.Domain.Data;
 using EvroVo.Domain.Data.Repositories;
 using EvroVo.Domain.Models;
 using EvroVo.Domain.Services;
-using EvroVo.Module.Material.Models;
 using EvroVo.Module.Material.ViewModels;
-using EvroVo.Module.Material.Views.ManageViews;
-using StringInterpolationBridge;
 using System.Windows;
-using Utility;
 
 namespace EvroVo.Module.Material.ViewModels {
 	public partial class IdeasManageViewModel : BindableBase, INevigate, IExport {

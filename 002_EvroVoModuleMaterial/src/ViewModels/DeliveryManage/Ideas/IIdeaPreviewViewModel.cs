@@ -1,6 +1,4 @@
-using EvroVo.Common.Helpers;
 using EvroVo.Domain.Models;
-using EvroVo.Domain.Models.Ad.BaiDu.Idea;
 
 namespace EvroVo.Module.Material.ViewModels.DeliveryManage.Ideas
 {
