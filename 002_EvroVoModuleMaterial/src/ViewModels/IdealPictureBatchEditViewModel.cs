@@ -208,7 +208,7 @@ namespace EvroVo.Module.Material.ViewModels
                             IEnumerable<AdGroupModel> groupDSModels;
                             if (!IsApplyOnLimitedGroup)
                             {
-                                groupDSModels = adGroupRepo.FindItems(new AdModel { AdUserID = Global.CurrentUser.UserId });
+                                groupDSModels = adGroupRepo.FindItems(new AdModel { AdUserID = Global.CurrentUser.UserId }, System.Threading.CancellationToken.None);
                             }
                             else
                             {

@@ -14,6 +14,7 @@ using EvroVo.Domain.Models;
 using EvroVo.Domain.Models.Dto.Advert;
 using EvroVo.Module.Material.Helpers;
 using EvroVo.Module.Material.ViewModels.DeliveryManage.Ideas;
+using NewLife;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -330,8 +331,8 @@ namespace EvroVo.Module.Material.ViewModels
                 var idBuff = 0;
                 foreach (var index in SelectedIdealIndexs)
                 {
-                    var desc1 = recommand.Description;
-                    var desc2 = recommand.Description2;
+                    var desc1 = recommand.Desc1;
+                    var desc2 = recommand.Desc2;
 
                     // Substring test: true when desc1 is empty or is any substring of the
                     // picture-column title, so an empty recommended description also takes this
@@ -481,8 +482,8 @@ namespace EvroVo.Module.Material.ViewModels
                 foreach (var index in SelectedIdealIndexs)
                 {
                     var caption = recommand.Title;
-                    var desc1 = recommand.Description;
-                    var desc2 = recommand.Description2;
+                    var desc1 = recommand.Desc1;
+                    var desc2 = recommand.Desc2;
 
                     // Same substring test as in the description-only flow. When a picture is
                     // applied here, the title is still written but both descriptions become empty.
