@@ -3,7 +3,12 @@ using EvroVo.Controls;
 using EvroVo.Domain.Models;
 using Prism.Commands;
 using System;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
 using System.Windows;
+
+[assembly: InternalsVisibleTo("EvroVo.Tests")]
 
 namespace EvroVo.Module.Material.ViewModels
 {
@@ -151,6 +156,70 @@ namespace EvroVo.Module.Material.ViewModels
                 ConfirmCmd.RaiseCanExecuteChanged();
             }
         }
+        private static readonly Dictionary<IdeaBatchEditTargetType, string> BatchEditFields = new Dictionary<IdeaBatchEditTargetType, string>
+        {
+            { IdeaBatchEditTargetType.Caption, nameof(AdIdeaModel.Caption) },
+            { IdeaBatchEditTargetType.Description1, nameof(AdIdeaModel.Description1) },
+            { IdeaBatchEditTargetType.Description2, nameof(AdIdeaModel.Description2) },
+            { IdeaBatchEditTargetType.TargetUrl, nameof(AdIdeaModel.TargetUrl) },
+            { IdeaBatchEditTargetType.DisplayUrl, nameof(AdIdeaModel.DisplayUrl) },
+            { IdeaBatchEditTargetType.MTargetUrl, nameof(AdIdeaModel.MTargetUrl) },
+            { IdeaBatchEditTargetType.MDisplayUrl, nameof(AdIdeaModel.MDisplayUrl) }
+        };
+
+        /// <summary>
+        /// 把本次修改用于创意中 EditTargetType 所含的每个字段；有字段改变时返回 true。
+        /// </summary>
+        internal bool ApplyTo(AdIdeaModel item)
+        {
+            var changed = false;
+            foreach (var field in BatchEditFields)
+            {
+                if ((EditTargetType & field.Key) != field.Key)
+                {
+                    continue;
+                }
+                var property = typeof(AdIdeaModel).GetProperty(field.Value);
+                var origin = property.GetValue(item) as string;
+                var result = Edit(origin);
+                if (result != (origin ?? string.Empty))
+                {
+                    property.SetValue(item, result);
+                    changed = true;
+                }
+            }
+            return changed;
+        }
+
+        /// <summary>
+        /// 查找替换(全字匹配、区分大小写)、加前后缀或全部替换
+        /// </summary>
+        internal string Edit(string origin)
+        {
+            origin = origin ?? string.Empty;
+            var modifyContent = ModifyContent ?? string.Empty;
+            var targetContent = TargetContent ?? string.Empty;
+            switch (SelectEditType)
+            {
+                case IdeaEditType.Replace:
+                    if (IsFullFieldMatch)
+                    {
+                        return string.Equals(origin, targetContent, IsCaseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase) ? modifyContent : origin;
+                    }
+                    if (targetContent.Length == 0)
+                    {
+                        return origin;
+                    }
+                    return IsCaseSensitive ? origin.Replace(targetContent, modifyContent)
+                        : Regex.Replace(origin, Regex.Escape(targetContent), modifyContent.Replace("$", "$$"), RegexOptions.IgnoreCase);
+                case IdeaEditType.Append:
+                    return AppendType == BatchEditAppendType.Start ? modifyContent + origin : origin + modifyContent;
+                case IdeaEditType.AllReplace:
+                    return modifyContent;
+            }
+            return origin;
+        }
+
         /// <summary>
         /// 关闭窗口
         /// </summary>

@@ -16,16 +16,12 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Text;
-using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 using Forms = System.Windows.Forms;
-
-[assembly: InternalsVisibleTo("EvroVo.Tests")]
 
 namespace EvroVo.Module.Material.ViewModels
 {
@@ -451,7 +447,7 @@ namespace EvroVo.Module.Material.ViewModels
             }
             BatchOperateOnSelectedItems(null, null, (repository, item) =>
             {
-                if (item.LocalStatus == LocalOperateState.Delete || !ApplyBatchTextEdit(item, batchTextEditModel))
+                if (item.LocalStatus == LocalOperateState.Delete || !batchTextEditModel.ApplyTo(item))
                 {
                     return null;
                 }
@@ -460,69 +456,6 @@ namespace EvroVo.Module.Material.ViewModels
             });
         }
 
-        private static readonly Dictionary<IdeaBatchEditTargetType, string> BatchEditFields = new Dictionary<IdeaBatchEditTargetType, string>
-        {
-            { IdeaBatchEditTargetType.Caption, nameof(AdIdeaModel.Caption) },
-            { IdeaBatchEditTargetType.Description1, nameof(AdIdeaModel.Description1) },
-            { IdeaBatchEditTargetType.Description2, nameof(AdIdeaModel.Description2) },
-            { IdeaBatchEditTargetType.TargetUrl, nameof(AdIdeaModel.TargetUrl) },
-            { IdeaBatchEditTargetType.DisplayUrl, nameof(AdIdeaModel.DisplayUrl) },
-            { IdeaBatchEditTargetType.MTargetUrl, nameof(AdIdeaModel.MTargetUrl) },
-            { IdeaBatchEditTargetType.MDisplayUrl, nameof(AdIdeaModel.MDisplayUrl) }
-        };
-
-        /// <summary>
-        /// 对创意中 EditTargetType 所含的每个字段做批量文字修改；有字段改变时返回 true。
-        /// </summary>
-        internal static bool ApplyBatchTextEdit(AdIdeaModel item, IdeaBatchTextEditViewModel batchTextEditModel)
-        {
-            var changed = false;
-            foreach (var field in BatchEditFields)
-            {
-                if ((batchTextEditModel.EditTargetType & field.Key) != field.Key)
-                {
-                    continue;
-                }
-                var property = typeof(AdIdeaModel).GetProperty(field.Value);
-                var origin = property.GetValue(item) as string;
-                var result = TextEdit(origin, batchTextEditModel);
-                if (result != (origin ?? string.Empty))
-                {
-                    property.SetValue(item, result);
-                    changed = true;
-                }
-            }
-            return changed;
-        }
-
-        /// <summary>
-        /// 查找替换(全字匹配、区分大小写)、加前后缀或全部替换
-        /// </summary>
-        internal static string TextEdit(string origin, IdeaBatchTextEditViewModel batchTextEditModel)
-        {
-            origin = origin ?? string.Empty;
-            var modifyContent = batchTextEditModel.ModifyContent ?? string.Empty;
-            var targetContent = batchTextEditModel.TargetContent ?? string.Empty;
-            switch (batchTextEditModel.SelectEditType)
-            {
-                case IdeaEditType.Replace:
-                    if (batchTextEditModel.IsFullFieldMatch)
-                    {
-                        return string.Equals(origin, targetContent, batchTextEditModel.IsCaseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase) ? modifyContent : origin;
-                    }
-                    if (targetContent.Length == 0)
-                    {
-                        return origin;
-                    }
-                    return batchTextEditModel.IsCaseSensitive ? origin.Replace(targetContent, modifyContent)
-                        : Regex.Replace(origin, Regex.Escape(targetContent), modifyContent.Replace("$", "$$"), RegexOptions.IgnoreCase);
-                case IdeaEditType.Append:
-                    return batchTextEditModel.AppendType == BatchEditAppendType.Start ? modifyContent + origin : origin + modifyContent;
-                case IdeaEditType.AllReplace:
-                    return modifyContent;
-            }
-            return origin;
-        }
         #endregion
 
         #region 复制粘贴
