@@ -1,4 +1,5 @@
 using Dapper;
+using NewLife;
 using Dapper.FastCrud;
 using EvroVo.Common.Utils;
 using EvroVo.Domain.Models;
@@ -898,7 +899,7 @@ namespace EvroVo.Domain.Data.Repositories
                 groupLocalIDLst.Clear();
                 planLocalIDLst.Clear();
             });
-            return new { idLst, groupLocalIDLst, planLocalIDLst };
+            return new { IdLst = idLst, GroupLocalIDLst = groupLocalIDLst, PlanLocalIDLst = planLocalIDLst };
         }
 
         /// <summary>
