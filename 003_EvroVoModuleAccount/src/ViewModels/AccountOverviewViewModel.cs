@@ -18,6 +18,7 @@ using EvroVo.Domain.Services;
 using EvroVo.Domain.Data;
 using System.Windows.Data;
 using EvroVo.Common.Extensions;
+using NewLife;
 using EvroVo.Domain.Data.Repositories;
 using EvroVo.Common;
 using System.Windows.Threading;
