@@ -118,6 +118,39 @@ namespace EvroVo.Module.Material
             {
                 return ShowDialog(new KeywordsTagEdit(), para as KeywordsTagEditViewModel ?? new KeywordsTagEditViewModel(false, para as string));
             });
+
+            // ---- issue 12 (i12-ideas): the creatives tab's dialogs. The caller passes the view
+            // model and reads it back. Without a selection the recommendation buttons pass only
+            // the recommendation type, and the dialog then only browses. ----
+            ModalInteractManager.Instance.Register(ModalInteractType.IedaBatchTextEdit, (para) =>
+            {
+                return ShowDialog(new IdeaBatchTextEdit(), para);
+            });
+            System.Func<object, object> showIdeaRecommand = (para) =>
+            {
+                var viewModel = para as ViewModels.DeliveryManage.Ideas.IdeaRecommandViewModel;
+                if (viewModel == null)
+                {
+                    viewModel = new ViewModels.DeliveryManage.Ideas.IdeaRecommandViewModel(System.Windows.Controls.DataGridSelectionMode.Extended, null);
+                    if (para is CreativeRecommendType)
+                    {
+                        viewModel.RecommendType = (CreativeRecommendType)para;
+                    }
+                }
+                return ShowDialog(new IdeaRecommand(), viewModel);
+            };
+            ModalInteractManager.Instance.Register(ModalInteractType.IdeaRecommand, showIdeaRecommand);
+            ModalInteractManager.Instance.Register(ModalInteractType.IdeaRecommandTitle, showIdeaRecommand);
+            ModalInteractManager.Instance.Register(ModalInteractType.IdeaRecommandDesc, showIdeaRecommand);
+            ModalInteractManager.Instance.Register(ModalInteractType.IdeaPictureBatchEdit, (para) =>
+            {
+                return ShowDialog(new IdealPictureBatchEdit(), para);
+            });
+            ModalInteractManager.Instance.Register(ModalInteractType.IdeaPictureAdd, (para) =>
+            {
+                return ShowDialog(new IdealPictureAdd(), para);
+            });
+            // ---- end of issue 12 ----
         }
 
         /// <summary>
