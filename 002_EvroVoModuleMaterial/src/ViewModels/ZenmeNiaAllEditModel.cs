@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using EvroVo.Domain.Data;
 using EvroVo.Domain.Models;
 using EvroVo.Domain.Models.Dto.ZenmeNia;
+using NewLife;
 
 namespace EvroVo.Module.Material.ViewModels
 {

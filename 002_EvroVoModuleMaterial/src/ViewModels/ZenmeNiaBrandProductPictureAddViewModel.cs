@@ -1,6 +1,5 @@
 using EvroVo.Common.Utils;
 using EvroVo.Controls;
-using EvroVo.Domain.Adapter;
 using EvroVo.Domain.Events;
 using EvroVo.Domain.Models;
 using System;

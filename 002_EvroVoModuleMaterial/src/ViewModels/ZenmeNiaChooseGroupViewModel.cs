@@ -1,5 +1,5 @@
 using EvroVo.Common.Utils;
-using EvroVo.Domain.Data.DBContext;
+using static EvroVo.Domain.Data.DBContext;
 using EvroVo.Domain.Models;
 using Prism.Commands;
 using Prism.Mvvm;
@@ -226,7 +226,7 @@ namespace EvroVo.Module.Material.ViewModels
                         // counts.
                         if (node.IsChecked != null && node.IsChecked == true)
                         {
-                            var t = node.Tag;
+                            dynamic t = node.Tag;
                             this.SelectGroups.Add(new AdGroupModel
                             {
                                 AdPlanLocalID = t.AdPlanLocalID,
@@ -251,7 +251,7 @@ namespace EvroVo.Module.Material.ViewModels
                             {
                                 if (item.IsChecked != null && item.IsChecked == true)
                                 {
-                                    var t = item.Tag;
+                                    dynamic t = item.Tag;
                                     this.SelectGroups.Add(new AdGroupModel
                                     {
                                         AdPlanLocalID = t.AdPlanLocalID,

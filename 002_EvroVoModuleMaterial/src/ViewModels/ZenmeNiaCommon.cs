@@ -24,13 +24,13 @@ namespace EvroVo.Module.Material.ViewModels
         /// </summary>
         [Description("链接文字"),
         ApplyTargetField(
-            nameof(ZenmeNiaShortGuideItemModel.Title), nameof(ZenmeNiaShortGuideItemModel.SubLinkItems),
+            nameof(ZenmeNiaShortGuideItemModel.ZenmeNiaShortGuideSubLinkItem.Title), nameof(ZenmeNiaShortGuideItemModel.SubLinkItems),
             typeof(ZenmeNiaShortGuideItemModel.ZenmeNiaShortGuideSubLinkItem))]
         Description = 2,
 
         [Description("链接网址"),
         ApplyTargetField(
-            nameof(ZenmeNiaShortGuideItemModel.Url), nameof(ZenmeNiaShortGuideItemModel.SubLinkItems),
+            nameof(ZenmeNiaShortGuideItemModel.ZenmeNiaShortGuideSubLinkItem.Url), nameof(ZenmeNiaShortGuideItemModel.SubLinkItems),
             typeof(ZenmeNiaShortGuideItemModel.ZenmeNiaShortGuideSubLinkItem))]
         TargetUrl = 4,
     }

@@ -1,3 +1,4 @@
+using NewLife;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

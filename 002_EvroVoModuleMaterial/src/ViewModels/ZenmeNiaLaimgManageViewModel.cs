@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Windows.Controls;
 using System.Windows.Media;
-using Microsoft.Practices.Unity;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Regions;
@@ -10,27 +9,12 @@ using EvroVo.Controls.Presentation;
 using EvroVo.Domain;
 using EvroVo.Domain.Models;
 using EvroVo.Domain.Models.Ad.ZenmeNia;
-using EvroVo.Domain.Models.ReportEnumAndTriliteral;
-using EvroVo.Common.Enums;
-using EvroVo.Domain.Models.Data.RealTime;
-using EvroVo.Domain.Interfaces;
 using EvroVo.Common.Interfaces;
-using EvroVo.Domain.Controls;
-using EvroVo.Common.Logging;
-using EvroVo.Domain.Models.Events;
 using System.Collections.ObjectModel;
-using EvroVo.Domain.Models.Connection;
-using EvroVo.Common.Extentions;
 using EvroVo.Common;
 using System.Windows;
-using EvroVo.Controls.Validation;
-using EvroVo.Controls.Utils;
 using EvroVo.Module.Material.Views;
-using EvroVo.Domain.Exceptions;
-using EvroVo.Module.Material.Manager;
 using Newtonsoft.Json;
-using EvroVo.Domain.Constant;
-using EvroVo.Domain.Models.Data.Keyword;
 
 
 
@@ -49,7 +33,7 @@ namespace EvroVo.Module.Material.ViewModels
         }
 
         public ZenmeNiaLaimgManageViewModel(IEventAggregator ea)
-            : base(ea)
+            : base(ea, 1)
         {
             // Mobile is both the starting device and the only item in the device list, so the user
             // has no device choice.

@@ -6,14 +6,8 @@ using EvroVo.Domain.Models;
 using EvroVo.Domain.Models.Ad.ZenmeNia;
 using EvroVo.Controls;
 using EvroVo.Controls.Presentation;
-using EvroVo.Domain.Interfaces;
 using EvroVo.Common;
-using EvroVo.Common.Enums;
 using EvroVo.Controls.Interfaces;
-using EvroVo.Controls.Validation;
-using EvroVo.Common.Extentions;
-using EvroVo.Common.Logging;
-using EvroVo.Controls.Utils;
 
 namespace EvroVo.Module.Material.ViewModels
 {

@@ -5,16 +5,11 @@ using Prism.Mvvm;
 using Prism.Commands;
 using System.Windows.Input;
 using EvroVo.Controls.Interfaces;
-using EvroVo.Common.Extentions;
 using EvroVo.Domain.Models;
-using EvroVo.Domain.Interfaces;
 using EvroVo.Domain.Models.Ad.ZenmeNia;
 using System.Linq;
-using EvroVo.Common.Clips;
 using EvroVo.Domain;
-using EvroVo.Controls.Utils;
 using EvroVo.Controls;
-using EvroVo.Controls.Validation;
 using EvroVo.Module.Material.Views;
 
 namespace EvroVo.Module.Material.ViewModels

@@ -7,7 +7,6 @@ using EvroVo.Controls.Presentation;
 using EvroVo.Domain;
 using EvroVo.Domain.Models;
 using EvroVo.Domain.Models.Ad.ZenmeNia;
-using EvroVo.Domain.Models.ReportEnumAndTriliteral;
 using System.Collections.ObjectModel;
 
 namespace EvroVo.Module.Material.ViewModels
@@ -31,7 +30,7 @@ namespace EvroVo.Module.Material.ViewModels
         #endregion
 
         public ZenmeNiaLaimgSublinksManageViewModel(IEventAggregator ea)
-            : base(ea)
+            : base(ea, 1)
         {
             BatchTextEditCmd = new DelegateCommand(OnBatchTextEdit);
         }
@@ -155,10 +154,10 @@ namespace EvroVo.Module.Material.ViewModels
 
         protected override void OnBatchTextEdit()
         {
-            // The limit is 49 characters, from 15 for the title plus 34 for the description. The
-            // target count is 4 on PC and 3 on mobile, matching the sub-link slots.
+            // Sub-links are numbered from '1'. The target count is 4 on PC and 3 on mobile,
+            // matching the sub-link slots.
             DoBatchTextEditCore<ZenmeNiaLaimgSublinksBatchEditTargetType>("子链",
-                49,//子链标题文字最多15个字，子链描述文字最多34个字，相加共49个字
+                '1',
                 CurrentDevice == ZenmeNiaDeviceType.PC ? 4 : 3,
                 true);
         }

@@ -4,7 +4,6 @@ using EvroVo.Domain.Models;
 using EvroVo.Module.Material.ViewModels;
 using Prism.Events;
 using EvroVo.Controls.Presentation;
-using EvroVo.Domain.Helpers;
 using Prism.Commands;
 
 namespace EvroVo.Module.Material.ViewModels

@@ -1,6 +1,4 @@
 using EvroVo.Domain.Models;
-using EvroVo.Domain.Models.Events;
-using EvroVo.Domain.Models.ReportEnumAndTriliteral;
 using Prism.Events;
 using Prism.Mvvm;
 using System.Collections.Generic;
@@ -8,15 +6,10 @@ using System.Collections.ObjectModel;
 using System.Windows.Input;
 using Prism.Commands;
 using EvroVo.Common;
-using EvroVo.Common.Clips;
-using Microsoft.Practices.Unity;
 using EvroVo.Module.Material.Views;
 using Prism.Regions;
 using EvroVo.Domain;
 using System.Windows;
-using EvroVo.Common.Logging;
-using EvroVo.Domain.Exceptions;
-using EvroVo.Domain.Models.Data.RealTime;
 
 namespace EvroVo.Module.Material.ViewModels
 {

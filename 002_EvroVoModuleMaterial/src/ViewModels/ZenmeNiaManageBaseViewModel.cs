@@ -7,13 +7,13 @@ using EvroVo.Controls.Presentation;
 using EvroVo.Domain;
 using EvroVo.Domain.Attribute;
 using EvroVo.Domain.Data;
-using EvroVo.Domain.Data.Models;
 using EvroVo.Domain.Data.Repositories;
 using EvroVo.Domain.Events;
 using EvroVo.Domain.Models;
 using EvroVo.Domain.Validation;
 using EvroVo.Module.Material.FastFilters;
 using EvroVo.Module.Material.Helpers;
+using NewLife;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -45,7 +45,7 @@ namespace EvroVo.Module.Material.ViewModels
         protected CancellationTokenSource innerCancellationTokenSource = null;
 
         /********物料加载刷新标识*******/
-        protected MaterialLoadIdentify materialLoadIdentify = null;
+        protected MaterialLoadIdentify materialLoadIdentify = new MaterialLoadIdentify();
         protected IEventAggregator _ea;
 
         protected long materialTotalCount = 0;
@@ -223,7 +223,7 @@ namespace EvroVo.Module.Material.ViewModels
 
         public override void MarkNeedReloadData()
         {
-            materialLoadIdentify.RecordMaterialLoadIdentify();
+            materialLoadIdentify.RecordMaterialLoadIdentify(null, null, null);
         }
         public override void ReleaseZenmeniaData()
         {
@@ -244,7 +244,7 @@ namespace EvroVo.Module.Material.ViewModels
             MaterialDataGridPVHelper.Instance.RegistColumnFilterPVCount(innerFilterIndicator);
         }
 
-        public void ClearAllFilters()
+        public override void ClearAllFilters()
         {
             if (innerFilterIndicator != null)
             {
@@ -1212,7 +1212,7 @@ namespace EvroVo.Module.Material.ViewModels
                     // Rows marked for deletion are not revalidated, so their error state is kept.
                     if (item.LocalStatus != LocalOperateState.Delete)
                     {
-                        var validateResult = ZenmeNiaValidator.Validate(item, save: false, isBatch: true);
+                        var validateResult = ZenmeNiaValidator.Validate(item, onlyComposed: false, isExist: true);
                         item.IsError = !validateResult.Item1;
                         item.Errors = validateResult.Item2?.Join("\r\n");
                     }

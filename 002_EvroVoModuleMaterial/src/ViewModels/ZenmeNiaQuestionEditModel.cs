@@ -7,18 +7,11 @@ using EvroVo.Domain.Models;
 using EvroVo.Domain.Models.Ad.ZenmeNia;
 using EvroVo.Controls.Presentation;
 using EvroVo.Controls.Interfaces;
-using EvroVo.Common.Extentions;
 using EvroVo.Controls;
 using Prism.Events;
-using EvroVo.Common.Enums;
 using EvroVo.Common;
-using EvroVo.Domain.Interfaces;
-using EvroVo.Domain.Constant;
-using EvroVo.Common.Clips;
-using EvroVo.Controls.Validation;
 using Newtonsoft.Json;
 using EvroVo.Module.Material.Views;
-using EvroVo.Domain.Models.ReportEnumAndTriliteral;
 using System.Reflection;
 using System.Security.Policy;
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using Microsoft.Practices.Unity;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Regions;
@@ -11,26 +10,11 @@ using EvroVo.Controls.Presentation;
 using EvroVo.Domain;
 using EvroVo.Domain.Models;
 using EvroVo.Domain.Models.Ad.ZenmeNia;
-using EvroVo.Domain.Models.ReportEnumAndTriliteral;
-using EvroVo.Common.Enums;
-using EvroVo.Domain.Models.Data.RealTime;
-using EvroVo.Domain.Interfaces;
 using EvroVo.Common.Interfaces;
-using EvroVo.Domain.Controls;
-using EvroVo.Common.Logging;
-using EvroVo.Domain.Models.Events;
-using EvroVo.Domain.Models.Connection;
-using EvroVo.Common.Extentions;
 using EvroVo.Common;
 using System.Windows;
-using EvroVo.Controls.Validation;
-using EvroVo.Controls.Utils;
 using EvroVo.Module.Material.Views;
-using EvroVo.Domain.Exceptions;
-using EvroVo.Module.Material.Manager;
 using Newtonsoft.Json;
-using EvroVo.Domain.Constant;
-using EvroVo.Domain.Models.Data.Keyword;
 
 
 
@@ -52,7 +36,7 @@ namespace EvroVo.Module.Material.ViewModels
         public ICommand BatchTextEditCmd { get; set; }
 
         public ZenmeNiaQuestionManageViewModel(IEventAggregator ea)
-            : base(ea)
+            : base(ea, 1)
         {
             BatchTextEditCmd = new DelegateCommand(OnBatchTextEdit);
         }

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using EvroVo.Controls.Presentation;
 using EvroVo.Domain;
-using EvroVo.Domain.Helpers;
 using EvroVo.Domain.Models;
 using EvroVo.Module.Material.ViewModels;
 using Prism.Events;

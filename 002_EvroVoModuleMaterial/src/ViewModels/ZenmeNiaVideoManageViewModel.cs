@@ -30,7 +30,7 @@ namespace EvroVo.Module.Material.ViewModels
         protected override void OnBatchTextEdit()
         {
             // The empty string is passed through to the shared batch text edit.
-            this.DoBatchTextEditCore<ZenmeNiaVideoBatchEditTargetType>("");
+            this.DoBatchTextEditCore<ZenmeNiaVideoBatchEditTargetType>("", '1', 1);
         }
 
         protected override void ConfigColumnDisplayModel()

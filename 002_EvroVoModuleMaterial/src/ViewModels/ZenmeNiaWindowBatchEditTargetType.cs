@@ -2,7 +2,6 @@ using EvroVo.Common.Converters;
 using EvroVo.Common.Helpers;
 using EvroVo.Domain.Attribute;
 using EvroVo.Domain.Models;
-using EvroVo.Domain.Models.Ad.ZenmeNia.ZenmeNiaWindow;
 using Prism.Mvvm;
 using System.ComponentModel;
 

@@ -10,10 +10,7 @@ using EvroVo.Domain.Events;
 using EvroVo.Domain.Models;
 using EvroVo.Domain.Models.Ad;
 using EvroVo.Domain.Models.Ad.ZenmeNia;
-using EvroVo.Domain.Models.System;
 using EvroVo.Domain.Validation;
-using EvroVo.Module.Material.Utility;
-using EvroVo.Module.Material.ViewModels.Pictures;
 using EvroVo.Module.Material.Views;
 using System;
 using System.Collections.Generic;
@@ -177,7 +174,7 @@ namespace EvroVo.Module.Material.ViewModels
                         }
 
                         //序列化
-                        var json = winZenmeNia.ToJson();
+                        winZenmeNia.ToJson();
 
                         //更新状态
                         winZenmeNia.UpdateLocalStatus();
