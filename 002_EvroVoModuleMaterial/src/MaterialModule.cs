@@ -41,7 +41,8 @@ namespace EvroVo.Module.Material
         {
             _menuManager.AddRootMenu(2, "推广管理", @"MaterialIcon");
             // Sub-menu 0 of root 2 is the delivery-management page (SetCurrentMenu(2,0)).
-            RegisterDeliveryManage();
+            _container.RegisterTypeForNavigation<DeliveryManage>();
+            _menuManager.AddSubMenu(2, "推广管理", nameof(DeliveryManage));
 
             // The account bar: current account, download and upload.
             _container.RegisterTypeForNavigation<GlobalAccount>();
@@ -152,12 +153,6 @@ namespace EvroVo.Module.Material
             });
             // ---- end of issue 12 ----
         }
-
-        /// <summary>
-        /// Registers the delivery-management page and its menu entry; written in
-        /// MaterialModule.DeliveryManage.cs, which joins the build with the page.
-        /// </summary>
-        partial void RegisterDeliveryManage();
 
         private static object ShowDialog(Window wnd, object viewModel)
         {
