@@ -23,6 +23,8 @@ namespace EvroVo.StandIn.Server
 
         private void MapReferenceData(StandInServer server)
         {
+            // The client's region tree hangs the provinces (parent 0) under the country, level 0.
+            Regions.Insert(0, new JObject { { "areacode", 0 }, { "areaname", "全国" }, { "arealevel", 0 }, { "parentareacode", 0 } });
             Map(server, "creative/industry", false, c => Industries);
             Map(server, "tag/list", false, c =>
             {
