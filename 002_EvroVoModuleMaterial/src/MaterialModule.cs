@@ -8,6 +8,7 @@ using Prism.Events;
 using Prism.Modularity;
 using Prism.Regions;
 using Prism.Unity;
+using System.Collections.Generic;
 using System.Windows;
 
 namespace EvroVo.Module.Material
@@ -40,7 +41,8 @@ namespace EvroVo.Module.Material
         {
             _menuManager.AddRootMenu(2, "推广管理", @"MaterialIcon");
             // Sub-menu 0 of root 2 is the delivery-management page (SetCurrentMenu(2,0)).
-            RegisterDeliveryManage();
+            _container.RegisterTypeForNavigation<DeliveryManage>();
+            _menuManager.AddSubMenu(2, "推广管理", nameof(DeliveryManage));
 
             // The account bar: current account, download and upload.
             _container.RegisterTypeForNavigation<GlobalAccount>();
@@ -92,6 +94,65 @@ namespace EvroVo.Module.Material
             RegisterPlansGroupsDataDialogs();
             // ---- end of issue 10 ----
 
+            // Keywords and rankings (issue 11): the ranking page under the promotion menu, the
+            // ranking dialogs, and the keyword dialogs (the keywords tab opens these through
+            // DialogHost; the handlers are their place for other callers).
+            _container.RegisterTypeForNavigation<RankingManage>();
+            _menuManager.AddSubMenu(2, "排名查询", nameof(RankingManage));
+            ModalInteractManager.Instance.Register(ModalInteractType.RankingBatchPriceEdit, (para) =>
+            {
+                return ShowDialog(new RankingBatchPriceEdit(), para ?? new RankingBatchPriceEditViewModel(_eventAggregator));
+            });
+            ModalInteractManager.Instance.Register(ModalInteractType.ManageKeywords, (para) =>
+            {
+                return ShowDialog(new ManageKeywords(), para as ManageKeywordsViewModel ?? new ManageKeywordsViewModel(para as IEnumerable<RankingModel>));
+            });
+            ModalInteractManager.Instance.Register(ModalInteractType.KeywordBatchTextEdit, (para) =>
+            {
+                return ShowDialog(new KeywordBatchTextEdit(), para ?? new KeywordBatchTextEditViewModel(Application.Current.MainWindow));
+            });
+            ModalInteractManager.Instance.Register(ModalInteractType.KeywordsBatchPriceEdit, (para) =>
+            {
+                return ShowDialog(new KeywordsBatchPriceEdit(), para ?? new KeywordsBatchPriceEditViewModel(_eventAggregator));
+            });
+            ModalInteractManager.Instance.Register(ModalInteractType.EditKeywordsTag, (para) =>
+            {
+                return ShowDialog(new KeywordsTagEdit(), para as KeywordsTagEditViewModel ?? new KeywordsTagEditViewModel(false, para as string));
+            });
+
+            // ---- issue 12 (i12-ideas): the creatives tab's dialogs. The caller passes the view
+            // model and reads it back. Without a selection the recommendation buttons pass only
+            // the recommendation type, and the dialog then only browses. ----
+            ModalInteractManager.Instance.Register(ModalInteractType.IedaBatchTextEdit, (para) =>
+            {
+                return ShowDialog(new IdeaBatchTextEdit(), para);
+            });
+            System.Func<object, object> showIdeaRecommand = (para) =>
+            {
+                var viewModel = para as ViewModels.DeliveryManage.Ideas.IdeaRecommandViewModel;
+                if (viewModel == null)
+                {
+                    viewModel = new ViewModels.DeliveryManage.Ideas.IdeaRecommandViewModel(System.Windows.Controls.DataGridSelectionMode.Extended, null);
+                    if (para is CreativeRecommendType)
+                    {
+                        viewModel.RecommendType = (CreativeRecommendType)para;
+                    }
+                }
+                return ShowDialog(new IdeaRecommand(), viewModel);
+            };
+            ModalInteractManager.Instance.Register(ModalInteractType.IdeaRecommand, showIdeaRecommand);
+            ModalInteractManager.Instance.Register(ModalInteractType.IdeaRecommandTitle, showIdeaRecommand);
+            ModalInteractManager.Instance.Register(ModalInteractType.IdeaRecommandDesc, showIdeaRecommand);
+            ModalInteractManager.Instance.Register(ModalInteractType.IdeaPictureBatchEdit, (para) =>
+            {
+                return ShowDialog(new IdealPictureBatchEdit(), para);
+            });
+            ModalInteractManager.Instance.Register(ModalInteractType.IdeaPictureAdd, (para) =>
+            {
+                return ShowDialog(new IdealPictureAdd(), para);
+            });
+            // ---- end of issue 12 ----
+
             // Download and upload (issue 14): the account bar's download asks first, then runs the
             // download in its progress dialog, which can be sent to the background by switching
             // account; the upload dialogs run UploadViewModel (the caller's, or one over the whole
@@ -140,12 +201,6 @@ namespace EvroVo.Module.Material
                 return ShowDialog(new Upload(), model);
             });
         }
-
-        /// <summary>
-        /// Registers the delivery-management page and its menu entry; written in
-        /// MaterialModule.DeliveryManage.cs, which joins the build with the page.
-        /// </summary>
-        partial void RegisterDeliveryManage();
 
         private static object ShowDialog(Window wnd, object viewModel)
         {

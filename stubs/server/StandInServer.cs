@@ -23,6 +23,7 @@ namespace EvroVo.StandIn.Server
             Stats = new StatCollector(this);
             Passport = new PassportStandIn(this);
             Api = new AdApiStandIn(this, Passport);
+            Creative = new CreativeStandIn(this, Api);
             Material = new MaterialStandIn(this, Api);
         }
 
@@ -31,6 +32,9 @@ namespace EvroVo.StandIn.Server
 
         /// <summary>The ad platform's API (/eapi/...): accounts, reports, client calls, PVs.</summary>
         public AdApiStandIn Api { get; }
+
+        /// <summary>Creative recommendations, the picture gallery and the picture host.</summary>
+        public CreativeStandIn Creative { get; }
 
         /// <summary>The accounts' material (plans, groups, keywords, creatives, advanced styles) and its download tasks.</summary>
         public MaterialStandIn Material { get; }
