@@ -28,7 +28,6 @@ namespace EvroVo.Module.Material.FastFilters
             ConvenientFilterBulders.Add(FastFilterType.GroupHasNoKeyword, BuildFilterGroupHasNoKeyword);
             ConvenientFilterBulders.Add(FastFilterType.GroupHasNoIdea, BuildFilterGroupHasNoIdea);
             ConvenientFilterBulders.Add(FastFilterType.GroupHasNoValidIdea, BuildFilterGroupHasNoValidIdea);
-            ConvenientFilterBulders.Add(FastFilterType.MaterialWaitToUpload, BuildFilterMaterialWaitToUpload);
             ConvenientFilterBulders.Add(FastFilterType.MaterialLocalAdd, BuildFilterMaterialLocalAdd);
             ConvenientFilterBulders.Add(FastFilterType.MaterialLocalModify, BuildFilterMaterialLocalModify);
             ConvenientFilterBulders.Add(FastFilterType.MaterialLocalDelete, BuildFilterMaterialLocalDelete);
