@@ -248,18 +248,7 @@ namespace EvroVo.Module.Material.ViewModels
             {
                 return;
             }
-            BatchOperateOnSelectedItems(null, null, (repository, item) =>
-            {
-                if (item.LocalStatus == LocalOperateState.Delete)
-                {
-                    return null;
-                }
-                itemProperty.SetValue(item, value);
-                item.IsError = false;
-                item.Errors = string.Empty;
-                repository.UpdatePart(item.ToEntity());
-                return MaterialOperateType.Modify;
-            }, false);
+            BatchOperateOnSelectedItems(null, null, (repository, item) => IdeaLocalOperations.SetProperty(repository, item, e.PropertyName, value), false);
         }
 
         /// <summary>
@@ -282,20 +271,10 @@ namespace EvroVo.Module.Material.ViewModels
             {
                 return;
             }
-            var idea = new AdIdeaModel(true)
-            {
-                AdUserID = Global.CurrentUser.UserId,
-                AdPlanID = group.AdPlanID,
-                AdPlanLocalID = group.AdPlanLocalID,
-                AdGroupID = group.AdGroupID,
-                AdGroupLocalID = group.ID,
-                Status = EnableState.Enable,
-                LocalStatus = LocalOperateState.New
-            };
-            var entity = idea.ToEntity();
+            AdAdvert entity;
             using (var repository = DBContext.GetRepository<IAdAdvertRepository>())
             {
-                repository.Insert(entity);
+                entity = IdeaLocalOperations.Add(repository, group, Global.CurrentUser.UserId);
             }
             _ea.GetEvent<MaterialItemsSourceChangedEvent>().Publish(new MaterialItemsSourceChangedParameter(MaterialNotifyType.Idea,
                 new List<MaterialUpdateModel> { new MaterialUpdateModel(MaterialNotifyType.Idea, MaterialOperateType.Insert, entity.ID, false, entity.AdGroupLocalID, entity.AdPlanLocalID) }));
@@ -314,65 +293,19 @@ namespace EvroVo.Module.Material.ViewModels
         private void DeleteSelectIdeas()
         {
             BatchOperateOnSelectedItems("请勾选需要删除的创意", "确定要执行删除操作吗？提醒：删除操作将会删除所选范围内所有新增物料，并对历史物料进行删除标记，在下次上传时将在服务器端也把物料删除。",
-            (repository, item) =>
-            {
-                if (item.LocalStatus == LocalOperateState.New)
-                {
-                    repository.Delete(item.ID);
-                    return MaterialOperateType.Delete;
-                }
-                if (item.LocalStatus != LocalOperateState.Delete)
-                {
-                    var entity = item.ToEntity();
-                    entity.LocalStatus = (int)LocalOperateState.Delete;
-                    entity.IsError = false;
-                    entity.Errors = string.Empty;
-                    repository.UpdatePart(entity);
-                    return MaterialOperateType.Modify;
-                }
-                return null;
-            });
+            IdeaLocalOperations.Delete);
         }
 
         private void DeleteAndReCreate()
         {
-            BatchOperateOnSelectedItems("请勾选需要删除重提的创意", null, (repository, item) =>
-            {
-                // Only creatives in sync with the server are flagged, so the next upload sends
-                // them again.
-                if (item.LocalStatus == LocalOperateState.Default)
-                {
-                    var entity = item.ToEntity();
-                    entity.LocalStatus = (int)LocalOperateState.Modify;
-                    entity.IsError = false;
-                    entity.Errors = string.Empty;
-                    repository.UpdatePart(entity);
-                    return MaterialOperateType.Modify;
-                }
-                return null;
-            });
+            BatchOperateOnSelectedItems("请勾选需要删除重提的创意", null, IdeaLocalOperations.ReCreate);
         }
 
         private void RestoreSelectIdeas()
         {
             _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.RestoreAdvert));
             BatchOperateOnSelectedItems("请勾选需要还原的创意", "确定要执行还原操作吗？提醒：还原操作将会撤销所选范围内所有未发布更改，并使物料恢复为上一次与服务器同步后的状态。",
-            (repository, item) =>
-            {
-                switch (item.LocalStatus)
-                {
-                    case LocalOperateState.New:
-                        repository.Delete(item.ID);
-                        return MaterialOperateType.Delete;
-                    case LocalOperateState.Modify:
-                    case LocalOperateState.Delete:
-                        var entity = repository.GetItemByKey(new AdAdvert { ID = item.ID });
-                        AdIdeaModel.RestoreToOriginal(entity);
-                        repository.Update(entity);
-                        return MaterialOperateType.Modify;
-                }
-                return null;
-            });
+            IdeaLocalOperations.Restore);
         }
 
         /// <summary>

@@ -86,15 +86,11 @@ namespace EvroVo.Module.Material.ViewModels.DeliveryManage.Ideas
                     result.InfoTip = "未找到要修改的物料";
                     return result;
                 }
-                if (idea.LocalStatus == LocalOperateState.Delete)
+                if (IdeaLocalOperations.SetProperty(repository, idea, Params.pi.Name, value) == null)
                 {
                     result.InfoTip = "已删除的创意不能修改";
                     return result;
                 }
-                property.SetValue(idea, value);
-                idea.IsError = false;
-                idea.Errors = string.Empty;
-                repository.UpdatePart(idea.ToEntity());
                 Global.EventAggregator.GetEvent<MaterialItemsSourceChangedEvent>().Publish(new MaterialItemsSourceChangedParameter(MaterialNotifyType.Idea,
                     new List<MaterialUpdateModel> { new MaterialUpdateModel(MaterialNotifyType.Idea, MaterialOperateType.Modify, idea.ID, false, idea.AdGroupLocalID, idea.AdPlanLocalID) }));
             }
