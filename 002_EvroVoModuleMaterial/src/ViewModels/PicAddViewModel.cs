@@ -40,7 +40,12 @@ namespace EvroVo.Module.Material.ViewModels
         public PicAddViewModel(ClipScaleOptions canClipScaleOptions, IEnumerable<string> files = null)
         {
             this.canClipScaleOptions = canClipScaleOptions;
-            ImageClipScale = PicClipConfig.GetClipoptionInfoByClipScaleOption(canClipScaleOptions).ClipScaleType;
+            // Options PicClipConfig has no preset for (the advanced styles' scales) leave the scale
+            // to the subclass.
+            if ((canClipScaleOptions & ClipScaleOptions.PCAndMobileClipScale) != 0 || canClipScaleOptions == ClipScaleOptions.LaimgPCScale || canClipScaleOptions == ClipScaleOptions.LaimgMobileScale)
+            {
+                ImageClipScale = PicClipConfig.GetClipoptionInfoByClipScaleOption(canClipScaleOptions).ClipScaleType;
+            }
             AddLocalPictures(files);
             LoadLocalPicturesCmd = new DelegateCommand(() => AddLocalPictures(LoadLocalPictures(canClipScaleOptions, CanClipMaxCount, true)));
             LoadGalleryCmd = new DelegateCommand<object>(async page => await LoadGallery(page == null ? galleryPageNumber : Convert.ToInt32(page)));
