@@ -1,3 +1,4 @@
+using EvroVo.Common.Extensions;
 using System;
 using System.Text;
 using System.Collections.Generic;
