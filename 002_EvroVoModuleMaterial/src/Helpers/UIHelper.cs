@@ -20,7 +20,7 @@ namespace EvroVo.Common.Helpers
             var progress = new ProgressBarState();
             // The window is built once the calling handler returns, so it shows while the work
             // the handler queued runs; Close goes through the same dispatcher, after it.
-            progress.Dispatcher.BeginInvoke(new Action(() =>
+            progress.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() =>
             {
                 var window = new ProgressIndicator { DataContext = progress, Owner = Application.Current.MainWindow };
                 progress.Closed += (s, e) => window.Close();
@@ -70,7 +70,7 @@ namespace EvroVo.Common.Helpers
         /// </summary>
         public void Close()
         {
-            Dispatcher.BeginInvoke(new Action(() => Closed?.Invoke(this, EventArgs.Empty)));
+            Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => Closed?.Invoke(this, EventArgs.Empty)));
         }
     }
 }

@@ -270,10 +270,15 @@ namespace EvroVo.Module.Material.ViewModels
         {
             if (selectedIndexs.Count == 0)
             {
-                DialogMessageBox.Show("请勾选需要操作的关键词", "提示信息");
+                ShowNoneSelectedTip();
                 return;
             }
             edit();
+        }
+
+        private static void ShowNoneSelectedTip()
+        {
+            DialogMessageBox.Show("请勾选需要操作的关键词", "提示信息");
         }
 
         /// <summary>
