@@ -11,6 +11,13 @@ using EvroVo.Domain.Models.Dto;
 using EvroVo.Module.Material.ViewModels;
 using EvroVo.Tests.Data;
 using EvroVo.Tests.Domain;
+using EvroVo.Tests.Service;
+using EvroVo.Common.Utils;
+using EvroVo.Service.Services;
+using EvroVo.StandIn.Server;
+using System.IO;
+using System.Reflection;
+using System.Xml.Linq;
 using Prism.Events;
 using Xunit;
 
@@ -21,7 +28,8 @@ namespace EvroVo.Tests.Material
     /// signed in as one account; the list's data provider only records what the tab hands it (its
     /// own Update raises the grid's change on WPF's dispatcher).
     /// </summary>
-    public class KeywordsTests
+    [Collection("Global")]
+    public class KeywordsTests : IClassFixture<StandInFixture>
     {
         private const long User = 41;
 
@@ -42,20 +50,20 @@ namespace EvroVo.Tests.Material
         /// backed up as in sync online), then edited locally as edit adds: the new values and
         /// local state.
         /// </summary>
-        private static List<long> Store(params Tuple<AdSearchKeywords, AdSearchKeywords>[] keywords)
+        private static List<long> Store(long user, params Tuple<AdSearchKeywords, AdSearchKeywords>[] keywords)
         {
             DomainTestContext.Ensure();
-            Global.CurrentUser = new Account { UserId = User, UserName = "user" };
-            var plan = new AdPlan { AdUserID = User, AdPlanID = 700, Title = "plan", TitleBackup = "plan", Status = 1, StatusBackup = 1, LocalStatus = 0 };
+            Global.CurrentUser = new Account { UserId = user, UserName = "user" };
+            var plan = new AdPlan { AdUserID = user, AdPlanID = 700, Title = "plan", TitleBackup = "plan", Status = 1, StatusBackup = 1, LocalStatus = 0 };
             DBContext.GetRepository<IAdPlanRepository>().InsertAsync(plan).Wait();
-            var group = new AdGroup { AdUserID = User, AdPlanLocalID = plan.ID, AdPlanID = 700, AdGroupID = 800, Title = "group", Price = 1m, Status = 1, LocalStatus = 0 };
+            var group = new AdGroup { AdUserID = user, AdPlanLocalID = plan.ID, AdPlanID = 700, AdGroupID = 800, Title = "group", Price = 1m, Status = 1, LocalStatus = 0 };
             DBContext.GetRepository<IAdGroupRepository>().Insert(group);
             var repository = DBContext.GetRepository<IAdSearchKeywordsRepository>();
             var ids = new List<long>();
             foreach (var keyword in keywords)
             {
                 var synced = keyword.Item1;
-                synced.AdUserID = User;
+                synced.AdUserID = user;
                 synced.AdPlanID = 700;
                 synced.AdPlanLocalID = plan.ID;
                 synced.AdGroupID = 800;
@@ -85,7 +93,7 @@ namespace EvroVo.Tests.Material
             {
                 var r = (object[])world.Run(() =>
                 {
-                    var ids = Store(
+                    var ids = Store(User,
                         Tuple.Create(new AdSearchKeywords { AdSearchKeywordsID = 9001, Keyword = "edited", Price = 1m, Url = "http://a.test", Status = 1, Tag = ",1," },
                             new AdSearchKeywords { Price = 3m, Url = "http://b.test", Status = 0, Tag = ",2,", TagStatus = (int)TagStatus.Modify, LocalStatus = (int)LocalOperateState.Modify, IsError = true, Errors = "x" }),
                         Tuple.Create(new AdSearchKeywords { Keyword = "added", Price = 2m, LocalStatus = (int)LocalOperateState.New }, (AdSearchKeywords)null),
@@ -120,6 +128,73 @@ namespace EvroVo.Tests.Material
                 // A keyword in sync keeps its values; only its pending tag edit goes back.
                 Assert.Equal("6||Default|Default", r[3]);
                 Assert.Equal(new[] { (long)r[5] }, (long[])r[4]);
+            }
+        }
+
+        /// <summary>
+        /// A DataDomain has no configuration file of its own: it is given the test settings,
+        /// whose addresses are the stand-in's (Mono reads the setup's ConfigurationFile).
+        /// </summary>
+        private static void UseTestSettings()
+        {
+            var path = Path.Combine(Path.GetDirectoryName(typeof(KeywordsTests).Assembly.Location), "EvroVo.Tests.exe.config");
+            AppDomain.CurrentDomain.SetData("APP_CONFIG_FILE", path);
+            var setup = typeof(AppDomain).GetProperty("SetupInformationNoCopy", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(AppDomain.CurrentDomain) as AppDomainSetup;
+            if (setup != null)
+            {
+                setup.ConfigurationFile = path;
+            }
+        }
+
+        [Fact]
+        public void ChoosingAReportSpanLoadsTheKeywordsFiguresForItFromTheApiIntoTheReportTable()
+        {
+            using (var world = new DataDomain())
+            {
+                var r = (object[])world.Run(() =>
+                {
+                    UseTestSettings();
+                    DomainTestContext.Ensure();
+                    ServiceRegister.Register();
+                    var login = new DianjingService().LoginCustomer("crm_demo", CommonHelper.GetMd5Hash("123456")).Result;
+                    dynamic item = (login.Data as IEnumerable<object>).First();
+                    var ids = Store(1001,
+                        Tuple.Create(new AdSearchKeywords { AdSearchKeywordsID = 100111, Keyword = "a" }, (AdSearchKeywords)null),
+                        Tuple.Create(new AdSearchKeywords { AdSearchKeywordsID = 100112, Keyword = "b" }, (AdSearchKeywords)null),
+                        Tuple.Create(new AdSearchKeywords { Keyword = "not online", LocalStatus = (int)LocalOperateState.New }, (AdSearchKeywords)null));
+                    Global.CurrentUser.Token = item["token"];
+                    Global.CurrentUser.SaltCode = item["saltCode"];
+                    Global.CurrentUser.LoginStatus = LoginState.LoginSuccess;
+                    Global.CurrentUser.LoginTime = DateTime.Now;
+                    var loaded = new ManualResetEventSlim();
+                    Global.EventAggregator.GetEvent<MaterialItemsSourceChangedEvent>().Subscribe(p => loaded.Set(), ThreadOption.PublisherThread, true,
+                        p => (p.MaterialType & MaterialNotifyType.RefreshUI) != 0);
+                    var viewModel = new KeywordsManageViewModel(Global.EventAggregator);
+                    var start = DateTime.Today.AddDays(-7);
+
+                    Global.EventAggregator.GetEvent<MaterialReportShowEvent>().Publish(new MaterialReportChangeModel
+                    {
+                        ReportSpanSelect = DataReportSpanSelect.LastSevenDays,
+                        DeviceType = ReportDeviceType.PC,
+                        StartDate = start,
+                        EndDate = DateTime.Today.AddDays(-1)
+                    });
+
+                    Assert.True(loaded.Wait(TimeSpan.FromSeconds(30)));
+                    var shown = viewModel.IsShowDataReport;
+                    var rows = DBContext.GetRepository<IAdSearchKeywordsRepository>().FindItemsByIds(ids, true, true)
+                        .Select(k => $"{k.AdSearchKeywordsID}:{k.Views}:{k.Clicks}:{k.TotalCost:0.####}:{k.Ctr:0.####}:{k.CPC:0.####}").ToArray();
+                    return new object[] { shown, rows, start };
+                });
+
+                Assert.True((bool)r[0]);
+                var days = Enumerable.Range(0, 7).Select(i => ((DateTime)r[2]).AddDays(i)).ToArray();
+                var expected = new[] { 100111L, 100112L }.Select(id =>
+                {
+                    var stats = AdApiStandIn.Stats("ad_keyword_id:1001:" + id, days, new[] { 3 });
+                    return $"{id}:{stats.Item1}:{stats.Item2}:{stats.Item3:0.####}:{Math.Round((decimal)stats.Item2 / stats.Item1, 4):0.####}:{Math.Round(stats.Item3 / stats.Item2, 2):0.####}";
+                }).Concat(new[] { "0:0:0:0:0:0" });
+                Assert.Equal(expected, (string[])r[1]);
             }
         }
 
