@@ -125,7 +125,7 @@ namespace EvroVo.Module.Material
             // the recommendation type, and the dialog then only browses. ----
             ModalInteractManager.Instance.Register(ModalInteractType.IedaBatchTextEdit, (para) =>
             {
-                return ShowDialog(new IdeaBatchTextEdit(), para);
+                return ShowDialog(new IdeaBatchTextEdit(), para ?? new IdeaBatchTextEditViewModel());
             });
             System.Func<object, object> showIdeaRecommand = (para) =>
             {
