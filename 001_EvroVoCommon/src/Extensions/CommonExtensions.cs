@@ -23,6 +23,17 @@ namespace EvroVo.Common.Extensions
         }
 
         /// <summary>
+        /// Adds the items one by one, in order (an ObservableCollection raises one change per item).
+        /// </summary>
+        public static void AddRange<T>(this ICollection<T> collection, IEnumerable<T> items)
+        {
+            foreach (var item in items)
+            {
+                collection.Add(item);
+            }
+        }
+
+        /// <summary>
         /// Index of item in a list sorted by comparer, or -1 when it is not there.
         /// </summary>
         public static int BinarySearch<T>(this IList<T> list, T item, IComparer<T> comparer)
