@@ -139,11 +139,6 @@ namespace EvroVo.Module.Material.ViewModels
 
         public int SelectItemsCount => selectedIndexs.Count;
 
-        /// <summary>
-        /// Whether the report columns show: a report span is chosen.
-        /// </summary>
-        public bool IsShowDataReport => materialReportSelected;
-
         public bool IsDeepLink => Global.CurrentUser != null && Global.CurrentUser.IsDeepLink;
 
         public bool IsBusy { get { return isBusy; } set { SetProperty(ref isBusy, value); } }
@@ -381,7 +376,6 @@ namespace EvroVo.Module.Material.ViewModels
             {
                 column.IsShow = column.IsChecked = materialReportSelected;
             }
-            RaisePropertyChanged(nameof(IsShowDataReport));
             if (!materialReportSelected || Global.CurrentUser == null)
             {
                 return;

@@ -1,5 +1,7 @@
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using EvroVo.Module.Material.ViewModels;
 
 namespace EvroVo.Module.Material.Views
@@ -12,6 +14,28 @@ namespace EvroVo.Module.Material.Views
         public KeywordsManage()
         {
             InitializeComponent();
+            DataContextChanged += (s, e) => BindColumns();
+        }
+
+        /// <summary>
+        /// Each grid column the column chooser offers shows while its entry is checked.
+        /// </summary>
+        private void BindColumns()
+        {
+            var viewModel = DataContext as KeywordsManageViewModel;
+            if (viewModel == null)
+            {
+                return;
+            }
+            foreach (var column in KeywordsGrid.Columns)
+            {
+                var columnSelect = viewModel.ColumnSelectSource.FirstOrDefault(b => b.ColumnMemberPath == column.SortMemberPath);
+                if (columnSelect != null)
+                {
+                    BindingOperations.SetBinding(column, DataGridColumn.VisibilityProperty,
+                        new Binding("IsChecked") { Source = columnSelect, Converter = new BooleanToVisibilityConverter() });
+                }
+            }
         }
 
         /// <summary>

@@ -181,7 +181,7 @@ namespace EvroVo.Tests.Material
                     });
 
                     Assert.True(loaded.Wait(TimeSpan.FromSeconds(30)));
-                    var shown = viewModel.IsShowDataReport;
+                    var shown = viewModel.ColumnSelectSource.Single(c => c.ColumnMemberPath == "Views").IsChecked;
                     var rows = DBContext.GetRepository<IAdSearchKeywordsRepository>().FindItemsByIds(ids, true, true)
                         .Select(k => $"{k.AdSearchKeywordsID}:{k.Views}:{k.Clicks}:{k.TotalCost:0.####}:{k.Ctr:0.####}:{k.CPC:0.####}").ToArray();
                     return new object[] { shown, rows, start };
