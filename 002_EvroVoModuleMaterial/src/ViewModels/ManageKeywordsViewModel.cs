@@ -33,8 +33,9 @@ namespace EvroVo.Module.Material.ViewModels
             SearchCmd = new DelegateCommand(OnSearch);
             AddCmd = new DelegateCommand<IList>(OnAdd);
             RemoveCmd = new DelegateCommand<IList>(OnRemove);
-            ConfirmCmd = new DelegateCommand<object>(OnConfirm);
-            CancleCmd = new DelegateCommand<object>(OnCancle);
+            // The changes are made on the server as they are made, so either button only closes.
+            ConfirmCmd = new DelegateCommand<object>(OnClose);
+            CancleCmd = ConfirmCmd;
         }
 
         public MessageBoxResult Result { get; private set; }
@@ -134,13 +135,7 @@ namespace EvroVo.Module.Material.ViewModels
             isChanged = true;
         }
 
-        private void OnConfirm(object win)
-        {
-            Result = isChanged ? MessageBoxResult.OK : MessageBoxResult.Cancel;
-            ((Window)win).Close();
-        }
-
-        private void OnCancle(object win)
+        private void OnClose(object win)
         {
             Result = isChanged ? MessageBoxResult.OK : MessageBoxResult.Cancel;
             ((Window)win).Close();
