@@ -241,7 +241,8 @@ namespace EvroVo.Module.Material.ViewModels
         private void FilterNotify(object filterIndicator)
         {
             var indicator = filterIndicator as FilterIndicator;
-            if (indicator == null)
+            // The view gives its indicator each time it loads; it is joined once.
+            if (indicator == null || indicator.ClearFilterCmd == clearFiltersCmd)
             {
                 return;
             }
