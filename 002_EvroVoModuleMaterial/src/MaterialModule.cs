@@ -118,6 +118,12 @@ namespace EvroVo.Module.Material
             {
                 return ShowDialog(new KeywordsTagEdit(), para as KeywordsTagEditViewModel ?? new KeywordsTagEditViewModel(false, para as string));
             });
+
+            // ---- issue 13 (i13-zenmenia): the advanced styles tab's pages and dialogs, in
+            // MaterialModule.ZenmeNia.cs and MaterialModule.ZenmeNiaPages.cs. ----
+            RegisterZenmeNiaDialogs();
+            RegisterZenmeNiaPages();
+            // ---- end of issue 13 ----
         }
 
         /// <summary>

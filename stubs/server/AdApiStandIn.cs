@@ -109,6 +109,7 @@ namespace EvroVo.StandIn.Server
             Map(server, "client/savePv", true, SavePv);
             MapReferenceData(server);
             MapRanking(server);
+            MapUploads(server);
             server.Map("/_debug/pv", context => StandInServer.Reply(context, 200, JsonConvert.SerializeObject(Pvs), "application/json"));
         }
 
@@ -200,7 +201,7 @@ namespace EvroVo.StandIn.Server
         /// <summary>Checks timestamp, call_id, session and signature, and finds the call's account.</summary>
         private ApiCall Open(HttpListenerRequest request, bool anonymous)
         {
-            var call = new ApiCall { Form = ParseForm(StandInServer.ReadBody(request)) };
+            var call = new ApiCall { Form = ReadForm(request) };
             if (!long.TryParse(call["timestamp"], out var timestamp) || Math.Abs(DateTimeOffset.UtcNow.ToUnixTimeSeconds() - timestamp) > 600)
             {
                 throw new ApiException(ReqExpire, "request expired");

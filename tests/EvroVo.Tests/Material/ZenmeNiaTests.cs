@@ -1,0 +1,108 @@
+using System.IO;
+using System.Linq;
+using Microsoft.VisualBasic.FileIO;
+using EvroVo.Domain.Data;
+using EvroVo.Domain.Data.Repositories;
+using EvroVo.Domain.Models;
+using EvroVo.Domain.Models.Ad.ZenmeNia;
+using EvroVo.Module.Material.ViewModels;
+using EvroVo.Tests.Data;
+using EvroVo.Tests.Domain;
+using Xunit;
+
+namespace EvroVo.Tests.Material
+{
+    /// <summary>
+    /// The advanced styles: the edit pane (ZenmeNiaEditModel) edits a copy of the selected style,
+    /// or blank items of the page's count, and validates them; the CSV rows the import reads and
+    /// the export writes. Each test runs in a DataDomain of its own, signed in as one account.
+    /// </summary>
+    public class ZenmeNiaTests
+    {
+        private const long User = 41;
+        private const string Data = "[{\"question\":\"围巾怎样洗才不会缩水\",\"answer\":\"羊绒围巾请用三十度以下的温水加中性洗涤剂轻轻按压清洗不要拧干平铺在阴凉处晾干即可\"}]";
+
+        private static ZenmeNiaModel<ZenmeNiaQuestionItemModel> Store(long planId, long groupId)
+        {
+            var entity = new AdZenmeNia { AdUserID = User, AdPlanLocalID = planId, AdGroupLocalID = groupId, AdType = (int)ZenmeNiaType.Question, Device = (int)ZenmeNiaDeviceType.PC, Data = Data, Status = 1, LocalStatus = 0 };
+            DBContext.GetRepository<IAdZenmeNiaRepository>().Insert(entity);
+            return ZenmeNiaModel<ZenmeNiaQuestionItemModel>.CopyFromAdZenmeNia(entity);
+        }
+
+        [Fact]
+        public void QuestionStyleIsEditedOnACopyAndValidatedOnGoodAndBadInput()
+        {
+            using (var world = new DataDomain())
+            {
+                var r = (object[])world.Run(() =>
+                {
+                    DomainTestContext.Ensure();
+                    Global.CurrentUser = new Account { UserId = User, UserName = "user", Website = "shop.example" };
+                    var plan = new AdPlan { AdUserID = User, Title = "plan", Status = 1, LocalStatus = 0 };
+                    DBContext.GetRepository<IAdPlanRepository>().InsertAsync(plan).Wait();
+                    var groups = DBContext.GetRepository<IAdGroupRepository>();
+                    var alone = new AdGroup { AdUserID = User, AdPlanLocalID = plan.ID, Title = "alone", Status = 1, LocalStatus = 0 };
+                    groups.Insert(alone);
+                    var style = Store(plan.ID, alone.ID);
+
+                    var edit = new ZenmeNiaQuestionEditModel(new[] { style }, 1, ZenmeNiaDeviceType.PC);
+                    edit.ValidateAll();
+                    var validAsStored = !edit.HasError;
+                    edit.List[0].Question = "怎样洗";
+                    edit.ValidateAll();
+                    var tooShort = edit.ErrorMessages.ToArray();
+                    var rowUntouched = style.List[0].Question;
+
+                    var blank = new ZenmeNiaQuestionEditModel(null, 1, ZenmeNiaDeviceType.PC);
+                    blank.ValidateAll();
+                    return new object[] { validAsStored, tooShort, rowUntouched, blank.List.Count, blank.HasError, blank.ErrorMessages.ToArray() };
+                });
+
+                Assert.True((bool)r[0]);
+                Assert.Equal(new[] { "问题至少12字节" }, (string[])r[1]);
+                Assert.Equal("围巾怎样洗才不会缩水", r[2]);
+                Assert.Equal(1, r[3]);
+                Assert.True((bool)r[4]);
+                Assert.Contains("问题不能为空", (string[])r[5]);
+            }
+        }
+
+        [Fact]
+        public void TwoStylesImportedFromCsvExportBackToTheSameRows()
+        {
+            using (var world = new DataDomain())
+            {
+                var r = (string[][])world.Run(() =>
+                {
+                    DomainTestContext.Ensure();
+                    Global.CurrentUser = new Account { UserId = 9301, Website = "shop.example" };
+                    return Run();
+                });
+                Assert.Equal(r[0], r[1]);
+            }
+        }
+
+        private static string[][] Run()
+        {
+            var titles = ZenmeNiaImportModel.ExportHeader(ZenmeNiaType.SubLink).Split(',');
+            var rows = new[]
+            {
+                "凤舞短子链,计算机,冬装组,冬装计划,启用,,,围巾,http://www.shop.example/1,手套,http://www.shop.example/2,帽子,http://www.shop.example/3,袜子,http://www.shop.example/4",
+                "凤舞短子链,移动,春装组,\"春装,计划\",暂停,,,修身风衣,http://www.shop.example/5,纯棉衬衫,http://www.shop.example/6"
+            };
+
+            var exported = rows.Select(row =>
+            {
+                string[] fields;
+                using (var parser = new TextFieldParser(new StringReader(row)) { HasFieldsEnclosedInQuotes = true })
+                {
+                    parser.SetDelimiters(",");
+                    fields = parser.ReadFields();
+                }
+                var result = ZenmeNiaImportModel.FromCsvRow(titles, fields, ZenmeNiaType.SubLink);
+                return result.Item1 == null ? result.Item2 : ZenmeNiaImportModel.Export(result.Item1);
+            }).ToArray();
+            return new[] { rows, exported };
+        }
+    }
+}
