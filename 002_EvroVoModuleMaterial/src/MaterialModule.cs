@@ -153,6 +153,12 @@ namespace EvroVo.Module.Material
             });
             // ---- end of issue 12 ----
 
+            // ---- issue 13 (i13-zenmenia): the advanced styles tab's pages and dialogs, in
+            // MaterialModule.ZenmeNia.cs and MaterialModule.ZenmeNiaPages.cs. ----
+            RegisterZenmeNiaDialogs();
+            RegisterZenmeNiaPages();
+            // ---- end of issue 13 ----
+
             // Download and upload (issue 14): the account bar's download asks first, then runs the
             // download in its progress dialog, which can be sent to the background by switching
             // account; the upload dialogs run UploadViewModel (the caller's, or one over the whole

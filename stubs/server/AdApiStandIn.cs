@@ -109,6 +109,7 @@ namespace EvroVo.StandIn.Server
             Map(server, "client/savePv", true, SavePv);
             MapReferenceData(server);
             MapRanking(server);
+            MapUploads(server);
             server.Map("/_debug/pv", context => StandInServer.Reply(context, 200, JsonConvert.SerializeObject(Pvs), "application/json"));
         }
 
