@@ -228,9 +228,10 @@ namespace EvroVo.Module.Material.ViewModels
                 notifyType |= uploader.ProcessPublish(tokenSource, updateModels);
             }
             UploadPV.EndDate = DateTime.Now;
+            // The tabs refresh their lists on the UI thread.
             if (notifyType != MaterialNotifyType.None)
             {
-                EventAggregator.GetEvent<MaterialItemsSourceChangedEvent>().Publish(new MaterialItemsSourceChangedParameter(notifyType, updateModels.ToList()));
+                OnUI(() => EventAggregator.GetEvent<MaterialItemsSourceChangedEvent>().Publish(new MaterialItemsSourceChangedParameter(notifyType, updateModels.ToList())));
             }
             return notifyType;
         }

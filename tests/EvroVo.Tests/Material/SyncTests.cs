@@ -30,9 +30,12 @@ namespace EvroVo.Tests.Material
     {
         private const long User = 1002;
         private readonly MaterialStore store;
+        private readonly AdAccount account;
 
         public SyncTests(StandInFixture fixture)
         {
+            account = fixture.Server.Api.FindAccount(User);
+            account.Ips = "[]";
             store = fixture.Server.Material.For(User);
             foreach (var items in new[] { store.Plans, store.Groups, store.Keywords, store.Creatives, store.ZenmeNias })
             {
@@ -167,6 +170,29 @@ namespace EvroVo.Tests.Material
 
             Assert.Equal(new[] { "鲜花 0 True", "玫瑰 0 True", "违禁花 1 False", "关键词：“违禁花”上传失败，原因：您所提交的内容包含敏感词：违禁" }, r);
             Assert.Equal(new[] { "鲜花", "玫瑰" }, store.Keywords.Values.Select(k => (string)k["word"]));
+        }
+
+        [Fact]
+        public void AnAccountWhoseBudgetIsRefusedStaysChangedWhileItsExcludedIpsGoUp()
+        {
+            var r = Run(() =>
+            {
+                SignIn();
+                Download();
+                var users = DBContext.GetRepository<IUserRepository>();
+                var user = users.GetItemByKey(new AdUser { ID = User });
+                user.Budget = 35;
+                user.ExcludeIps = "[\"1.2.3.4\"]";
+                user.LocalStatus = (int)LocalStatus.Update;
+                users.Update(user);
+                var uploaded = new UploadViewModel(new EventAggregator(), OptLayer.Account);
+                uploaded.Upload(new CancellationTokenSource());
+                user = users.GetItemByKey(new AdUser { ID = User });
+                return new[] { $"{user.LocalStatus} {user.BudgetBackup:0} {user.ExcludeIpsBackup}" }.Concat(uploaded.ErrorResults.Select(e => e.Name)).ToArray();
+            });
+
+            Assert.Equal(new[] { "2 100 []", "账户每日预算" }, r);
+            Assert.Equal("[\"1.2.3.4\"]", account.Ips);
         }
 
         [Fact]
