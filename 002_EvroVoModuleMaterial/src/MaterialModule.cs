@@ -117,6 +117,24 @@ namespace EvroVo.Module.Material
             {
                 return ShowDialog(new KeywordsTagEdit(), para as KeywordsTagEditViewModel ?? new KeywordsTagEditViewModel(false, para as string));
             });
+
+            // ---- issue 15 (i15-io): import, export, the duplicate-keyword settings and the reports
+            // page. The delivery page opens the three dialogs with no parameter. ----
+            ModalInteractManager.Instance.Register(ModalInteractType.Import, (para) =>
+            {
+                return ShowDialog(new Import(), para as ImportViewModel ?? new ImportViewModel(_eventAggregator));
+            });
+            ModalInteractManager.Instance.Register(ModalInteractType.Export, (para) =>
+            {
+                return ShowDialog(new Export(), para as ExportViewModel ?? new ExportViewModel());
+            });
+            ModalInteractManager.Instance.Register(ModalInteractType.ConfigRepeatKeywordSet, (para) =>
+            {
+                return ShowDialog(new ConfigRepeatKeywordSet(), para as ConfigRepeatKeywordSetViewModel ?? new ConfigRepeatKeywordSetViewModel());
+            });
+            _container.RegisterTypeForNavigation<EffectManage>();
+            _menuManager.AddSubMenu(2, "效果管理", nameof(EffectManage));
+            // ---- end of issue 15 ----
         }
 
         /// <summary>

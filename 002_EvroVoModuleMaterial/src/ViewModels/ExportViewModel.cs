@@ -11,14 +11,14 @@ using EvroVo.Controls;
 using System.Windows.Forms;
 using EvroVo.Common.Utils;
 using System.IO;
-using StringInterpolationBridge;
+using NewLife;
 
 namespace EvroVo.Module.Material.ViewModels
 {
     public class ExportViewModel : BaseViewModel
     {
         /// <summary>
-        /// Bottom is the default layout and exports every column.
+        /// All is the default layout and exports every column.
         /// </summary>
         private ExportType _ExportType = ExportType.All;
         public ExportType ExportType
@@ -197,248 +197,7 @@ namespace EvroVo.Module.Material.ViewModels
                     {
                         try
                         {
-                            Dictionary<string, string> tagMap;
-                            // Keys are the tag IDs as strings so they match the tokens split from
-                            // keyword tag cells. With no tags, every tag cell ends up empty.
-                            using (var tagRepos = DBContext.GetRepository<ITagRepository>())
-                            {
-                                var tags = tagRepos.FindItems();
-                                tagMap = tags != null && tags.Count() > 0 ?
-                                    tags.ToDictionary(t => t.ID.ToString(), t => t.Title) : new Dictionary<string, string>();
-                            }
-                            // The file is overwritten and written in the system's default ANSI
-                            // code page rather than UTF-8.
-                            using (StreamWriter sw = new StreamWriter(FilePath, false, Encoding.Default))
-                            {
-                                // The header line and every data row use this same title list.
-                                // Position in the list decides the column, so rows and header stay
-                                // aligned.
-                                List<string> titles = GetCsvTitles();
-                                sw.WriteLine(titles.Join(","));
-                                foreach (var plan in dic)
-                                {
-                                    progressBar.Value++;
-                                    long? adPlanLocalID = plan.Key;
-                                    List<long> adGroupLocalIDs = plan.Value;
-                                    // Selected groups take priority. Once specific group IDs are
-                                    // present, the plan ID is cleared, so the query filters by
-                                    // those groups alone. A null list means the whole plan was
-                                    // checked and every group under it is fetched.
-                                    if (adGroupLocalIDs != null && adGroupLocalIDs.Count > 0)
-                                    {
-                                        adPlanLocalID = null;
-                                    }
-                                    var exportEntities = AdGroupRepository.FindItemsForExport(adPlanLocalID, adGroupLocalIDs).ToList();
-                                    if (exportEntities != null && exportEntities.Count > 0)
-                                    {
-                                        // Every entity in this batch belongs to one plan, so the
-                                        // first one supplies the values for the plan row.
-                                        var firstItem = exportEntities[0];
-                                        var planMapping = firstItem.GetCsvMapping(Global.CurrentUser);
-
-                                        string planCsv = string.Empty;
-                                        foreach (var title in titles)
-                                        {
-                                            if (title == "物料类型")
-                                            {
-                                                planCsv = planCsv + "推广计划" + ",";
-                                            }
-                                            else if (title == "ID")
-                                            {
-                                                planCsv = planCsv + firstItem.AdPlanID.ToString() + ",";
-                                            }
-                                            else if (title.Contains("推广账户") || title.Contains("推广计划") ||
-                                                    title == "移动优质流量时段投放" || title == "移动优质流量时段溢价系数")
-                                            {
-                                                planCsv = planCsv + planMapping[title].FormatCsvValue() + ",";
-                                            }
-                                            else
-                                            {
-                                                planCsv = planCsv + ",";
-                                            }
-                                        }
-                                        // Each cell is appended with a trailing comma, and the
-                                        // last one is cut off here. This relies on titles being
-                                        // non-empty. Values go through FormatCsvValue, but the
-                                        // plain type and ID cells do not.
-                                        sw.WriteLine(planCsv.Substring(0, planCsv.Length - 1));
-                                        // A plan with no groups comes back as a single entity
-                                        // whose AdGroupLocalID is 0. For that plan only the plan
-                                        // row is written, and no group, keyword or creative rows
-                                        // follow.
-                                        if (exportEntities.Count == 1 && firstItem.AdGroupLocalID == 0)
-                                        {
-                                            continue;
-                                        }
-
-                                        Dictionary<long, List<AdModel>> mappingAdWords = new Dictionary<long, List<AdModel>>();
-                                        Dictionary<long, List<AdModel>> mappingAdAdverts = new Dictionary<long, List<AdModel>>();
-
-                                        // The LeftTree layout only has account, plan and group
-                                        // name columns. Keywords and creatives are neither loaded
-                                        // nor written for it.
-                                        if (ExportType != ExportType.Base)
-                                        {
-                                            // All keywords for the plan are loaded in one query
-                                            // and then bucketed by group ID. That lets each group
-                                            // row be followed directly by its own keywords without
-                                            // a query per group.
-                                            var adWords = AdPlanRepository.FindWordsForExport(firstItem.AdPlanLocalID);
-                                            foreach (var word in adWords)
-                                            {
-                                                if (mappingAdWords.ContainsKey(word.AdGroupLocalID))
-                                                {
-                                                    mappingAdWords[word.AdGroupLocalID].Add(word);
-                                                }
-                                                else
-                                                {
-                                                    List<AdModel> csvModels = new List<AdModel>();
-                                                    csvModels.Add(word);
-                                                    mappingAdWords.Add(word.AdGroupLocalID, csvModels);
-                                                }
-                                            }
-
-                                            // Creatives are loaded and bucketed the same way as
-                                            // keywords. In the output they come after the keywords
-                                            // of each group.
-                                            var adAdverts = AdPlanRepository.FindAdvertsForExport(firstItem.AdPlanLocalID);
-                                            foreach (var advert in adAdverts)
-                                            {
-                                                if (mappingAdAdverts.ContainsKey(advert.AdGroupLocalID))
-                                                {
-                                                    mappingAdAdverts[advert.AdGroupLocalID].Add(advert);
-                                                }
-                                                else
-                                                {
-                                                    List<AdModel> csvModels = new List<AdModel>();
-                                                    csvModels.Add(advert);
-                                                    mappingAdAdverts.Add(advert.AdGroupLocalID, csvModels);
-                                                }
-                                            }
-                                        }
-
-                                        foreach (var entity in exportEntities)
-                                        {
-                                            var mapping = entity.GetCsvMapping(Global.CurrentUser);
-                                            string csvString = string.Empty;
-                                            foreach (var title in titles)
-                                            {
-                                                if (title == "物料类型")
-                                                {
-                                                    csvString = csvString + "推广组" + ",";
-                                                }
-                                                else if (title == "ID")
-                                                {
-                                                    csvString = csvString + entity.AdGroupID.ToString() + ",";
-                                                }
-                                                else if (title.Contains("推广账户") || title == "推广计划ID" || title == "推广计划名称" || title.Contains("推广组"))
-                                                {
-                                                    csvString = csvString + mapping[title].FormatCsvValue() + ",";
-                                                }
-                                                else
-                                                {
-                                                    csvString = csvString + ",";
-                                                }
-                                            }
-                                            sw.WriteLine(csvString.Substring(0, csvString.Length - 1));
-
-                                            // Row order within a plan is: plan row, then for each
-                                            // group the group row, its keywords, then its
-                                            // creatives.
-                                            if (ExportType != ExportType.Base)
-                                            {
-                                                if (mappingAdWords.ContainsKey(entity.AdGroupLocalID))
-                                                {
-                                                    foreach (var word in mappingAdWords[entity.AdGroupLocalID])
-                                                    {
-                                                        var wordMapping = word.GetCsvMapping(Global.CurrentUser);
-                                                        string wordString = string.Empty;
-                                                        foreach (var title in titles)
-                                                        {
-                                                            if (title == "物料类型")
-                                                            {
-                                                                wordString = wordString + "关键词" + ",";
-                                                            }
-                                                            else if (title == "ID")
-                                                            {
-                                                                wordString = wordString + word.AdSearchKeywordsID.ToString() + ",";
-                                                            }
-                                                            else
-                                                            {
-                                                                if (title == "关键词标签")
-                                                                {
-                                                                    // The keyword tag cell holds comma-separated tag
-                                                                    // IDs. Each ID is replaced by its title from tagMap,
-                                                                    // unknown IDs are dropped, and the titles are joined
-                                                                    // with ';'. For example, "3,7,9" with no tag 7
-                                                                    // becomes "A;C". An empty value falls through to the
-                                                                    // general branch below.
-                                                                    var tagStr = wordMapping[title];
-                                                                    if (!string.IsNullOrEmpty(tagStr))
-                                                                    {
-                                                                        tagStr = tagStr.Split(new char[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries)
-                                                                            .Select(t => tagMap.ContainsKey(t) == false ? null : tagMap[t])
-                                                                            .Where(t => !string.IsNullOrEmpty(t))
-                                                                            .Join(";");
-                                                                        wordString = wordString + tagStr.FormatCsvValue() + ",";
-                                                                        continue;
-                                                                    }
-                                                                }
-                                                                // Keyword rows fill account, plan and group identity
-                                                                // columns plus keyword columns. Negative-keyword
-                                                                // columns also contain the keyword text in their
-                                                                // titles, so they are excluded here and left blank.
-                                                                if (title.Contains("推广账户") || title == "推广计划ID" || title == "推广计划名称" ||
-                                                                    title == "推广组ID" || title == "推广组名称" || (title.Contains("关键词") && !title.Contains("否定关键词")))
-                                                                {
-                                                                    wordString = wordString + wordMapping[title].FormatCsvValue() + ",";
-                                                                }
-                                                                else
-                                                                {
-                                                                    wordString = wordString + ",";
-                                                                }
-                                                            }
-                                                        }
-                                                        sw.WriteLine(wordString.Substring(0, wordString.Length - 1));
-                                                    }
-                                                }
-
-                                                if (mappingAdAdverts.ContainsKey(entity.AdGroupLocalID))
-                                                {
-                                                    foreach (var advert in mappingAdAdverts[entity.AdGroupLocalID])
-                                                    {
-                                                        var wordMapping = advert.GetCsvMapping(Global.CurrentUser);
-                                                        string advertString = string.Empty;
-                                                        foreach (var word in titles)
-                                                        {
-                                                            if (word == "物料类型")
-                                                            {
-                                                                advertString = advertString + "创意" + ",";
-                                                            }
-                                                            else if (word == "ID")
-                                                            {
-                                                                advertString = advertString + advert.AdAdvertID.ToString() + ",";
-                                                            }
-                                                            else if (word.Contains("推广账户") || word == "推广计划ID" || word == "推广计划名称" ||
-                                                                word == "推广组ID" || word == "推广组名称" || (word.Contains("创意")))
-                                                            {
-                                                                advertString = advertString + wordMapping[word].FormatCsvValue() + ",";
-                                                            }
-                                                            else
-                                                            {
-                                                                advertString = advertString + ",";
-                                                            }
-                                                        }
-                                                        sw.WriteLine(advertString.Substring(0, advertString.Length - 1));
-                                                    }
-                                                }
-                                            }
-
-
-                                        }
-                                    }
-                                }
-                            }
+                            WriteCsv(dic, () => progressBar.Value++);
                             // After success or failure the user chooses whether to keep the window
                             // open for another export.
                             result = DialogMessageBox.Show("操作完成，是否继续？", "导出", MessageBoxButton.YesNo);
@@ -466,8 +225,258 @@ namespace EvroVo.Module.Material.ViewModels
         }
 
         /// <summary>
-        /// Builds the column list for the chosen export type. Top drops ID columns and the region,
-        /// schedule and negative-keyword columns. Bottom keeps every column from the mapping. Both
+        /// Writes the chosen plans (plan local ID to its checked group local IDs, null for the whole
+        /// plan) to FilePath in the layout of ExportType; planStep runs once per plan.
+        /// </summary>
+        public void WriteCsv(Dictionary<long, List<long>> dic, Action planStep)
+        {
+            Dictionary<string, string> tagMap;
+            // Keys are the tag IDs as strings so they match the tokens split from
+            // keyword tag cells. With no tags, every tag cell ends up empty.
+            using (var tagRepos = DBContext.GetRepository<ITagRepository>())
+            {
+                var tags = tagRepos.FindItems();
+                tagMap = tags != null && tags.Count() > 0 ?
+                    tags.ToDictionary(t => t.ID.ToString(), t => t.Title) : new Dictionary<string, string>();
+            }
+            // The file is overwritten and written in the system's default ANSI
+            // code page rather than UTF-8.
+            using (StreamWriter sw = new StreamWriter(FilePath, false, Encoding.Default))
+            {
+                // The header line and every data row use this same title list.
+                // Position in the list decides the column, so rows and header stay
+                // aligned.
+                List<string> titles = GetCsvTitles();
+                sw.WriteLine(titles.Join(","));
+                foreach (var plan in dic)
+                {
+                    planStep();
+                    long? adPlanLocalID = plan.Key;
+                    List<long> adGroupLocalIDs = plan.Value;
+                    // Selected groups take priority. Once specific group IDs are
+                    // present, the plan ID is cleared, so the query filters by
+                    // those groups alone. A null list means the whole plan was
+                    // checked and every group under it is fetched.
+                    if (adGroupLocalIDs != null && adGroupLocalIDs.Count > 0)
+                    {
+                        adPlanLocalID = null;
+                    }
+                    var exportEntities = AdGroupRepository.FindItemsForExport(adPlanLocalID, adGroupLocalIDs).ToList();
+                    if (exportEntities != null && exportEntities.Count > 0)
+                    {
+                        // Every entity in this batch belongs to one plan, so the
+                        // first one supplies the values for the plan row.
+                        var firstItem = exportEntities[0];
+                        var planMapping = firstItem.GetCsvMapping(Global.CurrentUser);
+
+                        string planCsv = string.Empty;
+                        foreach (var title in titles)
+                        {
+                            if (title == "物料类型")
+                            {
+                                planCsv = planCsv + "推广计划" + ",";
+                            }
+                            else if (title == "ID")
+                            {
+                                planCsv = planCsv + firstItem.AdPlanID.ToString() + ",";
+                            }
+                            else if (title.Contains("推广账户") || title.Contains("推广计划") ||
+                                    title == "移动优质流量时段投放" || title == "移动优质流量时段溢价系数")
+                            {
+                                planCsv = planCsv + planMapping[title].FormatCsvValue() + ",";
+                            }
+                            else
+                            {
+                                planCsv = planCsv + ",";
+                            }
+                        }
+                        // Each cell is appended with a trailing comma, and the
+                        // last one is cut off here. This relies on titles being
+                        // non-empty. Values go through FormatCsvValue, but the
+                        // plain type and ID cells do not.
+                        sw.WriteLine(planCsv.Substring(0, planCsv.Length - 1));
+                        // A plan with no groups comes back as a single entity
+                        // whose AdGroupLocalID is 0. For that plan only the plan
+                        // row is written, and no group, keyword or creative rows
+                        // follow.
+                        if (exportEntities.Count == 1 && firstItem.AdGroupLocalID == 0)
+                        {
+                            continue;
+                        }
+
+                        Dictionary<long, List<AdModel>> mappingAdWords = new Dictionary<long, List<AdModel>>();
+                        Dictionary<long, List<AdModel>> mappingAdAdverts = new Dictionary<long, List<AdModel>>();
+
+                        // The Base layout only has account, plan and group
+                        // name columns. Keywords and creatives are neither loaded
+                        // nor written for it.
+                        if (ExportType != ExportType.Base)
+                        {
+                            // All keywords for the plan are loaded in one query
+                            // and then bucketed by group ID. That lets each group
+                            // row be followed directly by its own keywords without
+                            // a query per group.
+                            var adWords = AdPlanRepository.FindWordsForExport(firstItem.AdPlanLocalID);
+                            foreach (var word in adWords)
+                            {
+                                if (mappingAdWords.ContainsKey(word.AdGroupLocalID))
+                                {
+                                    mappingAdWords[word.AdGroupLocalID].Add(word);
+                                }
+                                else
+                                {
+                                    List<AdModel> csvModels = new List<AdModel>();
+                                    csvModels.Add(word);
+                                    mappingAdWords.Add(word.AdGroupLocalID, csvModels);
+                                }
+                            }
+
+                            // Creatives are loaded and bucketed the same way as
+                            // keywords. In the output they come after the keywords
+                            // of each group.
+                            var adAdverts = AdPlanRepository.FindAdvertsForExport(firstItem.AdPlanLocalID);
+                            foreach (var advert in adAdverts)
+                            {
+                                if (mappingAdAdverts.ContainsKey(advert.AdGroupLocalID))
+                                {
+                                    mappingAdAdverts[advert.AdGroupLocalID].Add(advert);
+                                }
+                                else
+                                {
+                                    List<AdModel> csvModels = new List<AdModel>();
+                                    csvModels.Add(advert);
+                                    mappingAdAdverts.Add(advert.AdGroupLocalID, csvModels);
+                                }
+                            }
+                        }
+
+                        foreach (var entity in exportEntities)
+                        {
+                            var mapping = entity.GetCsvMapping(Global.CurrentUser);
+                            string csvString = string.Empty;
+                            foreach (var title in titles)
+                            {
+                                if (title == "物料类型")
+                                {
+                                    csvString = csvString + "推广组" + ",";
+                                }
+                                else if (title == "ID")
+                                {
+                                    csvString = csvString + entity.AdGroupID.ToString() + ",";
+                                }
+                                else if (title.Contains("推广账户") || title == "推广计划ID" || title == "推广计划名称" || title.Contains("推广组"))
+                                {
+                                    csvString = csvString + mapping[title].FormatCsvValue() + ",";
+                                }
+                                else
+                                {
+                                    csvString = csvString + ",";
+                                }
+                            }
+                            sw.WriteLine(csvString.Substring(0, csvString.Length - 1));
+
+                            // Row order within a plan is: plan row, then for each
+                            // group the group row, its keywords, then its
+                            // creatives.
+                            if (ExportType != ExportType.Base)
+                            {
+                                if (mappingAdWords.ContainsKey(entity.AdGroupLocalID))
+                                {
+                                    foreach (var word in mappingAdWords[entity.AdGroupLocalID])
+                                    {
+                                        var wordMapping = word.GetCsvMapping(Global.CurrentUser);
+                                        string wordString = string.Empty;
+                                        foreach (var title in titles)
+                                        {
+                                            if (title == "物料类型")
+                                            {
+                                                wordString = wordString + "关键词" + ",";
+                                            }
+                                            else if (title == "ID")
+                                            {
+                                                wordString = wordString + word.AdSearchKeywordsID.ToString() + ",";
+                                            }
+                                            else
+                                            {
+                                                if (title == "关键词标签")
+                                                {
+                                                    // The keyword tag cell holds comma-separated tag
+                                                    // IDs. Each ID is replaced by its title from tagMap,
+                                                    // unknown IDs are dropped, and the titles are joined
+                                                    // with ';'. For example, "3,7,9" with no tag 7
+                                                    // becomes "A;C". An empty value falls through to the
+                                                    // general branch below.
+                                                    var tagStr = wordMapping[title];
+                                                    if (!string.IsNullOrEmpty(tagStr))
+                                                    {
+                                                        tagStr = tagStr.Split(new char[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries)
+                                                            .Select(t => tagMap.ContainsKey(t) == false ? null : tagMap[t])
+                                                            .Where(t => !string.IsNullOrEmpty(t))
+                                                            .Join(";");
+                                                        wordString = wordString + tagStr.FormatCsvValue() + ",";
+                                                        continue;
+                                                    }
+                                                }
+                                                // Keyword rows fill account, plan and group identity
+                                                // columns plus keyword columns. Negative-keyword
+                                                // columns also contain the keyword text in their
+                                                // titles, so they are excluded here and left blank.
+                                                if (title.Contains("推广账户") || title == "推广计划ID" || title == "推广计划名称" ||
+                                                    title == "推广组ID" || title == "推广组名称" || (title.Contains("关键词") && !title.Contains("否定关键词")))
+                                                {
+                                                    wordString = wordString + wordMapping[title].FormatCsvValue() + ",";
+                                                }
+                                                else
+                                                {
+                                                    wordString = wordString + ",";
+                                                }
+                                            }
+                                        }
+                                        sw.WriteLine(wordString.Substring(0, wordString.Length - 1));
+                                    }
+                                }
+
+                                if (mappingAdAdverts.ContainsKey(entity.AdGroupLocalID))
+                                {
+                                    foreach (var advert in mappingAdAdverts[entity.AdGroupLocalID])
+                                    {
+                                        var wordMapping = advert.GetCsvMapping(Global.CurrentUser);
+                                        string advertString = string.Empty;
+                                        foreach (var word in titles)
+                                        {
+                                            if (word == "物料类型")
+                                            {
+                                                advertString = advertString + "创意" + ",";
+                                            }
+                                            else if (word == "ID")
+                                            {
+                                                advertString = advertString + advert.AdAdvertID.ToString() + ",";
+                                            }
+                                            else if (word.Contains("推广账户") || word == "推广计划ID" || word == "推广计划名称" ||
+                                                word == "推广组ID" || word == "推广组名称" || (word.Contains("创意")))
+                                            {
+                                                advertString = advertString + wordMapping[word].FormatCsvValue() + ",";
+                                            }
+                                            else
+                                            {
+                                                advertString = advertString + ",";
+                                            }
+                                        }
+                                        sw.WriteLine(advertString.Substring(0, advertString.Length - 1));
+                                    }
+                                }
+                            }
+
+
+                        }
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Builds the column list for the chosen export type. Only drops ID columns and the region,
+        /// schedule and negative-keyword columns. All keeps every column from the mapping. Both
         /// put the type and ID columns first. Any other ExportType value yields null.
         /// </summary>
         private List<string> GetCsvTitles()
