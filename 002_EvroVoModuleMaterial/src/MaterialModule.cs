@@ -92,6 +92,7 @@ namespace EvroVo.Module.Material
             // registered in MaterialModule.PlansGroups.Data.cs.
             RegisterPlansGroupsDataDialogs();
             // ---- end of issue 10 ----
+
             // Keywords and rankings (issue 11): the ranking page under the promotion menu, the
             // ranking dialogs, and the keyword dialogs (the keywords tab opens these through
             // DialogHost; the handlers are their place for other callers).
