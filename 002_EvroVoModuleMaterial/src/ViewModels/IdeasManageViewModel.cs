@@ -14,6 +14,7 @@ using EvroVo.Domain.Models;
 using EvroVo.Domain.Models.Dto.Advert;
 using EvroVo.Module.Material.Helpers;
 using EvroVo.Module.Material.ViewModels.DeliveryManage.Ideas;
+using NewLife;
 using System;
 using System.Collections.Generic;
 using System.Linq;
