@@ -148,6 +148,14 @@ namespace EvroVo.Module.Material.ViewModels
             int errorCount = 0;
             var modifyList = new List<MaterialUpdateModel>();
             var notifyType = MaterialNotifyType.None;
+            // Baidu rows name their regions; BaiduImportModel resolves them against the areas.
+            if (SelectImportType == ImportType.Baidu && AdModel.AreaCaches == null)
+            {
+                using (var areaRepository = DBContext.GetRepository<IAreaRepository>())
+                {
+                    AdModel.AreaCaches = areaRepository.FindItems().ToList();
+                }
+            }
             using (var sw = new StreamWriter(resultFilePath, false, Encoding.GetEncoding("GBK")))
             using (var parser = new TextFieldParser(FilePath, Encoding.GetEncoding("GBK")))
             {
