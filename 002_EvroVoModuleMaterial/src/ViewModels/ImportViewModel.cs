@@ -217,7 +217,9 @@ namespace EvroVo.Module.Material.ViewModels
             {
                 if (!string.IsNullOrWhiteSpace(titles[i]) && !mapData.ContainsKey(titles[i]))
                 {
-                    mapData.Add(titles[i], fields.Length > i ? fields[i].TrimNull() : null);
+                    // An empty cell reads as null: nothing given, so an update keeps the stored value.
+                    var value = fields.Length > i ? fields[i].TrimNull() : null;
+                    mapData.Add(titles[i], value == string.Empty ? null : value);
                 }
             }
             var types = new Dictionary<string, MaterialType>

@@ -133,5 +133,35 @@ namespace EvroVo.Tests.Material
                 Assert.True((bool)r[7]);
             }
         }
+        [Fact]
+        public void ImportOfTheUpdateTemplateChangesTheItemWithTheRowsIdAndMarksItModified()
+        {
+            using (var world = new DataDomain())
+            {
+                var r = (object[])world.Run(() =>
+                {
+                    PlansGroupsTests.SignIn();
+                    var group = Group(Plan("plan"), "group", 601);
+                    var keywords = DBContext.GetRepository<IAdSearchKeywordsRepository>();
+                    keywords.Insert(new AdSearchKeywords { AdUserID = PlansGroupsTests.User, AdPlanLocalID = group.AdPlanLocalID, AdGroupLocalID = group.ID, AdSearchKeywordsID = 9001, Keyword = "word", Price = 1m, Url = "http://a.example", LocalStatus = 0 });
+                    var gbk = Encoding.GetEncoding("GBK");
+                    var file = Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "update.csv");
+                    File.WriteAllLines(file, new[] { "物料类型,ID,关键词,关键词出价", "关键词,9001,,2.5", "关键词,9002,,3" }, gbk);
+
+                    var viewModel = new ImportViewModel(new EventAggregator()) { FilePath = file, SelectImportType = ImportType.Update };
+                    var resultFile = Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "result.csv");
+                    var counts = viewModel.Import(resultFile, () => { });
+                    var stored = keywords.Find(new AdSearchKeywordsModel { AdUserID = PlansGroupsTests.User, AdSearchKeywordsID = 9001 });
+                    return new object[] { counts.Item1, counts.Item2, File.ReadAllLines(resultFile, gbk).Last(), stored.Keyword, stored.Price, (int?)stored.LocalStatus };
+                });
+
+                Assert.Equal(1, (int)r[0]);
+                Assert.Equal(1, (int)r[1]);
+                Assert.EndsWith("导入失败！关键词不存在", (string)r[2]);
+                Assert.Equal("word", (string)r[3]);
+                Assert.Equal(2.5m, (decimal?)r[4]);
+                Assert.Equal(2, (int?)r[5]);
+            }
+        }
     }
 }
