@@ -139,11 +139,6 @@ namespace EvroVo.Module.Material.ViewModels
 
         public int SelectItemsCount => selectedIndexs.Count;
 
-        /// <summary>
-        /// Whether the report columns show: a report span is chosen.
-        /// </summary>
-        public bool IsShowDataReport => materialReportSelected;
-
         public bool IsDeepLink => Global.CurrentUser != null && Global.CurrentUser.IsDeepLink;
 
         public bool IsBusy { get { return isBusy; } set { SetProperty(ref isBusy, value); } }
@@ -246,7 +241,8 @@ namespace EvroVo.Module.Material.ViewModels
         private void FilterNotify(object filterIndicator)
         {
             var indicator = filterIndicator as FilterIndicator;
-            if (indicator == null)
+            // The view gives its indicator each time it loads; it is joined once.
+            if (indicator == null || indicator.ClearFilterCmd == clearFiltersCmd)
             {
                 return;
             }
@@ -381,7 +377,6 @@ namespace EvroVo.Module.Material.ViewModels
             {
                 column.IsShow = column.IsChecked = materialReportSelected;
             }
-            RaisePropertyChanged(nameof(IsShowDataReport));
             if (!materialReportSelected || Global.CurrentUser == null)
             {
                 return;
