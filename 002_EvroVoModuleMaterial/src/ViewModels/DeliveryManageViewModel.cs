@@ -1063,13 +1063,13 @@ namespace EvroVo.Module.Material.ViewModels
         }
 
         /// <summary>
-        /// 物料下载
+        /// 物料导入
         /// </summary>
         /// <param name="materialType"></param>
         private void OnImport(MaterialType? materialType)
         {
             // A null material type records the generic import page view. Each known type records
-            // its own. All paths then open the same download dialog.
+            // its own. All paths then open the same import dialog.
             if (materialType == null)
                 _ea.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.ImportAccount, 1));
             else

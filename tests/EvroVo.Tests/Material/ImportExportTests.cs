@@ -79,8 +79,8 @@ namespace EvroVo.Tests.Material
                 Assert.Equal(new[] { "推广计划", "推广组", "关键词", "推广组", "关键词", "创意", "推广计划", "推广组", "关键词", "创意" }, lines.Skip(1).Select(row => row[0]));
                 Assert.Equal(new[] { "planA", "planB" }, lines.Where(row => row[0] == "推广计划").Select(row => cell(row, "推广计划名称")));
                 Assert.Equal(new[] { "planA|a2", "planA|a1", "planB|b1" }, lines.Where(row => row[0] == "推广组").Select(row => cell(row, "推广计划名称") + "|" + cell(row, "推广组名称")));
-                Assert.Equal(new[] { "wa2", "wa1", "wb1" }, lines.Where(row => row[0] == "关键词").Select(row => cell(row, "关键词")));
-                Assert.Equal(new[] { "ca1", "cb1" }, lines.Where(row => row[0] == "创意").Select(row => cell(row, "创意标题")));
+                Assert.Equal(new[] { "planA|a2|wa2", "planA|a1|wa1", "planB|b1|wb1" }, lines.Where(row => row[0] == "关键词").Select(row => cell(row, "推广计划名称") + "|" + cell(row, "推广组名称") + "|" + cell(row, "关键词")));
+                Assert.Equal(new[] { "planA|ca1", "planB|cb1" }, lines.Where(row => row[0] == "创意").Select(row => cell(row, "推广计划名称") + "|" + cell(row, "创意标题")));
                 Assert.Equal("602", lines[2][1]);
                 Assert.All(lines.Skip(1), row => Assert.Equal("user", cell(row, "推广账户")));
                 Assert.Equal(2, (int)r[1]);

@@ -292,9 +292,13 @@ namespace EvroVo.Domain.Data.Repositories
         /// </summary>
         public IEnumerable<AdModel> FindWordsForExport(long id)
         {
-            var sql = $@"Select k.AdPlanLocalID,k.AdGroupLocalID,k.ID as AdSearchKeywordsLocalID,k.AdSearchKeywordsID,k.Keyword,k.MatchType,k.Price as KeywordPrice,k.Url as KeywordUrl,
-                        k.MUrl as KeywordMUrl,k.Score,k.MScore,k.Status as KeywordStatus
-                        From {AdSearchKeywordsRepository.TableName} AS k Where k.AdPlanLocalID=@ID Order By k.ID Desc";
+            var sql = $@"Select k.AdPlanLocalID,k.AdGroupLocalID,p.AdPlanID,p.Title as AdPlanTitle,g.AdGroupID,g.Title as AdGroupTitle,
+                        k.ID as AdSearchKeywordsLocalID,k.AdSearchKeywordsID,k.Keyword,k.MatchType,k.Price as KeywordPrice,k.Url as KeywordUrl,
+                        k.MUrl as KeywordMUrl,k.Tag,k.Score,k.MScore,k.Status as KeywordStatus
+                        From {AdSearchKeywordsRepository.TableName} AS k
+                        Inner Join {AdGroupRepository.TableName} AS g On g.ID=k.AdGroupLocalID
+                        Inner Join {TableName} AS p On p.ID=k.AdPlanLocalID
+                        Where k.AdPlanLocalID=@ID Order By k.ID Desc";
             return dbConnection.Query<AdModel>(sql, new { ID = id });
         }
 
@@ -303,9 +307,13 @@ namespace EvroVo.Domain.Data.Repositories
         /// </summary>
         public IEnumerable<AdModel> FindAdvertsForExport(long id)
         {
-            var sql = $@"Select ad.AdPlanLocalID,ad.AdGroupLocalID,ad.ID as AdAdvertLocalID,ad.AdAdvertID,ad.Caption,ad.Description1,ad.Description2,ad.DisplayUrl,ad.TargetUrl,
+            var sql = $@"Select ad.AdPlanLocalID,ad.AdGroupLocalID,p.AdPlanID,p.Title as AdPlanTitle,g.AdGroupID,g.Title as AdGroupTitle,
+                        ad.ID as AdAdvertLocalID,ad.AdAdvertID,ad.Caption,ad.Description1,ad.Description2,ad.DisplayUrl,ad.TargetUrl,
                         ad.MDisplayUrl,ad.MTargetUrl,ad.Status as AdAdvertStatus
-                        From {AdAdvertRepository.TableName} AS ad Where ad.AdPlanLocalID=@ID Order By ad.ID Desc";
+                        From {AdAdvertRepository.TableName} AS ad
+                        Inner Join {AdGroupRepository.TableName} AS g On g.ID=ad.AdGroupLocalID
+                        Inner Join {TableName} AS p On p.ID=ad.AdPlanLocalID
+                        Where ad.AdPlanLocalID=@ID Order By ad.ID Desc";
             return dbConnection.Query<AdModel>(sql, new { ID = id });
         }
 
