@@ -159,6 +159,24 @@ namespace EvroVo.Module.Material
             RegisterZenmeNiaPages();
             // ---- end of issue 13 ----
 
+            // ---- issue 15 (i15-io): import, export, the duplicate-keyword settings and the reports
+            // page. The delivery page opens the three dialogs with no parameter. ----
+            ModalInteractManager.Instance.Register(ModalInteractType.Import, (para) =>
+            {
+                return ShowDialog(new Import(), para as ImportViewModel ?? new ImportViewModel(_eventAggregator));
+            });
+            ModalInteractManager.Instance.Register(ModalInteractType.Export, (para) =>
+            {
+                return ShowDialog(new Export(), para as ExportViewModel ?? new ExportViewModel());
+            });
+            ModalInteractManager.Instance.Register(ModalInteractType.ConfigRepeatKeywordSet, (para) =>
+            {
+                return ShowDialog(new ConfigRepeatKeywordSet(), para as ConfigRepeatKeywordSetViewModel ?? new ConfigRepeatKeywordSetViewModel());
+            });
+            _container.RegisterTypeForNavigation<EffectManage>();
+            _menuManager.AddSubMenu(2, "效果管理", nameof(EffectManage));
+            // ---- end of issue 15 ----
+
             // Download and upload (issue 14): the account bar's download asks first, then runs the
             // download in its progress dialog, which can be sent to the background by switching
             // account; the upload dialogs run UploadViewModel (the caller's, or one over the whole
