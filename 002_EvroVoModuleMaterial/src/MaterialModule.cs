@@ -41,7 +41,8 @@ namespace EvroVo.Module.Material
         {
             _menuManager.AddRootMenu(2, "推广管理", @"MaterialIcon");
             // Sub-menu 0 of root 2 is the delivery-management page (SetCurrentMenu(2,0)).
-            RegisterDeliveryManage();
+            _container.RegisterTypeForNavigation<DeliveryManage>();
+            _menuManager.AddSubMenu(2, "推广管理", nameof(DeliveryManage));
 
             // The account bar: current account, download and upload.
             _container.RegisterTypeForNavigation<GlobalAccount>();
@@ -119,18 +120,45 @@ namespace EvroVo.Module.Material
                 return ShowDialog(new KeywordsTagEdit(), para as KeywordsTagEditViewModel ?? new KeywordsTagEditViewModel(false, para as string));
             });
 
+            // ---- issue 12 (i12-ideas): the creatives tab's dialogs. The caller passes the view
+            // model and reads it back. Without a selection the recommendation buttons pass only
+            // the recommendation type, and the dialog then only browses. ----
+            ModalInteractManager.Instance.Register(ModalInteractType.IedaBatchTextEdit, (para) =>
+            {
+                return ShowDialog(new IdeaBatchTextEdit(), para ?? new IdeaBatchTextEditViewModel());
+            });
+            System.Func<object, object> showIdeaRecommand = (para) =>
+            {
+                var viewModel = para as ViewModels.DeliveryManage.Ideas.IdeaRecommandViewModel;
+                if (viewModel == null)
+                {
+                    viewModel = new ViewModels.DeliveryManage.Ideas.IdeaRecommandViewModel(System.Windows.Controls.DataGridSelectionMode.Extended, null);
+                    if (para is CreativeRecommendType)
+                    {
+                        viewModel.RecommendType = (CreativeRecommendType)para;
+                    }
+                }
+                return ShowDialog(new IdeaRecommand(), viewModel);
+            };
+            ModalInteractManager.Instance.Register(ModalInteractType.IdeaRecommand, showIdeaRecommand);
+            ModalInteractManager.Instance.Register(ModalInteractType.IdeaRecommandTitle, showIdeaRecommand);
+            ModalInteractManager.Instance.Register(ModalInteractType.IdeaRecommandDesc, showIdeaRecommand);
+            ModalInteractManager.Instance.Register(ModalInteractType.IdeaPictureBatchEdit, (para) =>
+            {
+                return ShowDialog(new IdealPictureBatchEdit(), para);
+            });
+            ModalInteractManager.Instance.Register(ModalInteractType.IdeaPictureAdd, (para) =>
+            {
+                return ShowDialog(new IdealPictureAdd(), para);
+            });
+            // ---- end of issue 12 ----
+
             // ---- issue 13 (i13-zenmenia): the advanced styles tab's pages and dialogs, in
             // MaterialModule.ZenmeNia.cs and MaterialModule.ZenmeNiaPages.cs. ----
             RegisterZenmeNiaDialogs();
             RegisterZenmeNiaPages();
             // ---- end of issue 13 ----
         }
-
-        /// <summary>
-        /// Registers the delivery-management page and its menu entry; written in
-        /// MaterialModule.DeliveryManage.cs, which joins the build with the page.
-        /// </summary>
-        partial void RegisterDeliveryManage();
 
         private static object ShowDialog(Window wnd, object viewModel)
         {
