@@ -12,6 +12,16 @@ namespace EvroVo.Module.Material.ViewModels
             : base(canClipScaleOptions, files)
         {
             CanClipMaxCount = canClipMaxCount;
+            // The sub-links variant's scales have no PicClipConfig preset: its square computer
+            // picture takes the 1:1 entry, its mobile one the computer entry.
+            if (canClipScaleOptions == ClipScaleOptions.PicEmbededSquare)
+            {
+                ImageClipScale = PictureClipScale.Mobile;
+            }
+            else if (canClipScaleOptions == ClipScaleOptions.PicDefault)
+            {
+                ImageClipScale = PictureClipScale.PC;
+            }
         }
     }
 }

@@ -16,6 +16,10 @@ namespace EvroVo.Module.Material.ViewModels
         {
             CanClipMaxCount = canClipMaxCount;
             IsClipAlwaysReplace = isClipAlwaysReplace;
+            // The window's computer products are 121:75 and its mobile ones 1:1, the ratios of
+            // PicClipConfig's PC and Mobile entries.
+            ImageClipScale = canClipScaleOptions == ClipScaleOptions.ForWindow || canClipScaleOptions == ClipScaleOptions.Scale_480_320
+                ? PictureClipScale.PC : PictureClipScale.Mobile;
         }
 
         protected override void ConfirmClip()
