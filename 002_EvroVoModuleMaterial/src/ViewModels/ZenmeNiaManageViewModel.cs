@@ -109,13 +109,15 @@ namespace EvroVo.Module.Material.ViewModels
 
         private void Navigate()
         {
-            if (!isLoaded)
+            var viewName = "ZenmeNia" + CurrentZenmeNiaType + "Manage";
+            // Only pages the module registered can be shown.
+            if (!isLoaded || !container.IsRegistered<object>(viewName))
                 return;
             var parameters = new NavigationParameters();
             parameters.Add("PlanLocalId", planId);
             parameters.Add("GroupLocalId", groupId);
             parameters.Add("Device", (ZenmeNiaDeviceType?)CurrentDevice);
-            regionManager.RequestNavigate(ZenmeNiaRegion, "ZenmeNia" + CurrentZenmeNiaType + "Manage", parameters);
+            regionManager.RequestNavigate(ZenmeNiaRegion, viewName, parameters);
         }
     }
 }

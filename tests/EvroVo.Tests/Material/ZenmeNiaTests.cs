@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Microsoft.VisualBasic.FileIO;
@@ -8,12 +9,14 @@ using EvroVo.Domain.Models.Ad.ZenmeNia;
 using EvroVo.Module.Material.ViewModels;
 using EvroVo.Tests.Data;
 using EvroVo.Tests.Domain;
+using Prism.Regions;
+using Unity;
 using Xunit;
 
 namespace EvroVo.Tests.Material
 {
     /// <summary>
-    /// The advanced styles: the edit pane (ZenmeNiaEditModel) edits a copy of the selected style,
+    /// The advanced styles: the tab's navigation to the page of a style type; the edit pane (ZenmeNiaEditModel) edits a copy of the selected style,
     /// or blank items of the page's count, and validates them; the CSV rows the import reads and
     /// the export writes. Each test runs in a DataDomain of its own, signed in as one account.
     /// </summary>
@@ -103,6 +106,58 @@ namespace EvroVo.Tests.Material
                 return result.Item1 == null ? result.Item2 : ZenmeNiaImportModel.Export(result.Item1);
             }).ToArray();
             return new[] { rows, exported };
+        }
+
+        private class Regions : IRegionManager
+        {
+            public readonly List<string> Requests = new List<string>();
+
+            public void RequestNavigate(string regionName, string source)
+            {
+                RequestNavigate(regionName, source, null);
+            }
+
+            public void RequestNavigate(string regionName, string source, NavigationParameters p)
+            {
+                Requests.Add($"{regionName} {source} {p["PlanLocalId"]} {p["GroupLocalId"]} {p["Device"]}");
+            }
+        }
+
+        private class Page : TZenmeNiaManageBaseViewModel
+        {
+            public int Marks;
+            public override ZenmeNiaDeviceType? CurrentDevice { get; set; }
+            public override void MarkNeedReloadData() { Marks++; }
+            public override void ReleaseZenmeniaData() { }
+            public override void ClearAllFilters() { }
+        }
+
+        [Fact]
+        public void TabNavigatesItsRegionToTheChosenTypesPageWithPlanGroupAndDevice()
+        {
+            var regions = new Regions();
+            var container = new UnityContainer();
+            var page = new Page();
+            container.RegisterType<object, Page>("ZenmeNiaLinkManage");
+            container.RegisterType<object, Page>("ZenmeNiaVideoManage");
+            container.RegisterInstance<TZenmeNiaManageBaseViewModel>("Link", page);
+            var tab = new ZenmeNiaManageViewModel(regions, container);
+
+            tab.UpdateDataSource(7);
+            tab.CurrentZenmeNiaType = ZenmeNiaType.Link;
+            tab.LoadedCmd.Execute(null);
+            tab.UpdateDataSource(7, 9);
+            tab.CurrentDevice = ZenmeNiaDeviceType.Mobile;
+            tab.CurrentZenmeNiaType = ZenmeNiaType.Window;
+            tab.CurrentZenmeNiaType = ZenmeNiaType.Video;
+            tab.MarkNeedReloadData();
+
+            Assert.Equal(new[]
+            {
+                "ZenmeNiaRegion ZenmeNiaLinkManage 7  PC", "ZenmeNiaRegion ZenmeNiaLinkManage 7 9 PC",
+                "ZenmeNiaRegion ZenmeNiaLinkManage 7 9 Mobile", "ZenmeNiaRegion ZenmeNiaVideoManage 7 9 Mobile"
+            }, regions.Requests);
+            Assert.Equal(1, page.Marks);
         }
     }
 }
