@@ -153,6 +153,24 @@ namespace EvroVo.Module.Material
             });
             // ---- end of issue 12 ----
 
+            // ---- issue 15 (i15-io): import, export, the duplicate-keyword settings and the reports
+            // page. The delivery page opens the three dialogs with no parameter. ----
+            ModalInteractManager.Instance.Register(ModalInteractType.Import, (para) =>
+            {
+                return ShowDialog(new Import(), para as ImportViewModel ?? new ImportViewModel(_eventAggregator));
+            });
+            ModalInteractManager.Instance.Register(ModalInteractType.Export, (para) =>
+            {
+                return ShowDialog(new Export(), para as ExportViewModel ?? new ExportViewModel());
+            });
+            ModalInteractManager.Instance.Register(ModalInteractType.ConfigRepeatKeywordSet, (para) =>
+            {
+                return ShowDialog(new ConfigRepeatKeywordSet(), para as ConfigRepeatKeywordSetViewModel ?? new ConfigRepeatKeywordSetViewModel());
+            });
+            _container.RegisterTypeForNavigation<EffectManage>();
+            _menuManager.AddSubMenu(2, "效果管理", nameof(EffectManage));
+            // ---- end of issue 15 ----
+
             // ---- issue 13 (i13-zenmenia): the advanced styles tab's pages and dialogs, in
             // MaterialModule.ZenmeNia.cs and MaterialModule.ZenmeNiaPages.cs. ----
             RegisterZenmeNiaDialogs();
