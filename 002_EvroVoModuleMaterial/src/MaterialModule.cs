@@ -153,12 +153,6 @@ namespace EvroVo.Module.Material
             });
             // ---- end of issue 12 ----
 
-            // ---- issue 13 (i13-zenmenia): the advanced styles tab's pages and dialogs, in
-            // MaterialModule.ZenmeNia.cs and MaterialModule.ZenmeNiaPages.cs. ----
-            RegisterZenmeNiaDialogs();
-            RegisterZenmeNiaPages();
-            // ---- end of issue 13 ----
-
             // ---- issue 15 (i15-io): import, export, the duplicate-keyword settings and the reports
             // page. The delivery page opens the three dialogs with no parameter. ----
             ModalInteractManager.Instance.Register(ModalInteractType.Import, (para) =>
@@ -176,6 +170,12 @@ namespace EvroVo.Module.Material
             _container.RegisterTypeForNavigation<EffectManage>();
             _menuManager.AddSubMenu(2, "效果管理", nameof(EffectManage));
             // ---- end of issue 15 ----
+
+            // ---- issue 13 (i13-zenmenia): the advanced styles tab's pages and dialogs, in
+            // MaterialModule.ZenmeNia.cs and MaterialModule.ZenmeNiaPages.cs. ----
+            RegisterZenmeNiaDialogs();
+            RegisterZenmeNiaPages();
+            // ---- end of issue 13 ----
 
             // Download and upload (issue 14): the account bar's download asks first, then runs the
             // download in its progress dialog, which can be sent to the background by switching

@@ -24,6 +24,8 @@ namespace EvroVo.StandIn.Server
         [ThreadStatic]
         private static Dictionary<string, byte[]> currentFiles;
 
+        internal static Dictionary<string, byte[]> CurrentFiles => currentFiles;
+
         private readonly StandInServer _server;
         private readonly Dictionary<string, byte[]> _files = new Dictionary<string, byte[]>();
         // account id -> its picture gallery, oldest first

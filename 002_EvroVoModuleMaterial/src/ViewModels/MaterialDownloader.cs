@@ -122,6 +122,7 @@ namespace EvroVo.Module.Material.ViewModels
                 gotoStep(MaterialDownloadStep.Complete, $"计划：{amount.PlanAmount}，推广组：{amount.GroupAmount}，关键词：{amount.KeywordAmount}，创意：{amount.IdeaAmount}，高级样式：{amount.ZenmeniaAmount}，配图：{amount.PictureAmount}");
                 var eventAggregator = ServiceLocator.Current.GetService(typeof(IEventAggregator)) as IEventAggregator;
                 eventAggregator?.GetEvent<UserMaterialUpdateEvent>().Publish(new DownloadChangedParameter());
+                eventAggregator?.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.MaterialDownload, 1, Watcker.ToJson()));
                 return true;
             }
             catch (Exception e)
