@@ -1,3 +1,4 @@
+using EvroVo.Common.Extensions;
 using EvroVo.Common;
 using EvroVo.Domain.Data;
 using EvroVo.Domain.Data.Repositories;

@@ -1,3 +1,4 @@
+using EvroVo.Common.Extensions;
 using Prism.Mvvm;
 using System;
 using System.Collections.Generic;

@@ -1,3 +1,4 @@
+using EvroVo.Common.Extensions;
 using EvroVo.Domain.Data;
 using EvroVo.Domain.Data.Repositories;
 using EvroVo.Domain.Events;
