@@ -25,9 +25,9 @@ namespace EvroVo.Tests.Material
         private const long User = 41;
         private const string Data = "[{\"question\":\"围巾怎样洗才不会缩水\",\"answer\":\"羊绒围巾请用三十度以下的温水加中性洗涤剂轻轻按压清洗不要拧干平铺在阴凉处晾干即可\"}]";
 
-        private static ZenmeNiaModel<ZenmeNiaQuestionItemModel> Store(long planId, long groupId)
+        private static ZenmeNiaModel<ZenmeNiaQuestionItemModel> Store(long planId, long groupId, string data = Data)
         {
-            var entity = new AdZenmeNia { AdUserID = User, AdPlanLocalID = planId, AdGroupLocalID = groupId, AdType = (int)ZenmeNiaType.Question, Device = (int)ZenmeNiaDeviceType.PC, Data = Data, Status = 1, LocalStatus = 0 };
+            var entity = new AdZenmeNia { AdUserID = User, AdPlanLocalID = planId, AdGroupLocalID = groupId, AdType = (int)ZenmeNiaType.Question, Device = (int)ZenmeNiaDeviceType.PC, Data = data, Status = 1, LocalStatus = 0 };
             DBContext.GetRepository<IAdZenmeNiaRepository>().Insert(entity);
             return ZenmeNiaModel<ZenmeNiaQuestionItemModel>.CopyFromAdZenmeNia(entity);
         }
@@ -58,7 +58,12 @@ namespace EvroVo.Tests.Material
 
                     var blank = new ZenmeNiaQuestionEditModel(null, 1, ZenmeNiaDeviceType.PC);
                     blank.ValidateAll();
-                    return new object[] { validAsStored, tooShort, rowUntouched, blank.List.Count, blank.HasError, blank.ErrorMessages.ToArray() };
+
+                    // Several rows show their common content, or blank items when it differs.
+                    var same = new ZenmeNiaQuestionEditModel(new[] { style, Store(plan.ID, alone.ID) }, 1, ZenmeNiaDeviceType.PC);
+                    var differing = new ZenmeNiaQuestionEditModel(new[] { style, Store(plan.ID, alone.ID, Data.Replace("围巾", "手套")) }, 1, ZenmeNiaDeviceType.PC);
+                    return new object[] { validAsStored, tooShort, rowUntouched, blank.List.Count, blank.HasError, blank.ErrorMessages.ToArray(),
+                        same.List[0].Question, differing.List[0].Question };
                 });
 
                 Assert.True((bool)r[0]);
@@ -67,6 +72,8 @@ namespace EvroVo.Tests.Material
                 Assert.Equal(1, r[3]);
                 Assert.True((bool)r[4]);
                 Assert.Contains("问题不能为空", (string[])r[5]);
+                Assert.Equal("围巾怎样洗才不会缩水", r[6]);
+                Assert.Null(r[7]);
             }
         }
 
