@@ -107,6 +107,25 @@ namespace EvroVo.Common.Utils
         }
 
         /// <summary>
+        /// Replaces every occurrence of oldValue in source, found with the given comparison, by newValue.
+        /// </summary>
+        public static string Replace(string source, string oldValue, string newValue, StringComparison comparison)
+        {
+            if (string.IsNullOrEmpty(source) || string.IsNullOrEmpty(oldValue))
+            {
+                return source;
+            }
+            var result = new StringBuilder();
+            int start = 0, index;
+            while ((index = source.IndexOf(oldValue, start, comparison)) >= 0)
+            {
+                result.Append(source, start, index - start).Append(newValue);
+                start = index + oldValue.Length;
+            }
+            return result.Append(source, start, source.Length - start).ToString();
+        }
+
+        /// <summary>
         /// A value for a CSV file: quoted, with quotes doubled, when it holds a comma, a quote or a line break.
         /// </summary>
         public static string FormatCsvValue(this string value)
