@@ -64,22 +64,7 @@ namespace EvroVo.Module.Material.ViewModels
                 return items.Select(p => result.GetErrorMsg()).ToList();
             }
             result.Data.ConvertRaw();
-            var failures = new Queue<AdvertFailure>(result.Data.FailureList ?? new List<AdvertFailure>());
-            var reasons = new List<string>();
-            for (int i = 0; i < items.Count; i++)
-            {
-                var id = result.Data.Success != null && result.Data.Success.Count > i ? result.Data.Success[i] : 0;
-                if (id > 0)
-                {
-                    items[i].AdAdvertID = id;
-                    reasons.Add(null);
-                }
-                else
-                {
-                    reasons.Add(failures.Count > 0 ? failures.Dequeue().GetErrorMsg() : "创意未创建");
-                }
-            }
-            return reasons;
+            return PairAdded(items, result.Data.Success, (result.Data.FailureList ?? new List<AdvertFailure>()).Select(p => p.GetErrorMsg()), (p, id) => p.AdAdvertID = id, "创意未创建");
         }
 
         protected override List<string> BatchUpdate(List<AdAdvert> items)

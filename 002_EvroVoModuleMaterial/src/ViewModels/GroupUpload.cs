@@ -76,22 +76,7 @@ namespace EvroVo.Module.Material.ViewModels
                 return items.Select(p => result.GetErrorMsg()).ToList();
             }
             result.Data.ConvertRaw();
-            var failures = new Queue<Failure>(result.Data.FailureList ?? new List<Failure>());
-            var reasons = new List<string>();
-            for (int i = 0; i < items.Count; i++)
-            {
-                var id = result.Data.GroupIdList != null && result.Data.GroupIdList.Count > i ? result.Data.GroupIdList[i] : 0;
-                if (id > 0)
-                {
-                    items[i].AdGroupID = id;
-                    reasons.Add(null);
-                }
-                else
-                {
-                    reasons.Add(failures.Count > 0 ? failures.Dequeue().GetErrorMsg() : "推广组未创建");
-                }
-            }
-            return reasons;
+            return PairAdded(items, result.Data.GroupIdList, (result.Data.FailureList ?? new List<Failure>()).Select(p => p.GetErrorMsg()), (p, id) => p.AdGroupID = id, "推广组未创建");
         }
 
         protected override List<string> BatchUpdate(List<AdGroup> items)

@@ -73,22 +73,7 @@ namespace EvroVo.Module.Material.ViewModels
                 return items.Select(p => result.GetErrorMsg()).ToList();
             }
             result.Data.ConvertRaw();
-            var failures = new Queue<Failure>(result.Data.FailureList ?? new List<Failure>());
-            var reasons = new List<string>();
-            for (int i = 0; i < items.Count; i++)
-            {
-                var id = result.Data.Success != null && result.Data.Success.Count > i ? result.Data.Success[i] : 0;
-                if (id > 0)
-                {
-                    items[i].AdSearchKeywordsID = id;
-                    reasons.Add(null);
-                }
-                else
-                {
-                    reasons.Add(failures.Count > 0 ? failures.Dequeue().GetErrorMsg() : "关键词未创建");
-                }
-            }
-            return reasons;
+            return PairAdded(items, result.Data.Success, (result.Data.FailureList ?? new List<Failure>()).Select(p => p.GetErrorMsg()), (p, id) => p.AdSearchKeywordsID = id, "关键词未创建");
         }
 
         protected override List<string> BatchUpdate(List<AdSearchKeywords> items)

@@ -84,6 +84,30 @@ namespace EvroVo.Module.Material.ViewModels
         /// reason it was refused.
         /// </summary>
         protected abstract List<string> BatchAdd(List<T> items);
+
+        /// <summary>
+        /// BatchAdd's answer per item, the platform's new ids in the order sent: an item with an id gets
+        /// it (null reason), one without takes the next failure's text, or notCreated.
+        /// </summary>
+        protected static List<string> PairAdded(List<T> items, List<long> ids, IEnumerable<string> failures, Action<T, long> setId, string notCreated)
+        {
+            var failureQueue = new Queue<string>(failures);
+            var reasons = new List<string>();
+            for (int i = 0; i < items.Count; i++)
+            {
+                var id = ids != null && ids.Count > i ? ids[i] : 0;
+                if (id > 0)
+                {
+                    setId(items[i], id);
+                    reasons.Add(null);
+                }
+                else
+                {
+                    reasons.Add(failureQueue.Count > 0 ? failureQueue.Dequeue() : notCreated);
+                }
+            }
+            return reasons;
+        }
         /// <summary>
         /// Sends changed items; per item null when accepted, else the reason it was refused.
         /// </summary>
