@@ -357,7 +357,7 @@ namespace EvroVo.Domain.Models
 
         /// <summary>
         /// Checks a keyword before it is saved. Its price must lie in 0.30~999.99 and not exceed the
-        /// plan's daily budget; a keyword of a mobile-only plan is reached through its mobile link,
+        /// plan's daily budget, save 0, which stands for the group's price; a keyword of a mobile-only plan is reached through its mobile link,
         /// so its computer link is not checked there. A new keyword must have a link.
         /// </summary>
         public static void ValidateKeywords(AdSearchKeywords keywords, decimal? planExpAmt, int? planDevice, bool isNew = false)
@@ -371,7 +371,7 @@ namespace EvroVo.Domain.Models
             {
                 errors.Add("关键词最长为20个汉字或40个英文");
             }
-            if (keywords.Price != null)
+            if (keywords.Price != null && keywords.Price != 0)
             {
                 ValidatePrice(keywords.Price.Value, planExpAmt, "关键词出价须低于计划预算", errors);
             }

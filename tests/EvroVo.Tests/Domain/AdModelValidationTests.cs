@@ -54,6 +54,14 @@ namespace EvroVo.Tests.Domain
         }
 
         [Fact]
+        public void KeywordPriceZeroTakesTheGroupPriceAndPasses()
+        {
+            var keyword = new AdSearchKeywords { Keyword = "鲜花", Price = 0 };
+            AdModel.ValidateKeywords(keyword, 30, 0);
+            Assert.False(keyword.IsError);
+        }
+
+        [Fact]
         public void NewKeywordOfAMobileOnlyPlanNeedsItsMobileLink()
         {
             var keyword = new AdSearchKeywords { Keyword = "鲜花速递", Url = "http://a.example" };
