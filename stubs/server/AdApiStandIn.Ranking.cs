@@ -11,7 +11,7 @@ namespace EvroVo.StandIn.Server
 {
     public partial class AdApiStandIn
     {
-        private const int KeywordNotExist = 30101;
+        private const int KeywordNotExist = 60101;
 
         /// <summary>Plans by account: id, ad_user_id, title, exp_amt, device, mobile_percent, status, ...</summary>
         public Dictionary<long, List<JObject>> Plans { get; } = new Dictionary<long, List<JObject>>();
