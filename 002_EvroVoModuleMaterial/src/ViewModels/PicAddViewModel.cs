@@ -103,7 +103,20 @@ namespace EvroVo.Module.Material.ViewModels
         /// </summary>
         public CroppedBitmap CroppedImage { get => croppedImage; set => SetProperty(ref croppedImage, value); }
 
-        public PictureClipScale ImageClipScale { get => imageClipScale; set => SetProperty(ref imageClipScale, value); }
+        public PictureClipScale ImageClipScale
+        {
+            get => imageClipScale;
+            set
+            {
+                SetProperty(ref imageClipScale, value);
+                RaisePropertyChanged(nameof(ImageClipConfig));
+            }
+        }
+
+        /// <summary>
+        /// 当前裁剪比例的裁剪限制(比例、最小宽高)，裁剪控件按它裁剪
+        /// </summary>
+        public PicClipOptionInfo ImageClipConfig => PicClipConfig.GetClipConfig(ImageClipScale);
 
         public DelegateCommand LoadLocalPicturesCmd { get; }
 
