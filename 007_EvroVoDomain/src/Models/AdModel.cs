@@ -357,8 +357,9 @@ namespace EvroVo.Domain.Models
 
         /// <summary>
         /// Checks a keyword before it is saved. Its price must lie in 0.30~999.99 and not exceed the
-        /// plan's daily budget, save 0, which stands for the group's price; a keyword of a mobile-only plan is reached through its mobile link,
-        /// so its computer link is not checked there. A new keyword must have a link.
+        /// plan's daily budget, save 0, which stands for the group's price; a keyword of a
+        /// mobile-only plan is reached through its mobile link, so its computer link is not checked
+        /// there. A new keyword must have a link.
         /// </summary>
         public static void ValidateKeywords(AdSearchKeywords keywords, decimal? planExpAmt, int? planDevice, bool isNew = false)
         {
