@@ -11,7 +11,7 @@ namespace EvroVo.Common.Utils
 {
     /// <summary>
     /// The application's logger (CommonHelper.Logger), over log4net. Unless the application's
-    /// configuration sets log4net up, messages go to Logs\EvroVo.log under the application folder.
+    /// configuration sets log4net up, messages go to log\EvroVo.log under the application folder.
     /// </summary>
     public class Log4NetLogger : ILogger
     {
@@ -26,7 +26,7 @@ namespace EvroVo.Common.Utils
                 layout.ActivateOptions();
                 var appender = new RollingFileAppender
                 {
-                    File = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Logs", "EvroVo.log"),
+                    File = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "log", "EvroVo.log"),
                     AppendToFile = true,
                     RollingStyle = RollingFileAppender.RollingMode.Size,
                     MaxSizeRollBackups = 5,
