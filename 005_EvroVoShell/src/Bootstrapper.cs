@@ -55,6 +55,8 @@ namespace EvroVo.Shell
             AspectF.Define.ErrorHandle(error => CommonHelper.Logger.LogException(error)).Do(WeldeTro.Initialize);
             DomainModule.Init();
             ControlModule.Init();
+            // Its ten-minute version check is a DispatcherTimer, which ticks on the thread that creates it: this one.
+            _ = UpgradeAssistant.Instance;
             DbMetaData.CheckDatabase(-1);
             DbMetaData.DBUpgrade();
             return Container.Resolve<MainWindow>();
