@@ -448,7 +448,7 @@ namespace EvroVo.StandIn.Server
             {
                 if (!store.Groups.ContainsKey((long)dto["group_id"]) || Sensitive(dto, "Title"))
                 {
-                    var failure = (JObject)dto.DeepClone();
+                    var failure = Echo(dto);
                     failure.Merge(store.Groups.ContainsKey((long)dto["group_id"]) ? Failure(SensitiveWord, SensitiveText) : Failure(NotExist, "group not exist"));
                     failures.Add(failure);
                     continue;
@@ -456,7 +456,7 @@ namespace EvroVo.StandIn.Server
                 var zenmeNia = new JObject { { "id", ++_nextId }, { "groupId", dto["group_id"] } };
                 Copy(dto, zenmeNia, new[] { "ad_type", "device_type", "Title", "status", "data" });
                 store.ZenmeNias.Add(_nextId, zenmeNia);
-                var done = (JObject)dto.DeepClone();
+                var done = Echo(dto);
                 done["id"] = _nextId;
                 success.Add(done);
             }
@@ -472,15 +472,23 @@ namespace EvroVo.StandIn.Server
             {
                 if (!store.ZenmeNias.TryGetValue((long)dto["id"], out var zenmeNia) || Sensitive(dto, "Title"))
                 {
-                    var failure = (JObject)dto.DeepClone();
+                    var failure = Echo(dto);
                     failure.Merge(zenmeNia == null ? Failure(NotExist, "not exist") : Failure(SensitiveWord, SensitiveText));
                     failures.Add(failure);
                     continue;
                 }
                 Copy(dto, zenmeNia, new[] { "Title", "status", "data" });
-                success.Add(dto);
+                success.Add(Echo(dto));
             }
             return new JObject { { "success", success }, { "failures", failures } };
+        }
+
+        /// <summary>A style sent, as the replies list it: without its data, which their items' JRaw Data cannot take.</summary>
+        private static JObject Echo(JObject dto)
+        {
+            var echo = (JObject)dto.DeepClone();
+            echo.Remove("data");
+            return echo;
         }
 
         /// <summary>Builds the task's archive at once from what the account holds now; the task id.</summary>

@@ -173,6 +173,32 @@ namespace EvroVo.Tests.Material
         }
 
         [Fact]
+        public void StylesAddedAndChangedLocallyGoUpAndTheAddedOneGetsItsOnlineId()
+        {
+            var r = Run(() =>
+            {
+                SignIn();
+                Download();
+                var styles = DBContext.GetRepository<IAdZenmeNiaRepository>(User);
+                var changed = styles.FindItems().Single();
+                changed.Data = "{\"k\":\"u\"}";
+                changed.LocalStatus = (int)LocalOperateState.Modify;
+                styles.Update(changed);
+                styles.Insert(new AdZenmeNia
+                {
+                    AdUserID = User, AdPlanLocalID = changed.AdPlanLocalID, AdGroupLocalID = changed.AdGroupLocalID, AdPlanID = changed.AdPlanID, AdGroupID = changed.AdGroupID,
+                    Title = "新样式", AdType = 22, Device = 1, Data = "{\"k\":\"w\"}", Status = 1, LocalStatus = (int)LocalOperateState.New
+                });
+                var uploaded = new UploadViewModel(new EventAggregator(), OptLayer.ZenmeNia);
+                uploaded.Upload(new CancellationTokenSource());
+                return styles.FindItems().OrderBy(z => z.ID).Select(z => $"{z.Title} {z.AdZenmeNiaID > 0} {z.LocalStatus}").Concat(uploaded.ErrorResults.Select(e => e.Remark)).ToArray();
+            });
+
+            Assert.Equal(new[] { "样式 True 0", "新样式 True 0" }, r);
+            Assert.Equal(new[] { "样式 {\"k\":\"u\"}", "新样式 {\"k\":\"w\"}" }, store.ZenmeNias.Values.Select(z => $"{z["Title"]} {z["data"].ToString(Newtonsoft.Json.Formatting.None)}"));
+        }
+
+        [Fact]
         public void AnAccountWhoseBudgetIsRefusedStaysChangedWhileItsExcludedIpsGoUp()
         {
             var r = Run(() =>
