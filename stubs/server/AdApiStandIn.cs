@@ -110,6 +110,7 @@ namespace EvroVo.StandIn.Server
             MapReferenceData(server);
             MapRanking(server);
             MapUploads(server);
+            MapBookReports(server);
             server.Map("/_debug/pv", context => StandInServer.Reply(context, 200, JsonConvert.SerializeObject(Pvs), "application/json"));
         }
 
@@ -437,9 +438,9 @@ namespace EvroVo.StandIn.Server
         }
 
         /// <summary>0 all devices, 3 computers, 4 mobiles.</summary>
-        private static int[] Device(ApiCall call)
+        private static int[] Device(ApiCall call, string field = "device")
         {
-            switch (call["device"])
+            switch (call[field])
             {
                 case "3": return new[] { 3 };
                 case "4": return new[] { 4 };
