@@ -1,6 +1,7 @@
 using NewLife.Log;
 using System.Windows;
 using System.Windows.Controls;
+using EvroVo.Module.Material.ViewModels;
 
 namespace EvroVo.Module.Material.Views
 {
@@ -13,6 +14,16 @@ namespace EvroVo.Module.Material.Views
         {
             // Fields like grid stay null until InitializeComponent loads the XAML.
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// Built through the container on navigation, with its view model; each showing brings the
+        /// list up to date.
+        /// </summary>
+        public EffectManage(EffectManageViewModel viewModel) : this()
+        {
+            DataContext = viewModel;
+            Loaded += (s, e) => viewModel.LoadedCmd.Execute(null);
         }
     }
 }

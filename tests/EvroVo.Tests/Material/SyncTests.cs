@@ -28,7 +28,7 @@ namespace EvroVo.Tests.Material
     [Collection("Global")]
     public class SyncTests : IClassFixture<StandInFixture>
     {
-        private const long User = 1002;
+        internal const long User = 1002;
         private readonly MaterialStore store;
         private readonly AdAccount account;
 
@@ -58,7 +58,7 @@ namespace EvroVo.Tests.Material
         }
 
         /// <summary>Signs in to the stand-in as the account and makes it the current user.</summary>
-        private static Account SignIn()
+        internal static Account SignIn()
         {
             // The domain reads the test project's settings, which point the services at the stand-in.
             File.Copy(typeof(SyncTests).Assembly.Location + ".config", AppDomain.CurrentDomain.SetupInformation.ConfigurationFile, true);
