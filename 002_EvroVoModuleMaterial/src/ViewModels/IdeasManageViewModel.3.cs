@@ -7,6 +7,7 @@ using EvroVo.Domain.Data.Repositories;
 using EvroVo.Domain.Events;
 using EvroVo.Domain.Models;
 using EvroVo.Domain.Services;
+using EvroVo.Module.Material.FastFilters;
 using EvroVo.Module.Material.Helpers;
 using EvroVo.Module.Material.ViewModels.DeliveryManage.Ideas;
 using Prism.Mvvm;
@@ -71,7 +72,8 @@ namespace EvroVo.Module.Material.ViewModels
                         picBindingMap = repository.FindItems(userId, planId, groupId);
                     }
                     DataProvider.PicBindingMap = picBindingMap;
-                    DataProvider.QueryMaterialIds(userId, planId, groupId, filters: ActiveSqlFilters());
+                    // The plan and group are joined for the filters on their columns.
+                    DataProvider.QueryMaterialIds(userId, planId, groupId, new[] { "ADPLAN", "ADGROUP" }, filters: ActiveSqlFilters());
                     if (!cancelToken.IsCancellationRequested)
                     {
                         materialLoadIdentify.RecordMaterialLoadIdentify(userId, planId, groupId);
@@ -135,6 +137,7 @@ namespace EvroVo.Module.Material.ViewModels
             if (innerFilterIndicator != null)
             {
                 innerFilterIndicator.FilterStateChangedHandler += OnFilterStateChanged;
+                FastFilterManager.Config((int)MaterialType.Creativity, DataProvider, innerFilterIndicator.OnFilterCmd);
                 MaterialDataGridPVHelper.Instance.RegistColumnFilterPVCount(innerFilterIndicator);
             }
         }

@@ -22,6 +22,7 @@ using EvroVo.Domain.Events;
 using EvroVo.Domain.Models;
 using EvroVo.Domain.Services;
 using EvroVo.Module.Material.FastFilters;
+using EvroVo.Module.Material.Helpers;
 using NewLife;
 using Prism.Commands;
 using Prism.Events;
@@ -233,7 +234,8 @@ namespace EvroVo.Module.Material.ViewModels
                 {
                     DataProvider.UpdateTagMap(tagRepository.FindItems(null));
                 }
-                DataProvider.QueryMaterialIds(userId, planId, groupId, null, null, sqlFilters);
+                // The plan and group are joined, as p and g, for the filters on their columns.
+                DataProvider.QueryMaterialIds(userId, planId, groupId, new[] { "P", "G" }, null, sqlFilters);
                 RaisePropertyChanged(nameof(SelectItemsCount));
             }).ContinueWith(t => CommonHelper.Logger.LogException(t.Exception), TaskContinuationOptions.OnlyOnFaulted);
         }
@@ -248,6 +250,7 @@ namespace EvroVo.Module.Material.ViewModels
             }
             clearFiltersCmd = indicator.ClearFilterCmd;
             FastFilterManager.Config((int)MaterialType.Keyword, DataProvider, indicator.OnFilterCmd);
+            MaterialDataGridPVHelper.Instance.RegistColumnFilterPVCount(indicator);
             indicator.FilterStateChangedHandler += (s, e) =>
             {
                 sqlFilters = indicator.Filters.OfType<ISqlFilter>().Select(f => f.SqlFilter).Where(f => !string.IsNullOrEmpty(f)).ToList();

@@ -1,3 +1,5 @@
+using EvroVo.Module.Material.ViewModels.DeliveryManage;
+using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 
@@ -11,6 +13,14 @@ namespace EvroVo.Module.Material.Views
         public AdGroupManage()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// The view model is given the column filter indicator once it exists.
+        /// </summary>
+        private void OnLoaded(object sender, RoutedEventArgs e)
+        {
+            (DataContext as AdGroupManageViewModel)?.FilterNotifyCmd.Execute(FilterIndicator);
         }
 
         private void GroupsGrid_SelectionChanged(object sender, SelectionChangedEventArgs e)

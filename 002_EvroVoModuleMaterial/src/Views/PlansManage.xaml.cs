@@ -1,3 +1,5 @@
+using EvroVo.Module.Material.ViewModels.DeliveryManage;
+using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 
@@ -11,6 +13,14 @@ namespace EvroVo.Module.Material.Views
         public PlansManage()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// The view model is given the column filter indicator once it exists.
+        /// </summary>
+        private void OnLoaded(object sender, RoutedEventArgs e)
+        {
+            (DataContext as PlansManageViewModel)?.FilterNotifyCmd.Execute(FilterIndicator);
         }
 
         private void PlansGrid_SelectionChanged(object sender, SelectionChangedEventArgs e)

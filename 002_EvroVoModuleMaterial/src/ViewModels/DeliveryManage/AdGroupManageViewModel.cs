@@ -1,11 +1,13 @@
 using EvroVo.Common.Interfaces;
 using EvroVo.Common.Utils;
 using EvroVo.Controls;
+using EvroVo.Controls.Filters;
 using EvroVo.Domain.Data;
 using EvroVo.Domain.Data.Repositories;
 using EvroVo.Domain.Events;
 using EvroVo.Domain.Models;
 using EvroVo.Domain.Services;
+using EvroVo.Module.Material.FastFilters;
 using EvroVo.Module.Material.Helpers;
 using Prism.Commands;
 using Prism.Events;
@@ -21,6 +23,7 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
+using System.Windows.Input;
 
 namespace EvroVo.Module.Material.ViewModels.DeliveryManage
 {
@@ -48,6 +51,7 @@ namespace EvroVo.Module.Material.ViewModels.DeliveryManage
         private AdGroupModel selectedGroup;
         private IList selectedGroups;
         private MaterialReportChangeModel materialReportSelectModel;
+        private ICommand clearFiltersCmd;
 
         public AdGroupManageViewModel(IEventAggregator ea)
         {
@@ -68,13 +72,14 @@ namespace EvroVo.Module.Material.ViewModels.DeliveryManage
             ChooseBusinessCmd = new DelegateCommand(ChooseBusiness);
             PasteCmd = new DelegateCommand<object>(data => { var task = PasteAsync(data as MaterialDataGridCopyModel, false); });
             CutPasteCmd = new DelegateCommand<object>(data => { var task = PasteAsync(data as MaterialDataGridCopyModel, true); });
+            FilterNotifyCmd = new DelegateCommand<object>(FilterNotify);
         }
 
         #region Properties
         public ObservableCollection<AdGroupModel> Groups
         {
             get { return groups; }
-            set { SetProperty(ref groups, value); RaisePropertyChanged(nameof(ItemsCount)); }
+            set { SetProperty(ref groups, value); RaisePropertyChanged(nameof(ItemsCount)); FastFilterManager.Config((int)MaterialType.AdGroup, groups, null); }
         }
 
         public int ItemsCount => Groups == null ? 0 : Groups.Count;
@@ -119,6 +124,7 @@ namespace EvroVo.Module.Material.ViewModels.DeliveryManage
         public DelegateCommand ChooseBusinessCmd { get; private set; }
         public DelegateCommand<object> PasteCmd { get; private set; }
         public DelegateCommand<object> CutPasteCmd { get; private set; }
+        public DelegateCommand<object> FilterNotifyCmd { get; private set; }
         #endregion
 
         #region Called by DeliveryManageViewModel
@@ -134,6 +140,23 @@ namespace EvroVo.Module.Material.ViewModels.DeliveryManage
         public void ClearAllFilters()
         {
             SearchText = string.Empty;
+            clearFiltersCmd?.Execute(null);
+        }
+
+        /// <summary>
+        /// The view gives its column filter indicator each time it loads; it is joined once, and
+        /// the quick filters report to it.
+        /// </summary>
+        private void FilterNotify(object filterIndicator)
+        {
+            var indicator = filterIndicator as FilterIndicator;
+            if (indicator == null || indicator.ClearFilterCmd == clearFiltersCmd)
+            {
+                return;
+            }
+            clearFiltersCmd = indicator.ClearFilterCmd;
+            FastFilterManager.Config((int)MaterialType.AdGroup, Groups, indicator.OnFilterCmd);
+            MaterialDataGridPVHelper.Instance.RegistColumnFilterPVCount(indicator);
         }
 
         /// <summary>
