@@ -55,7 +55,8 @@ namespace EvroVo.Module.Material.Helpers
 
         /// <summary>
         /// One CSV line per report row of the ad platform (idKey names the row's material ID),
-        /// named by the material's title.
+        /// named by the material's title. The rows come as a list (one per day) or, summed, keyed
+        /// by the material ID.
         /// </summary>
         internal static void WriteReport(TextWriter writer, IEnumerable rows, IDictionary<long, string> titles, bool isBySummary, string idKey, string materialName)
         {
@@ -67,7 +68,7 @@ namespace EvroVo.Module.Material.Helpers
             }
             foreach (var row in rows)
             {
-                var d = row as IDictionary<string, object>;
+                var d = (row is KeyValuePair<string, object> item ? item.Value : row) as IDictionary<string, object>;
                 if (d == null || !d.ContainsKey(idKey))
                 {
                     continue;

@@ -749,7 +749,7 @@ namespace EvroVo.Domain.Models
             var isModify = !(AdModel.CompareStr(this.Title, this.TitleBackup)
                    && this.Price == this.PriceBackup
                    && this.Status == this.StatusBackup
-                   && this.IndustryTags == this.IndustryTagsBackup
+                   && AdModel.CompareStr(this.IndustryTags, this.IndustryTagsBackup)
                    && AdModel.CompareStr(this.Negativewords, this.NegativewordsBackup)
                    && AdModel.CompareStr(this.ExactNegativewords, this.ExactNegativewordsBackup));
 

@@ -20,7 +20,7 @@ namespace EvroVo.Tests.Material
     [Collection("Global")]
     public class IdeasStandInTests : IClassFixture<StandInFixture>
     {
-        private static DianjingService SignedIn()
+        internal static DianjingService SignedIn()
         {
             DomainTestContext.Ensure();
             var result = new DianjingService().LoginCustomer("crm_demo", CommonHelper.GetMd5Hash("123456")).Result;

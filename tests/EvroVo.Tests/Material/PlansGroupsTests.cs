@@ -1,25 +1,31 @@
+using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using EvroVo.Domain.Data;
 using EvroVo.Domain.Data.Repositories;
 using EvroVo.Domain.Models;
+using EvroVo.Domain.Services;
 using EvroVo.Module.Material.Helpers;
 using EvroVo.Module.Material.ViewModels;
 using EvroVo.Module.Material.ViewModels.DeliveryManage;
 using EvroVo.Tests.Data;
 using EvroVo.Tests.Domain;
+using EvroVo.Tests.Service;
 using Prism.Events;
 using Xunit;
 
 namespace EvroVo.Tests.Material
 {
     /// <summary>
-    /// The groups tab's batch price rules, stored with the local state the uploader reads; the
-    /// batch group dialog's row validation.
-    /// Each test runs in a DataDomain of its own, signed in as one account.
+    /// The groups tab's batch price rules and restore, stored with the local state the uploader
+    /// reads; the batch group dialog's row validation; the plans' report file.
+    /// Each test of the local data runs in a DataDomain of its own, signed in as one account.
     /// </summary>
-    public class PlansGroupsTests
+    [Collection("Global")]
+    public class PlansGroupsTests : IClassFixture<StandInFixture>
     {
         internal const long User = 31;
 
@@ -83,6 +89,52 @@ namespace EvroVo.Tests.Material
                 Assert.Equal(new decimal?[] { 0.20m, 997.19m, 0m }, steps[3]);
                 Assert.Equal(new[] { 2, 2, 2 }, (int[])r[1]);
             }
+        }
+
+        [Fact]
+        public void RestoredGroupIsStoredAsItsBackupThoughItsTextsWereSyncedEmpty()
+        {
+            using (var world = new DataDomain())
+            {
+                var r = (string)world.Run(() =>
+                {
+                    SignIn();
+                    var plan = Downloaded("plan", 0);
+                    DBContext.GetRepository<IAdPlanRepository>().InsertAsync(plan).Wait();
+                    var groupRepository = DBContext.GetRepository<IAdGroupRepository>();
+                    var synced = new AdGroup { AdUserID = User, AdPlanLocalID = plan.ID, AdGroupID = 600, Title = "g", Price = 1m, Status = 1, LocalStatus = 0 };
+                    groupRepository.Insert(synced);
+                    groupRepository.UpdateBackup(new SimpleGroupModel { ID = synced.ID, AdGroupID = synced.AdGroupID });
+
+                    var viewModel = new AdGroupManageViewModel(new EventAggregator());
+                    viewModel.NotifyCurrentUserChanged(new AdModel { AdPlanLocalID = plan.ID });
+                    viewModel.LoadDataAsync().Wait();
+                    var group = viewModel.Groups.Single();
+                    group.Negativewords = "a";
+                    group.ExactNegativewords = "b";
+                    group.IndustryTags = "{\"industryTagsTitle\":\"x\"}";
+                    viewModel.SaveGroups(new[] { group });
+                    viewModel.RestoreGroups(new[] { group });
+
+                    var stored = groupRepository.FindUpdateItems(new List<long> { synced.ID }).Single();
+                    return string.Join("|", stored.Negativewords, stored.ExactNegativewords, stored.IndustryTags, stored.LocalStatus);
+                });
+
+                Assert.Equal("|||0", r);
+            }
+        }
+
+        [Fact]
+        public void SummaryReportOfPlansHasALineForEachPlanTheApiSums()
+        {
+            var service = IdeasStandInTests.SignedIn();
+            var report = service.GetPlanConsumeReport(service.Account.UserId, new DateTime(2026, 3, 1), new DateTime(2026, 3, 3), new long[] { 500, 501 }, ReportDeviceType.All).Result as ResultData;
+            var writer = new StringWriter();
+
+            PlansGroupsHelper.WriteReport(writer, report.Data as IEnumerable, new Dictionary<long, string> { { 500, "p" }, { 501, "q" } }, true, "ad_plan_id", "推广计划");
+
+            var lines = writer.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+            Assert.Equal(new[] { "推广计划", "p", "q" }, lines.Select(l => l.Split(',')[0]));
         }
 
         [Fact]

@@ -368,6 +368,7 @@ namespace EvroVo.Module.Material.ViewModels.DeliveryManage
 
         /// <summary>
         /// Puts the synced values back; a group only added locally has none and is left alone.
+        /// A text synced empty is written as an empty string, since the save skips nulls.
         /// </summary>
         public void RestoreGroups(IEnumerable<AdGroupModel> targets)
         {
@@ -378,9 +379,9 @@ namespace EvroVo.Module.Material.ViewModels.DeliveryManage
                 group.Title = group.TitleBackup;
                 group.Price = group.PriceBackup;
                 group.Status = group.StatusBackup;
-                group.Negativewords = group.NegativewordsBackup;
-                group.ExactNegativewords = group.ExactNegativewordsBackup;
-                group.IndustryTags = group.IndustryTagsBackup;
+                group.Negativewords = group.NegativewordsBackup ?? string.Empty;
+                group.ExactNegativewords = group.ExactNegativewordsBackup ?? string.Empty;
+                group.IndustryTags = group.IndustryTagsBackup ?? string.Empty;
                 group.LocalStatus = LocalOperateState.Default;
                 isInnerUpdating = false;
             }
