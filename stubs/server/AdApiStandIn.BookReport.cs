@@ -17,7 +17,6 @@ namespace EvroVo.StandIn.Server
     {
         private const int ReportParameter = 90201, ReportReady = 1, ReportSuccess = 2;
 
-        private StandInServer _reportHost;
         private int _lastMainTask;
 
         /// <summary>The booked tasks by task id: the client's fields and the account, level, devices and dates.</summary>
@@ -25,7 +24,6 @@ namespace EvroVo.StandIn.Server
 
         private void MapBookReports(StandInServer server)
         {
-            _reportHost = server;
             ErrorCodes.Add(new JObject { { "id", ReportParameter }, { "description", "parameter error" }, { "client_description", "参数错误：不提供该类型或层级的报告，或报告尚未生成" } });
             Map(server, "bookreport/add", false, AddBookReport);
             Map(server, "bookreport/list", false, BookReportList);
@@ -53,9 +51,9 @@ namespace EvroVo.StandIn.Server
             switch (level)
             {
                 case 1: return new[] { Tuple.Create((string)null, "account:" + a.Id) };
-                case 2: return Plans[a.Id].Select(p => Tuple.Create((string)p["title"], "ad_plan_id:" + a.Id + ":" + p["id"]));
-                case 3: return Groups[a.Id].Select(g => Tuple.Create((string)g["title"], "ad_group_id:" + a.Id + ":" + g["id"]));
-                case 5: return Keywords[a.Id].Select(k => Tuple.Create((string)k["keyword"], "ad_keyword_id:" + a.Id + ":" + k["id"]));
+                case 2: return Material(a).Plans.Values.Select(p => Tuple.Create((string)p["title"], "ad_plan_id:" + a.Id + ":" + p["id"]));
+                case 3: return Material(a).Groups.Values.Select(g => Tuple.Create((string)g["title"], "ad_group_id:" + a.Id + ":" + g["id"]));
+                case 5: return Material(a).Keywords.Values.Select(k => Tuple.Create((string)k["word"], "ad_keyword_id:" + a.Id + ":" + k["id"]));
                 default: return null;
             }
         }
@@ -90,7 +88,7 @@ namespace EvroVo.StandIn.Server
             {
                 task["status"] = ReportSuccess;
                 task["file"] = NewSecret();
-                task["key"] = _reportHost.BaseAddress + "bookreport/file?key=" + task["file"];
+                task["key"] = _server.BaseAddress + "bookreport/file?key=" + task["file"];
                 task["update_time"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
             }
             return new JArray(tasks);

@@ -1,7 +1,7 @@
-// Stand-in for the ad platform's keyword ranking service that EvroVo's ranking page calls: the
-// accounts' promotion material (plans, groups, keywords), the keywords each account watches, their
-// rankings in a region (ranking/list), watching more or fewer (ranking/add, ranking/delete) and
-// the material of given ids (ranking/batchDownload).
+// Stand-in for the ad platform's keyword ranking service that EvroVo's ranking page calls, over the
+// material each account holds (MaterialStandIn's MaterialStore): the keywords the account watches with
+// their rankings in a region (ranking/list), watching more or fewer (ranking/add, ranking/delete) and
+// the plans, groups and keywords of given ids (ranking/batchDownload), in the fields these answers give.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,93 +11,60 @@ namespace EvroVo.StandIn.Server
 {
     public partial class AdApiStandIn
     {
-        private const int KeywordNotExist = 60101;
-
-        /// <summary>Plans by account: id, ad_user_id, title, exp_amt, device, mobile_percent, status, ...</summary>
-        public Dictionary<long, List<JObject>> Plans { get; } = new Dictionary<long, List<JObject>>();
-
-        /// <summary>Groups by account: id, ad_plan_id, ad_user_id, title, price, status, ...</summary>
-        public Dictionary<long, List<JObject>> Groups { get; } = new Dictionary<long, List<JObject>>();
-
-        /// <summary>Keywords by account: id, ad_group_id, ad_user_id, keyword, key_price, matchType, key_url, status, tag, ...</summary>
-        public Dictionary<long, List<JObject>> Keywords { get; } = new Dictionary<long, List<JObject>>();
-
-        /// <summary>The keyword ids each account watches the rankings of.</summary>
-        public Dictionary<long, List<long>> WatchedKeywords { get; } = new Dictionary<long, List<long>>();
+        /// <summary>The numbers batchDownload gives for the match types the material calls take (the client's MatchType).</summary>
+        private static readonly Dictionary<string, int> MatchTypes = new Dictionary<string, int>
+        {
+            { "phrase", 0 }, { "exact", 1 }, { "broad", 2 }, { "phrase_intelligence", 40 }, { "phrase_accurate", 50 }, { "phrase_synonym", 60 }
+        };
 
         private void MapRanking(StandInServer server)
         {
-            foreach (var accountId in _accounts.Keys)
-            {
-                SeedMaterial(accountId);
-            }
             Map(server, "ranking/list", false, RankingList);
             Map(server, "ranking/add", false, c => Watch(c, true));
             Map(server, "ranking/delete", false, c => Watch(c, false));
             Map(server, "ranking/batchDownload", false, BatchDownload);
         }
 
-        /// <summary>Two plans of the account, a group each, three keywords a group; the first four watched.</summary>
-        private void SeedMaterial(long accountId)
+        private MaterialStore Material(AdAccount a)
         {
-            var plans = new List<JObject>();
-            var groups = new List<JObject>();
-            var keywords = new List<JObject>();
-            var now = "2020-01-01 00:00:00";
-            for (var p = 1; p <= 2; p++)
-            {
-                long planId = accountId * 100 + p, groupId = planId * 10 + 1;
-                plans.Add(new JObject
-                {
-                    { "id", planId }, { "ad_user_id", accountId }, { "title", "推广计划" + p }, { "exp_amt", 100m * p }, { "region", "" },
-                    { "schedule", "" }, { "type", 1 }, { "device", 0 }, { "status", 1 }, { "sys_status", 0 }, { "mobile_percent", 1m },
-                    { "negativewords", "" }, { "exact_negativewords", "" }, { "create_time", now }, { "update_time", now }
-                });
-                groups.Add(new JObject
-                {
-                    { "id", groupId }, { "ad_plan_id", planId }, { "ad_user_id", accountId }, { "title", "推广组" + p }, { "price", 1.5m * p },
-                    { "negativeWords", "" }, { "exact_negativewords", "" }, { "status", 1 }, { "sys_status", 0 }, { "create_time", now }, { "update_time", now }
-                });
-                for (var k = 1; k <= 3; k++)
-                {
-                    keywords.Add(new JObject
-                    {
-                        { "id", groupId * 10 + k }, { "ad_group_id", groupId }, { "ad_user_id", accountId }, { "keyword", $"关键词{p}-{k}" },
-                        { "key_price", 0.5m + k }, { "min_price", 0.3m }, { "left3_price", 2.5m }, { "left_price", 3.5m }, { "score", 5 }, { "mscore", 5 },
-                        { "matchType", 1 }, { "key_url", "" }, { "m_key_url", "" }, { "deeplink_url", "" }, { "status", 1 }, { "sys_status", 0 },
-                        { "m_sys_status", 0 }, { "tag", k == 1 ? "1" : "" }, { "create_time", now }, { "update_time", now }
-                    });
-                }
-            }
-            Plans[accountId] = plans;
-            Groups[accountId] = groups;
-            Keywords[accountId] = keywords;
-            WatchedKeywords[accountId] = keywords.Take(4).Select(k => (long)k["id"]).ToList();
+            return _server.Material.For(a.Id);
+        }
+
+        /// <summary>The system status of an item: 1 (valid) when enabled, 2 when paused, as the download gives it.</summary>
+        private static int SysStatus(JObject item)
+        {
+            return MaterialStandIn.StatusOf(item) == 1 ? 1 : 2;
+        }
+
+        private static JToken MobilePercent(JObject plan)
+        {
+            return JObject.Parse((string)plan["ad_ext_type"] ?? "{}").SelectToken("mobile.percent");
         }
 
         /// <summary>
-        /// The watched keywords with their group and plan, their rankings in the region (the same
-        /// region always gives the same places) and yesterday's clicks and cost.
+        /// The watched keywords the account still holds, with their group and plan, their rankings in
+        /// the region (the same region always gives the same places) and yesterday's clicks and cost.
         /// </summary>
         private object RankingList(ApiCall call)
         {
             var a = Required(call);
+            var store = Material(a);
             var areaId = int.TryParse(call["area_id"], out var area) ? area : 0;
             var yesterday = DateTime.Today.AddDays(-1);
             var list = new JArray();
-            foreach (var kid in WatchedKeywords[a.Id])
+            foreach (var kid in store.Watched.Where(store.Keywords.ContainsKey))
             {
-                var k = Keywords[a.Id].First(b => (long)b["id"] == kid);
-                var g = Groups[a.Id].First(b => (long)b["id"] == (long)k["ad_group_id"]);
-                var p = Plans[a.Id].First(b => (long)b["id"] == (long)g["ad_plan_id"]);
+                var k = store.Keywords[kid];
+                var g = store.Groups[(long)k["groupId"]];
+                var p = store.Plans[(long)g["planId"]];
                 var stats = Stats("ad_keyword_id:" + a.Id + ":" + kid, new[] { yesterday }, new[] { 3, 4 });
                 list.Add(new JObject
                 {
-                    { "id", kid }, { "ad_user_id", a.Id }, { "kid", kid }, { "keyword", k["keyword"] }, { "kw_price", k["key_price"] },
-                    { "kw_status", k["sys_status"] }, { "sys_status", k["sys_status"] }, { "gid", g["id"] }, { "gname", g["title"] },
-                    { "group_price", g["price"] }, { "pid", p["id"] }, { "pname", p["title"] }, { "mobile_percent", p["mobile_percent"] },
+                    { "id", kid }, { "ad_user_id", a.Id }, { "kid", kid }, { "keyword", k["word"] }, { "kw_price", k["price"] },
+                    { "kw_status", SysStatus(k) }, { "sys_status", SysStatus(k) }, { "gid", g["id"] }, { "gname", g["title"] },
+                    { "group_price", g["price"] }, { "pid", p["id"] }, { "pname", p["title"] }, { "mobile_percent", MobilePercent(p) },
                     { "area_id", areaId }, { "left_ranking", 1 + (kid + areaId) % 8 }, { "mobile_ranking", 1 + (kid * 3 + areaId) % 8 },
-                    { "yesterday_clicks", stats.Item2 }, { "yesterday_costs", stats.Item3 }, { "status", k["status"] },
+                    { "yesterday_clicks", stats.Item2 }, { "yesterday_costs", stats.Item3 }, { "status", MaterialStandIn.StatusOf(k) },
                     { "create_time", "2020-01-01 00:00:00" }
                 });
             }
@@ -107,19 +74,18 @@ namespace EvroVo.StandIn.Server
         /// <summary>Watches (or stops watching) the keywords kids names; each must be the account's.</summary>
         private object Watch(ApiCall call, bool add)
         {
-            var a = Required(call);
+            var store = Material(Required(call));
             var kids = JArray.Parse(call["kids"] ?? "[]").Select(t => (long)t).ToList();
-            if (kids.Any(kid => Keywords[a.Id].All(k => (long)k["id"] != kid)))
+            if (kids.Any(kid => !store.Keywords.ContainsKey(kid)))
             {
-                throw new ApiException(KeywordNotExist, "keyword not exist");
+                throw new ApiException(MaterialStandIn.KeywordNotExist, "keyword not exist");
             }
-            var watched = WatchedKeywords[a.Id];
             foreach (var kid in kids)
             {
-                watched.Remove(kid);
+                store.Watched.Remove(kid);
                 if (add)
                 {
-                    watched.Add(kid);
+                    store.Watched.Add(kid);
                 }
             }
             return null;
@@ -129,15 +95,59 @@ namespace EvroVo.StandIn.Server
         private object BatchDownload(ApiCall call)
         {
             var a = Required(call);
+            var store = Material(a);
             Func<string, HashSet<long>> ids = key => new HashSet<long>(JArray.Parse(call[key] ?? "[]").Select(t => (long)t));
             var planIds = ids("plan_ids");
             var groupIds = ids("group_ids");
             var keywordIds = ids("keyword_ids");
             return new JObject
             {
-                { "campaignList", new JArray(Plans[a.Id].Where(p => planIds.Contains((long)p["id"]))) },
-                { "groupList", new JArray(Groups[a.Id].Where(g => groupIds.Contains((long)g["id"]))) },
-                { "keywordList", new JArray(Keywords[a.Id].Where(k => keywordIds.Contains((long)k["id"]))) }
+                { "campaignList", new JArray(store.Plans.Values.Where(p => planIds.Contains((long)p["id"])).Select(p => PlanOutput(a, p))) },
+                { "groupList", new JArray(store.Groups.Values.Where(g => groupIds.Contains((long)g["id"])).Select(g => GroupOutput(a, g))) },
+                { "keywordList", new JArray(store.Keywords.Values.Where(k => keywordIds.Contains((long)k["id"])).Select(k => KeywordOutput(a, k))) }
+            };
+        }
+
+        /// <summary>A plan as batchDownload gives it: dates in Unix seconds, negative words as ';'-separated lists.</summary>
+        private static JObject PlanOutput(AdAccount a, JObject plan)
+        {
+            var words = new Dictionary<string, string>();
+            MaterialStandIn.Negativewords((string)plan["negativewords"], words, "negativewords", "exact_negativewords");
+            Func<string, JToken> unixTime = key => string.IsNullOrEmpty((string)plan[key]) ? null
+                : new DateTimeOffset(DateTime.Parse((string)plan[key])).ToUnixTimeSeconds().ToString();
+            return new JObject
+            {
+                { "id", plan["id"] }, { "ad_user_id", a.Id }, { "title", plan["title"] }, { "exp_amt", plan["exp_amt"] }, { "region", plan["region"] },
+                { "schedule", plan["schedule"] }, { "AdPlanAreaRatio", plan["AdPlanAreaRatio"] }, { "PlanServiceRatio", plan["PlanServiceRatio"] },
+                { "mobile_high_quality_switch", plan["mobileHighQualitySwitch"] }, { "mobile_high_quality_premium", plan["mobileHighQualityPremium"] },
+                { "start_date", unixTime("start_date") }, { "end_date", unixTime("end_date") }, { "type", plan["type"] }, { "device", plan["device"] },
+                { "is_search_location", plan["is_search_location"] }, { "negativewords", words["negativewords"] },
+                { "exact_negativewords", words["exact_negativewords"] }, { "status", MaterialStandIn.StatusOf(plan) }, { "sys_status", SysStatus(plan) },
+                { "mobile_percent", MobilePercent(plan) }
+            };
+        }
+
+        private static JObject GroupOutput(AdAccount a, JObject group)
+        {
+            var words = new Dictionary<string, string>();
+            MaterialStandIn.Negativewords((string)group["negativeWords"], words, "negativeWords", "exact_negativewords");
+            return new JObject
+            {
+                { "id", group["id"] }, { "ad_plan_id", group["planId"] }, { "ad_user_id", a.Id }, { "title", group["title"] }, { "price", group["price"] },
+                { "negativeWords", words["negativeWords"] }, { "exact_negativewords", words["exact_negativewords"] },
+                { "status", MaterialStandIn.StatusOf(group) }, { "sys_status", SysStatus(group) }, { "picture", group["pictures"] }
+            };
+        }
+
+        private static JObject KeywordOutput(AdAccount a, JObject keyword)
+        {
+            return new JObject
+            {
+                { "id", keyword["id"] }, { "ad_group_id", keyword["groupId"] }, { "ad_user_id", a.Id }, { "keyword", keyword["word"] },
+                { "key_price", keyword["price"] }, { "matchType", MatchTypes.TryGetValue((string)keyword["matchType"] ?? "", out var m) ? m : (int?)null },
+                { "key_url", keyword["url"] }, { "m_key_url", keyword["mUrl"] }, { "deeplink_url", keyword["deeplink_url"] }, { "score", 3 }, { "mscore", 3 },
+                { "status", MaterialStandIn.StatusOf(keyword) }, { "sys_status", SysStatus(keyword) }, { "m_sys_status", SysStatus(keyword) },
+                { "tag", string.Join(",", ((JArray)keyword["tags"]).Select(t => (string)t)) }
             };
         }
     }

@@ -66,6 +66,7 @@ namespace EvroVo.StandIn.Server
             InvalidAccessToken = 80102, AccountNotExist = 20301, PasswordWrong = 5009, BudgetBelowMini = 20501,
             ExcludeIpMax = 20102, ExcludeIpWrong = 20104;
 
+        private readonly StandInServer _server;
         private readonly PassportStandIn _passport;
         private readonly object _lock = new object();
         private readonly Dictionary<long, AdAccount> _accounts = new Dictionary<long, AdAccount>();
@@ -77,6 +78,7 @@ namespace EvroVo.StandIn.Server
 
         public AdApiStandIn(StandInServer server, PassportStandIn passport)
         {
+            _server = server;
             _passport = passport;
             foreach (var account in new[]
             {

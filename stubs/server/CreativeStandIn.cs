@@ -16,7 +16,7 @@ namespace EvroVo.StandIn.Server
 {
     public class CreativeStandIn
     {
-        private const int ParamMissing = 90001, PictureNotExist = 40101;
+        private const int ParamMissing = 90001, PictureNotExist = 250001;
 
         private static readonly Encoding Latin1 = Encoding.GetEncoding("ISO-8859-1");
 

@@ -4,7 +4,8 @@
 // download tasks (download/addTask, download/getTask) whose archive (GET /download/<task>.zip) is a zip
 // holding material.csv: one row per plan, group, keyword, creative or advanced style, told apart by the
 // 物料类型 column (1 plan, 2 group, 3 creative, 4 keyword, 13 advanced style), children naming their plan
-// and group by title. Everything is answered from what the accounts hold here.
+// and group by title. Everything is answered from what the accounts hold here; each account starts with
+// a seed (two plans, a group each, three keywords a group, the first four watched by the ranking page).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -24,12 +25,19 @@ namespace EvroVo.StandIn.Server
         public Dictionary<long, JObject> Keywords = new Dictionary<long, JObject>();
         public Dictionary<long, JObject> Creatives = new Dictionary<long, JObject>();
         public Dictionary<long, JObject> ZenmeNias = new Dictionary<long, JObject>();
+
+        /// <summary>The keyword ids the ranking page watches the rankings of.</summary>
+        public List<long> Watched = new List<long>();
     }
 
     public class MaterialStandIn
     {
         /// <summary>Sensitive word: an item whose text holds it is refused with this code.</summary>
-        public const int SensitiveWord = 90202, NotExist = 20301;
+        public const int SensitiveWord = 90202;
+
+        /// <summary>The codes a missing account, plan, group, keyword, creative or advanced style is refused with (the client's DianjingErrNo).</summary>
+        public const int AccountNotExist = 20301, PlanNotExist = 30101, GroupNotExist = 40101, KeywordNotExist = 60101, CreativeNotExist = 50101,
+            ZenmeNiaNotExist = 54107;
 
         private readonly StandInServer _server;
         private readonly object _lock = new object();
@@ -41,11 +49,11 @@ namespace EvroVo.StandIn.Server
         {
             _server = server;
             api.Map(server, "campaign/add", false, c => Locked(() => AddPlan(c)));
-            api.Map(server, "campaign/update", false, c => Locked(() => Update(c, Store(c).Plans, "planId", PlanFields)));
+            api.Map(server, "campaign/update", false, c => Locked(() => Update(c, Store(c).Plans, "planId", PlanFields, PlanNotExist)));
             api.Map(server, "campaign/delete", false, c => Locked(() => Delete(c, Store(c).Plans)));
             api.Map(server, "campaign/status", false, c => Locked(() => Status(c, Store(c).Plans)));
             api.Map(server, "group/add", false, c => Locked(() => AddGroups(c)));
-            api.Map(server, "group/update", false, c => Locked(() => Update(c, Store(c).Groups, "groupId", GroupFields)));
+            api.Map(server, "group/update", false, c => Locked(() => Update(c, Store(c).Groups, "groupId", GroupFields, GroupNotExist)));
             api.Map(server, "group/delete", false, c => Locked(() => Delete(c, Store(c).Groups)));
             api.Map(server, "group/status", false, c => Locked(() => Status(c, Store(c).Groups)));
             api.Map(server, "group/bindPicture", false, c => Locked(() => BindPictures(c, false)));
@@ -88,17 +96,44 @@ namespace EvroVo.StandIn.Server
         /// <summary>Text that makes an item refused as a sensitive word ("违禁" unless set).</summary>
         public string SensitiveText { get; set; } = "违禁";
 
-        /// <summary>The material the account holds (created empty on first use).</summary>
+        /// <summary>The material the account holds (seeded on first use).</summary>
         public MaterialStore For(long accountId)
         {
             lock (_lock)
             {
                 if (!_stores.TryGetValue(accountId, out var store))
                 {
-                    _stores[accountId] = store = new MaterialStore();
+                    _stores[accountId] = store = Seed();
                 }
                 return store;
             }
+        }
+
+        /// <summary>Two plans, a group each, three keywords a group, the first tagged; the first four keywords watched.</summary>
+        private MaterialStore Seed()
+        {
+            var store = new MaterialStore();
+            for (var p = 1; p <= 2; p++)
+            {
+                var planId = ++_nextId;
+                store.Plans.Add(planId, new JObject { { "id", planId }, { "title", "推广计划" + p }, { "exp_amt", 100m * p }, { "type", 1 }, { "device", 0 }, { "status", 1 } });
+                var groupId = ++_nextId;
+                store.Groups.Add(groupId, new JObject
+                {
+                    { "id", groupId }, { "planId", planId }, { "title", "推广组" + p }, { "price", 1.5m * p }, { "status", 1 }, { "pictures", new JArray() }
+                });
+                for (var k = 1; k <= 3; k++)
+                {
+                    var keywordId = ++_nextId;
+                    store.Keywords.Add(keywordId, new JObject
+                    {
+                        { "id", keywordId }, { "groupId", groupId }, { "word", $"关键词{p}-{k}" }, { "price", 0.5m + k }, { "matchType", "exact" }, { "status", "1" },
+                        { "tags", k == 1 ? new JArray("品牌词") : new JArray() }
+                    });
+                }
+            }
+            store.Watched.AddRange(store.Keywords.Keys.Take(4));
+            return store;
         }
 
         private object Locked(Func<object> handler)
@@ -113,7 +148,7 @@ namespace EvroVo.StandIn.Server
         {
             if (call.Account == null)
             {
-                throw new ApiException(NotExist, "user_id missing");
+                throw new ApiException(AccountNotExist, "user_id missing");
             }
             return For(call.Account.Id);
         }
@@ -172,7 +207,7 @@ namespace EvroVo.StandIn.Server
         }
 
         /// <summary>Items found by their id key get the fields sent; {success:[ids], failures:[{id, code, message}]}.</summary>
-        private object Update(ApiCall call, Dictionary<long, JObject> items, string idKey, string[] fields)
+        private object Update(ApiCall call, Dictionary<long, JObject> items, string idKey, string[] fields, int notExist)
         {
             var success = new JArray();
             var failures = new JArray();
@@ -181,7 +216,7 @@ namespace EvroVo.StandIn.Server
                 var id = (long)dto[idKey];
                 if (!items.TryGetValue(id, out var item))
                 {
-                    failures.Add(new JObject { { "id", id }, { "code", NotExist }, { "message", "not exist" } });
+                    failures.Add(new JObject { { "id", id }, { "code", notExist }, { "message", "not exist" } });
                 }
                 else if (Sensitive(dto, "title"))
                 {
@@ -200,11 +235,12 @@ namespace EvroVo.StandIn.Server
         private object Delete(ApiCall call, Dictionary<long, JObject> items)
         {
             var ids = Ids(call).ToList();
+            var store = Store(call);
             if (ids.Any(id => !items.ContainsKey(id)))
             {
-                throw new ApiException(NotExist, "not exist");
+                throw new ApiException(items == store.Plans ? PlanNotExist : items == store.Groups ? GroupNotExist : items == store.Keywords ? KeywordNotExist
+                    : items == store.Creatives ? CreativeNotExist : ZenmeNiaNotExist, "not exist");
             }
-            var store = Store(call);
             foreach (var id in ids)
             {
                 items.Remove(id);
@@ -249,7 +285,7 @@ namespace EvroVo.StandIn.Server
             }));
         }
 
-        private static int StatusOf(JObject item)
+        internal static int StatusOf(JObject item)
         {
             var status = (string)item["status"];
             return status == "pause" || status == "0" ? 0 : 1;
@@ -266,7 +302,7 @@ namespace EvroVo.StandIn.Server
                 if (!store.Plans.ContainsKey((long)dto["planId"]))
                 {
                     ids.Add(0);
-                    failures.Add(Failure(NotExist, "plan not exist"));
+                    failures.Add(Failure(PlanNotExist, "plan not exist"));
                 }
                 else if (Sensitive(dto, "title"))
                 {
@@ -294,7 +330,7 @@ namespace EvroVo.StandIn.Server
                 var groupId = (long)dto["group_id"];
                 if (!store.Groups.TryGetValue(groupId, out var group))
                 {
-                    failures.Add(new JObject { { "group_id", groupId }, { "errno", NotExist } });
+                    failures.Add(new JObject { { "group_id", groupId }, { "errno", GroupNotExist } });
                     continue;
                 }
                 var pictures = (JArray)group["pictures"];
@@ -313,7 +349,7 @@ namespace EvroVo.StandIn.Server
             }
             if (unbind && failures.Count > 0)
             {
-                throw new ApiException(NotExist, "group not exist");
+                throw new ApiException(GroupNotExist, "group not exist");
             }
             return unbind ? null : new JObject { { "failures", failures } };
         }
@@ -330,7 +366,7 @@ namespace EvroVo.StandIn.Server
                 if (!store.Groups.ContainsKey((long)dto["groupId"]))
                 {
                     ids.Add(0);
-                    failures.Add(seq, Failure(NotExist, "group not exist"));
+                    failures.Add(seq, Failure(GroupNotExist, "group not exist"));
                 }
                 else if (Sensitive(dto, "word"))
                 {
@@ -361,7 +397,7 @@ namespace EvroVo.StandIn.Server
                 if (!store.Keywords.TryGetValue(id, out var keyword) || Sensitive(dto, "word"))
                 {
                     failed.Add(id);
-                    failures.Add(id.ToString(), keyword == null ? Failure(NotExist, "not exist") : Failure(SensitiveWord, SensitiveText));
+                    failures.Add(id.ToString(), keyword == null ? Failure(KeywordNotExist, "not exist") : Failure(SensitiveWord, SensitiveText));
                     continue;
                 }
                 Copy(dto, keyword, new[] { "word", "price", "matchType", "url", "mUrl", "deeplink_url", "status" });
@@ -379,7 +415,7 @@ namespace EvroVo.StandIn.Server
             {
                 if (!long.TryParse(pair.Key, out var id) || !store.Keywords.TryGetValue(id, out var keyword))
                 {
-                    failures.Add(new JObject { { "id", pair.Key }, { "code", NotExist } });
+                    failures.Add(new JObject { { "id", pair.Key }, { "code", KeywordNotExist } });
                     continue;
                 }
                 keyword["tags"] = unbind ? new JArray() : pair.Value;
@@ -405,7 +441,7 @@ namespace EvroVo.StandIn.Server
                 {
                     ids.Add(0);
                     failures.Add(seq, store.Groups.ContainsKey((long)dto["ad_group_id"])
-                        ? Failure(SensitiveWord, SensitiveText, "errno") : Failure(NotExist, "group not exist", "errno"));
+                        ? Failure(SensitiveWord, SensitiveText, "errno") : Failure(GroupNotExist, "group not exist", "errno"));
                     continue;
                 }
                 var creative = new JObject { { "id", ++_nextId }, { "groupId", dto["ad_group_id"] } };
@@ -429,7 +465,7 @@ namespace EvroVo.StandIn.Server
                 if (!store.Creatives.TryGetValue(id, out var creative) || Sensitive(dto, "caption", "description"))
                 {
                     failed.Add(id);
-                    failures.Add(creative == null ? Failure(NotExist, "not exist", "errno") : Failure(SensitiveWord, SensitiveText, "errno"));
+                    failures.Add(creative == null ? Failure(CreativeNotExist, "not exist", "errno") : Failure(SensitiveWord, SensitiveText, "errno"));
                     continue;
                 }
                 Copy(dto, creative, CreativeFields);
@@ -449,7 +485,7 @@ namespace EvroVo.StandIn.Server
                 if (!store.Groups.ContainsKey((long)dto["group_id"]) || Sensitive(dto, "Title"))
                 {
                     var failure = Echo(dto);
-                    failure.Merge(store.Groups.ContainsKey((long)dto["group_id"]) ? Failure(SensitiveWord, SensitiveText) : Failure(NotExist, "group not exist"));
+                    failure.Merge(store.Groups.ContainsKey((long)dto["group_id"]) ? Failure(SensitiveWord, SensitiveText) : Failure(GroupNotExist, "group not exist"));
                     failures.Add(failure);
                     continue;
                 }
@@ -473,7 +509,7 @@ namespace EvroVo.StandIn.Server
                 if (!store.ZenmeNias.TryGetValue((long)dto["id"], out var zenmeNia) || Sensitive(dto, "Title"))
                 {
                     var failure = Echo(dto);
-                    failure.Merge(zenmeNia == null ? Failure(NotExist, "not exist") : Failure(SensitiveWord, SensitiveText));
+                    failure.Merge(zenmeNia == null ? Failure(ZenmeNiaNotExist, "not exist") : Failure(SensitiveWord, SensitiveText));
                     failures.Add(failure);
                     continue;
                 }
@@ -507,7 +543,7 @@ namespace EvroVo.StandIn.Server
             var id = long.Parse(call["task_id"] ?? "0");
             if (!_archives.TryGetValue(id, out var archive))
             {
-                throw new ApiException(NotExist, "no such task");
+                throw new ApiException(AccountNotExist, "no such task");
             }
             return new JObject
             {
@@ -613,7 +649,7 @@ namespace EvroVo.StandIn.Server
         }
 
         /// <summary>{"phrase":[...],"exact":[...]} as the two ';'-separated columns.</summary>
-        private static void Negativewords(string json, Dictionary<string, string> row, string phraseColumn, string exactColumn)
+        internal static void Negativewords(string json, Dictionary<string, string> row, string phraseColumn, string exactColumn)
         {
             var words = string.IsNullOrEmpty(json) ? new JObject() : JObject.Parse(json);
             row[phraseColumn] = string.Join(";", (words["phrase"] ?? new JArray()).Select(w => (string)w));

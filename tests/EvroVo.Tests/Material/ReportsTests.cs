@@ -65,7 +65,7 @@ namespace EvroVo.Tests.Material
             {
                 $"基础报告-数据报告-产品线-分日 {range} 生成成功", $"基础报告-数据报告-推广计划-合计 {range} 生成成功",
                 "日期,账户,展示,点击,消费\r\n" + string.Concat(days.Select(d => $"{d:yyyy-MM-dd},crm_demo_b," + figures("account:1002", new[] { d }))),
-                "账户,名称,展示,点击,消费\r\n" + string.Concat(fixture.Server.Api.Plans[1002].Select(p => $"crm_demo_b,{p["title"]}," + figures("ad_plan_id:1002:" + p["id"], days)))
+                "账户,名称,展示,点击,消费\r\n" + string.Concat(fixture.Server.Material.For(1002).Plans.Values.Select(p => $"crm_demo_b,{p["title"]}," + figures("ad_plan_id:1002:" + p["id"], days)))
             }, r);
         }
     }

@@ -70,7 +70,7 @@ namespace EvroVo.Tests.Material
         }
 
         /// <summary>Downloads the current user's material; the last step reached and its description.</summary>
-        private static string Download()
+        internal static string Download()
         {
             var steps = new List<string>();
             var ok = new MaterialDownloader(Global.CurrentUser) { PollInterval = TimeSpan.FromMilliseconds(10) }
