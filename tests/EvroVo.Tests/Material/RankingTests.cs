@@ -5,7 +5,6 @@ using EvroVo.Domain.Data.Repositories;
 using EvroVo.Domain.Models;
 using EvroVo.Domain.Services;
 using EvroVo.Module.Material.ViewModels;
-using EvroVo.Tests.Data;
 using EvroVo.Tests.Service;
 using Prism.Events;
 using Xunit;
@@ -22,20 +21,12 @@ namespace EvroVo.Tests.Material
     {
         private const long User = SyncTests.User;
 
-        private static string[] Run(System.Func<object> body)
-        {
-            using (var world = new DataDomain())
-            {
-                return (string[])world.Run(body);
-            }
-        }
-
         private static string[] Listed(IDianjingService service) => service.GetRanking(101, 1).Data.Select(d => $"{d.keyword} {d.pname} {d.gname}").ToArray();
 
         [Fact]
         public void AKeywordUploadedAndDownloadedIsWatchedWithItsPlanAndGroupThenRemoved()
         {
-            var r = Run(() =>
+            var r = SyncTests.Run(() =>
             {
                 SyncTests.SignIn();
                 var first = SyncTests.Download();

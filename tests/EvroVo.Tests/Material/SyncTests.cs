@@ -49,7 +49,7 @@ namespace EvroVo.Tests.Material
         }
 
         /// <summary>Runs the body in a new DataDomain, signed in; the body names what it found.</summary>
-        private static string[] Run(Func<object> body)
+        internal static string[] Run(Func<object> body)
         {
             using (var world = new DataDomain())
             {
