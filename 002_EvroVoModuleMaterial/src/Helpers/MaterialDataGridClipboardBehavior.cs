@@ -16,7 +16,7 @@ namespace EvroVo.Module.Material.Helpers
         /// Set at copy time and sent as SourceUserID on paste, so the pasted ids carry the account
         /// they were copied from.
         /// </summary>
-        long _userID;
+        static long _userID;
 
         public ICommand CanCopyCheckCommand
         {
@@ -79,7 +79,7 @@ namespace EvroVo.Module.Material.Helpers
             var dataObj = new MaterialDataGridCopyModel()
             {
                 MaterialIds = ClipboardHelper.GetData(this.FormatKey) as List<long>,
-                SourceUserID = this._userID
+                SourceUserID = _userID
             };
             if (!isCutParse && this.PasteCommand != null)
             {
