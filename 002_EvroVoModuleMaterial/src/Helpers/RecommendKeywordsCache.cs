@@ -67,7 +67,7 @@ namespace EvroVo.Module.Material.Helpers
                                 }
                                 // Tags are joined by commas inside a single CSV field, so they are
                                 // split again here.
-                                var tagiList = csv[1].Split(",");
+                                var tagiList = csv[1].Split(",", StringSplitOptions.RemoveEmptyEntries);
                                 var li = new WordRecommandCause();
                                 foreach (var t in tagiList)
                                 {
@@ -92,6 +92,7 @@ namespace EvroVo.Module.Material.Helpers
             catch (Exception ex)
             {
                 CommonHelper.Logger.LogException(ex);
+                return false;
             }
 
             return true;
