@@ -26,6 +26,14 @@ namespace EvroVo.Module.Material.Helpers
                 .AddValueChanged(AssociatedObject,TargertTextChangeHandle);
         }
 
+        protected override void OnDetaching()
+        {
+            AssociatedObject.SizeChanged -= TargertSizeChangeHandle;
+            DependencyPropertyDescriptor.FromProperty(TextBlockWildcardExtend.FormartTextProperty,typeof(TextBlockWildcardExtend))
+                .RemoveValueChanged(AssociatedObject,TargertTextChangeHandle);
+            base.OnDetaching();
+        }
+
         private void TargertSizeChangeHandle(object sender, SizeChangedEventArgs e)
         {
             // Only width changes re-wrap; a height change caused by the inserted newlines would
@@ -59,9 +67,8 @@ namespace EvroVo.Module.Material.Helpers
             lock (this)
             {
                 StringBuilder result = new StringBuilder();
-                // Wraps against the Width property, not ActualWidth, so an unset (NaN) Width makes
-                // every comparison false and no break is inserted.
-                double width = tb.Width;
+                // Wraps against ActualWidth, the width that layout gave the label.
+                double width = tb.ActualWidth;
                 double length = 0;
 
                 // When wildcard runs are present, each run is wrapped in place so its colour is
