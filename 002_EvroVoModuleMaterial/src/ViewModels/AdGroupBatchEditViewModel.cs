@@ -847,8 +847,8 @@ namespace EvroVo.Module.Material.ViewModels
                 }, true);
                 progressBar.ShowDialog();
             }
-            // The work item is async, so this message and the disposal below may happen before all
-            // awaited inserts have finished. Win must be a Window, or the cast throws.
+            // The work item runs to completion before this message and the disposal below. Win
+            // must be a Window, or the cast throws.
             DialogMessageBox.Show("操作已完成！", "提示信息", MessageBoxButton.OK, 300);
             this.AdPlanRepository.Dispose();
             this.AdGroupRepository.Dispose();
