@@ -532,7 +532,7 @@ namespace EvroVo.Module.Material.ViewModels
         {
             // An empty query clears the results and closes the dropdown instead of listing every
             // leaf.
-            if (string.IsNullOrEmpty(SearchText))
+            if (string.IsNullOrEmpty(SearchText) || AllItems == null)
             {
                 FilteredItems.Clear();
                 IsDropDownVisible = false; // 隐藏下拉
