@@ -821,11 +821,12 @@ namespace EvroVo.Module.Material.ViewModels
             // Overview and advanced-style tabs hide the data report. Only the overview tab also
             // hides the material count. Both checks depend on the tab header text matching these
             // literals exactly.
-            if ((to as TabItem).Header.ToString() == "搜索概览" || (to as TabItem).Header.ToString() == "高级样式") //搜索概览和高级样式不显示报告
+            var header = (to as TabItem)?.Header?.ToString();
+            if (header == "搜索概览" || header == "高级样式") //搜索概览和高级样式不显示报告
                 IsShowMaterialDataReport = false;
             else
                 IsShowMaterialDataReport = true;
-            IsShowMaterialCount = (to as TabItem).Header.ToString() != "搜索概览";
+            IsShowMaterialCount = header != "搜索概览";
         }
         #endregion
 
