@@ -258,6 +258,14 @@ namespace EvroVo.Module.Material.ViewModels
                             // Insert fills dbModel.ID with the new key. addIDs and the Add
                             // notification below read it afterwards.
                             repository.Insert(dbModel);
+                            this.ProcessExists(new AdSearchKeywordsModel
+                            {
+                                AdUserID = dbModel.AdUserID,
+                                ID = dbModel.ID,
+                                AdPlanLocalID = dbModel.AdPlanLocalID,
+                                AdGroupLocalID = dbModel.AdGroupLocalID,
+                                Keyword = dbModel.Keyword
+                            }, true);
                             addIDs.Add(new MaterialIdModel
                             {
                                 MaterialID = dbModel.ID,
