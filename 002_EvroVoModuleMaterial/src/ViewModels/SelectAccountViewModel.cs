@@ -52,9 +52,9 @@ namespace EvroVo.Module.Material.ViewModels
             var users = DBContext.GetRepository<IUserRepository>().FindItems(s => s.Where($"{nameof(AdUser.IsCommon):C}=@CommonUsed").WithParameters(new { CommonUsed = true }));
             List<AccountEx> result = new List<AccountEx>();
             var minDate = default(DateTime);
-            // Matching is case-sensitive; a null UserName or CompanyName would throw here while a
+            // Matching is case-sensitive; a null UserName or CompanyName does not match while a
             // filter is set.
-            foreach (var u in users.Where(b =>  string.IsNullOrEmpty( SearctAccountName)||b.UserName.Contains(SearctAccountName)|| b.CompanyName.Contains(SearctAccountName))) //search user
+            foreach (var u in users.Where(b =>  string.IsNullOrEmpty( SearctAccountName)||(b.UserName?.Contains(SearctAccountName) ?? false)|| (b.CompanyName?.Contains(SearctAccountName) ?? false))) //search user
             {
                 var worker = appendWorker != null && u.ID == appendWorker.OperateUserId ? appendWorker : BackGroundWorkManager.Instance.GetTargertWorker(u.ID);
                 var account = new AccountEx();
