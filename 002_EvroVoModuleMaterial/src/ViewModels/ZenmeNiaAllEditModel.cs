@@ -26,6 +26,7 @@ namespace EvroVo.Module.Material.ViewModels
                         var fw = zenmeNiaRepository.FindItemsByIds(batchItems, false).FirstOrDefault();
                         innerZenmeniaModel = new ZenmeNiaModel<ZenmeNiaItemModel>
                         {
+                            ID = fw?.ID ?? 0,
                             Status = fw?.Status,
                             DisplayStatus = fw?.DisplayStatus,
                         };
