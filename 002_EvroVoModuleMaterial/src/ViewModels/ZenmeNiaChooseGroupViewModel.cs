@@ -324,12 +324,13 @@ namespace EvroVo.Module.Material.ViewModels
                         ConfirmCmd.RaiseCanExecuteChanged();
                     }
                     // The handler returns as soon as one parent with children is not fully
-                    // checked. Parents without children are ignored when deciding select-all.
+                    // checked. Without a fixed plan, parents without children are ignored when
+                    // deciding select-all.
                     if (!_IsSelectAll)
                     {
                         foreach (var it in Tree)
                         {
-                            if (it.HasChildren)
+                            if (PlanID != null || it.HasChildren)
                             {
                                 if (it.IsChecked == null || it.IsChecked == false)
                                     return;
