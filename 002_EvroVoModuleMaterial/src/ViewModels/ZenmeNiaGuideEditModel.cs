@@ -132,9 +132,9 @@ namespace EvroVo.Module.Material.ViewModels
                 return;
             }
 
-            // The sub-link's owner is not passed in, so it is removed from every entry; this
-            // assumes SubLinkItems is non-null on each entry.
-            list.ForEach(b => b.SubLinkItems.Remove(item));
+            // The sub-link's owner is not passed in, so it is removed from every entry; entries
+            // whose SubLinkItems is null are skipped.
+            list.ForEach(b => b.SubLinkItems?.Remove(item));
         }
 
         #endregion command
