@@ -31,7 +31,7 @@ namespace EvroVo.Module.Material.ViewModels
         /// </summary>
         public int Count
         {
-            get { return RawList == null ? 5 : RawList.Count - 1; }
+            get { return RawList == null ? 0 : RawList.Count; }
         }
 
         /// <summary>
