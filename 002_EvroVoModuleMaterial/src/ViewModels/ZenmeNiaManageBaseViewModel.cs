@@ -729,6 +729,13 @@ namespace EvroVo.Module.Material.ViewModels
                                 tagert.StatusBackup = null;
                                 tagert.TitleBackup = null;
                                 targertRepository.Insert(tagert);
+                                var inserted = ZenmeNiaModel<TItemModel>.CopyFromZenmeNiaMode(targertZenmenia);
+                                inserted.ID = tagert.ID;
+                                inserted.DisplayStatus = null;
+                                inserted.DataBackup = null;
+                                inserted.StatusBackup = null;
+                                inserted.TitleBackup = null;
+                                existFengwus.Add(key, inserted);
                                 updateModels.Add(new MaterialUpdateModel
                                 {
                                     MaterialType = MaterialNotifyType.ZenmeNia,
