@@ -88,9 +88,15 @@ namespace EvroVo.Module.Material.ViewModels
                 {
                     t.SetResult(1);
                 };
-                // Never completes if the file fails to open, since only MediaOpened completes the
-                // task.
-                await t.Task;
+                player.MediaFailed += (s, e) =>
+                {
+                    t.TrySetResult(0);
+                };
+                // Completes with 0 if the file fails to open, which is treated as invalid.
+                if (await t.Task == 0)
+                {
+                    return false;
+                }
                 if (player.NaturalDuration.TimeSpan.TotalSeconds < MinVideoDurationInSeconds || player.NaturalDuration.TimeSpan.TotalSeconds > MaxVideoDurationInSeconds)
                 {
                     return false;
