@@ -53,7 +53,7 @@ namespace EvroVo.Module.Material.Views
 
                 for (int i = 1; i < selections.Count(); i++)
                 {
-                    if (childNode != null)
+                    if (childNode != null && currentItem != null)
                     {
                         childNode = (childNode.Children as IEnumerable<Node>).SingleOrDefault(b => b.ID == (selections.ElementAt(i) as Node).ID);
                         // Child containers exist only once the parent is expanded. Expanding
