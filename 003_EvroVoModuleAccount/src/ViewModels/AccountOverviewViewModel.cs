@@ -649,6 +649,7 @@ namespace EvroVo.Module.Account.ViewModels
                     if (reportStartDate == reportEndDate && reportStartDate == yesterday && deviceType == 0)
                     {
                         yesterdayConsum = accountInfo.Costs;
+                        user.YesterdayCost = yesterdayConsum.Value;
                     }
                 }
             }
