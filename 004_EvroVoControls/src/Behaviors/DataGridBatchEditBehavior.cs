@@ -109,13 +109,13 @@ namespace EvroVo.Controls.Behaviors
             {
                 // OriginalSource may not be a UIElement, in which case the cast yields null.
                 UIElement uIElement = e.OriginalSource as UIElement;
-                uIElement.MoveFocus(new TraversalRequest(FocusNavigationDirection.Up));
+                uIElement?.MoveFocus(new TraversalRequest(FocusNavigationDirection.Up));
             }
 
             if (e.Key == Key.Down)
             {
                 UIElement uIElement = e.OriginalSource as UIElement;
-                uIElement.MoveFocus(new TraversalRequest(FocusNavigationDirection.Down));
+                uIElement?.MoveFocus(new TraversalRequest(FocusNavigationDirection.Down));
             }
         }
 
