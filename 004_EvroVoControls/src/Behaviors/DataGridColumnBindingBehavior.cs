@@ -37,7 +37,7 @@ namespace EvroVo.Controls.Behaviors
             {
                 // Columns are matched by header text, so the first column whose header string
                 // equals ColumnHeaderName is bound.
-                if (column.Header.ToString() == this.ColumnHeaderName)
+                if (column.Header != null && column.Header.ToString() == this.ColumnHeaderName)
                 {
                     DependencyProperty property = null;
                     if (ColumnProperty == "CanUserSort")
