@@ -90,9 +90,11 @@ namespace EvroVo.Controls.Behaviors
         protected void SetFilterVisiable()
         {
             var dataGrid = AssociatedObject;
+            if (dataGrid == null)
+                return;
             foreach (var column in dataGrid.Columns)
             {
-                if (column.Header.ToString() == ColumnHeaderName)
+                if (column.Header != null && column.Header.ToString() == ColumnHeaderName)
                 {
                     object filterView = DateGridFilterExtend.GetFilterView(column);
                     var can = CanFilter;
