@@ -37,7 +37,7 @@ namespace EvroVo.Controls.Behaviors
                         AssociatedObject.Focus();
                     }
                     //Get data from 1st column to extract the DataGridCell control
-                    if (!(AssociatedObject.Columns[0].GetCellContent(row).Parent is DataGridCell cell))
+                    if (!(AssociatedObject.Columns[0].GetCellContent(row)?.Parent is DataGridCell cell))
                     {
                         // When the first column's content has no DataGridCell parent, the click is
                         // left to the grid unchanged.
