@@ -79,7 +79,7 @@ namespace EvroVo.Controls.Filters
                 new PropertyMetadata(null, (s, e) =>
                 {
                     var c = s as DataGridColumn;
-                    var fv = e.NewValue as FilterViewBase;
+                    var fv = s.GetValue(DateGridFilterExtend.FilterViewProperty) as FilterViewBase;
                     if (c != null && fv != null && c.GetValue(DateGridFilterExtend.FilterBindingPathProperty) != null)
                     {
                         fv.Key = c.GetValue(DateGridFilterExtend.FilterBindingPathProperty).ToString();
