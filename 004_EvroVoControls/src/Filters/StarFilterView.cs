@@ -116,7 +116,7 @@ namespace EvroVo.Controls.Filters
             for (int i = 0; i <= 10; i++)
             {
                 ItemsSource.Add(i);
-                itemSelectedMap.Add(i, false);
+                itemSelectedMap[i] = false;
             }
             this.innerItemsControl.ItemsSource = ItemsSource;
         }
