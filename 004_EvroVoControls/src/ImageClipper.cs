@@ -402,6 +402,7 @@ namespace EvroVo.Controls
             }
             // PNG is tried losslessly first. If it fits, streamSize skips the JPEG loop. If not,
             // transparency is flattened to white before JPEG encoding.
+            streamSize = long.MaxValue;
             if (isPng)
             {
                 using (var stream = new MemoryStream())
@@ -425,10 +426,11 @@ namespace EvroVo.Controls
             }
 
             // The loop runs while streamSize, still long.MaxValue or a size measured above,
-            // exceeds maxSize. Quality steps 100, 90, 80 and so on.
+            // exceeds maxSize. Quality steps 100, 90, 80 and so on down to 10, whose result is kept
+            // even if still larger.
             int qualityLevel = 100;
 
-            while (streamSize > maxSize)
+            while (streamSize > maxSize && qualityLevel > 0)
             {
                 using (var stream = new MemoryStream())
                 {
@@ -441,7 +443,7 @@ namespace EvroVo.Controls
 
                     streamSize = stream.Length;
 
-                    if (streamSize <= maxSize)
+                    if (streamSize <= maxSize || qualityLevel <= 10)
                     {
                         tmpBytes = stream.ToArray();
                     }
