@@ -55,21 +55,21 @@ namespace EvroVo.Controls
 
         private void BmpSourceDownloadFailed(object sender, ExceptionEventArgs e)
         {
-            VisualStateManager.GoToElementState(InnerGrd, "DownloadFailed", true);
+            if (InnerGrd != null) VisualStateManager.GoToElementState(InnerGrd, "DownloadFailed", true);
             IsLoadComplete = false;
         }
 
         private void BmpSourceDownloadCompleted(object sender, EventArgs e)
         {
-            VisualStateManager.GoToElementState(InnerGrd, "DownloadCompleted", true);
+            if (InnerGrd != null) VisualStateManager.GoToElementState(InnerGrd, "DownloadCompleted", true);
             IsLoadComplete = true;
         }
 
         public override void OnApplyTemplate()
         {
             base.OnApplyTemplate();
-            // Both parts are optional; if RootGrd is missing, the visual-state calls only have a
-            // null element to act on.
+            // Both parts are optional; if RootGrd is missing, the visual-state calls are
+            // skipped.
             InnerImg = GetTemplateChild("InnerImg") as Image;
             InnerGrd = GetTemplateChild("RootGrd") as Grid;
             if (InnerImg != null)
@@ -85,7 +85,7 @@ namespace EvroVo.Controls
                     {
                         bs.DownloadCompleted += new EventHandler(BmpSourceDownloadCompleted);
                         bs.DownloadFailed += new EventHandler<ExceptionEventArgs>(BmpSourceDownloadFailed);
-                        VisualStateManager.GoToElementState(InnerGrd, "Downloading", true);
+                        if (InnerGrd != null) VisualStateManager.GoToElementState(InnerGrd, "Downloading", true);
                     }
                     IsLoadComplete = !bs.IsDownloading;
                 }
@@ -97,26 +97,26 @@ namespace EvroVo.Controls
         /// </summary>
         private void InnerImageFailed(object sender, ExceptionRoutedEventArgs e)
         {
-            VisualStateManager.GoToElementState(InnerGrd, "DownloadFailed", true);
+            if (InnerGrd != null) VisualStateManager.GoToElementState(InnerGrd, "DownloadFailed", true);
         }
 
         private void OnSourceUpdated(object sender, System.Windows.Data.DataTransferEventArgs e)
         {
-            // Removes the handlers from the source that raised the event before adding them to the
-            // new one, so one download does not get handlers twice.
-            if (e.OriginalSource != null && e.OriginalSource is BitmapSource)
+            // Removes the handlers from the inner image's bitmap before adding them again, so one
+            // download does not get handlers twice.
+            if (InnerImg.Source != null && InnerImg.Source is BitmapSource)
             {
-                (e.OriginalSource as BitmapSource).DownloadCompleted -= new EventHandler(BmpSourceDownloadCompleted);
-                (e.OriginalSource as BitmapSource).DownloadFailed -= new EventHandler<ExceptionEventArgs>(BmpSourceDownloadFailed);
+                (InnerImg.Source as BitmapSource).DownloadCompleted -= new EventHandler(BmpSourceDownloadCompleted);
+                (InnerImg.Source as BitmapSource).DownloadFailed -= new EventHandler<ExceptionEventArgs>(BmpSourceDownloadFailed);
             }
-            if (e.Source != null && e.Source is BitmapSource)
+            if (InnerImg.Source != null && InnerImg.Source is BitmapSource)
             {
-                BitmapSource bs = e.Source as BitmapSource;
+                BitmapSource bs = InnerImg.Source as BitmapSource;
                 bs.DownloadCompleted += new EventHandler(BmpSourceDownloadCompleted);
                 bs.DownloadFailed += new EventHandler<ExceptionEventArgs>(BmpSourceDownloadFailed);
                 if (bs.IsDownloading)
                 {
-                    VisualStateManager.GoToElementState(InnerGrd, "Downloading", true);
+                    if (InnerGrd != null) VisualStateManager.GoToElementState(InnerGrd, "Downloading", true);
                 }
                 IsLoadComplete = !bs.IsDownloading;
             }
