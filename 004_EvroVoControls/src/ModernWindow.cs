@@ -69,6 +69,8 @@ namespace EvroVo.Controls
                     restoreIfMove = false;
                     if (e.LeftButton == MouseButtonState.Pressed)
                     {
+                        var origin = PresentationSource.FromVisual(this).CompositionTarget.TransformFromDevice
+                            .Transform(this.PointToScreen(new Point(0, 0)));
                         // Centre the restored width under the cursor, clamped to
                         // 0..ActualWidth−RestoreBounds.Width, both relative to the maximized
                         // window. For example, with width 800 and ActualWidth 1920, cursor X 900
@@ -78,7 +80,9 @@ namespace EvroVo.Controls
                             (e.GetPosition(this).X - this.RestoreBounds.Width / 2 + this.RestoreBounds.Width > this.ActualWidth)
                                 ? (this.ActualWidth - this.RestoreBounds.Width)
                                 :   (e.GetPosition(this).X - this.RestoreBounds.Width / 2);
-                        this.Top = 0;
+                        // Move the offset onto the screen of the maximized window.
+                        this.Left += origin.X;
+                        this.Top = origin.Y;
                         this.WindowState = WindowState.Normal;
                         // The MaxHeight cap is for maximizing only. A normal window must not stay
                         // limited to the primary screen's height.
