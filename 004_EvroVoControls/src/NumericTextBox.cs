@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -120,6 +121,7 @@ namespace EvroVo.Controls
 
         protected override void OnTextChanged(TextChangedEventArgs e)
         {
+            base.OnTextChanged(e);
             if (Text.StartsWith("<"))
                 return;
             if (_isSkip)
@@ -140,7 +142,7 @@ namespace EvroVo.Controls
             }
             _isReentry = true;
 
-            if (decimal.TryParse(Text, out _temp))
+            if (decimal.TryParse(Text, NumberStyles.Number, CultureInfo.InvariantCulture, out _temp))
             {
                 // Midpoint rounds away from zero: 1.25 with one place gives 1.3.
                 if (DecimalPlaces > 0 && _temp != 0)
@@ -155,7 +157,7 @@ namespace EvroVo.Controls
                     _index = SelectionStart;
                 }
                 var temp = SelectionStart;
-                Text = _temp.ToString();
+                Text = _temp.ToString(CultureInfo.InvariantCulture);
                 SelectionStart = temp;
             }
             else
@@ -173,7 +175,7 @@ namespace EvroVo.Controls
             if (_temp < Minimum)
             {
                 _temp = Minimum;
-                Text = _temp.ToString();
+                Text = _temp.ToString(CultureInfo.InvariantCulture);
             }
             // The command fires only while the box is enabled.
             if (IsEnabled && LostFocusCmd != null)
