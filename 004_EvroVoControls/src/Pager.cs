@@ -200,10 +200,10 @@ namespace EvroVo.Controls
             {
                 return;
             }
-            // int.Parse throws on text that is not a whole number or is out of int range. Numbers
-            // outside 1..PageCount are ignored.
-            int v = int.Parse(value);
-            if (v < 1 || v > PageCount)
+            // Text that is not a whole number or is out of int range is ignored, as are numbers
+            // outside 1..PageCount.
+            int v;
+            if (!int.TryParse(value, out v) || v < 1 || v > PageCount)
             {
                 return;
             }
