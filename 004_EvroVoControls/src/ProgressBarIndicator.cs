@@ -44,13 +44,28 @@ namespace EvroVo.Controls
         protected override void OnValueChanged(double oldValue, double newValue)
         {
             base.OnValueChanged(oldValue, newValue);
-            // Percent is recomputed only when the value actually changed.
+            // On value changes, Percent is recomputed only when the value actually changed.
             if (oldValue != newValue)
             {
-                // The fraction is truncated, not rounded: Value 33.7 of Maximum 50 gives 67.4,
-                // shown as 67. With Maximum 0 the division yields NaN or infinity.
-                Percent = System.Math.Truncate((Value / Maximum) * 100);
+                UpdatePercent();
             }
+        }
+
+        protected override void OnMaximumChanged(double oldMaximum, double newMaximum)
+        {
+            base.OnMaximumChanged(oldMaximum, newMaximum);
+            // With Value 0 the percentage stays 0, so an empty run with Maximum 0 shows no NaN.
+            if (Value != 0)
+            {
+                UpdatePercent();
+            }
+        }
+
+        private void UpdatePercent()
+        {
+            // The fraction is truncated, not rounded: Value 33.7 of Maximum 50 gives 67.4,
+            // shown as 67. With Maximum 0 the division yields NaN or infinity.
+            Percent = System.Math.Truncate((Value / Maximum) * 100);
         }
     }
 }
