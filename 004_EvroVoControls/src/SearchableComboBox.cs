@@ -30,6 +30,10 @@ namespace EvroVo.Controls
             base.OnApplyTemplate();
 
             this.SearchTextBox = this.Template.FindName(SearchTextBoxName, this) as TextBox;
+            if (this.SearchTextBox != null)
+            {
+                this.SearchTextBox.TextChanged += this.OnSearchTextBoxTextChanged;
+            }
 
             // The search button is optional; without it no click handler is attached.
             Button searchBtn = this.Template.FindName(SearchBtnName, this) as Button;
@@ -53,6 +57,8 @@ namespace EvroVo.Controls
 
         private void OnSearchTextBoxTextChanged(object sender, TextChangedEventArgs e)
         {
+            this.Items.Filter = this.Filt;
+            this.Items.Refresh();
             this.UpdateLayout();
         }
 
