@@ -221,9 +221,9 @@ namespace EvroVo.Shell.ViewModels
 
         void UpdateTip()
         {
-            // Version numbers are compared as strings. A smaller current value means an update is
-            // offered.
-            if (currentVersionNum.CompareTo(checkVersionInfo.LastVersionNum) < 0)
+            // Version numbers are compared part by part as numbers. A smaller current value means
+            // an update is offered.
+            if (CompareVersionNum(currentVersionNum, checkVersionInfo.LastVersionNum) < 0)
             {
                 IsLastVersion = false;
                 UpgradeStep = UpgradeStep.FindNewVersion;
@@ -235,6 +235,16 @@ namespace EvroVo.Shell.ViewModels
                 UpgradeStep = UpgradeStep.CurrentIsLastVersion;
                 VersionTitle = "当前版本已是最新版：360点睛推广客户端" + currentVersionNum;
             }
+        }
+
+        private static int CompareVersionNum(string current, string latest)
+        {
+            Version currentVer, latestVer;
+            if (Version.TryParse(current, out currentVer) && Version.TryParse(latest, out latestVer))
+            {
+                return currentVer.CompareTo(latestVer);
+            }
+            return current.CompareTo(latest);
         }
 
      
