@@ -229,6 +229,7 @@ namespace EvroVo.Domain.Data
 
                     SettingModel.Current.DBVersion = "2.0.9";
                     SettingModel.Current.UpdateDBVersion();
+                    return true;
                 }
                 finally
                 {
@@ -262,6 +263,10 @@ namespace EvroVo.Domain.Data
                     DbMetaData repository = new DbMetaData();
                     repository.MigrationUserDB(userID, token, planAction, groupAction, wordAction, advertAction, zenmeNiaAction);
                 }
+                else if (!File.Exists(filePath))
+                {
+                    return false;
+                }
                 
                 // Also true when the database already existed and nothing was copied.
                 return true;
@@ -288,6 +293,7 @@ namespace EvroVo.Domain.Data
             {
                filePath = Path.GetDirectoryName(AppDomain.CurrentDomain.BaseDirectory) + $@"\DB\{userID}\Pro360_{userID}.db";
             }
+            bool created = false;
             
             try
             {
@@ -306,6 +312,7 @@ namespace EvroVo.Domain.Data
                 // Creates an empty file and releases the handle at once, so the SQLite connection
                 // can open it.
                 File.Create(filePath).Dispose();
+                created = true;
                 DbMetaData repository = new DbMetaData();
                 // The result of the table check is ignored, and its exceptions land in the catch
                 // below.
@@ -317,6 +324,11 @@ namespace EvroVo.Domain.Data
                 Global.EventAggregator.GetEvent<PVAddEvent>().Publish(new PVModel(PVType.Exception, 1, ex));
                 CommonHelper.Logger.Error($"创建数据库：{filePath}失败");
                 CommonHelper.Logger.LogException(ex);
+                if (created)
+                {
+                    try { File.Delete(filePath); }
+                    catch (Exception deleteEx) { CommonHelper.Logger.LogException(deleteEx); }
+                }
                 // Errors are reported and logged but not thrown.
                 return false;
             }
@@ -1581,8 +1593,9 @@ namespace EvroVo.Domain.Data
                         MigrationAdAdvert(userID, token, advertAction);
                         MigrationPicture(userID, token);
                         MigrationAdZenmeNia(userID, token, zenmeNiaAction);
+                        token.ThrowIfCancellationRequested();
                         // The version and progress marker are written only after every table step
-                        // has returned.
+                        // has returned and no cancellation was requested.
                         SettingModel.Current.DBVersion = "2.0.9";
                         SettingModel.Current.DBUpgradeProgress = DBUpgradeProgress.Ad;
                         SettingModel.Current.UpdateDBVersion();
@@ -1599,11 +1612,12 @@ namespace EvroVo.Domain.Data
                     // in an AggregateException. The SQLite error is therefore looked for in
                     // InnerException, not in ex itself.
                     var sqliteException = ex.InnerException as SQLiteException;
-                    if (sqliteException != null && sqliteException.ResultCode == SQLiteErrorCode.Interrupt)
+                    if ((sqliteException != null && sqliteException.ResultCode == SQLiteErrorCode.Interrupt) || ex.InnerException is OperationCanceledException)
                     {
                         // An interrupted copy may leave the old database attached as "old", so it
                         // is detached before the connection is closed.
-                        DetachDB();
+                        try { DetachDB(); }
+                        catch (SQLiteException detachEx) { CommonHelper.Logger.LogException(detachEx); }
                         if (Conn.State != ConnectionState.Closed) Conn.Close();
                         // Forces a collection so that unreferenced SQLite objects let go of the
                         // per-user database file before the folder is deleted.
