@@ -315,11 +315,11 @@ namespace EvroVo.Domain.Data.Repositories
         public void Restore(long userId)
         {
             // Restore undoes local edits for one user. Rows that were edited (2), marked deleted
-            // (-1) or retagged (TagStatus 1) get their values copied back from the Backup columns
-            // and return to the online state (LocalStatus 0) with errors cleared. KeywordBackup
-            // and UnpopularWordsTagBackup are not copied back.
+            // (-1) or retagged (TagStatus 1) but not added locally get their values copied back from the
+            // Backup columns and return to the online state (LocalStatus 0) with errors cleared.
+            // KeywordBackup and UnpopularWordsTagBackup are not copied back.
             string updateSql = @"update AdSearchKeywords set IsError=0,Errors=null,LocalStatus=0,Price=PriceBackup,Status=StatusBackup,MatchType=MatchTypeBackup,Url=UrlBackup,MUrl=MUrlBackup,DeepLinkUrl=DeepLinkUrlBackup,Tag=TagBackup,TagStatus=0
-                        where AdUserID = @AdUserID and (LocalStatus in (-1, 2) or TagStatus=1)";
+                        where AdUserID = @AdUserID and (LocalStatus in (-1, 2) or (TagStatus=1 and IFNULL(LocalStatus,0)!=1))";
             using (var cmd = dbConnection.CreateCommand())
             {
                 cmd.CommandText = updateSql;
