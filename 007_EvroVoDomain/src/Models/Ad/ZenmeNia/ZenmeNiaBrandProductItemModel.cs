@@ -276,11 +276,11 @@ namespace EvroVo.Domain.Models.Ad.ZenmeNia
         private string url1;
         private string iurl1;
         private string desc1;
-        private ObservableCollection<string> link_str1;
+        private ObservableCollection<string> link_str1 = new ObservableCollection<string>();
         private string url2;
         private string iurl2;
         private string desc2;
-        private ObservableCollection<string> link_str2;
+        private ObservableCollection<string> link_str2 = new ObservableCollection<string>();
         private bool isSelected = false;
         private int tabIndex = 0;
         #endregion
@@ -774,8 +774,8 @@ namespace EvroVo.Domain.Models.Ad.ZenmeNia
 
         /// <summary>
         /// Setters run on the copy, so values are trimmed and prefixed again and validation runs
-        /// while TabIndex is still 0. Link_str1 and Link_str2 are the same list objects, shared
-        /// with the source.
+        /// while TabIndex is still 0. Link_str1 and Link_str2 are copied into new lists, so the
+        /// copy does not share them with the source.
         /// </summary>
         public object Clone()
         {
@@ -787,12 +787,12 @@ namespace EvroVo.Domain.Models.Ad.ZenmeNia
                 Desc1 = this.Desc1,
                 Url1 = this.Url1,
                 Iurl1 = this.Iurl1,
-                Link_str1 = this.Link_str1,
+                Link_str1 = this.Link_str1 == null ? null : new ObservableCollection<string>(this.Link_str1),
 
                 Desc2 = this.Desc2,
                 Url2 = this.Url2,
                 Iurl2 = this.Iurl2,
-                Link_str2 = this.Link_str2,
+                Link_str2 = this.Link_str2 == null ? null : new ObservableCollection<string>(this.Link_str2),
 
                 TabIndex = this.TabIndex,
             };
