@@ -291,6 +291,7 @@ namespace EvroVo.Domain.Models.Ad.ZenmeNia
         private ObservableCollection<PromotionSublinkItem> subLinkItems;
         private bool isSelected;
         private int tabIndex;
+        private readonly HashSet<PromotionSublinkItem> clearedRuleItems = new HashSet<PromotionSublinkItem>();
 
         public PromotionTabLink()
         {
@@ -334,11 +335,14 @@ namespace EvroVo.Domain.Models.Ad.ZenmeNia
                 //填写了任何一个再验证子链
                 if (hasSetProperty)
                 {
-                    // Once the optional tab is filled, rules are put back on its sublinks, because
-                    // ClearContainerErrors removes them with ClearRule.
+                    // Once the optional tab is filled, rules are put back on the sublinks whose
+                    // rules ClearContainerErrors removed with ClearRule.
                     foreach (var item in SubLinkItems)
                     {
-                        item.AddRules();
+                        if (clearedRuleItems.Remove(item))
+                        {
+                            item.AddRules();
+                        }
                     }
                 }
 
@@ -363,6 +367,7 @@ namespace EvroVo.Domain.Models.Ad.ZenmeNia
                     item.ErrorsContainer.ClearErrors(nameof(PromotionSublinkItem.Url));
                     item.ErrorsContainer.ClearErrors(nameof(PromotionSublinkItem.Desc));
                     item.ClearRule();
+                    clearedRuleItems.Add(item);
                     item.HasErrors = false;
                 }
             }
