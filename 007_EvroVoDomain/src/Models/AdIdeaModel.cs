@@ -717,6 +717,8 @@ namespace EvroVo.Domain.Models
                 this.MDisplayUrlBackup = advert.MDisplayUrlBackup;
                 this.MTargetUrl = advert.MTargetUrl;
                 this.MTargetUrlBackup = advert.MTargetUrlBackup;
+                this.DeepLinkUrl = advert.DeepLinkUrl;
+                this.DeepLinkUrlBackup = advert.DeepLinkUrlBackup;
                 // Any stored value other than 1, including null, becomes 0. A null status
                 // therefore never survives a round trip, and for example a stored 2 comes back as
                 // 0.
