@@ -139,10 +139,9 @@ namespace EvroVo.Domain.Models
                 {
                     if (lastValue == "picid")
                     {
-                        // Unlike the model's long type, int.Parse here throws an OverflowException
-                        // for any picid above Int32.MaxValue, and a FormatException for
-                        // non-integer text.
-                        curValue.PicID = int.Parse(jsonReader.Value.ToString());
+                        // long.Parse matches the model's long type, and throws a FormatException
+                        // for non-integer text.
+                        curValue.PicID = long.Parse(jsonReader.Value.ToString());
                         continue;
                     }
                     if (lastValue == "pic_url")
