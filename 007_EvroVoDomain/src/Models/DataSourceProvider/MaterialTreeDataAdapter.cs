@@ -83,7 +83,7 @@ namespace EvroVo.Domain.Models.DataSourceProvider
             {
                 // Serializes page loads so that concurrent pieces do not read and write cacheMap
                 // at the same time.
-                lock (this)
+                lock (cacheMap)
                 {
                     // Returns null rather than an empty list when cancelled before any work.
                     if (cancelToken.IsCancellationRequested) return null;
@@ -152,6 +152,8 @@ namespace EvroVo.Domain.Models.DataSourceProvider
         {
             // Edits change the loaded list in place, so the source must be a List<NodeEx>.
             var updateTarget = this.OrignSource as List<NodeEx>;
+            lock (cacheMap)
+            {
             
 
             if (updatePlans != null && updatePlans.Count() > 0)
@@ -327,6 +329,8 @@ namespace EvroVo.Domain.Models.DataSourceProvider
                         }
                     }
                 }
+            }
+
             }
 
             // Raised once after all four lists are applied.
