@@ -160,10 +160,13 @@ namespace EvroVo.Domain.Models
                     target.MRejectCause = adIdea.MRejectCause;
                     target.DeepLinkUrl = adIdea.DeepLinkUrl;
 
-                    // This lookup needs PicBindingMap to be non-null. A missing group sets the
+                    // A null PicBindingMap or a missing group sets the
                     // binding to null, clearing any earlier value on the row.
                     AdPictureGroupBindDataSourceModel picBind = null;
-                    this.PicBindingMap.TryGetValue(adIdea.AdGroupLocalID, out picBind);
+                    if (this.PicBindingMap != null)
+                    {
+                        this.PicBindingMap.TryGetValue(adIdea.AdGroupLocalID, out picBind);
+                    }
                     target.AdPictureGroupBindModel = picBind;
                 }
             }
