@@ -458,7 +458,7 @@ namespace EvroVo.Domain.Models
         [Description("FW_Laimg_M_Delete")] LaimgMDelete = 90040,
         [Description("FW_Question_PC_Add")] QuestionPCAdd = 90041,
         [Description("FW_Question_PC_Update")] QuestionPCUpdate = 90042,
-        [Description("FW_LaimgSublinks_PC_Delete")] QuestionPCDelete = 90043,
+        [Description("FW_Question_PC_Delete")] QuestionPCDelete = 90043,
         [Description("FW_Question_M_Add")] QuestionMAdd = 90044,
         [Description("FW_Question_M_Update")] QuestionMUpdate = 90045,
         [Description("FW_Question_M_Delete")] QuestionMDelete = 90046,
