@@ -636,7 +636,7 @@ namespace EvroVo.Domain.Models
         }
 
         /// <summary>
-        /// Reads up to four sub-links for short guide number index. Columns are named "导航{index}"
+        /// Reads up to four sub-links for short guide number index. Columns are named "短导航{index}"
         /// followed by "子链n链接文字" or "子链n链接网址". Sub-links are returned only for PC; any other device
         /// gets an empty list.
         /// </summary>
@@ -646,8 +646,8 @@ namespace EvroVo.Domain.Models
             // 增加子链项
             var subLinkList = new System.Collections.ObjectModel.ObservableCollection<ZenmeNiaShortGuideItemModel.ZenmeNiaShortGuideSubLinkItem>();
             // The guide number is part of every column name. For example, guide 2's first sub-link
-            // text comes from "导航2子链1链接文字".
-            var tagName = "导航" + index;
+            // text comes from "短导航2子链1链接文字".
+            var tagName = "短导航" + index;
             // 子链第1项
             var subLink1 = new ZenmeNiaShortGuideItemModel.ZenmeNiaShortGuideSubLinkItem(deviceType);
             subLink1.Title = dic.ContainsKey(tagName + _ShortGuide.Title1) ? dic[tagName + _ShortGuide.Title1] : null;
@@ -2062,13 +2062,13 @@ namespace EvroVo.Domain.Models
         private class _ShortGuide
         {
             /// <summary>
-            /// Short guide column names are composed from "导航n" and a field name, for example "导航1"
+            /// Short guide column names are composed from "短导航n" and a field name, for example "短导航1"
             /// + "子链2链接网址".
             /// </summary>
-            public const string Guide1 = "导航1";
-            public const string Guide2 = "导航2";
-            public const string Guide3 = "导航3";
-            public const string Guide4 = "导航4";
+            public const string Guide1 = "短导航1";
+            public const string Guide2 = "短导航2";
+            public const string Guide3 = "短导航3";
+            public const string Guide4 = "短导航4";
             public const string TagName = "标签名";
             public const string Title1 = "子链1链接文字";
             public const string Url1 = "子链1链接网址";
@@ -2674,8 +2674,12 @@ namespace EvroVo.Domain.Models
                     }
                 }
 
-                // The buttons follow the tabs. If fewer than five tabs exist, the button cells
-                // shift left relative to the header.
+                // The buttons follow the tabs. If fewer than five tabs exist, empty cells pad the
+                // missing tabs so the button cells stay under the button headers.
+                for (var i = item.PromotionTabLinks.Count; i < 5; i++)
+                {
+                    sb.Append(new string(',', 14));
+                }
                 foreach (var url in item.BottomUrl)
                 {
                     sb.Append(url.BottomName.FormatCsvValue() + "," + url.BottomUrl.FormatCsvValue() + ",");
@@ -2708,7 +2712,12 @@ namespace EvroVo.Domain.Models
                     sb.Append(tab.Desc2.FormatCsvValue() + "," + tab.Link_str2[0].FormatCsvValue() + "," + tab.Link_str2[1].FormatCsvValue() + "," + tab.Url2.FormatCsvValue() + ",");
                 }
 
-                // The buttons are written after all tabs as name and URL pairs.
+                // The buttons are written after all tabs as name and URL pairs. Missing tabs are
+                // padded with empty cells so the buttons stay under the button headers.
+                for (var i = item.ProductTabLinks.Count; i < 5; i++)
+                {
+                    sb.Append(new string(',', 10));
+                }
                 foreach (var url in item.BottomUrl)
                 {
                     sb.Append(url.BottomName.FormatCsvValue() + "," + url.BottomUrl.FormatCsvValue() + ",");
