@@ -679,9 +679,9 @@ namespace EvroVo.Domain.Validation
 
             if (validators == null)
             {
-                // With no whole-model validators registered for this item type, this returns false
-                // even when the item errors are empty, and the existing-style check is skipped.
-                return new Tuple<bool, IEnumerable<string>>(false, errors);
+                // With no whole-model validators registered for this item type, only the item
+                // errors and the existing-style check decide the result.
+                validators = new List<Func<object, string>>();
             }
             validators.ForEach(validate =>
             {
