@@ -57,9 +57,9 @@ namespace IGME
 
         public void Copyto<T>(T[] poutBuff, uint nlen)
         {
-            if (nlen > _len)
+            if (nlen > _len / (uint)Marshal.SizeOf(typeof(T)))
             {
-                nlen = _len;
+                nlen = _len / (uint)Marshal.SizeOf(typeof(T));
             }
             int nStruct = Marshal.SizeOf(typeof(T));
             // Read text with GetStrtingAuto or GetStrtingAnsi instead.
