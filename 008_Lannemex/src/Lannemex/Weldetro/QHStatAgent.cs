@@ -248,9 +248,9 @@ namespace Lannemex.Weldetro
                     TaskScheduler.UnobservedTaskException += TaskScheduler_UnobservedTaskException;
                 }
 
-                // The init task resets this event and sets it again in finally. EnsureSdkInit
+                // The event starts unsignalled and the init task sets it in finally. EnsureSdkInit
                 // callers therefore block until initialisation has either finished or failed.
-                var initEvent = new LocalNameEventWaitHandle("initEvent", true, EventResetMode.ManualReset);
+                var initEvent = new LocalNameEventWaitHandle("initEvent", false, EventResetMode.ManualReset);
 
                 var appkey = _initHeaders["k"] as string;
 
@@ -343,6 +343,11 @@ namespace Lannemex.Weldetro
                         }
                       
                         LoggerUtils.Log.DebugFormat("weldetro sdk for appkey:{0} ready.version:{1},m2:{2}", appkey, SdkVersion, headerManager.Headers.Headers["m2"]);
+                    }
+                    catch (Exception e)
+                    {
+                        agent._initException = e;
+                        throw;
                     }
                     finally
                     {
@@ -445,15 +450,23 @@ namespace Lannemex.Weldetro
 
             public void Register()
             {
-                AppDomain.CurrentDomain.FirstChanceException += CurrentDomain_FirstChanceException;
+                AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
+            }
+
+            private void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
+            {
+                var exception = e.ExceptionObject as Exception;
+                if (exception != null)
+                {
+                    CurrentDomain_FirstChanceException(sender, new FirstChanceExceptionEventArgs(exception));
+                }
             }
 
             private void CurrentDomain_FirstChanceException(object sender,
                 FirstChanceExceptionEventArgs e)
             {
-                // FirstChanceException fires for every thrown exception, including ones caught
-                // later. Only the first one seen in the process is reported; all later ones return
-                // here.
+                // Called only for unhandled exceptions. Only the first one seen in the process is
+                // reported; all later ones return here.
                 if (_isCalled)
                 {
                     return;
