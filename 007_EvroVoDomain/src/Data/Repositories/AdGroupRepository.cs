@@ -244,12 +244,12 @@ namespace EvroVo.Domain.Data.Repositories
         /// </summary>
         public void Restore(long userId)
         {
-            // Only rows with LocalStatus -1 or 2, or with PictureStatus 1, are touched. Rows
-            // already at 0 keep their values, and PictureStatus goes back to 0 together with the
-            // picture fields.
+            // Only rows with LocalStatus -1 or 2, or with PictureStatus 1 but not added locally, are
+            // touched. Rows already at 0 keep their values, and PictureStatus goes back to 0 together
+            // with the picture fields.
             string sql = $@"update AdGroup set IsError=0,Errors=null,LocalStatus=0,Title=TitleBackup,Status=StatusBackup,Price=PriceBackup,Negativewords=NegativewordsBackup,ExactNegativewords=ExactNegativewordsBackup,
                         IndustryTags=IndustryTagsBackup,Picture=PictureBackup,PictureStatus=0,PicAmount=PicAmountBackup,PicStatusCode=PicStatusCodeBackup
-                        where AdUserID = @AdUserID and (LocalStatus in (-1, 2) or PictureStatus=1)";
+                        where AdUserID = @AdUserID and (LocalStatus in (-1, 2) or (PictureStatus=1 and IFNULL(LocalStatus,0)!=1))";
 
             using (var command = dbConnection.CreateCommand())
             {
