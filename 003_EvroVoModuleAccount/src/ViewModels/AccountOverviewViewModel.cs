@@ -560,7 +560,7 @@ namespace EvroVo.Module.Account.ViewModels
                 {
                     // The name text is matched as a case-sensitive substring of either the account
                     // name or the company name.
-                    isPassFilter = item.AccountName.Contains(SearctAccountName) || item.CompanyName.Contains(SearctAccountName);
+                    isPassFilter = (item.AccountName?.Contains(SearctAccountName) ?? false) || (item.CompanyName?.Contains(SearctAccountName) ?? false);
                 }
             }
             else
@@ -573,7 +573,7 @@ namespace EvroVo.Module.Account.ViewModels
                 }
                 else
                 {
-                    isPassFilter = item.BelongsCustomerServiceName == SearctAccountType && (item.AccountName.Contains(SearctAccountName) || item.CompanyName.Contains(SearctAccountName));
+                    isPassFilter = item.BelongsCustomerServiceName == SearctAccountType && ((item.AccountName?.Contains(SearctAccountName) ?? false) || (item.CompanyName?.Contains(SearctAccountName) ?? false));
                 }
 
             }
