@@ -317,7 +317,7 @@ namespace EvroVo.Module.Material.ViewModels
                 {
                     if (Price.GetValueOrDefault() > 0)
                     {
-                        _DisplayPrice = Price.Value.ToString();
+                        _DisplayPrice = Price.Value.ToString(System.Globalization.CultureInfo.InvariantCulture);
                         _IsAcceptGoupPrice = false;
                     }
                     else if (Price.HasValue && Price.Value == 0)
@@ -332,7 +332,7 @@ namespace EvroVo.Module.Material.ViewModels
                 _IsAcceptGoupPrice = (Price == null || Price.Value == 0);
                 if (Price != null && Price.Value > 0)
                 {
-                    _DisplayPrice = Price.Value.ToString();
+                    _DisplayPrice = Price.Value.ToString(System.Globalization.CultureInfo.InvariantCulture);
                     _IsAcceptGoupPrice = false;
                 }
                 else
@@ -357,7 +357,7 @@ namespace EvroVo.Module.Material.ViewModels
                 {
                     if (Price != null && Price.Value > 0)
                     {
-                        SetProperty(ref _DisplayPrice, Price.Value.ToString(), "DisplayPrice");
+                        SetProperty(ref _DisplayPrice, Price.Value.ToString(System.Globalization.CultureInfo.InvariantCulture), "DisplayPrice");
                         return;
                     }
                     if (!IsBatch)
