@@ -1,6 +1,7 @@
 using System.Collections.ObjectModel;
 using System.Linq;
 using EvroVo.Domain.Models;
+using EvroVo.Domain.Models.Ad.ZenmeNia;
 using EvroVo.Domain.Validation;
 using Xunit;
 
@@ -26,6 +27,21 @@ namespace EvroVo.Tests.Domain
         {
             var model = Window(Item("围巾", "http://img.example/1.jpg"), Item("手套", "http://img.example/2.jpg"),
                 Item("帽子", "http://img.example/3.jpg"), Item("袜子", "http://img.example/4.jpg"));
+
+            var result = ZenmeNiaValidator.Validate(model, false, false);
+
+            Assert.True(result.Item1);
+            Assert.Empty(result.Item2);
+        }
+
+        [Fact]
+        public void QuestionStyleWithNoWholeModelRulesPassesOnItsItems()
+        {
+            Item("围巾", null);
+            var model = new ZenmeNiaModel<ZenmeNiaQuestionItemModel> { Device = ZenmeNiaDeviceType.PC, List = new ObservableCollection<ZenmeNiaQuestionItemModel>
+            {
+                new ZenmeNiaQuestionItemModel { Device = ZenmeNiaDeviceType.PC, Question = "围巾怎样洗才不会缩水", Answer = "羊绒围巾请用三十度以下的温水加中性洗涤剂轻轻按压清洗不要拧干平铺在阴凉处晾干即可" }
+            } };
 
             var result = ZenmeNiaValidator.Validate(model, false, false);
 

@@ -95,6 +95,11 @@ namespace EvroVo.Tests.Material
                     var plans = DBContext.GetRepository<IAdPlanRepository>(user);
                     plans.InsertAsync(new AdPlan { AdUserID = user, Title = "added", AdPlanAreaRatio = "1" }).Wait();
                     plans.InsertAsync(new AdPlan { AdUserID = user, AdPlanID = 5, Title = "edited", TitleBackup = "synced", AdPlanAreaRatio = "1", LocalStatus = (int)LocalStatus.Update }).Wait();
+                    // Added locally, then given pictures or a tag: nothing synced to go back to.
+                    var groups = DBContext.GetRepository<IAdGroupRepository>(user);
+                    groups.Insert(new AdGroup { AdUserID = user, Title = "added", PictureStatus = 1 });
+                    var keywords = DBContext.GetRepository<IAdSearchKeywordsRepository>(user);
+                    keywords.Insert(new AdSearchKeywords { AdUserID = user, Keyword = "added", MatchType = 1, TagStatus = 1 });
                     Global.CurrentUser = new Account { UserId = user, UserName = "u", Budget = 200 };
                     var ea = new EventAggregator();
                     var published = new List<bool>();
@@ -106,7 +111,7 @@ namespace EvroVo.Tests.Material
 
                     var stored = users.GetItemByKey(new AdUser { ID = user });
                     return new object[] { stored.Budget, stored.ExcludeIps, Global.CurrentUser.Budget, vm.DayQuota, vm.IpExcludeStateDisplay,
-                        plans.FindItemsAsync(user).Result.Select(p => p.Title).ToArray(), published.ToArray() };
+                        plans.FindItemsAsync(user).Result.Select(p => p.Title).ToArray(), published.ToArray(), groups.FindItems(user).Count() + keywords.FindItems(user).Count() };
                 });
 
                 Assert.Equal(100m, r[0]);
@@ -116,6 +121,7 @@ namespace EvroVo.Tests.Material
                 Assert.Equal("已设置(2)", r[4]);
                 Assert.Equal(new[] { "synced" }, (string[])r[5]);
                 Assert.Equal(new[] { false }, (bool[])r[6]);
+                Assert.Equal(0, r[7]);
             }
         }
     }

@@ -86,20 +86,39 @@ namespace EvroVo.Tests.Material
                 {
                     DomainTestContext.Ensure();
                     Global.CurrentUser = new Account { UserId = 9301, Website = "shop.example" };
-                    return Run();
+                    return Run(ZenmeNiaType.SubLink,
+                        "凤舞短子链,计算机,冬装组,冬装计划,启用,,,围巾,http://www.shop.example/1,手套,http://www.shop.example/2,帽子,http://www.shop.example/3,袜子,http://www.shop.example/4",
+                        "凤舞短子链,移动,春装组,\"春装,计划\",暂停,,,修身风衣,http://www.shop.example/5,纯棉衬衫,http://www.shop.example/6");
                 });
                 Assert.Equal(r[0], r[1]);
             }
         }
 
-        private static string[][] Run()
+        [Fact]
+        public void ShortGuideAndThreeTabBrandPromotionExportBackToTheSameRows()
         {
-            var titles = ZenmeNiaImportModel.ExportHeader(ZenmeNiaType.SubLink).Split(',');
-            var rows = new[]
+            using (var world = new DataDomain())
             {
-                "凤舞短子链,计算机,冬装组,冬装计划,启用,,,围巾,http://www.shop.example/1,手套,http://www.shop.example/2,帽子,http://www.shop.example/3,袜子,http://www.shop.example/4",
-                "凤舞短子链,移动,春装组,\"春装,计划\",暂停,,,修身风衣,http://www.shop.example/5,纯棉衬衫,http://www.shop.example/6"
-            };
+                var r = (string[][][])world.Run(() =>
+                {
+                    DomainTestContext.Ensure();
+                    Global.CurrentUser = new Account { UserId = 9301, Website = "shop.example" };
+                    System.Func<int, string> tab = t => $"冬季新款{t},http://www.shop.example/t{t}," + string.Join(",", Enumerable.Range(1, 4).Select(s => $"羊绒围巾{s},http://www.shop.example/{t}{s},柔软保暖羊绒"));
+                    return new[]
+                    {
+                        Run(ZenmeNiaType.ShortGuide, "凤舞短导航,计算机,冬装组,冬装计划,启用,,,冬装,围巾,http://www.shop.example/1,手套,http://www.shop.example/2,,,,,春装,帽子,http://www.shop.example/3,袜子,http://www.shop.example/4,,,,"),
+                        Run(ZenmeNiaType.BrandPromotion, "品牌活动,计算机,冬装组,冬装计划,启用,,," + tab(1) + "," + tab(2) + "," + tab(3) + new string(',', 29)
+                            + string.Join(",", Enumerable.Range(1, 5).Select(b => $"立即购买{b},http://www.shop.example/b{b}")))
+                    };
+                });
+                Assert.Equal(r[0][0], r[0][1]);
+                Assert.Equal(r[1][0], r[1][1]);
+            }
+        }
+
+        private static string[][] Run(ZenmeNiaType type, params string[] rows)
+        {
+            var titles = ZenmeNiaImportModel.ExportHeader(type).Split(',');
 
             var exported = rows.Select(row =>
             {
@@ -109,7 +128,7 @@ namespace EvroVo.Tests.Material
                     parser.SetDelimiters(",");
                     fields = parser.ReadFields();
                 }
-                var result = ZenmeNiaImportModel.FromCsvRow(titles, fields, ZenmeNiaType.SubLink);
+                var result = ZenmeNiaImportModel.FromCsvRow(titles, fields, type);
                 return result.Item1 == null ? result.Item2 : ZenmeNiaImportModel.Export(result.Item1);
             }).ToArray();
             return new[] { rows, exported };
