@@ -63,8 +63,8 @@ namespace EvroVo.Module.Material
                 return ShowDialog(new AreaChoose(), para);
             });
 
-            // ---- issue 10 (i10-plans): the plans and groups tabs' dialogs. The caller passes the
-            // view model, or what it is built from, and reads the returned view model. ----
+            // The plans and groups tabs' dialogs. The caller passes the
+            // view model, or what it is built from, and reads the returned view model.
             ModalInteractManager.Instance.Register(ModalInteractType.Schedule, (para) =>
             {
                 var viewModel = para as ScheduleViewModel ?? new ScheduleViewModel(para as ScheduleInfo ?? new ScheduleInfo());
@@ -92,9 +92,8 @@ namespace EvroVo.Module.Material
             // AdGroupBatchEdit and ChooseGroup (their view models read the local database) are
             // registered in MaterialModule.PlansGroups.Data.cs.
             RegisterPlansGroupsDataDialogs();
-            // ---- end of issue 10 ----
 
-            // Keywords and rankings (issue 11): the ranking page under the promotion menu, the
+            // Keywords and rankings: the ranking page under the promotion menu, the
             // ranking dialogs, and the keyword dialogs (the keywords tab opens these through
             // DialogHost; the handlers are their place for other callers).
             _container.RegisterTypeForNavigation<RankingManage>();
@@ -120,9 +119,9 @@ namespace EvroVo.Module.Material
                 return ShowDialog(new KeywordsTagEdit(), para as KeywordsTagEditViewModel ?? new KeywordsTagEditViewModel(false, para as string));
             });
 
-            // ---- issue 12 (i12-ideas): the creatives tab's dialogs. The caller passes the view
+            // The creatives tab's dialogs. The caller passes the view
             // model and reads it back. Without a selection the recommendation buttons pass only
-            // the recommendation type, and the dialog then only browses. ----
+            // the recommendation type, and the dialog then only browses.
             ModalInteractManager.Instance.Register(ModalInteractType.IedaBatchTextEdit, (para) =>
             {
                 return ShowDialog(new IdeaBatchTextEdit(), para ?? new IdeaBatchTextEditViewModel());
@@ -151,10 +150,9 @@ namespace EvroVo.Module.Material
             {
                 return ShowDialog(new IdealPictureAdd(), para);
             });
-            // ---- end of issue 12 ----
 
-            // ---- issue 15 (i15-io): import, export, the duplicate-keyword settings and the reports
-            // page. The delivery page opens the three dialogs with no parameter. ----
+            // Import, export, the duplicate-keyword settings and the reports
+            // page. The delivery page opens the three dialogs with no parameter.
             ModalInteractManager.Instance.Register(ModalInteractType.Import, (para) =>
             {
                 return ShowDialog(new Import(), para as ImportViewModel ?? new ImportViewModel(_eventAggregator));
@@ -169,15 +167,13 @@ namespace EvroVo.Module.Material
             });
             _container.RegisterTypeForNavigation<EffectManage>();
             _menuManager.AddSubMenu(2, "效果管理", nameof(EffectManage));
-            // ---- end of issue 15 ----
 
-            // ---- issue 13 (i13-zenmenia): the advanced styles tab's pages and dialogs, in
-            // MaterialModule.ZenmeNia.cs and MaterialModule.ZenmeNiaPages.cs. ----
+            // The advanced styles tab's pages and dialogs, in
+            // MaterialModule.ZenmeNia.cs and MaterialModule.ZenmeNiaPages.cs.
             RegisterZenmeNiaDialogs();
             RegisterZenmeNiaPages();
-            // ---- end of issue 13 ----
 
-            // Download and upload (issue 14): the account bar's download asks first, then runs the
+            // Download and upload: the account bar's download asks first, then runs the
             // download in its progress dialog, which can be sent to the background by switching
             // account; the upload dialogs run UploadViewModel (the caller's, or one over the whole
             // account).
