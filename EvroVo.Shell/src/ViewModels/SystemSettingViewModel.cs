@@ -123,14 +123,14 @@ namespace EvroVo.Shell.ViewModels
 
         private void GetAutoRun()
         {
-            RegistryKey hkml = null;
+            RegistryKey runKey = null;
             try
             {
                 const string path = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Run";
                 // This opens an HKLM key for writing, which can throw without admin rights. The
                 // catch then reports AutoRun as off.
-                hkml = Registry.LocalMachine.OpenSubKey(path,true);
-                if (hkml == null)
+                runKey = Registry.LocalMachine.OpenSubKey(path,true);
+                if (runKey == null)
                 {
                     SetProperty(ref _AutoRun, false, "GetAutoRun");
                     return;
@@ -139,7 +139,7 @@ namespace EvroVo.Shell.ViewModels
                 // A missing value falls back to false and reads as "False", which parses as off.
                 // An enabled entry holds the exe path, which doesn't parse, so it counts as on.
                 // Only a parseable "false" means off.
-                string value= hkml.GetValue(appName,false)?.ToString()??"";
+                string value= runKey.GetValue(appName,false)?.ToString()??"";
                 if (bool.TryParse(value, out var res))
                 {
                     if (!res)
@@ -159,9 +159,9 @@ namespace EvroVo.Shell.ViewModels
             }
             finally
             {
-                if (hkml != null)
+                if (runKey != null)
                 {
-                    hkml.Close();
+                    runKey.Close();
                 }
             }
 
@@ -169,16 +169,16 @@ namespace EvroVo.Shell.ViewModels
         }
         private void SetAutoRun(bool value)
         {
-            RegistryKey rk2 = null;
+            RegistryKey runKey = null;
             try
             {
                 const string path = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Run";
-                rk2 = Registry.LocalMachine.OpenSubKey(path, true);
+                runKey = Registry.LocalMachine.OpenSubKey(path, true);
 
-                if (rk2 == null)
+                if (runKey == null)
                 {
                     // Creates the Run key if it is absent, so SetValue below has a target.
-                    rk2 = Registry.LocalMachine.CreateSubKey(path);
+                    runKey = Registry.LocalMachine.CreateSubKey(path);
                 }
                 const string appName = "360点睛推广客户端";
                 string appPath = AppDomain.CurrentDomain.BaseDirectory + "EvroVo.Shell.exe";
@@ -193,13 +193,13 @@ namespace EvroVo.Shell.ViewModels
 
                 if (value)
                 {
-                    rk2.SetValue(appName, appPath);
+                    runKey.SetValue(appName, appPath);
                 }
                 else
                 {
                     // Disabling keeps the value name but stores false. It is written as the string
                     // "False", which GetAutoRun reads back as off.
-                    rk2.SetValue(appName, false);
+                    runKey.SetValue(appName, false);
                 }
 
                 SetProperty(ref _AutoRun, value, "SetAutoRun");
@@ -214,10 +214,10 @@ namespace EvroVo.Shell.ViewModels
             }
             finally
             {
-                if (rk2 != null)
+                if (runKey != null)
                 {
                     // Closed on every path, including the early returns and exceptions.
-                    rk2.Close();
+                    runKey.Close();
                 }
             }
         }

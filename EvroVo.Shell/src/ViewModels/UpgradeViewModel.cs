@@ -254,12 +254,12 @@ namespace EvroVo.Shell.ViewModels
             UpgradeStep = UpgradeStep.IsChecking;
             // The service returns an untyped task. Its result is taken as ResultData, where Errno
             // 0 means success.
-            var cxrsult = await (Task<object>)ServiceFactory.GetService<IDianjingService>().CheckClientVersion() as ResultData<object>;
+            var result = await (Task<object>)ServiceFactory.GetService<IDianjingService>().CheckClientVersion() as ResultData<object>;
 
-            if (cxrsult.Errno == 0)
+            if (result.Errno == 0)
             {
                 // Data must hold all five keys. If one is missing, this method throws.
-                var data = cxrsult.Data as IDictionary<string, object>;
+                var data = result.Data as IDictionary<string, object>;
                 checkVersionInfo.LastVersionNum = data["version_num"].ToString();
                 checkVersionInfo.Md5 = data["md5_sign"].ToString();
                 checkVersionInfo.Description = VersionInfo = data["intro"].ToString();
@@ -272,7 +272,7 @@ namespace EvroVo.Shell.ViewModels
             {
                 UpgradeStep = UpgradeStep.CheckFialed;
                 VersionTitle = "检测过程发生异常：";
-                VersionInfo = cxrsult.Message;
+                VersionInfo = result.Message;
             }
 
         }
