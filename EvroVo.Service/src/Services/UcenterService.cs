@@ -61,17 +61,17 @@ namespace EvroVo.Service.Services
 			string sCn = SiteHelper.GetRandomString(117, true, true, true, false, string.Empty);
 			string sKey = sCn.Substring(sCn.Length - 8);
 
-	        RsaKeyParameters parameter2;
+	        RsaKeyParameters rsaPublicKey;
 			var assemble = Assembly.GetExecutingAssembly();
 			using (var publicKey = assemble.GetManifestResourceStream("EvroVo.Service.Resource.quc_rsa_public_key.pem"))
-			using (var pempthodsreader = new StreamReader(publicKey))
+			using (var keyReader = new StreamReader(publicKey))
 			{
-				var pemReader1 = new PemReader(pempthodsreader);
-				parameter2 = (RsaKeyParameters)pemReader1.ReadObject();
+				var pemReader = new PemReader(keyReader);
+				rsaPublicKey = (RsaKeyParameters)pemReader.ReadObject();
 			}
 
 			Pkcs1Encoding encryptEngine = new Pkcs1Encoding(new RsaEngine());
-			encryptEngine.Init(true, parameter2);
+			encryptEngine.Init(true, rsaPublicKey);
 			byte[] plainData = Encoding.UTF8.GetBytes(sCn);
 			byte[] data = encryptEngine.ProcessBlock(plainData, 0, plainData.Length);
 
