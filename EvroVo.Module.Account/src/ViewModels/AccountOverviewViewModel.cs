@@ -1032,10 +1032,10 @@ namespace EvroVo.Module.Account.ViewModels
             {
                 // Sort order is contact name ascending, then frequently-used rows first, then the
                 // most recent OperateTime.
-                SortDescription companyIdSD = new SortDescription("IsFrequentlyUsedDisplay", ListSortDirection.Descending);
+                SortDescription frequentlyUsedSD = new SortDescription("IsFrequentlyUsedDisplay", ListSortDirection.Descending);
                 SortDescription timeSD = new SortDescription("OperateTime", ListSortDirection.Descending);
                 DataView.SortDescriptions.Add(new SortDescription("BelongsCustomerServiceName", ListSortDirection.Ascending));
-                DataView.SortDescriptions.Add(companyIdSD);
+                DataView.SortDescriptions.Add(frequentlyUsedSD);
                 DataView.SortDescriptions.Add(timeSD);
                 
             }
@@ -1115,7 +1115,7 @@ namespace EvroVo.Module.Account.ViewModels
                                 }
                             }
                         }
-                        var usersRepcommon = DBContext.GetRepository<IUserRepository>();
+                        var usersRepository = DBContext.GetRepository<IUserRepository>();
                         var dianjingService = ServiceFactory.GetService<IDianjingService>();
                         foreach (var user in loginVm.LoginResult.Accounts)
                         {
