@@ -646,7 +646,7 @@ namespace EvroVo.Module.Account.ViewModels
                     accountInfo.CPC = user.CPC = accountConsumData["avg_cost"] == null ? 0 : Convert.ToDecimal(accountConsumData["avg_cost"]);
                     accountInfo.Ctr = user.Ctr = accountConsumData["click_rate"] == null ? 0 : Convert.ToDecimal(accountConsumData["click_rate"]);
                     //记录下昨天花费
-                    if (reportStartDate == reportEndDate && reportStartDate == yesterday && deviceType == 0)
+                    if (reportStartDate == reportEndDate && reportStartDate == yesterday && deviceType == (int)ReportDeviceType.All)
                     {
                         yesterdayConsum = accountInfo.Costs;
                         user.YesterdayCost = yesterdayConsum.Value;
