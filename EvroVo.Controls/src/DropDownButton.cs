@@ -30,7 +30,7 @@ namespace EvroVo.Controls
 
         public object DropDownContent
         {
-            get { return (object)GetValue(DropDownContentProperty); }
+            get { return GetValue(DropDownContentProperty); }
             set { SetValue(DropDownContentProperty, value); }
         }
     }

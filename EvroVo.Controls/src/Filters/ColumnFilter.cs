@@ -64,7 +64,7 @@ namespace EvroVo.Controls.Filters
         }
 
         public static object GetFilter(DependencyObject obj) {
-            return (object)obj.GetValue(FilterProperty);
+            return obj.GetValue(FilterProperty);
         }
 
         public static void SetFilter(DependencyObject obj, object value) {

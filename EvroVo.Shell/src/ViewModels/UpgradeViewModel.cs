@@ -254,7 +254,7 @@ namespace EvroVo.Shell.ViewModels
             UpgradeStep = UpgradeStep.IsChecking;
             // The service returns an untyped task. Its result is taken as ResultData, where Errno
             // 0 means success.
-            var result = await (Task<object>)ServiceFactory.GetService<IDianjingService>().CheckClientVersion() as ResultData<object>;
+            var result = await ServiceFactory.GetService<IDianjingService>().CheckClientVersion() as ResultData<object>;
 
             if (result.Errno == 0)
             {

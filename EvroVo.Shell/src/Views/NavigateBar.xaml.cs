@@ -31,7 +31,7 @@ namespace EvroVo.Shell.Views
         /// </summary>
         public object SelectedSource
         {
-            get { return (object)GetValue(SelectedSourceProperty); }
+            get { return GetValue(SelectedSourceProperty); }
             set { SetValue(SelectedSourceProperty, value); }
         }
 
