@@ -294,8 +294,7 @@ namespace EvroVo.Controls
             {
                 try
                 {
-                    byte[] data = client.GetByteArrayAsync(url).Result;
-                    return data;
+                    return client.GetByteArrayAsync(url).Result;
                 }
                 catch (Exception ex)
                 {

@@ -344,8 +344,7 @@ namespace EvroVo.Controls
             FieldInfo hlp = typeof(MediaElement).GetField("_helper", BindingFlags.NonPublic | BindingFlags.Instance);
             object helperObject = hlp.GetValue(mediaPlayer);
             FieldInfo stateField = helperObject.GetType().GetField("_currentState", BindingFlags.NonPublic | BindingFlags.Instance);
-            MediaState state = (MediaState)stateField.GetValue(helperObject);
-            return state;
+            return (MediaState)stateField.GetValue(helperObject);
         }
         #endregion
     }
