@@ -322,11 +322,11 @@ namespace EvroVo.Controls
             // Slots to the left of the current page: 2 for a group of 5, 1 for a group of 4.
             int currentCenter = (int)Math.Floor((showCount - 1) / 2.0);
             int start = groupIndex > 1 ? PageIndex - currentCenter : 1;
-            int end1 = PageIndex + showCount - currentCenter - 1;
+            int uncappedEnd = PageIndex + showCount - currentCenter - 1;
             // Example with PageCount 20, group 5, page 10: start 8, end 12. Near the end, e.g.
             // page 19, end is capped at 20 and the branch below pulls start back to 16 so the
             // window still holds 5 pages.
-            int end = groupIndex > 1 ? end1 > PageCount ? PageCount : end1 : showCount;
+            int end = groupIndex > 1 ? uncappedEnd > PageCount ? PageCount : uncappedEnd : showCount;
             if (end - start < showCount - 1)
             {
                 start = end - showCount + 1;

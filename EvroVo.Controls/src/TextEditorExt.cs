@@ -57,10 +57,10 @@ namespace EvroVo.Controls
         {
             if (e.Key == Key.Return)
             {
-                TextEditorExt tet = sender as TextEditorExt;
+                TextEditorExt editor = sender as TextEditorExt;
                 // Blocks Enter only when the document is already at the limit. Pasted text can
                 // still exceed it and is cut in OnTextChanged.
-                if (tet.MaxLineCount > 0 && tet.LineCount == tet.MaxLineCount)
+                if (editor.MaxLineCount > 0 && editor.LineCount == editor.MaxLineCount)
                 {
                     e.Handled = true;
                 }

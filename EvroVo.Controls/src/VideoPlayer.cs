@@ -341,8 +341,8 @@ namespace EvroVo.Controls
             // MediaElement has no public current state, so this reads the private _helper and
             // _currentState fields by reflection. If either field is absent, GetField returns null
             // and the next line throws.
-            FieldInfo hlp = typeof(MediaElement).GetField("_helper", BindingFlags.NonPublic | BindingFlags.Instance);
-            object helperObject = hlp.GetValue(mediaPlayer);
+            FieldInfo helperField = typeof(MediaElement).GetField("_helper", BindingFlags.NonPublic | BindingFlags.Instance);
+            object helperObject = helperField.GetValue(mediaPlayer);
             FieldInfo stateField = helperObject.GetType().GetField("_currentState", BindingFlags.NonPublic | BindingFlags.Instance);
             return (MediaState)stateField.GetValue(helperObject);
         }

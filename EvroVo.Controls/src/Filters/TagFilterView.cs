@@ -46,11 +46,11 @@ namespace EvroVo.Controls.Filters
         /// <param name="ckb"></param>
         protected override void OnItemChecked(object ckb)
         {
-            var ckb2 = ckb as CheckBox;
-            if (ckb2 != null)
+            var checkBox = ckb as CheckBox;
+            if (checkBox != null)
             {
                 // An indeterminate checkbox counts as not selected.
-                itemSelectedMap[ckb2.Tag] = ckb2.IsChecked.HasValue ? ckb2.IsChecked.Value : false;
+                itemSelectedMap[checkBox.Tag] = checkBox.IsChecked.HasValue ? checkBox.IsChecked.Value : false;
             }
         }
 
