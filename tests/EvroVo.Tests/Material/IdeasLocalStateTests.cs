@@ -37,13 +37,13 @@ namespace EvroVo.Tests.Material
 
             var synced = new AdAdvert { AdUserID = User, AdPlanLocalID = plan.ID, AdGroupLocalID = group.ID, AdAdvertID = 90001, Caption = "同步标题", Status = 1 };
             adverts.GetBulkInsertByOnline().Insert(new[] { synced });
-            var id2 = adverts.FindItems(User).Single(a => a.AdAdvertID == 90001).ID;
-            IdeaLocalOperations.SetProperty(adverts, read(id2), nameof(AdIdeaModel.Caption), "新标题");
-            steps.Add(state(id2));
-            steps.Add(IdeaLocalOperations.Delete(adverts, read(id2)) + ":" + state(id2));
-            steps.Add((IdeaLocalOperations.SetProperty(adverts, read(id2), nameof(AdIdeaModel.Caption), "x") == null) + ":" + state(id2));
-            steps.Add(IdeaLocalOperations.Restore(adverts, read(id2)) + ":" + state(id2));
-            steps.Add(IdeaLocalOperations.ReCreate(adverts, read(id2)) + ":" + state(id2));
+            var syncedId = adverts.FindItems(User).Single(a => a.AdAdvertID == 90001).ID;
+            IdeaLocalOperations.SetProperty(adverts, read(syncedId), nameof(AdIdeaModel.Caption), "新标题");
+            steps.Add(state(syncedId));
+            steps.Add(IdeaLocalOperations.Delete(adverts, read(syncedId)) + ":" + state(syncedId));
+            steps.Add((IdeaLocalOperations.SetProperty(adverts, read(syncedId), nameof(AdIdeaModel.Caption), "x") == null) + ":" + state(syncedId));
+            steps.Add(IdeaLocalOperations.Restore(adverts, read(syncedId)) + ":" + state(syncedId));
+            steps.Add(IdeaLocalOperations.ReCreate(adverts, read(syncedId)) + ":" + state(syncedId));
             return steps.ToArray();
         }
 
