@@ -1,5 +1,5 @@
 // Stand-in for the ad platform's servers: an HttpListener on 127.0.0.1 with a route table
-// (path -> handler). Each area (statistics collector, and later the API, sign-in, file host)
+// (path -> handler). Each area (statistics collector, API, sign-in, file host)
 // keeps its own store and adds its routes from its own file.
 using System;
 using System.Collections.Generic;
