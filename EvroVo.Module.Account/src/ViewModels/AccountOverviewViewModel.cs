@@ -646,7 +646,7 @@ namespace EvroVo.Module.Account.ViewModels
                     accountInfo.CPC = user.CPC = accountConsumData["avg_cost"] == null ? 0 : Convert.ToDecimal(accountConsumData["avg_cost"]);
                     accountInfo.Ctr = user.Ctr = accountConsumData["click_rate"] == null ? 0 : Convert.ToDecimal(accountConsumData["click_rate"]);
                     //记录下昨天花费
-                    if (reportStartDate == reportEndDate && reportStartDate == yesterday && deviceType == 0)
+                    if (reportStartDate == reportEndDate && reportStartDate == yesterday && deviceType == (int)ReportDeviceType.All)
                     {
                         yesterdayConsum = accountInfo.Costs;
                         user.YesterdayCost = yesterdayConsum.Value;
@@ -1032,10 +1032,10 @@ namespace EvroVo.Module.Account.ViewModels
             {
                 // Sort order is contact name ascending, then frequently-used rows first, then the
                 // most recent OperateTime.
-                SortDescription companyIdSD = new SortDescription("IsFrequentlyUsedDisplay", ListSortDirection.Descending);
+                SortDescription frequentlyUsedSD = new SortDescription("IsFrequentlyUsedDisplay", ListSortDirection.Descending);
                 SortDescription timeSD = new SortDescription("OperateTime", ListSortDirection.Descending);
                 DataView.SortDescriptions.Add(new SortDescription("BelongsCustomerServiceName", ListSortDirection.Ascending));
-                DataView.SortDescriptions.Add(companyIdSD);
+                DataView.SortDescriptions.Add(frequentlyUsedSD);
                 DataView.SortDescriptions.Add(timeSD);
                 
             }
@@ -1115,7 +1115,7 @@ namespace EvroVo.Module.Account.ViewModels
                                 }
                             }
                         }
-                        var usersRepcommon = DBContext.GetRepository<IUserRepository>();
+                        var usersRepository = DBContext.GetRepository<IUserRepository>();
                         var dianjingService = ServiceFactory.GetService<IDianjingService>();
                         foreach (var user in loginVm.LoginResult.Accounts)
                         {
