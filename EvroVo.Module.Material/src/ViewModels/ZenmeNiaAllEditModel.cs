@@ -83,18 +83,18 @@ namespace EvroVo.Module.Material.ViewModels
                 }
                 using (var zenmeNiaRepository = DBContext.GetRepository<IAdZenmeNiaRepository>())
                 {
-                    ZenmeNiaCommonModel perfectLcdCommonModel = await zenmeNiaRepository.QueryCommonStatus(batchItems.ToList(), cancelToken);
+                    ZenmeNiaCommonModel commonModel = await zenmeNiaRepository.QueryCommonStatus(batchItems.ToList(), cancelToken);
                     // A cancelled query must not overwrite status or display state that the editor
                     // may already show.
-                    if (!perfectLcdCommonModel.IsCancelled)
+                    if (!commonModel.IsCancelled)
                     {
-                        innerZenmeniaModel.Status = perfectLcdCommonModel.CommonState;
+                        innerZenmeniaModel.Status = commonModel.CommonState;
                         RaisePropertyChanged("Status");
-                        DisplayState = perfectLcdCommonModel.HasCommonDisplayStatus ? perfectLcdCommonModel.CommonDisplayStatus.GetDescription() : "<各异>";
+                        DisplayState = commonModel.HasCommonDisplayStatus ? commonModel.CommonDisplayStatus.GetDescription() : "<各异>";
 
                         // A null mask lets the shared Status show through; otherwise the field
                         // reads as differing.
-                        StatusMask = perfectLcdCommonModel.HasCommonState ? null : "<各异>";
+                        StatusMask = commonModel.HasCommonState ? null : "<各异>";
 
 
                     }
