@@ -273,8 +273,8 @@ namespace EvroVo.Module.Material.ViewModels
                     selectGroupIds.Add(groupIdList[index]);
                 }
             }
-            var hoAccIds = DBContext.GetRepository<IAdGroupRepository>().FindOnlineIds(selectGroupIds.ToList());
-            var viewModel = ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.IdeaRecommandTitle, new IdeaRecommandTitleViewModel(DataGridSelectionMode.Single, hoAccIds)) as IdeaRecommandTitleViewModel;
+            var onlineGroupIds = DBContext.GetRepository<IAdGroupRepository>().FindOnlineIds(selectGroupIds.ToList());
+            var viewModel = ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.IdeaRecommandTitle, new IdeaRecommandTitleViewModel(DataGridSelectionMode.Single, onlineGroupIds)) as IdeaRecommandTitleViewModel;
             // A cancel or an empty pick leaves the edit model untouched.
             if (viewModel.ExitMode == DialogExitMode.Cancel || viewModel.SelectedItems == null || viewModel.SelectedItems.Count() == 0)
             {
@@ -313,8 +313,8 @@ namespace EvroVo.Module.Material.ViewModels
                     selectGroupIds.Add(groupIdList[index]);
                 }
             }
-            var hoAccIds = DBContext.GetRepository<IAdGroupRepository>().FindOnlineIds(selectGroupIds.ToList());
-            var viewModel = ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.IdeaRecommandDesc, new IdeaRecommandDescViewModel(DataGridSelectionMode.Single, hoAccIds)) as IdeaRecommandDescViewModel;
+            var onlineGroupIds = DBContext.GetRepository<IAdGroupRepository>().FindOnlineIds(selectGroupIds.ToList());
+            var viewModel = ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.IdeaRecommandDesc, new IdeaRecommandDescViewModel(DataGridSelectionMode.Single, onlineGroupIds)) as IdeaRecommandDescViewModel;
             if (viewModel.ExitMode == DialogExitMode.Cancel || viewModel.SelectedItems == null || viewModel.SelectedItems.Count() == 0)
             {
                 return;
@@ -466,8 +466,8 @@ namespace EvroVo.Module.Material.ViewModels
                     selectGroupIds.Add(groupIdList[index]);
                 }
             }
-            var hoAccIds = DBContext.GetRepository<IAdGroupRepository>().FindOnlineIds(selectGroupIds.ToList());
-            var viewModel = ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.IdeaRecommand, new IdeaRecommandViewModel(DataGridSelectionMode.Single, hoAccIds)) as IdeaRecommandViewModel;
+            var onlineGroupIds = DBContext.GetRepository<IAdGroupRepository>().FindOnlineIds(selectGroupIds.ToList());
+            var viewModel = ModalInteractManager.Instance.ShowModalWindow(ModalInteractType.IdeaRecommand, new IdeaRecommandViewModel(DataGridSelectionMode.Single, onlineGroupIds)) as IdeaRecommandViewModel;
             if (viewModel.ExitMode == DialogExitMode.Cancel || viewModel.SelectedItems == null || viewModel.SelectedItems.Count() == 0)
             {
                 return;
