@@ -101,10 +101,10 @@ namespace EvroVo.Module.Material.ViewModels
                 {
                     return false;
                 }
-                // Width divided by height, despite the name; a zero height gives infinity or NaN,
+                // Width divided by height; a zero height gives infinity or NaN,
                 // and both fall outside the accepted band.
-                var IsAspectRatioValid = (double)player.NaturalVideoWidth / (double)player.NaturalVideoHeight;
-                if (IsAspectRatioValid < MinAspectRatio || IsAspectRatioValid > MaxAspectRatio)
+                var aspectRatio = (double)player.NaturalVideoWidth / (double)player.NaturalVideoHeight;
+                if (aspectRatio < MinAspectRatio || aspectRatio > MaxAspectRatio)
                 {
                     return false;
                 }
