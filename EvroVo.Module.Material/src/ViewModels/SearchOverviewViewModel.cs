@@ -711,15 +711,15 @@ namespace EvroVo.Module.Material.ViewModels
                     }) as AccountDailyBudgetSetViewModle;
             if (viewModel.ExitMode == DialogExitMode.Confirm)
             {
-                var exportUnitOfWork = DBContext.GetRepository<IUserRepository>();
-                var item = exportUnitOfWork.GetItemByKey(new AdUser { ID = Global.CurrentUser.UserId });
+                var userRepository = DBContext.GetRepository<IUserRepository>();
+                var item = userRepository.GetItemByKey(new AdUser { ID = Global.CurrentUser.UserId });
                 item.Budget = viewModel.DailyBudget.Value;
                 // The row stays marked as changed if either the budget or the IP list differs from
                 // its backup. The budget check alone would not be enough, because an earlier IP
                 // edit would otherwise be lost.
                 if (item.Budget != item.BudgetBackup || item.ExcludeIps != item.ExcludeIpsBackup)
                     item.LocalStatus = 2;
-                exportUnitOfWork.Update(item);
+                userRepository.Update(item);
                 // The CurrentUserAccountInfoChangeEvent published next makes this view reload from
                 // the database without clearing the plot.
                 DayQuota = Global.CurrentUser.Budget = viewModel.DailyBudget.Value;
