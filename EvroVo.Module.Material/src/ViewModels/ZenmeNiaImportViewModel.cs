@@ -289,7 +289,7 @@ namespace EvroVo.Module.Material.ViewModels
                                             {
                                                 if (!string.IsNullOrEmpty(firstItem.Data))
                                                 {
-                                                    var temds1 =
+                                                    var storedItems =
                                                         JsonConvert
                                                             .DeserializeObject
                                                             <ObservableCollection
@@ -303,9 +303,9 @@ namespace EvroVo.Module.Material.ViewModels
                                                     // stored items and 5 imported items copy pictures
                                                     // into items 0 to 2 only, leaving items 3 and 4
                                                     // without a picture.
-                                                    for (int i = 0, length = temds1.Count > m.List.Count ? m.List.Count : temds1.Count; i < length; i++)
+                                                    for (int i = 0, length = storedItems.Count > m.List.Count ? m.List.Count : storedItems.Count; i < length; i++)
                                                     {
-                                                        m.List[i].Picture = temds1[i].Picture;
+                                                        m.List[i].Picture = storedItems[i].Picture;
                                                     }
                                                     firstItem.Data = JsonConvert.SerializeObject(m.List);
                                                     // Any item still without a picture marks the record
@@ -335,7 +335,7 @@ namespace EvroVo.Module.Material.ViewModels
                                             {
                                                 if (!string.IsNullOrEmpty(firstItem.Data))
                                                 {
-                                                    var temds1 =
+                                                    var storedItems =
                                                         JsonConvert
                                                             .DeserializeObject
                                                             <ObservableCollection
@@ -345,9 +345,9 @@ namespace EvroVo.Module.Material.ViewModels
 
                                                     // The same positional picture carry-over as for
                                                     // goods recommendations, applied to window items.
-                                                    for (int i = 0, length = temds1.Count > m.List.Count ? m.List.Count : temds1.Count; i < length; i++)
+                                                    for (int i = 0, length = storedItems.Count > m.List.Count ? m.List.Count : storedItems.Count; i < length; i++)
                                                     {
-                                                        m.List[i].Picture = temds1[i].Picture;
+                                                        m.List[i].Picture = storedItems[i].Picture;
                                                     }
                                                     firstItem.Data = JsonConvert.SerializeObject(m.List);
                                                     foreach (var item in m.List)
