@@ -130,14 +130,14 @@ namespace EvroVo.Module.Material.ViewModels
                         // entry is null, and later that means the whole plan.
                         if (plan.IsChecked == true)
                         {
-                            List<long> tigManager = new List<long>();
+                            List<long> groupIds = new List<long>();
                             if (plan.Children != null && plan.Children.Count > 0)
                             {
-                                foreach (var tig in plan.Children)
+                                foreach (var groupNode in plan.Children)
                                 {
-                                    tigManager.Add(tig.ID);
+                                    groupIds.Add(groupNode.ID);
                                 }
-                                dic.Add(plan.ID, tigManager);
+                                dic.Add(plan.ID, groupIds);
                             }
                             else
                             {
@@ -149,24 +149,24 @@ namespace EvroVo.Module.Material.ViewModels
                             // An unchecked plan can still have individually checked groups. Only
                             // those are collected, and the plan entry is created on the first
                             // checked group.
-                            var tigManagers = plan.Children;
-                            if (tigManagers != null && tigManagers.Count > 0)
+                            var groupNodes = plan.Children;
+                            if (groupNodes != null && groupNodes.Count > 0)
                             {
-                                foreach (var tig in tigManagers)
+                                foreach (var groupNode in groupNodes)
                                 {
-                                    if (tig.IsChecked == true)
+                                    if (groupNode.IsChecked == true)
                                     {
-                                        List<long> tigs;
+                                        List<long> groupIds;
                                         if (dic.ContainsKey(plan.ID))
                                         {
-                                            tigs = dic[plan.ID];
+                                            groupIds = dic[plan.ID];
                                         }
                                         else
                                         {
-                                            tigs = new List<long>();
-                                            dic.Add(plan.ID, tigs);
+                                            groupIds = new List<long>();
+                                            dic.Add(plan.ID, groupIds);
                                         }
-                                        tigs.Add(tig.ID);
+                                        groupIds.Add(groupNode.ID);
                                     }
                                 }
                             }
