@@ -1059,7 +1059,7 @@ namespace EvroVo.Module.Material.ViewModels
                 {
                     Title = model.AdPlanTitle,
                     Status = 1,
-                    LocalStatus = 1,
+                    LocalStatus = (int)LocalOperateState.New,
                     AdUserID = userId,
                 };
                 // Titles are unique keys here. A later row with the same plan title takes the
@@ -1070,7 +1070,7 @@ namespace EvroVo.Module.Material.ViewModels
             else
             {
                 // !校验计划类型
-                if (plan.Type == 1)
+                if (plan.Type == (int)PlanType.DynamicGoodsPlan)
                 {
                     model.IsError = true;
                     model.Errors += "商品计划不能添加普通组;";

@@ -45,7 +45,7 @@ namespace EvroVo.Module.Material.ViewModels
                 {
                     return null;
                 }
-                TagList = items.Where(p => p.TagStatus == 1 && p.IsError != true && p.LocalStatus != (int)LocalStatus.Delete).Select(p => p.ID).ToList();
+                TagList = items.Where(p => p.TagStatus == (int)TagStatus.Modify && p.IsError != true && p.LocalStatus != (int)LocalStatus.Delete).Select(p => p.ID).ToList();
                 return repo.FindUpdateItems(items.Where(p => p.LocalStatus != (int)LocalStatus.Normal).Select(p => p.ID).ToList());
             }
         }
@@ -146,7 +146,7 @@ namespace EvroVo.Module.Material.ViewModels
                             Model.AddErrorResult(new UploadErrorModel(LayerName, "关键词标签", $"关键词：“{keyword.Keyword}”标签上传失败，原因：{failed[keyword.AdSearchKeywordsID]}"));
                             continue;
                         }
-                        repo.UpdateTagBackup(new SimpleTagBindModel { ID = keyword.ID, TagStatus = 0, Tag = keyword.Tag, Keyword = keyword.Keyword });
+                        repo.UpdateTagBackup(new SimpleTagBindModel { ID = keyword.ID, TagStatus = (int)TagStatus.Default, Tag = keyword.Tag, Keyword = keyword.Keyword });
                         updateModels.Add(new MaterialUpdateModel(MaterialNotifyType.Keyword, MaterialOperateType.Modify, keyword.ID, true));
                         successCount++;
                     }

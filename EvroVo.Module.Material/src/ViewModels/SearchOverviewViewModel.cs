@@ -689,11 +689,11 @@ namespace EvroVo.Module.Material.ViewModels
             if (viewModel.ExitMode == DialogExitMode.Confirm)
             {
                 item.ExcludeIps = viewModel.GetJsonResoult();
-                // LocalStatus 2 marks the user row as having local changes. The changed flags are
+                // LocalStatus.Update marks the user row as having local changes. The changed flags are
                 // recomputed against the backup values, so editing the list back to its original
                 // content clears the flag.
                 if (item.ExcludeIps != item.ExcludeIpsBackup)
-                    item.LocalStatus = 2;
+                    item.LocalStatus = (int)LocalStatus.Update;
                 userRepository.Update(item);
                 IpExcludeStateDisplay = item.ExcludeIps;
                 IsIpExcludeChanged = item.ExcludeIps != item.ExcludeIpsBackup;
@@ -718,7 +718,7 @@ namespace EvroVo.Module.Material.ViewModels
                 // its backup. The budget check alone would not be enough, because an earlier IP
                 // edit would otherwise be lost.
                 if (item.Budget != item.BudgetBackup || item.ExcludeIps != item.ExcludeIpsBackup)
-                    item.LocalStatus = 2;
+                    item.LocalStatus = (int)LocalStatus.Update;
                 userRepository.Update(item);
                 // The CurrentUserAccountInfoChangeEvent published next makes this view reload from
                 // the database without clearing the plot.

@@ -535,7 +535,7 @@ namespace EvroVo.Module.Material.ViewModels
                             var plan = repository.GetItemByKey(new AdPlan { ID = _planId.Value });
                             // Plan type 1 is refused here as a product plan, the same rule checked
                             // through AdPlanType in the single group branch.
-                            if (plan != null && plan.Type == 1)
+                            if (plan != null && plan.Type == (int)PlanType.DynamicGoodsPlan)
                             {
                                 DialogMessageBox.Show("商品计划只能添加动态凤舞创意", "提示信息");
                                 return;
