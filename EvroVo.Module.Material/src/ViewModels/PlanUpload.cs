@@ -74,13 +74,13 @@ namespace EvroVo.Module.Material.ViewModels
 
                         switch (item.LocalStatus)
                         {
-                            case 1:
+                            case (int)LocalStatus.Add:
                                 AddList.Add(item);
                                 break;
-                            case 2:
+                            case (int)LocalStatus.Update:
                                 UpdateList.Add(item);
                                 break;
-                            case -1:
+                            case (int)LocalStatus.Delete:
                                 DeleteList.Add(item);
                                 break;
                         }
