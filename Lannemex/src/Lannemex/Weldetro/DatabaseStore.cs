@@ -41,15 +41,12 @@ namespace Lannemex.Weldetro
 
         private ILiteCollection<PerferenceRecord> GetSettingsCollection()
         {
-            var table = Database.GetCollection<PerferenceRecord>("settings");
-            return table;
+            return Database.GetCollection<PerferenceRecord>("settings");
         }
 
         private ILiteCollection<LogRecord> GetLogsCollection()
         {
-            var table = Database.GetCollection<LogRecord>("logs");
-
-            return table;
+            return Database.GetCollection<LogRecord>("logs");
         }
 
         public T GetSettingsValue<T>(string key, T defaultValue)
@@ -90,10 +87,8 @@ namespace Lannemex.Weldetro
         public IEnumerable<LogRecord> QueryRecordsForUpload()
         {
             // The 50 oldest records by Id ascending, which caps each upload package at 50.
-            var records = GetLogsCollection()
+            return GetLogsCollection()
                 .Find(Query.All(Query.Ascending), 0, 50);
-
-            return records;
         }
 
         public int GetRecordsForUploadCount()
@@ -118,9 +113,7 @@ namespace Lannemex.Weldetro
         {
             {
                 var collection = GetLogsCollection();
-                var id = collection.Insert(record);
-
-                return id;
+                return collection.Insert(record);
             }
         }
 

@@ -174,9 +174,7 @@ namespace Lannemex.Weldetro
         {
             // Milliseconds since the Unix epoch in UTC, e.g. 1970-01-01 00:00:01 UTC gives 1000.
             // An Unspecified Kind is treated as local time.
-            var javaTimeStamp = (long)(dateTime.ToUniversalTime() - new DateTime(1970, 1, 1)).TotalMilliseconds;
-
-            return javaTimeStamp;
+            return (long)(dateTime.ToUniversalTime() - new DateTime(1970, 1, 1)).TotalMilliseconds;
         }
     }
 }

@@ -99,8 +99,7 @@ namespace Lannemex.Weldetro
                 // ends the loop and reaches the caller.
                 do
                 {
-                    var count = await UploadData();
-                    logsUploaded = count;
+                    logsUploaded = await UploadData();
 
                     if (logsUploaded > 0)
                     {
@@ -233,8 +232,7 @@ namespace Lannemex.Weldetro
                 LoggerUtils.Log.InfoFormat("{0} records uploaded completed.current tt={1}", packageLogIds.Count, tt);
             }
 
-            var logRecords = _databaseStore.GetRecordsForUploadCount();
-            return logRecords;
+            return _databaseStore.GetRecordsForUploadCount();
         }
 
         private async Task UploadJson(object jsonObject)
