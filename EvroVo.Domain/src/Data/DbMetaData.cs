@@ -141,8 +141,7 @@ namespace EvroVo.Domain.Data
         {
             // BaseDirectory ends with a separator, so GetDirectoryName yields the application
             // folder itself, for example "…\App\" → "…\App".
-            string path = Path.GetDirectoryName(AppDomain.CurrentDomain.BaseDirectory) + @"\DB\Pro360Data.db";
-            return path;
+            return Path.GetDirectoryName(AppDomain.CurrentDomain.BaseDirectory) + @"\DB\Pro360Data.db";
         }
 
         /// <summary>
@@ -442,8 +441,7 @@ namespace EvroVo.Domain.Data
             // assembly finds no resource and ends up here.
             if (modelStrem == null)
                 throw new Exception("严重错误，数据库模型文件不存在！请联系管理员或者下载最新版本！");
-            var tables = ModelHelper.FromXml(modelStrem);
-            return tables;
+            return ModelHelper.FromXml(modelStrem);
         }
 
         /// <summary>

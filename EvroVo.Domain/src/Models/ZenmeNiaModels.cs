@@ -545,8 +545,7 @@ namespace EvroVo.Domain.Models
 			// Brand ads are stored as a one-element JSON array, matching the array shape ParseJson
 			// expects for every ad type.
 			ObservableCollection<P> oc = new ObservableCollection<P> { item };
-			var value = JsonConvert.SerializeObject(oc);
-			return value;
+			return JsonConvert.SerializeObject(oc);
 		}
 
 		public Tuple<bool, IEnumerable<string>> Validate(bool onlyComposed = false, bool isExist = true)
@@ -591,11 +590,10 @@ namespace EvroVo.Domain.Models
 				Title = model.Title,
 				TitleBackup = model.TitleBackup
 			};
-			var result = zenmeNia;
 			// When needParseJson is false, List stays null until ParseJson is called.
 			if (needParseJson)
-				ParseJson(result);
-			return result;
+				ParseJson(zenmeNia);
+			return zenmeNia;
 		}
 
 		public static ZenmeNiaModel<T> CopyFromZenmeNiaMode(ZenmeNiaModel model, bool needParseJson = true)
@@ -627,10 +625,9 @@ namespace EvroVo.Domain.Models
 				Title = model.Title,
 				TitleBackup = model.TitleBackup
 			};
-			var result = zenmeNia;
 			if (needParseJson)
-				ParseJson(result);
-			return result;
+				ParseJson(zenmeNia);
+			return zenmeNia;
 		}
 	}
 }

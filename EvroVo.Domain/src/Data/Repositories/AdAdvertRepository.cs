@@ -585,8 +585,7 @@ namespace EvroVo.Domain.Data.Repositories
             string ss = dbRow.ToString();
             string sql = $"UPDATE AdAdvert SET {ss} Where ID=@ID";
             dbCmd.CommandText = sql;
-            var res = dbCmd.ExecuteNonQuery();
-            return res;
+            return dbCmd.ExecuteNonQuery();
         }
 
         /// <summary>
@@ -631,8 +630,7 @@ namespace EvroVo.Domain.Data.Repositories
             dbCmd.Parameters.AddWithValue("@AdGroupID", entity.AdGroupID);
             dbCmd.Parameters.AddWithValue("@LocalUpdateTime", DateTime.Now);
             dbCmd.Parameters.AddWithValue("@ID", entity.ID);
-            var res = dbCmd.ExecuteNonQuery();
-            return res;
+            return dbCmd.ExecuteNonQuery();
         }
 
         /// <summary>

@@ -95,9 +95,8 @@ namespace EvroVo.Domain.Data.Repositories
                                 Tag = r,
                                 Children = new ObservableCollection<Node>()
                             };
-                            var p1 = p;
-                            nodes.Add(p1);
-                            lastPlan = p1;
+                            nodes.Add(p);
+                            lastPlan = p;
                         }
                         // A child is added only for rows that carry a group ID.
                         if (r.AdGroupLocalID != null)
@@ -133,8 +132,7 @@ namespace EvroVo.Domain.Data.Repositories
                             Name = r.AdGroupTitle,
                             Tag = r
                         };
-                        var g1 = g;
-                        nodes.Add(g1);
+                        nodes.Add(g);
                     }
                 }
                 
@@ -149,8 +147,7 @@ namespace EvroVo.Domain.Data.Repositories
                         Name = r.AdPlanTitle,
                         Tag = r
                     };
-                    var g1 = g;
-                    nodes.Add(g1);
+                    nodes.Add(g);
                 }
             }
             return nodes;
