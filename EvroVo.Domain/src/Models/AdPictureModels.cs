@@ -513,13 +513,13 @@ namespace EvroVo.Domain.Models
             if (sourceRect != null)
             {
                 strBuilder.Append("#");
-                strBuilder.Append((int)sourceRect.Value.X);
+                strBuilder.Append(sourceRect.Value.X);
                 strBuilder.Append("#");
-                strBuilder.Append((int)sourceRect.Value.Y);
+                strBuilder.Append(sourceRect.Value.Y);
                 strBuilder.Append("#");
-                strBuilder.Append((int)sourceRect.Value.Width);
+                strBuilder.Append(sourceRect.Value.Width);
                 strBuilder.Append("#");
-                strBuilder.Append((int)sourceRect.Value.Height);
+                strBuilder.Append(sourceRect.Value.Height);
             }
             return strBuilder.ToString().GetHashCode();
         }

@@ -192,11 +192,11 @@ namespace EvroVo.Domain.Models
                 {
                     // Group bids are clamped to 0.3..999.99; text that does not parse leaves
                     // AdGroupPrice unset.
-                    if (bid > (decimal)999.99M)
-                        bid = (decimal)999.99M;
+                    if (bid > 999.99M)
+                        bid = 999.99M;
 
-                    if (bid < (decimal)0.3M)
-                        bid = (decimal)0.3M;
+                    if (bid < 0.3M)
+                        bid = 0.3M;
 
                     item.AdGroupPrice = bid;
                 }
@@ -233,11 +233,11 @@ namespace EvroVo.Domain.Models
                 if (decimal.TryParse(mapData["关键词出价"], out kwPrice))
                 {
                     // Keyword bids use the same 0.3..999.99 clamp as group bids.
-                    if (kwPrice > (decimal)999.99M)
-                        kwPrice = (decimal)999.99M;
+                    if (kwPrice > 999.99M)
+                        kwPrice = 999.99M;
 
-                    if (kwPrice < (decimal)0.3M)
-                        kwPrice = (decimal)0.3M;
+                    if (kwPrice < 0.3M)
+                        kwPrice = 0.3M;
 
                     item.KeywordPrice = kwPrice;
                 }

@@ -516,7 +516,7 @@ namespace EvroVo.Domain.Data.Repositories
             #endregion
 
             dbCmd.CommandText = sql;
-            return (int)dbCmd.ExecuteNonQuery();
+            return dbCmd.ExecuteNonQuery();
         }
 
         /// <summary>
@@ -591,7 +591,7 @@ namespace EvroVo.Domain.Data.Repositories
             dbCmd.Parameters.AddWithValue("@IsWildcard", entity.IsWildcard);
             dbCmd.Parameters.AddWithValue("@WildcardCause", entity.WildcardCause);
             dbCmd.Parameters.AddWithValue("@ID", entity.ID);
-            return (int)dbCmd.ExecuteNonQuery();
+            return dbCmd.ExecuteNonQuery();
         }
 
         /// <summary>
@@ -614,7 +614,7 @@ namespace EvroVo.Domain.Data.Repositories
             dbCmd.Parameters.AddWithValue("@AdGroupID", entity.AdGroupID);
             dbCmd.Parameters.AddWithValue("@LocalUpdateTime", DateTime.Now);
             dbCmd.Parameters.AddWithValue("@ID", entity.ID);
-            return (int)dbCmd.ExecuteNonQuery();
+            return dbCmd.ExecuteNonQuery();
         }
 
         /// <summary>
@@ -624,7 +624,7 @@ namespace EvroVo.Domain.Data.Repositories
         {
             dbCmd.CommandText = $"DELETE FROM {TableName} WHERE ID=@ID";
             dbCmd.Parameters.AddWithValue("@ID", id);
-            return (int)dbCmd.ExecuteNonQuery();
+            return dbCmd.ExecuteNonQuery();
         }
 
         /// <summary>
@@ -678,7 +678,7 @@ namespace EvroVo.Domain.Data.Repositories
             dbCmd.Parameters.AddWithValue("@Tag", entity.Tag);
             dbCmd.Parameters.AddWithValue("@LocalUpdateTime", DateTime.Now);
             dbCmd.Parameters.AddWithValue("@ID", entity.ID);
-            return (int)dbCmd.ExecuteNonQuery();
+            return dbCmd.ExecuteNonQuery();
         }
         #endregion
 

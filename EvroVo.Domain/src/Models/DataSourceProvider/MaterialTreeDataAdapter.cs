@@ -90,7 +90,7 @@ namespace EvroVo.Domain.Models.DataSourceProvider
 
                     var rs = new List<ITreeViewItemModel>(count);
                     var n = 0;
-                    this.GetData(this.OrignSource as IEnumerable, ref n, offset, count, rs);
+                    this.GetData(this.OrignSource, ref n, offset, count, rs);
                     var reqIds = new List<long>();
                     foreach (Node item in rs)
                     {
@@ -151,7 +151,7 @@ namespace EvroVo.Domain.Models.DataSourceProvider
                 IEnumerable<MaterialUpdateModel> updateKeywords = null)
         {
             // Edits change the loaded list in place, so the source must be a List<NodeEx>.
-            var updateTarget = this.OrignSource as List<NodeEx>;
+            var updateTarget = this.OrignSource;
             lock (cacheMap)
             {
             
