@@ -191,23 +191,23 @@ namespace EvroVo.Domain.Validation
         /// 凤舞短导航每个标签下面文字字节数要满足要求
         /// </summary>
         /// <returns></returns>
-        public static string ValidateZenmeNiaShortGuideItemTotalBytesCount(ZenmeNiaShortGuideItemModel fengShortWuGuideItemModel)
+        public static string ValidateZenmeNiaShortGuideItemTotalBytesCount(ZenmeNiaShortGuideItemModel zenmeNiaShortGuideItemModel)
         {
             // A null sub-link list passes. Device is not null-checked, and the caller is expected
             // to pass a non-null model.
-            if (fengShortWuGuideItemModel.SubLinkItems == null)//没有子项
+            if (zenmeNiaShortGuideItemModel.SubLinkItems == null)//没有子项
             {
                 return null;
             }
 
             // Length limits apply to PC only; mobile entries always pass here.
-            if (fengShortWuGuideItemModel.Device == ZenmeNiaDeviceType.PC)
+            if (zenmeNiaShortGuideItemModel.Device == ZenmeNiaDeviceType.PC)
             {
                 int count = 0;
                 // The PC limit depends on the number of links: 2 links → 21, 3 → 19, 4 → 17, any
                 // other count → 23. For example, three links of 7 characters each (21 in total)
                 // fail against 19.
-                switch (fengShortWuGuideItemModel.SubLinkItems.Count)
+                switch (zenmeNiaShortGuideItemModel.SubLinkItems.Count)
                 {
                     case 2:
                         count = 21;
@@ -225,7 +225,7 @@ namespace EvroVo.Domain.Validation
 
                 // Length is measured with GetUnicodeLength, not string.Length, so the limit is in
                 // that helper's units.
-                if (fengShortWuGuideItemModel.SubLinkItems.Sum(b => Common.Utils.CommonHelper.GetUnicodeLength(b.Title)) > count)
+                if (zenmeNiaShortGuideItemModel.SubLinkItems.Sum(b => Common.Utils.CommonHelper.GetUnicodeLength(b.Title)) > count)
                 {
                     return $"一个导航标签下，链接文字总和不超过{count}个字符";
                 }

@@ -103,16 +103,16 @@ namespace EvroVo.Domain.Models.DataSourceProvider
                     if (reqIds.Count > 0)
                     {
                         // One batched query for every uncached group on this page.
-                        var isPause = groupRepository.GetGroupMaterilCount(reqIds);
-                        foreach (var pauseItem in isPause)
+                        var groupStatistics = groupRepository.GetGroupMaterilCount(reqIds);
+                        foreach (var statistics in groupStatistics)
                         {
-                            if (!cacheMap.ContainsKey(pauseItem.ID))
+                            if (!cacheMap.ContainsKey(statistics.ID))
                             {
-                                cacheMap.Add(pauseItem.ID, pauseItem);
+                                cacheMap.Add(statistics.ID, statistics);
                             }
                             else
                             {
-                                cacheMap[pauseItem.ID] = pauseItem;
+                                cacheMap[statistics.ID] = statistics;
                             }
                             
                         }                        

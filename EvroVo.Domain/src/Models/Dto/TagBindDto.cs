@@ -20,10 +20,10 @@ namespace EvroVo.Domain.Models.Dto
         /// </summary>
         public string GetErrorMsg()
         {
-            if (!ErrorCodeManager.Current._errorCodeDescriptionsMap.TryGetValue(this.Code, out string condition)) condition = "";
-            if (string.IsNullOrEmpty(condition))
-                condition = ((DianjingErrNo)this.Code).GetDescription() ?? "";
-            return condition;
+            if (!ErrorCodeManager.Current._errorCodeDescriptionsMap.TryGetValue(this.Code, out string errMsg)) errMsg = "";
+            if (string.IsNullOrEmpty(errMsg))
+                errMsg = ((DianjingErrNo)this.Code).GetDescription() ?? "";
+            return errMsg;
         }
     }
 }
