@@ -90,7 +90,7 @@ namespace EvroVo.Domain.Models.DataSourceProvider
 
                     var rs = new List<ITreeViewItemModel>(count);
                     var n = 0;
-                    this.GetData(this.OrignSource as IEnumerable, ref n, offset, count, rs);
+                    this.GetData(this.OrignSource, ref n, offset, count, rs);
                     var reqIds = new List<long>();
                     foreach (Node item in rs)
                     {
@@ -103,16 +103,16 @@ namespace EvroVo.Domain.Models.DataSourceProvider
                     if (reqIds.Count > 0)
                     {
                         // One batched query for every uncached group on this page.
-                        var isPause = groupRepository.GetGroupMaterilCount(reqIds);
-                        foreach (var pauseItem in isPause)
+                        var groupStatistics = groupRepository.GetGroupMaterilCount(reqIds);
+                        foreach (var statistics in groupStatistics)
                         {
-                            if (!cacheMap.ContainsKey(pauseItem.ID))
+                            if (!cacheMap.ContainsKey(statistics.ID))
                             {
-                                cacheMap.Add(pauseItem.ID, pauseItem);
+                                cacheMap.Add(statistics.ID, statistics);
                             }
                             else
                             {
-                                cacheMap[pauseItem.ID] = pauseItem;
+                                cacheMap[statistics.ID] = statistics;
                             }
                             
                         }                        
@@ -151,7 +151,7 @@ namespace EvroVo.Domain.Models.DataSourceProvider
                 IEnumerable<MaterialUpdateModel> updateKeywords = null)
         {
             // Edits change the loaded list in place, so the source must be a List<NodeEx>.
-            var updateTarget = this.OrignSource as List<NodeEx>;
+            var updateTarget = this.OrignSource;
             lock (cacheMap)
             {
             
