@@ -988,9 +988,8 @@ namespace EvroVo.Domain.Data.Repositories
         /// </summary>
         public Dictionary<long, object> FindTags(IEnumerable<long> ids)
         {
-            // The dictionary is keyed by the online AdSearchKeywordsID, not by the local ID.
-            // Dictionary.Add throws if two requested rows share an online ID, for example two
-            // local-only rows that both have 0.
+            // The dictionary is keyed by the local ID that was asked for, since local-only rows
+            // all share the online AdSearchKeywordsID 0.
             string tempSql = $"Select ID,AdSearchKeywordsID,Tag,Keyword,AdGroupLocalID,AdPlanLocalID From {TableName} Where {{0}}";
             var datas = dbConnection.Query<dynamic>(string.Format(tempSql, $"ID in ({string.Join(",", ids)})"));
             Dictionary<long, dynamic> keywordTag = new Dictionary<long, dynamic>();
@@ -998,7 +997,7 @@ namespace EvroVo.Domain.Data.Repositories
             {
                 foreach (var item in datas)
                 {
-                    keywordTag.Add(item.AdSearchKeywordsID, item);
+                    keywordTag.Add(item.ID, item);
                 }
             }
 
