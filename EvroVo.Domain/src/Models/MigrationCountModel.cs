@@ -41,12 +41,10 @@ int advertCount = 0, int zenmeNiaCount = 0) : this()
             get => _AccountCount;
             set
             {
-                // Total is recomputed from the count properties, so every count setter raises a
-                // change notification for it.
-                RaisePropertyChanged(nameof(Total));
-                // Total is notified before SetProperty stores the new value, so a handler that
-                // reads Total synchronously at that moment still sees the old sum.
                 SetProperty(ref _AccountCount, value);
+                // Total is recomputed from the count properties, so every count setter raises a
+                // change notification for it once the new value is stored.
+                RaisePropertyChanged(nameof(Total));
             }
         }
         private int _AccountCount;
@@ -59,8 +57,8 @@ int advertCount = 0, int zenmeNiaCount = 0) : this()
             get => _PlanCount;
             set
             {
-                RaisePropertyChanged(nameof(Total));
                 SetProperty(ref _PlanCount, value);
+                RaisePropertyChanged(nameof(Total));
             }
         }
         private int _PlanCount;
@@ -73,8 +71,8 @@ int advertCount = 0, int zenmeNiaCount = 0) : this()
             get => _GroupCount;
             set
             {
-                RaisePropertyChanged(nameof(Total));
                 SetProperty(ref _GroupCount, value);
+                RaisePropertyChanged(nameof(Total));
             }
         }
         private int _GroupCount;
@@ -87,8 +85,8 @@ int advertCount = 0, int zenmeNiaCount = 0) : this()
             get => _KeywordsCount;
             set
             {
-                RaisePropertyChanged(nameof(Total));
                 SetProperty(ref _KeywordsCount, value);
+                RaisePropertyChanged(nameof(Total));
             }
         }
         private int _KeywordsCount;
@@ -101,8 +99,8 @@ int advertCount = 0, int zenmeNiaCount = 0) : this()
             get => _AdvertCount;
             set
             {
-                RaisePropertyChanged(nameof(Total));
                 SetProperty(ref _AdvertCount, value);
+                RaisePropertyChanged(nameof(Total));
             }
         }
         private int _AdvertCount;
@@ -115,8 +113,8 @@ int advertCount = 0, int zenmeNiaCount = 0) : this()
             get => _ZenmeNiaCount;
             set
             {
-                RaisePropertyChanged(nameof(Total));
                 SetProperty(ref _ZenmeNiaCount, value);
+                RaisePropertyChanged(nameof(Total));
             }
         }
         private int _ZenmeNiaCount;

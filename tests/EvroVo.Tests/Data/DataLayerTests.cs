@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data.SQLite;
 using System.IO;
 using System.Linq;
@@ -136,6 +137,39 @@ namespace EvroVo.Tests.Data
                 });
 
                 Assert.Equal(new[] { "old", "new:1:2,old::2", "2.0.9" }, r);
+            }
+        }
+
+        [Fact]
+        public void MigrationTotalIsAnnouncedWithTheNewCount()
+        {
+            var counts = new MigrationCountModel();
+            var totals = new List<int>();
+            counts.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(MigrationCountModel.Total)) totals.Add(counts.Total); };
+            counts.PlanCount = 3;
+            counts.KeywordsCount = 4;
+
+            Assert.Equal(new[] { 3, 7 }, totals);
+        }
+
+        [Fact]
+        public void TagsOfLocallyAddedKeywordsAreFoundEachUnderItsOwnID()
+        {
+            using (var world = new DataDomain())
+            {
+                var found = (bool)world.Run(() =>
+                {
+                    var plan = NewPlan("plan");
+                    DBContext.GetRepository<IAdPlanRepository>(User).InsertAsync(plan).Wait();
+                    var group = NewGroup(plan, "group");
+                    DBContext.GetRepository<IAdGroupRepository>(User).Insert(group);
+                    var keywords = DBContext.GetRepository<IAdSearchKeywordsRepository>(User);
+                    var added = new[] { "one", "two" }.Select(w => new AdSearchKeywords { AdUserID = User, AdPlanLocalID = plan.ID, AdGroupLocalID = group.ID, Keyword = w, MatchType = 1, Tag = ",1," }).ToList();
+                    added.ForEach(k => keywords.Insert(k));
+                    return keywords.FindTags(added.Select(k => k.ID)).Keys.SequenceEqual(added.Select(k => k.ID));
+                });
+
+                Assert.True(found);
             }
         }
 
