@@ -657,6 +657,7 @@ namespace EvroVo.Module.Material.ViewModels
                                 break;
                         }
 
+                        keyword.UpdateLocalStatus();
                         // Only rows that have local changes are revalidated.
                         if (keyword.LocalStatus != LocalOperateState.Default)
                         {
@@ -664,7 +665,6 @@ namespace EvroVo.Module.Material.ViewModels
                             keyword.IsError = uploadEntity.IsError = jsonEntity.IsError;
                             keyword.Errors = uploadEntity.Errors = jsonEntity.Errors;
                         }
-                        keyword.UpdateLocalStatus();
                         uploadEntity.LocalStatus = keyword.LocalStatus == null ? (int?)null : (int)keyword.LocalStatus.Value;
                         keyword.LocalStatus2 = uploadEntity.LocalStatus == null ? (LocalOperateState2?)null : (LocalOperateState2)uploadEntity.LocalStatus.Value;
 
