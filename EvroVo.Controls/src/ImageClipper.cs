@@ -370,9 +370,10 @@ namespace EvroVo.Controls
             if (bmpSource.PixelWidth > maxWidth || bmpSource.PixelHeight > maxHeight)
             {
                 isScale = false;
-                // Width and height scale independently to exactly maxWidth by maxHeight. Example:
-                // 2000x1000 with limits 1000x1000 becomes 1000x1000.
-                var transform = new ScaleTransform(((double)maxWidth) / bmpSource.PixelWidth, ((double)maxHeight) / bmpSource.PixelHeight);
+                // Both sides scale by the same factor, the one that fits the image within maxWidth by
+                // maxHeight. Example: 2000x1000 with limits 1000x1000 becomes 1000x500.
+                double scale = Math.Min(((double)maxWidth) / bmpSource.PixelWidth, ((double)maxHeight) / bmpSource.PixelHeight);
+                var transform = new ScaleTransform(scale, scale);
 
                 bmpSource = new TransformedBitmap(bmpSource, transform);
             }
