@@ -322,14 +322,14 @@ namespace EvroVo.Controls
             {
                 mediaPlayer.Pause();
                 timerVideoTime?.Stop();
-                playButton.IsChecked = true;
+                playButton.IsChecked = false;
             }
             else
             {
                 if (next) mediaPlayer.Position = TimeSpan.Zero;
                 mediaPlayer.Play();
                 timerVideoTime?.Start();
-                playButton.IsChecked = false;
+                playButton.IsChecked = true;
             }
         }
 
