@@ -208,9 +208,9 @@ namespace EvroVo.Module.Material.Helpers
                     return ret;
                 }
 
-                // Stops here unless the status is NoLogin or login is forced. Global.Auth must
+                // Stops here unless the user is logged in or login is forced. Global.Auth must
                 // then also succeed.
-                if (Global.CurrentUser.LoginStatus != LoginState.ReadyLogin && !isForceLogin)
+                if (Global.CurrentUser.LoginStatus != LoginState.LoginSuccess && !isForceLogin)
                 {
                     return ret;
                 }
