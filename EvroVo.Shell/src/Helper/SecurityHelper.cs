@@ -22,13 +22,13 @@ namespace EvroVo.Shell.Helper
 		public delegate bool DelagateHas360PESign([MarshalAs(UnmanagedType.LPWStr)] string filename);
 
 		[DllImport("kernel32.dll")]
-		public static extern int LoadLibrary([MarshalAs(UnmanagedType.LPStr)] string lpLibFileName);
+		public static extern IntPtr LoadLibrary([MarshalAs(UnmanagedType.LPStr)] string lpLibFileName);
 
 		[DllImport("kernel32.dll")]
-		public static extern IntPtr GetProcAddress(int hModule, [MarshalAs(UnmanagedType.LPStr)] string lpProcName);
+		public static extern IntPtr GetProcAddress(IntPtr hModule, [MarshalAs(UnmanagedType.LPStr)] string lpProcName);
 
 		[DllImport("kernel32.dll")]
-		public static extern bool FreeLibrary(int hModule);
+		public static extern bool FreeLibrary(IntPtr hModule);
 
 		private static DelagateHas360PESign Has360PESign;
 
@@ -63,7 +63,7 @@ namespace EvroVo.Shell.Helper
 			if (result)
 			{
 				var hLib = LoadLibrary(fileName);
-				if (hLib != 0)
+				if (hLib != IntPtr.Zero)
 				{
 					IntPtr fnBase = GetProcAddress(hLib, "InitLibs");
 
