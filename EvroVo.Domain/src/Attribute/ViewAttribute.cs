@@ -88,30 +88,6 @@ namespace EvroVo.Domain.Attribute
     }
 
     /// <summary>
-    /// 数据库仓储描述
-    /// </summary>
-    public class DBRepositoryAttribute:System.Attribute
-    {
-        /// <summary>
-        /// Stays at the enum's default value when the parameterless constructor is used and nothing
-        /// is set.
-        /// </summary>
-        public Models.DBRepositoryType RepositoryType { get; set; }
-
-        public DBRepositoryAttribute( ) { }
-
-        /// <summary>
-        /// Lets the storage kind be passed by position; repository interfaces here set it as a
-        /// named property instead.
-        /// </summary>
-        public DBRepositoryAttribute(Models.DBRepositoryType repositoryType)
-        {
-            RepositoryType = repositoryType;
-        }
-
-    }
-
-    /// <summary>
     /// 枚举项的索引
     /// </summary>
     [AttributeUsage(AttributeTargets.All)]
